@@ -1,0 +1,186 @@
+using System;
+
+using Eto;
+using Eto.Drawing;
+using Eto.Forms;
+
+namespace BellaNex.UI.Controls
+{
+    public class CustomToggle : Drawable
+    {
+        #region Fields
+        public bool _ToggleState;
+
+        public event EventHandler<bool> IsToggled;
+
+        bool IsFocused = false;
+
+        //Mouse Events
+        bool MouseHover = false;
+
+        bool KeyPressed = false;
+
+        public Color _TrueColor, _FalseColor, _ToggleColor, _BorderColor;
+        public float _NWCornerRadius, _NECornerRadius, _SECornerRadius, _SWCornerRadius;
+        public float _BorderThickness, _Padding;
+
+        #endregion
+
+        #region Constructors
+        public CustomToggle(int width, int height, bool toggleState)
+        {
+            _ToggleState = false;
+            _TrueColor = AppTheme.Palette[1];
+            _FalseColor = AppTheme.Palette[14];
+            _ToggleColor = Colors.White;
+            _BorderColor = Colors.Black;
+
+            _NWCornerRadius = _NECornerRadius = _SECornerRadius = _SWCornerRadius = 0;
+            _BorderThickness = 0;
+            _Padding = 2;
+
+
+            _ToggleState = toggleState;
+            this.Size = new Size(width, height);
+            InitializeToggle();
+        }
+        public CustomToggle(int width, int height, float cornerRadius, bool toggleState)
+        {
+            _ToggleState = false;
+            _TrueColor = AppTheme.Palette[1];
+            _FalseColor = AppTheme.Palette[14];
+            _ToggleColor = Colors.White;
+            _BorderColor = Colors.Black;
+
+            _NWCornerRadius = _NECornerRadius = _SECornerRadius = _SWCornerRadius = 0;
+            _BorderThickness = 0;
+            _Padding = 2;
+
+            _NWCornerRadius = cornerRadius;
+            _NECornerRadius = cornerRadius;
+            _SWCornerRadius = cornerRadius;
+            _SECornerRadius = cornerRadius;
+
+
+            _ToggleState = toggleState;
+            this.Size = new Size(width, height);
+            InitializeToggle();
+        }
+        #endregion
+
+        #region Initialize
+
+        private void InitializeToggle()
+        {
+            this.Cursor = Cursors.Pointer;
+
+            MouseLeave += MouveLeave;
+
+            GotFocus += GottenFocus;
+            LostFocus += LostTheFocus;
+
+            //Mouse Input
+            MouseDown += MouseIsDown;
+            MouseUp += MouseIsUp;
+
+
+            //Keyboard Input
+            KeyDown += (o, s) =>
+            {
+                if (CustomControls.IsConfirmKey(s))
+                {
+                    if (KeyPressed == false)
+                    {
+                        KeyPressed = true;
+                        Invalidate();
+                    }
+
+                    s.Handled = true;
+                }
+            };
+            KeyUp += (o, s) =>
+            {
+                if (CustomControls.IsConfirmKey(s))
+                {
+                    if (KeyPressed == true)
+                    {
+                        KeyPressed = false;
+                        Toggle();
+                    }
+                    else Invalidate();
+
+                    s.Handled = true;
+                }
+            };
+            CanFocus = true;
+        }
+        #endregion
+
+        #region Toggle
+        private void Toggle()
+        {
+            _ToggleState = !_ToggleState;
+
+            EventHandler<bool> handler = IsToggled;
+            if (handler != null)
+                handler(this, _ToggleState);
+
+            Invalidate();
+        }
+        #endregion
+
+        #region Mouse and Keyboard Inputs
+        private void MouveLeave(object? a, MouseEventArgs b)
+        {
+            MouseHover = false;
+            Invalidate();
+        }
+
+        private void MouseIsDown(object? o, MouseEventArgs s)
+        {
+            if (s.Buttons == MouseButtons.Primary)
+            {
+                Focus();
+                MouseHover = true;
+                Invalidate();
+                s.Handled = true;
+            }
+        }
+
+        private void MouseIsUp(object? o, MouseEventArgs s)
+        {
+            bool wasPressed = MouseHover;
+            bool tempMouse = (wasPressed == true) && (s.Buttons == MouseButtons.Primary);
+
+            if (wasPressed)
+            {
+                MouseHover = false;
+                s.Handled = true;
+            }
+
+            if (tempMouse)
+            {
+                this.Toggle();
+            }
+            else
+            {
+                Invalidate();
+            }
+        }
+
+        private void GottenFocus(object? o, EventArgs s)
+        {
+            IsFocused = true;
+            Invalidate();
+        }
+
+        private void LostTheFocus(object? o, EventArgs s)
+        {
+            KeyPressed = false;
+            IsFocused = false;
+            MouseHover = false;
+            Invalidate();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,85 @@
+using Grasshopper;
+using Grasshopper.Kernel;
+using BellaNex;
+using BellaNex.Components;
+using BellaNex.Components.Network;
+using BellaNex.Components.Physics;
+using Rhino;
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+
+namespace BellaNex.Infrastructure.Diagnostics
+{
+    /// <summary>
+    /// Logger with console output and optional log file saving
+    /// </summary>
+    public class Logger
+    {
+        #region Fields
+
+        internal bool Enabled = false;
+        internal bool ShowComponent = false;
+        private string logFilePath;
+        public GH_Component _Component = null;
+        private StreamWriter _streamWriter;
+        private object _lock = new object();
+
+        #endregion
+
+        #region Public Methods
+        internal Logger(bool logger = false, bool verbo = false)
+        {
+            string logsDir = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            logFilePath = Path.Combine(logsDir, "sim_log.txt");
+            Enabled = logger;
+            ShowComponent = verbo;
+        }
+
+        internal void Log(string message, string logLevel = "DEBUG")
+        {
+            if (!Enabled)
+                return;
+
+            DateTime now = DateTime.Now;
+            string date = now.ToString();
+            string logDate = date;
+            string compName = this._Component.Name;
+            string logComp = compName;
+            string logMsg = logDate + " | " + logComp + " | " + logLevel + " | " + message;
+            RhinoApp.WriteLine(logMsg);
+            if (this.ShowComponent)
+            {
+                this.WriteToFile(logMsg);
+            }
+        }
+        private void WriteToFile(string logMessage)
+        {
+            try
+            {
+                lock (_lock)
+                {
+                    using (var writer = new StreamWriter(logFilePath, append: true))
+                    {
+                        writer.WriteLine(logMessage);
+                    }
+                }
+            }
+            catch { }
+        }
+        private void InitializeKeepOpen()
+        {
+            _streamWriter = new StreamWriter(logFilePath, append: true);
+            _streamWriter.AutoFlush = true;
+        }
+        private void WriteLog()
+        {
+            if (_streamWriter != null)
+            { _streamWriter.Close(); }
+            if (_streamWriter != null)
+
+                _streamWriter.Dispose();
+        }
+        #endregion
+    }
+}

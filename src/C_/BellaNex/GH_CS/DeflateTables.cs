@@ -1,0 +1,509 @@
+using System;
+
+internal sealed class DeflateTables
+{
+	internal static HuffmanCode[] LiteralCodes;
+	internal static HuffmanCode[] DistanceCodes;
+	internal static HuffmanTrees FixedTrees;
+	internal static readonly int[] CodeLengthOrder;
+	internal static readonly int[] LengthBase;
+	internal static readonly int[] LengthExtraBits;
+	internal static readonly int[] DistanceBase;
+	internal static readonly int[] DistanceExtraBits;
+	static DeflateTables()
+	{
+		DeflateTables.LiteralCodes = new HuffmanCode[288];
+		DeflateTables.DistanceCodes = new HuffmanCode[32];
+		DeflateTables.CodeLengthOrder = new int[]
+		{
+			16,
+			17,
+			18,
+			0,
+			8,
+			7,
+			9,
+			6,
+			10,
+			5,
+			11,
+			4,
+			12,
+			3,
+			13,
+			2,
+			14,
+			1,
+			15
+		};
+		DeflateTables.LengthBase = new int[]
+		{
+			3,
+			4,
+			5,
+			6,
+			7,
+			8,
+			9,
+			10,
+			11,
+			13,
+			15,
+			17,
+			19,
+			23,
+			27,
+			31,
+			35,
+			43,
+			51,
+			59,
+			67,
+			83,
+			99,
+			115,
+			131,
+			163,
+			195,
+			227,
+			258
+		};
+		DeflateTables.LengthExtraBits = new int[29];
+		int extra = 0;
+		for (int i = 8; i < 28; i++)
+		{
+			if (i % 4 == 0)
+			{
+				extra++;
+			}
+			DeflateTables.LengthExtraBits[i] = extra;
+		}
+		DeflateTables.DistanceBase = new int[]
+		{
+			1,
+			2,
+			3,
+			4,
+			5,
+			7,
+			9,
+			13,
+			17,
+			25,
+			33,
+			49,
+			65,
+			97,
+			129,
+			193,
+			257,
+			385,
+			513,
+			769,
+			1025,
+			1537,
+			2049,
+			3073,
+			4097,
+			6145,
+			8193,
+			12289,
+			16385,
+			24577
+		};
+		DeflateTables.DistanceExtraBits = new int[30];
+		extra = 0;
+		for (int i = 4; i < 30; i++)
+		{
+			if (i % 2 == 0)
+			{
+				extra++;
+			}
+			DeflateTables.DistanceExtraBits[i] = extra;
+		}
+		for (int i = 0; i <= 143; i++)
+		{
+			DeflateTables.LiteralCodes[i].a = 48 + i;
+			DeflateTables.LiteralCodes[i].b = 8;
+		}
+		for (int i = 144; i <= 255; i++)
+		{
+			DeflateTables.LiteralCodes[i].a = 400 + i - 144;
+			DeflateTables.LiteralCodes[i].b = 9;
+		}
+		for (int i = 256; i <= 279; i++)
+		{
+			DeflateTables.LiteralCodes[i].a = i - 256;
+			DeflateTables.LiteralCodes[i].b = 7;
+		}
+		for (int i = 280; i <= 287; i++)
+		{
+			DeflateTables.LiteralCodes[i].a = 192 + i - 280;
+			DeflateTables.LiteralCodes[i].b = 8;
+		}
+		for (int i = 0; i <= 31; i++)
+		{
+			DeflateTables.DistanceCodes[i].a = i;
+			DeflateTables.DistanceCodes[i].b = 5;
+		}
+		DeflateTables.FixedTrees = DeflateTables.BuildTrees(DeflateTables.LiteralCodes, DeflateTables.DistanceCodes);
+	}
+	internal static int DotProduct(int[] a, int[] b)
+	{
+		int sum = 0;
+		for (int i = 0; i < a.Length; i++)
+		{
+			sum += a[i] * b[i];
+		}
+		return sum;
+	}
+	internal static int ComputeCost(int[] a, int[] b)
+	{
+		int cost = 0;
+		for (int i = 0; i < a.Length; i++)
+		{
+			cost += a[i] * DeflateTables.LiteralCodes[i].b;
+		}
+		for (int i = 0; i < b.Length; i++)
+		{
+			cost += b[i] * DeflateTables.DistanceCodes[i].b;
+		}
+		return cost;
+	}
+	internal static HuffmanCode[] CreateCodes(int[] a)
+	{
+		HuffmanCode[] codes = new HuffmanCode[a.Length];
+		for (int i = 0; i < a.Length; i++)
+		{
+			codes[i].b = a[i];
+		}
+		DeflateTables.AssignCanonicalCodes(codes);
+		return codes;
+	}
+	internal static void AssignCanonicalCodes(HuffmanCode[] a)
+	{
+		int maxLength = a[0].b;
+		for (int i = 1; i < a.Length; i++)
+		{
+			if (maxLength < a[i].b)
+			{
+				maxLength = a[i].b;
+			}
+		}
+		int[] counts = new int[maxLength + 1];
+		for (int i = 0; i < a.Length; i++)
+		{
+			counts[a[i].b]++;
+		}
+		int[] nextCode = new int[maxLength + 1];
+		int code = 0;
+		counts[0] = 0;
+		for (int bits = 1; bits <= maxLength; bits++)
+		{
+			code = code + counts[bits - 1] << 1;
+			nextCode[bits] = code;
+		}
+		for (int i = 0; i < a.Length; i++)
+		{
+			int length = a[i].b;
+			if (length != 0)
+			{
+				a[i].a = nextCode[length];
+				nextCode[length]++;
+			}
+		}
+	}
+	internal static HuffmanTrees BuildTrees(HuffmanCode[] a, HuffmanCode[] b)
+	{
+		return new HuffmanTrees
+		{
+			Literal = DeflateTables.BuildTree(a),
+			Distance = DeflateTables.BuildTree(b)
+		};
+	}
+	internal static HuffmanNode BuildTree(HuffmanCode[] a)
+	{
+		DeflateTables.SymbolEntry[] entries = new DeflateTables.SymbolEntry[a.Length];
+		int count = 0;
+		for (int i = 0; i < a.Length; i++)
+		{
+			if (a[i].b > 0)
+			{
+				DeflateTables.SymbolEntry entry = default(DeflateTables.SymbolEntry);
+				entry.Symbol = a[i];
+				entry.Index = (ushort)i;
+				entries[count++] = entry;
+			}
+		}
+		return DeflateTables.BuildNode(entries, count, 0, 0);
+	}
+	private static HuffmanNode BuildNode(DeflateTables.SymbolEntry[] entries, int count, int prefix, int depth)
+	{
+		DeflateTables.SymbolEntry[] zeros = new DeflateTables.SymbolEntry[count];
+		DeflateTables.SymbolEntry[] ones = new DeflateTables.SymbolEntry[count];
+		HuffmanNode node = new HuffmanNode();
+		node.IsLeaf = false;
+		int oneCount;
+		int zeroCount;
+		oneCount = (zeroCount = 0);
+		for (int i = 0; i < count; i++)
+		{
+			DeflateTables.SymbolEntry entry = entries[i];
+			if (entry.Symbol.b == depth && entry.Symbol.a == prefix)
+			{
+				node.IsLeaf = true;
+				node.Symbol = entry.Index;
+				continue;
+			}
+			if ((entry.Symbol.a >> entry.Symbol.b - depth - 1 & 1) != 0)
+			{
+				ones[oneCount++] = entry;
+			}
+			else
+			{
+				zeros[zeroCount++] = entry;
+			}
+		}
+		if (!node.IsLeaf)
+		{
+			if (zeroCount > 0)
+			{
+				node.Left = DeflateTables.BuildNode(zeros, zeroCount, prefix << 1, depth + 1);
+			}
+			if (oneCount > 0)
+			{
+				node.Right = DeflateTables.BuildNode(ones, oneCount, prefix << 1 | 1, depth + 1);
+			}
+		}
+		return node;
+	}
+	internal static void GetLengthInfo(int a, out int b, out int c)
+	{
+		b = DeflateTables.LengthBase[a - 257];
+		c = DeflateTables.LengthExtraBits[a - 257];
+	}
+	internal static void SplitLength(int a, out int b, out int c, out int d)
+	{
+		int index = Array.BinarySearch<int>(DeflateTables.LengthBase, a);
+		if (index < 0)
+		{
+			index = ~index - 1;
+		}
+		b = index + 257;
+		c = a - DeflateTables.LengthBase[index];
+		d = DeflateTables.LengthExtraBits[index];
+	}
+	internal static void SplitDistance(int a, out int b, out int c, out int d)
+	{
+		int index = Array.BinarySearch<int>(DeflateTables.DistanceBase, a);
+		if (index < 0)
+		{
+			index = ~index - 1;
+		}
+		b = index;
+		c = a - DeflateTables.DistanceBase[index];
+		d = DeflateTables.DistanceExtraBits[index];
+	}
+	internal static int[] BuildLengthsLimited(int[] a, int b)
+	{
+		return DeflateTables.CodeLengthBuilder.CalculateLengths(a, b);
+	}
+	internal static int[] BuildLengths(int[] a)
+	{
+		return DeflateTables.CodeLengthBuilder.CalculateLengths(a, 15);
+	}
+	internal static int GetRepeatExtraBits(int a)
+	{
+		switch (a)
+		{
+		case 16:
+			return 2;
+		case 17:
+			return 3;
+		case 18:
+			return 7;
+		default:
+			return 0;
+		}
+	}
+	internal static int[] RunLengthEncode(int[] a, int b, int c)
+	{
+		IntList output = new IntList();
+		int pos = 0;
+		while (pos < c)
+		{
+			if (a[b + pos] == 0)
+			{
+				int run = 0;
+				do
+				{
+					run++;
+				}
+				while (pos + run < c && run < 138 && a[b + pos + run] == 0);
+				if (run < 3)
+				{
+					if (run >= 1)
+					{
+						output.Add(0);
+					}
+					if (run >= 2)
+					{
+						output.Add(0);
+					}
+				}
+				else if (run < 11)
+				{
+					output.Add(17);
+					output.Add(run - 3);
+				}
+				else
+				{
+					output.Add(18);
+					output.Add(run - 11);
+				}
+				pos += run;
+			}
+			else
+			{
+				int value = a[b + pos++];
+				output.Add(value);
+				int repeat = 0;
+				while (pos + repeat < c && repeat < 6 && a[b + pos + repeat] == value)
+				{
+					repeat++;
+				}
+				if (repeat >= 3)
+				{
+					output.Add(16);
+					output.Add(repeat - 3);
+					pos += repeat;
+				}
+			}
+		}
+		return output.ToArray();
+	}
+	public DeflateTables()
+	{
+	}
+	private sealed class CodeLengthBuilder
+	{
+		internal static int[] CalculateLengths(int[] a, int b)
+		{
+			int[] order = new int[a.Length];
+			for (int i = 0; i < order.Length; i++)
+			{
+				order[i] = i;
+			}
+			int[] sorted = new int[a.Length];
+			Array.Copy(a, sorted, a.Length);
+			Array.Sort<int, int>(sorted, order);
+			int skip = 0;
+			while (skip < sorted.Length && sorted[skip] == 0)
+			{
+				skip++;
+			}
+			int[] nonZero = new int[sorted.Length - skip];
+			Array.Copy(sorted, skip, nonZero, 0, nonZero.Length);
+			int[] lengths;
+			if (nonZero.Length == 0)
+			{
+				lengths = new int[0];
+			}
+			else if (nonZero.Length == 1)
+			{
+				lengths = new int[]
+				{
+					1
+				};
+			}
+			else
+			{
+				lengths = DeflateTables.CodeLengthBuilder.PackageMerge(nonZero, b);
+			}
+			int[] result = new int[a.Length];
+			for (int i = 0; i < lengths.Length; i++)
+			{
+				result[order[i + skip]] = lengths[i];
+			}
+			return result;
+		}
+		private static int[] PackageMerge(int[] a, int b)
+		{
+			int count = a.Length;
+			int[][] levels = new int[b][];
+			levels[0] = a;
+			int[] packages = new int[a.Length / 2];
+			for (int i = 0; i < packages.Length; i++)
+			{
+				packages[i] = a[i * 2] + a[i * 2 + 1];
+			}
+			for (int level = 1; level < b; level++)
+			{
+				int[] merged = DeflateTables.CodeLengthBuilder.MergeSorted(packages, a);
+				levels[level] = merged;
+				packages = new int[merged.Length / 2];
+				for (int i = 0; i < packages.Length; i++)
+				{
+					packages[i] = merged[i * 2] + merged[i * 2 + 1];
+				}
+			}
+			int[] result = new int[count];
+			int take = count - 1;
+			for (int level = b - 1; level >= 0; level--)
+			{
+				int[] row = levels[level];
+				int packaged = 0;
+				int symbol = 0;
+				for (int k = 0; k < take * 2; k++)
+				{
+					if (symbol < a.Length && a[symbol] == row[k])
+					{
+						result[symbol]++;
+						symbol++;
+					}
+					else
+					{
+						packaged++;
+					}
+				}
+				take = packaged;
+			}
+			return result;
+		}
+		private static int[] MergeSorted(int[] a, int[] b)
+		{
+			int[] result = new int[a.Length + b.Length];
+			int i = 0;
+			int j = 0;
+			int k = 0;
+			while (i < a.Length && j < b.Length)
+			{
+				if (a[i] < b[j])
+				{
+					result[k++] = a[i++];
+				}
+				else
+				{
+					result[k++] = b[j++];
+				}
+			}
+			while (i < a.Length)
+			{
+				result[k++] = a[i++];
+			}
+			while (j < b.Length)
+			{
+				result[k++] = b[j++];
+			}
+			return result;
+		}
+		public CodeLengthBuilder()
+		{
+		}
+	}
+	private struct SymbolEntry
+	{
+		internal HuffmanCode Symbol;
+		internal ushort Index;
+	}
+}

@@ -1,0 +1,8 @@
+internal sealed class HuffmanTrees
+{
+	internal HuffmanNode Literal;
+	internal HuffmanNode Distance;
+	public HuffmanTrees()
+	{
+	}
+}

@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+
+using Rhino.Geometry;
+
+using BellaNex.Domain.Common;
+using BellaNex.Infrastructure.Algorithms;
+using BellaNex.Defaults.Network;
+
+namespace BellaNex.Domain.Network
+{
+    public class Melvofen_Network_AgentInstance
+    {
+        //======| Private Attributes |================================
+        [FieldKey(PersistMode2.Default2)]
+        internal Melvofen_Network_AgentCharacteristics _Characteristics = new Melvofen_Network_AgentCharacteristics();
+        [FieldKey(PersistMode2.Default2)]
+        internal Melvofen_Network_AgentState _State = new Melvofen_Network_AgentState();
+        [FieldKey(PersistMode2.Default2)]
+        internal Melvofen_Network_AgentHistory _History = new Melvofen_Network_AgentHistory();
+
+        internal Melvofen_Character Character = new Melvofen_Character();
+
+        //======| Constructors |======================================
+        public Melvofen_Network_AgentInstance() { }
+
+        public Melvofen_Network_AgentInstance(Melvofen_Network_AgentType agentType, int globalSeed, int i, int j) :
+            this(agentType, center: default, globalSeed, i, j)
+        {
+
+        }
+
+        internal Melvofen_Network_AgentInstance(Melvofen_Network_AgentType _AgentType, Position2D center, int _GlobalSeed, int i, int j)
+        {
+            bool _Appearance = _AgentType._BehaviorDefaults._AgentCharacter.IsEnabled;
+
+            _Characteristics = new Melvofen_Network_AgentCharacteristics(_AgentType, center, _GlobalSeed, i, j);
+
+            _State = new Melvofen_Network_AgentState(_Characteristics._Gate._Location);
+
+            if (_Appearance == true)
+            {
+                Character = _AgentType._BehaviorDefaults._AgentCharacter.DuplicateCharacter();
+                _State.Frame = Character._Plane;
+            }
+        }
+
+        //======| Instance Methods |===================================
+
+        internal bool HasNextBranch()
+        {
+            if (_State.Step < 0 || _State.Step >= _Characteristics.PathPoints.BranchCount) return true;
+
+            return (_State.Delay >= _Characteristics.PathPoints.Branch(_State.Step).Count - 1
+                    && _State.Cycle == 0
+                    && _State.Step == _Characteristics.PathPoints.BranchCount - 1) ? true : false;
+        }
+
+        internal void Interact(SpatialHashGrid<Melvofen_Network_AgentInstance> _SpatialGrid, List<Melvofen_Network_AgentInstance> _CurrentAgents)
+        {
+            _SpatialGrid.CollectNearby(
+                    this,
+                    _Characteristics._PersonalSpace,
+                    _CurrentAgents);
+        }
+
+        internal bool ShouldInteract(
+            List<Melvofen_Network_AgentInstance> _AgentsList,
+            Melvofen_Network_Environment _DistractionMilieu,
+            Melvofen_Network_SimulationDefaults _Defaults,
+            HashSet<Melvofen_Network_AgentInstance> agentsProcessed
+            )
+        {
+            double sociability = CurveMath.ComputeEased(_DistractionMilieu._Sociability,
+                                                        _DistractionMilieu._MilieuDefaults._TimeOfDay,
+                                                        _DistractionMilieu._MilieuDefaults._Month,
+                                                        _DistractionMilieu._NoiseLevel,
+                                                        _Defaults._TimeMonthInfluence);
+
+            double age_Influence = _Defaults._AgeInfluence;
+            double age_Factor = EasingMapper.Map(age_Influence, 0, 8, 34, 29, EasingMapper.Linear);
+
+            return FindPartner(_AgentsList, _Defaults, sociability, age_Factor, agentsProcessed);
+        }
+
+        internal bool FindPartner(List<Melvofen_Network_AgentInstance> _CurrentAgents, Melvofen_Network_SimulationDefaults _Defaults, double _Sociability, double age_Factor, HashSet<Melvofen_Network_AgentInstance> agentsProcessed)
+        {
+            Tuple<int, int> _AgentID = _Characteristics._ID;
+            Random _Random = _Characteristics.Random;
+            double _Sociabil_Agent = _Characteristics._Sociability, _Age = _Characteristics._Age;
+            double _Sociabil_Eased = CurveMath.Identity(_Sociabil_Agent);
+
+            for (int i = 0; i < _CurrentAgents.Count; i++)
+            {
+                Melvofen_Network_AgentInstance outer = _CurrentAgents[i];
+
+                bool _Final_SocializationCheck = Melvofen_NetworkComps(outer, _Defaults, _Sociability, age_Factor, _AgentID, _Random, _Age, _Sociabil_Eased, agentsProcessed);
+
+                if (_Final_SocializationCheck == true)
+                {
+                    return true;
+                }
+            }
+            return false;
+
+        }
+
+        internal bool TryFindPartner(
+            SpatialHashGrid<Melvofen_Network_AgentInstance> _SpatialGrid,
+            Melvofen_Network_SimulationDefaults _Defaults,
+            double _Sociability,
+            double age_Factor,
+            HashSet<Melvofen_Network_AgentInstance> agentsProcessed
+            )
+        {
+            // first init the starting values for the nested functions
+            Tuple<int, int> _AgentID = _Characteristics._ID;
+            Random _Random = _Characteristics.Random;
+
+            double _Sociabil_Agent = _Characteristics._Sociability;
+            double age_Start = _Characteristics._Age;
+            double _Sociabil_Eased = CurveMath.Identity(_Sociabil_Agent);
+
+            NeighbourFilter filter = new NeighbourFilter(this, _Defaults, _Sociability, age_Factor, _AgentID, _Random, age_Start, _Sociabil_Eased, agentsProcessed);
+
+            // the spatial grid runs the filter on every agent within the personal space
+            bool _ContmSearch = _SpatialGrid.ContainsWithin(this, _Characteristics._PersonalSpace, ref filter);
+
+            return _ContmSearch;
+        }
+
+        private bool Melvofen_NetworkComps(
+            Melvofen_Network_AgentInstance _OutAgent,
+            Melvofen_Network_SimulationDefaults _Defaults,
+            double _EnvSociability,
+            double _AgeTolerance,
+            Tuple<int, int> _AgentID,
+            Random _Randomizer,
+            double _Age,
+            double _Sociability,
+            HashSet<Melvofen_Network_AgentInstance> agentsProcessed
+            )
+        {
+            // Lets us skip initialized agents	
+            if (_OutAgent._Characteristics._ID == _AgentID) return false;
+
+            //if agent had been assigned then lets skip it
+            if (agentsProcessed.Contains(_OutAgent)) return false;
+
+            // Skip if agent is busy with grouping
+            if (( _OutAgent._State._CurrentStatus == AgentStatus._Grouping ))
+                return false;
+
+
+            // Skip agents that were already interacted with
+            if (_History._PreviouslyInteractedAgents.Contains(_OutAgent))
+            {
+                return false;
+            }
+
+            // Skip if the age difference exceeds the tolerance
+            if (Math.Abs(_Age - _OutAgent._Characteristics._Age) > _AgeTolerance) return false;
+            {
+
+                double _W_OutAgent = _OutAgent._Characteristics._Sociability;
+                double _W_Tolerance = Math.Abs(_Sociability - _W_OutAgent);
+                bool _W_FinalCheck = _W_Tolerance < _Defaults._SociabilityTolerance;
+
+                if (_W_FinalCheck == false) return false;
+                double _AvgDraw = (_Characteristics.Offset + _OutAgent._Characteristics.Offset) / 2.0;
+                double _FinalSocialCheck = ResponseCalculator.ClampWeight(_EnvSociability, _AvgDraw);
+                bool _Final_SocialCheck = _Randomizer.NextDouble() < _FinalSocialCheck;
+
+                if (!_Final_SocialCheck) return false;
+
+                Check_Compatibility(_OutAgent, _Defaults);
+
+                return true;
+            }
+        }
+
+        internal bool HasNextStep()
+        {
+            if (_State.Step < 0 || _State.Step >= _Characteristics.PathPoints.BranchCount)
+                throw new ArgumentOutOfRangeException($"{_State.Step} {_Characteristics.PathPoints.BranchCount} {_Characteristics._ID}");
+
+            List<Point3d> branch = _Characteristics.PathPoints.Branch(_State.Step);
+
+            if (branch == null)
+                throw new NullReferenceException($"{_State.Step} {_Characteristics._ID}");
+
+            return (_State.Delay < branch.Count - 1) ? false : true;
+        }
+
+        internal void Advance(int tick, int tickCount)
+        {
+            if (_State.Step < 0 || _State.Step >= _Characteristics._Targets.Count)
+                throw new ArgumentOutOfRangeException($"{_State.Step} {_Characteristics._Targets.Count} {_Characteristics._ID}");
+
+            Melvofen_Network_Program target = _Characteristics._Targets[_State.Step];
+
+            int dwellTime = _Characteristics.Random.Next((int)target._AttributesDefaults._DwellTime.Min, (int)target._AttributesDefaults._DwellTime.Max);
+            _State.Cycle = dwellTime;
+
+            _State.Step += 1;
+            _State.Delay = 0;
+            _State._CurrentStatus = AgentStatus._Dwelling;
+        }
+
+        internal Point3d NextPosition()
+        {
+            if (_State.Step < 0 || _State.Step >= _Characteristics.PathPoints.BranchCount)
+                throw new ArgumentOutOfRangeException($"{_State.Step} {_Characteristics.PathPoints.BranchCount} {_Characteristics._ID}");
+
+            List<Point3d> branch = _Characteristics.PathPoints.Branch(_State.Step);
+
+            if (branch == null)
+                throw new NullReferenceException($"{_State.Step} {_Characteristics._ID}");
+
+            if (!(_State.Delay + 1 < branch.Count))
+                throw new ArgumentOutOfRangeException($"{_State.Delay} {branch.Count} {_Characteristics._ID}");
+
+            _State.Delay += 1;
+            return branch[_State.Delay];
+        }
+
+        internal Melvofen_Network_AgentInstance Clone()
+        {
+            Melvofen_Network_AgentInstance clone = new Melvofen_Network_AgentInstance()
+            {
+                _Characteristics = _Characteristics.Clone(),
+                _State = _State.Clone()
+            };
+
+            if (Character.IsEnabled)
+            {
+                clone.Character = Character.DuplicateCharacter();
+                clone._State.Frame = _State.Frame;
+            }
+
+            return clone;
+        }
+
+        internal void RecordHistory()
+        {
+            _History._ActiveTime += 1;
+            _History._Footpath.Add(_State._CurrentLocation);
+            _History._SocializationData.Add(StateTextExtensions.ToDisplayText(_State._CurrentStatus));
+        }
+
+        // simplified below code to utilize a struct instead to pass in and reduce the loading.
+        private struct NeighbourFilter : IAgentPredicate<Melvofen_Network_AgentInstance>
+        {
+            // fields representing all references
+            private readonly Melvofen_Network_AgentInstance _Ref1;
+            private readonly Melvofen_Network_SimulationDefaults _Ref2;
+            private readonly double _Ref3;
+            private readonly double _Ref4;
+            private readonly Tuple<int, int> _Ref5;
+            private readonly Random _Ref6;
+            private readonly double _Ref7;
+            private readonly double _Ref8;
+            private readonly HashSet<Melvofen_Network_AgentInstance> _Ref9;
+
+            internal NeighbourFilter(
+                Melvofen_Network_AgentInstance A,
+                Melvofen_Network_SimulationDefaults B,
+                double C, double D,
+                Tuple<int, int> E,
+                Random F,
+                double G,
+                double H,
+                HashSet<Melvofen_Network_AgentInstance> I)
+            {
+                _Ref8 = H; _Ref9 = I; _Ref7 = G; _Ref6 = F; _Ref5 = E; _Ref4 = D; _Ref3 = C;
+                _Ref2 = B; _Ref1 = A;
+            }
+
+            // exposed method through the Interface used to process all agents that are not prior
+            public bool Matches(Melvofen_Network_AgentInstance Out_Agent)
+            {
+                return _Ref1.Melvofen_NetworkComps(
+                    Out_Agent,
+                    _Ref2,
+                    _Ref3,
+                    _Ref4,
+                    _Ref5,
+                    _Ref6,
+                    _Ref7,
+                    _Ref8,
+                    _Ref9);
+            }
+        }
+
+
+        //====| Util Functions |================
+        //Util
+        private void Check_Compatibility(Melvofen_Network_AgentInstance socialize_Agent, Melvofen_Network_SimulationDefaults defaults)
+        {
+            // initialize the socialization variables
+            _History._PreviouslyInteractedAgents.Add(socialize_Agent);
+            socialize_Agent._History._PreviouslyInteractedAgents.Add(this);
+
+            _State._CurrentStatus = AgentStatus._Socializing;
+            socialize_Agent._State._CurrentStatus = AgentStatus._Socializing;
+
+            // keep track of how many times an agent is socializing
+            _History._SocialInteractions += 1;
+            socialize_Agent._History._SocialInteractions += 1;
+
+
+            // Amount of Random Dwell Time for Socialization, defined by User Input
+
+            int socializationTime = _Characteristics.Random.Next((int)defaults._InteractionTime.Min, (int)defaults._InteractionTime.Max);
+            _State.Phase = socializationTime;
+            socialize_Agent._State.Phase = socializationTime;
+        }
+
+        internal void AlignToPlane()
+        {
+            if (!Character.IsEnabled) return;
+
+            Vector3d direction = _State.Frame.YAxis;
+            if (direction.IsZero) return;
+
+            Vector3d side = Vector3d.CrossProduct(direction, Vector3d.ZAxis);
+            if (side.IsZero) return;
+
+            Plane target = new Plane(_State._CurrentLocation, side, direction);
+            Transform xform = Transform.PlaneToPlane(_State.Frame, target);
+
+            foreach (GeometryBase geometry in Character._Geometry)
+            {
+                geometry.Transform(xform);
+            }
+
+            _State.Frame = target;
+        }
+
+        //======| OVERRIDES |========================
+        public override string ToString()
+        {
+            return $"Melvofen Agent Characteristics";
+        }
+
+        internal class AgentBuffer
+        {
+            internal Dictionary<Point3d, List<Melvofen_Network_AgentInstance>> AgentsByPoint { get; set; } = new Dictionary<Point3d, List<Melvofen_Network_AgentInstance>>();
+            internal List<Melvofen_Network_AgentInstance> Agents { get; set; } = new List<Melvofen_Network_AgentInstance>();
+            internal List<string> Labels { get; set; } = new List<string>();
+            internal List<string> Tags { get; set; } = new List<string>();
+            internal bool Flagged { get; set; }
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using BellaNex.Components.Simulation;
+using BellaNex.Domain.CA;
+using BellaNex.Domain.Common;
+using BellaNex.Domain.IPS;
+using BellaNex.Domain.KPED;
+using BellaNex.Domain.Networks;
+using BellaNex.Domain.Physics;
+using Rhino.Geometry;
+
+namespace BellaNex.Defaults.Physics
+{
+    public class Melvofen_Physics_SettingsDefaults
+    {
+        [FieldKey(PersistMode2.Default2)]
+        internal double _PathOffset = 0.0;
+        [FieldKey(PersistMode2.Default2)]
+        internal double _TargetTolerance = 0.0;
+        internal int StepLimit;
+        [FieldKey(PersistMode2.Default2)]
+        internal int _NewAgentsDelayTime = 10;
+        [FieldKey(PersistMode2.Default2)]
+        internal int _IterationWaitTime = 50;
+        [FieldKey(PersistMode2.Default2)]
+        internal double _SociabilityTolerance = 0.6;
+        [FieldKey(PersistMode2.Default2)]
+        internal Interval _InteractionTime = new Interval(15, 25);
+        internal double SpeedFactor = 0.15;
+        internal int RetryCount = 10;
+
+        public Melvofen_Physics_SettingsDefaults() { }
+        public Melvofen_Physics_SettingsDefaults(string units)
+        {
+            if (units == "meters")
+            {
+                _PathOffset = 0.35;
+                _TargetTolerance = 0.5;
+                StepLimit = 11;
+            }
+            else if (units == "feet")
+            {
+                _PathOffset = 1.155;
+                _TargetTolerance = 1.65;
+                StepLimit = 11;
+
+            }
+            else if(units == "centimeters")
+            {
+                _PathOffset = 35;
+                _TargetTolerance = 50;
+                StepLimit = 33;
+            }
+            else if(units == "inches")
+            {
+                _PathOffset = 12;
+                _TargetTolerance = 20;
+                StepLimit = 66;
+            }
+
+        }
+
+        public override string ToString()
+        {
+            return "Melvofen Physics Simulation Data";
+        }
+    }
+}

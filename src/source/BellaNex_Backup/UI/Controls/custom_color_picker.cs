@@ -1,0 +1,157 @@
+using Eto.Drawing;
+using Eto.Forms;
+using System;
+
+namespace BellaNex.UI.Controls;
+
+public class CustomColorPicker : Drawable {
+		public bool _Selected = false;
+  		public string _Text;
+		public float _CornerRadius = 0.0f;
+		public float _BorderThickness = 0.0f;
+		public Font _Font = AppTheme.LabelFont;
+		public Color _BackgroundColor = AppTheme.AccentColor;
+		public Color _TextColor = AppTheme.TitleColor;
+		public Color _BorderColor = Colors.Black;
+		public Color _Color = Colors.DeepSkyBlue;
+
+		private bool mb;
+		private bool mc;
+		private bool md = false;
+		private bool me;
+		public event EventHandler Click;
+		public event EventHandler<EventArgs> ColorChanged;
+
+		public Color SelectedColor {
+			get => _Color;
+			set {
+				bool num = _Color != value;
+				_Color = value;
+				_BackgroundColor = value;
+				_Text = value.ToHex();
+				Invalidate();
+				if (num) {
+					EventHandler<EventArgs> colorChanged = this.ColorChanged;
+					if (colorChanged != null) {
+						colorChanged(this, EventArgs.Empty);
+					}
+				}
+			}
+		}
+
+		public CustomColorPicker(int width, int height, Color color, float cornerRadius = 0.0f) {
+			_Color = color;
+			Size = new Size(width, height);
+			Initialize_Events();
+			_BackgroundColor = color;
+			_Text = color.ToHex();
+			_CornerRadius = cornerRadius;
+		}
+
+		private void Initialize_Events()
+		{
+          	MouseEnter += OnMouseEnter;
+          	MouseLeave += OnMouseLeave;
+            MouseDown += OnMouseDown;
+            MouseUp += OnMouseUp;
+
+          	GotFocus += OnGotFocus;
+            LostFocus += OnLostFocus;
+            KeyDown += OnKeyDown;
+            KeyUp += OnKeyUp;
+            Click += OnClick;
+            
+			CanFocus = true;
+		}
+
+		private void OnMouseEnter(object? obj, MouseEventArgs e) {
+			Cursor = Cursors.Pointer;
+			mb = true;
+			Invalidate();
+		}
+
+		private void OnMouseLeave(object? obj, MouseEventArgs e) {
+			Cursor = Cursors.Default;
+			mb = false;
+			mc = false;
+			Invalidate();
+		}
+
+		private void OnMouseDown(object? obj, MouseEventArgs e) {
+			if (e.Buttons == MouseButtons.Primary) {
+				Focus();
+				mc = true;
+				Invalidate();
+				e.Handled = true;
+			}
+		}
+
+		private void OnMouseUp(object? obj, MouseEventArgs e) {
+			bool num = mc;
+			bool num2 = num && e.Buttons == MouseButtons.Primary;
+			mc = false;
+			Invalidate();
+			if (num) {
+				e.Handled = true;
+			}
+			if (num2) {
+				EventHandler eventHandler = this.Click;
+				if (eventHandler != null) {
+					eventHandler(this, EventArgs.Empty);
+				}
+			}
+		}
+
+		private void OnGotFocus(object? obj, EventArgs e) {
+			me = true;
+			Invalidate();
+		}
+
+		private void OnLostFocus(object? obj, EventArgs e) {
+			md = false;
+			mc = false;
+			me = false;
+			Invalidate();
+		}
+
+		private void OnKeyDown(object? obj, KeyEventArgs e) {
+			if (CustomControls.IsConfirmKey(e)) {
+				if (!md) {
+					md = true;
+					Invalidate();
+				}
+				e.Handled = true;
+			}
+		}
+
+		private void OnKeyUp(object? obj, KeyEventArgs e) {
+			if (CustomControls.IsConfirmKey(e)) {
+				bool num = md;
+				md = false;
+				Invalidate();
+				if (num) {
+					EventHandler eventHandler = this.Click;
+					if (eventHandler != null) {
+						eventHandler(this, EventArgs.Empty);
+					}
+				}
+				e.Handled = true;
+			}
+		}
+
+		private void OnClick(object? sender, EventArgs e) {
+     		Application.Instance.AsyncInvoke(StartColorPick);
+		}
+
+		private void StartColorPick(){
+			try{
+				ColorDialog colorDialog = new ColorDialog();
+				colorDialog.Color = _Color;
+				bool isDialogResult = colorDialog.ShowDialog(this) == DialogResult.Ok;
+	
+				if(isDialogResult) SelectedColor = colorDialog.Color;
+			}catch(Exception ex){
+				Console.WriteLine("Error: " + ex.Message);
+			}
+		}
+}
