@@ -1,6 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using BellaNex.Utils;
 using System;
 
 namespace BellaNex.UI.Controls

@@ -12,12 +12,15 @@ internal class AppTheme
     internal static readonly Eto.Drawing.Font SubheadingFont;
     internal static readonly Eto.Drawing.Font EmphasisFont;
     internal static readonly Eto.Drawing.Font CaptionFont;
+    internal static readonly Eto.Drawing.Font ValueFont;
+    internal static readonly Eto.Drawing.Font LabelFont;
 
     internal static readonly Eto.Drawing.Color BackgroundColor;
     internal static readonly Eto.Drawing.Color MutedColor;
     internal static readonly Eto.Drawing.Color DarkColor;
     internal static readonly Eto.Drawing.Color LightGreyColor;
     internal static readonly Eto.Drawing.Color AccentColor;
+    internal static readonly Eto.Drawing.Color TitleColor;
 
     internal static readonly List<System.Drawing.Color> SystemPalette;
     internal static readonly List<Eto.Drawing.Color> Palette;
@@ -57,6 +60,9 @@ internal class AppTheme
         DarkColor = Eto.Drawing.Colors.Black;
         LightGreyColor = Eto.Drawing.Colors.LightGrey;
         AccentColor = Eto.Drawing.Colors.DarkGray;
+        TitleColor = DarkColor;
+        ValueFont = BodyFont;
+        LabelFont = CaptionFont;
 
         SystemPalette = new List<System.Drawing.Color>()
         {

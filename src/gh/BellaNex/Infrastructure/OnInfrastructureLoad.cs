@@ -1,7 +1,6 @@
 using System;
 using Eto.Forms;
 using Grasshopper.Kernel;
-using BellaNex.Archive.v1._1._0.UIUX;
 using BellaNex.Infrastructure.Legal;
 using Rhino;
 

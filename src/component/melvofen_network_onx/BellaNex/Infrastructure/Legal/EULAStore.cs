@@ -380,7 +380,7 @@ namespace BellaNex.Infrastructure.Legal
 
             dialog.Content = panelWrapper;
 
-            bool result = dialog.ShowModal(Rhino.UI.RhinoEtoApp.MainWindow);
+            bool result = dialog.ShowModal(global::Rhino.UI.RhinoEtoApp.MainWindow);
 
             return result;
         }
@@ -423,6 +423,21 @@ namespace BellaNex.Infrastructure.Legal
             SaveAcceptance();
         }
 
+        private static bool HasStoredAcceptance()
+        {
+            try
+            {
+                if (!File.Exists(DataFile)) return false;
+                var record = JsonConvert.DeserializeObject<AcceptanceRecord>(File.ReadAllText(DataFile, Encoding.UTF8));
+                return record != null && record.Accepted && record.SchemaVersion == SchemaVersion && record.EulaVersion == EulaVersion;
+            }
+            catch
+            {
+                // Fail-closed, comme ValidateEncryptedAcceptance.
+                return false;
+            }
+        }
+
         private static bool ValidateEncryptedAcceptance()
         {
             try
@@ -463,7 +478,7 @@ namespace BellaNex.Infrastructure.Legal
                     tmp.Flush(true);
                 }
 
-                File.Move(tempPath, DataFile, true);
+                File.Copy(tempPath, DataFile, true);
             }
             finally
             {

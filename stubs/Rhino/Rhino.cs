@@ -1,0 +1,54 @@
+// Stand-in for RhinoCommon (not served here): namespace Rhino - RhinoApp (writes to the console), RhinoDoc.ActiveDoc with its view table, RhinoMath, UnitSystem; plus the namespaces Rhino.DocObjects(.Tables) and Rhino.Collections the callers import.
+using System;
+using System.Collections.Generic;
+using Rhino.Display;
+using Rhino.DocObjects.Tables;
+
+namespace Rhino
+{
+    public enum UnitSystem { None = 0, Millimeters = 2, Centimeters = 3, Meters = 4, Inches = 8, Feet = 9 }
+
+    public static class RhinoApp
+    {
+        public static void WriteLine(string message) => Console.WriteLine(message);
+    }
+
+    internal static class RhinoMath
+    {
+        public const double UnsetValue = -1.23432101234321e+308;
+        public const double ZeroTolerance = 1.0e-12;
+        public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
+    }
+
+    // The single document of this stand-in.
+    public class RhinoDoc
+    {
+        public static RhinoDoc ActiveDoc { get; } = new RhinoDoc();
+
+        public double ModelAbsoluteTolerance { get; set; } = 0.01;
+        public double ModelAngleToleranceRadians { get; set; } = Math.PI / 180.0;
+        public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Meters;
+        public ViewTable Views { get; } = new ViewTable();
+    }
+}
+
+namespace Rhino.DocObjects.Tables
+{
+    public class ViewTable
+    {
+        public RhinoView ActiveView { get; } = new RhinoView();
+        public void Redraw() { }
+    }
+}
+
+namespace Rhino.DocObjects
+{
+    // Present so that `using Rhino.DocObjects;` resolves; no member is called.
+    public enum ObjectType : uint { None = 0 }
+}
+
+namespace Rhino.Collections
+{
+    // Present so that `using Rhino.Collections;` resolves; no member is called.
+    public class Point3dList : List<Rhino.Geometry.Point3d> { }
+}
