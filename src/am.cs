@@ -174,4 +174,12 @@ internal class ValueChecks {
       return plane.IsValid;
     } catch { throw; }
   }
+
+  /// <summary>
+  /// The provided point is valid (finite, not unset) or not.
+  /// </summary>
+  /// <param name="point">The point to check.</param>
+  internal static bool IsValidPoint(Point3d point) {
+    return point.IsValid;
+  }
 }

@@ -252,6 +252,29 @@ internal partial class GeometryHelpers
 			// bounding box search
 			Index.Search(candidate.Bounds, candidate.OnCandidateFound);
 		}
+
+		public void SplitAtHits(int index)
+		{
+			Curve curve = Curves[index];
+
+			// keep domain interior hits
+			DomainFilter filter = new DomainFilter();
+			filter.Curve = curve;
+			filter.Owner = this;
+			List<double> hits = HitsByCurve[index].Where(filter.IsWithinDomain).Distinct().OrderBy(t => t).ToList();
+
+			// whole curve if not hit
+			Curve[] pieces = hits.Count == 0 ? null : curve.Split(hits);
+
+			if (pieces is null || pieces.Length == 0)
+			{
+				Segments.Add(curve.DuplicateCurve());
+				return;
+			}
+
+			foreach (Curve piece in pieces)
+				Segments.Add(piece);
+		}
 	}
 	
 	private sealed class OverlapCandidate

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using BellaNex.Archive.v1._1._0.Utilities;
+using BellaNex.Infrastructure.Rhino;
 using Color = Eto.Drawing.Color;
 using Eto.Drawing;
 

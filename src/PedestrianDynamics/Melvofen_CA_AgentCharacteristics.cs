@@ -81,7 +81,7 @@ namespace BellaNex.Domain.CA
         private Guid Guid(string a, int i, int x, int y)
         {
             string _input = $"{a}{i}{x}{y}";
-            byte[] _hash = System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(_input));
+            byte[] _hash = System.Security.Cryptography.SHA256.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(_input));
             byte[] _guidBytes = new byte[16];
             Array.Copy(_hash, _guidBytes, _guidBytes.Length);
             _guidBytes[6] = (byte)((_guidBytes[6] & 0x0F) | 0x50);

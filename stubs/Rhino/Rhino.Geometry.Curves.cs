@@ -32,38 +32,47 @@ namespace Rhino.Geometry
         internal virtual IEnumerable<Point3d[]> Triangles() => Enumerable.Empty<Point3d[]>();
     }
 
-    // A curve here is a polyline under the hood: a list of vertices over a domain,
-    // each segment taking an equal share of the domain.
+    // A curve here is a polyline under the hood: a list of vertices, each with its parameter
+    // (linear in between). Setting the Domain rescales the parameters.
     [Serializable]
-    public class Curve : GeometryBase
+    public abstract class Curve : GeometryBase
     {
         internal List<Point3d> _points;
-        private Interval _domain;
+        internal double[] _params;
 
-        internal Curve(IEnumerable<Point3d> points, Interval? domain = null)
+        // Vertex i at parameter i, unless given.
+        internal Curve(IEnumerable<Point3d> points, IEnumerable<double> parameters = null)
         {
             _points = points.ToList();
-            _domain = domain ?? new Interval(0, Math.Max(1, _points.Count - 1));
+            _params = parameters?.ToArray() ?? Enumerable.Range(0, _points.Count).Select(i => (double)i).ToArray();
         }
 
-        public Interval Domain { get => _domain; set => _domain = value; }
-        public override bool IsValid => _points.Count >= 2 && _domain.Length != 0;
+        public Interval Domain
+        {
+            get => _params.Length == 0 ? new Interval(0, 0) : new Interval(_params[0], _params[_params.Length - 1]);
+            set
+            {
+                var old = Domain;
+                for (int i = 0; i < _params.Length; i++)
+                    _params[i] = old.Length == 0 ? value.T0 : value.T0 + (_params[i] - old.T0) / old.Length * value.Length;
+            }
+        }
+        public override bool IsValid => _points.Count >= 2 && Domain.Length != 0;
         public bool IsClosed => _points.Count > 2 && _points[0].DistanceTo(_points[_points.Count - 1]) <= RhinoMath.ZeroTolerance;
         public Point3d PointAtStart => _points.Count > 0 ? _points[0] : Point3d.Unset;
         public Point3d PointAtEnd => _points.Count > 0 ? _points[_points.Count - 1] : Point3d.Unset;
         internal int SegmentCount => Math.Max(0, _points.Count - 1);
 
-        // parameter -> (segment index, local 0..1)
+        // parameter -> (segment index, local 0..1; outside the domain the end segments are extended)
         private void Locate(double t, out int seg, out double local)
         {
             int n = SegmentCount;
-            double s = _domain.Length == 0 ? 0 : (t - _domain.T0) / _domain.Length * n;
-            if (s <= 0) { seg = 0; local = s; return; }
-            if (s >= n) { seg = n - 1; local = s - (n - 1); return; }
-            seg = (int)Math.Floor(s);
-            local = s - seg;
+            seg = 0;
+            while (seg < n - 1 && t > _params[seg + 1]) seg++;
+            double span = _params[seg + 1] - _params[seg];
+            local = span == 0 ? 0 : (t - _params[seg]) / span;
         }
-        private double ParameterOf(int seg, double local) => _domain.T0 + (seg + local) / SegmentCount * _domain.Length;
+        internal double ParameterOf(int seg, double local) => _params[seg] + local * (_params[seg + 1] - _params[seg]);
 
         public Point3d PointAt(double t)
         {
@@ -71,6 +80,16 @@ namespace Rhino.Geometry
             if (_points.Count == 1) return _points[0];
             Locate(t, out int seg, out double local);
             return _points[seg] + (_points[seg + 1] - _points[seg]) * local;
+        }
+
+        // Unit direction of the segment the parameter falls on.
+        public Vector3d TangentAt(double t)
+        {
+            if (_points.Count < 2) return Vector3d.Zero;
+            Locate(t, out int seg, out double local);
+            var d = _points[seg + 1] - _points[seg];
+            d.Unitize();
+            return d;
         }
 
         public double GetLength()
@@ -85,9 +104,9 @@ namespace Rhino.Geometry
         // maximumDistance <= 0 means no limit; otherwise false when the curve is farther away.
         public bool ClosestPoint(Point3d testPoint, out double t, double maximumDistance)
         {
-            t = _domain.T0;
+            t = Domain.T0;
             if (_points.Count == 0) return false;
-            if (_points.Count == 1) { t = _domain.T0; return maximumDistance <= 0 || _points[0].DistanceTo(testPoint) <= maximumDistance; }
+            if (_points.Count == 1) { t = Domain.T0; return maximumDistance <= 0 || _points[0].DistanceTo(testPoint) <= maximumDistance; }
             double best = double.MaxValue;
             for (int i = 0; i < SegmentCount; i++)
             {
@@ -102,7 +121,7 @@ namespace Rhino.Geometry
         // Parameter at a given arc length from the start.
         private double ParameterAtLength(double length)
         {
-            if (_points.Count < 2) return _domain.T0;
+            if (_points.Count < 2) return Domain.T0;
             double acc = 0;
             for (int i = 0; i < SegmentCount; i++)
             {
@@ -110,7 +129,7 @@ namespace Rhino.Geometry
                 if (acc + sl >= length && sl > 0) return ParameterOf(i, (length - acc) / sl);
                 acc += sl;
             }
-            return _domain.T1;
+            return Domain.T1;
         }
 
         public Point3d PointAtNormalizedLength(double length) => PointAt(ParameterAtLength(length * GetLength()));
@@ -134,7 +153,8 @@ namespace Rhino.Geometry
 
         public Curve DuplicateCurve() => Copy();
         public override GeometryBase Duplicate() => Copy();
-        internal virtual Curve Copy() => new Curve(_points, _domain);
+        internal abstract Curve Copy();
+        internal T CopyParams<T>(T curve) where T : Curve { curve._params = (double[])_params.Clone(); return curve; }
 
         public override bool Transform(Transform xform)
         {
@@ -146,37 +166,38 @@ namespace Rhino.Geometry
         internal override IEnumerable<double> GeometryKey() => _points.SelectMany(p => new[] { p.X, p.Y, p.Z });
 
         // Splits at the given parameters (those strictly inside the domain) into consecutive pieces;
-        // on a closed curve the pieces on both sides of the seam stay one piece.
+        // on a closed curve the pieces on both sides of the seam stay one piece (the last).
         public Curve[] Split(IEnumerable<double> t)
         {
-            var cuts = t.Where(x => x > _domain.Min && x < _domain.Max).Distinct().OrderBy(x => x).ToList();
+            var cuts = t.Where(x => x > Domain.Min && x < Domain.Max).Distinct().OrderBy(x => x).ToList();
             if (cuts.Count == 0 || _points.Count < 2) return new Curve[0];
-            var bounds = new List<double> { _domain.T0 };
+            var bounds = new List<double> { Domain.T0 };
             bounds.AddRange(cuts);
-            bounds.Add(_domain.T1);
-            var pieces = new List<(List<Point3d> Pts, Interval Dom)>();
+            bounds.Add(Domain.T1);
+            var pieces = new List<(List<Point3d> Pts, List<double> Ts)>();
             for (int k = 0; k + 1 < bounds.Count; k++)
             {
                 double a = bounds[k], b = bounds[k + 1];
                 var pts = new List<Point3d> { PointAt(a) };
+                var ts = new List<double> { a };
                 for (int i = 1; i < _points.Count - 1; i++)
-                {
-                    double pi = ParameterOf(i, 0);
-                    if (pi > a && pi < b) pts.Add(_points[i]);
-                }
-                pts.Add(PointAt(b));
-                pieces.Add((pts, new Interval(a, b)));
+                    if (_params[i] > a && _params[i] < b) { pts.Add(_points[i]); ts.Add(_params[i]); }
+                pts.Add(PointAt(b)); ts.Add(b);
+                pieces.Add((pts, ts));
             }
             if (IsClosed)
             {
+                // the piece across the seam continues past the end of the domain
                 var last = pieces[pieces.Count - 1]; var first = pieces[0];
-                var joined = last.Pts.Concat(first.Pts.Skip(1)).ToList();
-                pieces[0] = (joined, new Interval(last.Dom.T0, _domain.T1 + (first.Dom.T1 - _domain.T0)));
+                var joined = (last.Pts.Concat(first.Pts.Skip(1)).ToList(),
+                              last.Ts.Concat(first.Ts.Skip(1).Select(x => x + Domain.Length)).ToList());
                 pieces.RemoveAt(pieces.Count - 1);
+                pieces.RemoveAt(0);
+                pieces.Add(joined);
             }
             return pieces.Select(p => p.Pts.Count == 2
-                ? (Curve)new LineCurve(p.Pts[0], p.Pts[1]) { Domain = p.Dom }
-                : new PolylineCurve(p.Pts) { Domain = p.Dom }).ToArray();
+                ? (Curve)new LineCurve(p.Pts[0], p.Pts[1]) { _params = p.Ts.ToArray() }
+                : new PolylineCurve(p.Pts) { _params = p.Ts.ToArray() }).ToArray();
         }
 
         // Point-in-polygon test on the curve projected to the plane (closed curves only).
@@ -248,7 +269,7 @@ namespace Rhino.Geometry
             t = RhinoMath.UnsetValue;
             for (int i = 1; i + 1 < _points.Count; i++)
             {
-                double pi = ParameterOf(i, 0);
+                double pi = _params[i];
                 if (pi <= t0 || pi >= t1) continue;
                 var a = _points[i] - _points[i - 1]; var b = _points[i + 1] - _points[i];
                 if (!a.Unitize() || !b.Unitize() || a * b < 1.0 - 1e-10) { t = pi; return true; }
@@ -267,21 +288,25 @@ namespace Rhino.Geometry
     public class PolylineCurve : Curve
     {
         public PolylineCurve(IEnumerable<Point3d> points) : base(points) { }
-        internal override Curve Copy() => new PolylineCurve(_points) { Domain = Domain };
+        internal override Curve Copy() => CopyParams(new PolylineCurve(_points));
     }
 
     [Serializable]
     public class LineCurve : Curve
     {
-        public LineCurve(Point3d from, Point3d to) : base(new[] { from, to }, new Interval(0, from.DistanceTo(to))) { }
-        internal override Curve Copy() => new LineCurve(_points[0], _points[1]) { Domain = Domain };
+        public LineCurve(Point3d from, Point3d to) : base(new[] { from, to }, new[] { 0, from.DistanceTo(to) }) { }
+        internal override Curve Copy() => CopyParams(new LineCurve(_points[0], _points[1]));
     }
 
     [Serializable]
     public class NurbsCurve : Curve
     {
-        internal NurbsCurve(IEnumerable<Point3d> points) : base(points) { Domain = new Interval(0, GetLength()); }
-        internal override Curve Copy() => new NurbsCurve(_points) { Domain = Domain };
+        // parameters by chord length, from 0 to the length
+        internal NurbsCurve(IEnumerable<Point3d> points) : base(points)
+        {
+            for (int i = 1; i < _points.Count; i++) _params[i] = _params[i - 1] + _points[i - 1].DistanceTo(_points[i]);
+        }
+        internal override Curve Copy() => CopyParams(new NurbsCurve(_points));
     }
 
     [Serializable]

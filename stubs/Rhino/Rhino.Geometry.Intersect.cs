@@ -170,7 +170,7 @@ namespace Rhino.Geometry.Intersect
             ParameterB = Param(cb, j, t),
         };
 
-        private static double Param(Curve c, int seg, double local) => c.Domain.T0 + (seg + local) / c.SegmentCount * c.Domain.Length;
+        private static double Param(Curve c, int seg, double local) => c.ParameterOf(seg, local);
 
         // The first point where the ray hits the faces of the given geometry (reflections are not followed).
         public static Point3d[] RayShoot(Ray3d ray, IEnumerable<GeometryBase> geometry, int maxReflections)

@@ -266,10 +266,10 @@ namespace Rhino.Geometry.Collections
 
         public int Count => _f.Count;
         public MeshFace this[int index] => _f[index];
-        internal int AddFace(MeshFace face) { _f.Add(face); return _f.Count - 1; }
+        internal int AddFace(MeshFace face) { _f.Add(face); _edgeFaces = null; return _f.Count - 1; }
         public int AddFace(int a, int b, int c) => AddFace(new MeshFace(a, b, c));
         public int AddFace(int a, int b, int c, int d) => AddFace(new MeshFace(a, b, c, d));
-        internal void Clear() => _f.Clear();
+        internal void Clear() { _f.Clear(); _edgeFaces = null; }
 
         public bool GetFaceVertices(int faceIndex, out Point3f a, out Point3f b, out Point3f c, out Point3f d)
         {
@@ -287,14 +287,24 @@ namespace Rhino.Geometry.Collections
             return new Point3d(x / idx.Length, y / idx.Length, z / idx.Length);
         }
 
-        // Faces that share an edge with the given face.
+        private Dictionary<(int, int), List<int>> _edgeFaces; // edge -> faces, built on first use
+
+        // Faces that share an edge with the given face, in increasing order.
         public int[] AdjacentFaces(int faceIndex)
         {
-            var edges = Edges(_f[faceIndex]).ToList();
-            var result = new List<int>();
-            for (int i = 0; i < _f.Count; i++)
-                if (i != faceIndex && Edges(_f[i]).Any(e => edges.Contains(e))) result.Add(i);
-            return result.ToArray();
+            var map = _edgeFaces;
+            if (map == null)
+            {
+                map = new Dictionary<(int, int), List<int>>();
+                for (int i = 0; i < _f.Count; i++)
+                    foreach (var e in Edges(_f[i]))
+                    {
+                        if (!map.TryGetValue(e, out var list)) map[e] = list = new List<int>();
+                        list.Add(i);
+                    }
+                _edgeFaces = map;
+            }
+            return Edges(_f[faceIndex]).SelectMany(e => map[e]).Where(i => i != faceIndex).Distinct().OrderBy(i => i).ToArray();
         }
 
         private IEnumerable<(int, int)> Edges(MeshFace f)

@@ -14,8 +14,6 @@ namespace Rhino.Geometry
 
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
         public Point3d(Point3d p) : this(p.X, p.Y, p.Z) { }
-        public Point3d(Point3f p) : this(p.X, p.Y, p.Z) { }
-        public Point3d(Vector3d v) : this(v.X, v.Y, v.Z) { }
 
         public static Point3d Origin => new Point3d(0, 0, 0);
         public static Point3d Unset => new Point3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
@@ -27,7 +25,6 @@ namespace Rhino.Geometry
             double dx = X - other.X, dy = Y - other.Y, dz = Z - other.Z;
             return dx * dx + dy * dy + dz * dz;
         }
-
 
         public static Point3d operator +(Point3d a, Vector3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
@@ -52,7 +49,9 @@ namespace Rhino.Geometry
 
         public bool Equals(Point3d other) => this == other;
         public override bool Equals(object obj) => obj is Point3d p && this == p;
-        public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
+        // 0.0 and -0.0 are equal under ==, so they must hash alike (points are dictionary keys).
+        public override int GetHashCode() => H(X) ^ (H(Y) * 397) ^ (H(Z) * 7919);
+        private static int H(double v) => v == 0 ? 0 : v.GetHashCode();
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for RhinoCommon (not served here): Rhino.Input(.Custom) - GetPoint takes its picks from a queue the host program fills (GetPoint.HostPoints); nobody clicks here.
+// Stand-in for RhinoCommon (not served here): Rhino.Input(.Custom) - GetPoint takes its picks from a queue the host program fills (GetPoint.HostPoints; null = the person presses Enter); nobody clicks here.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -49,8 +49,9 @@ namespace Rhino.Input.Custom
 
     public class GetPoint : GetBaseClass
     {
-        // Host hook: the points a person would pick, in world coordinates, taken one per Get().
-        public static ConcurrentQueue<Point3d> HostPoints { get; } = new ConcurrentQueue<Point3d>();
+        // Host hook: what a person would do at each Get(), in order: a point picked (world coordinates),
+        // or null for pressing Enter. An empty queue means the person pressed Escape.
+        public static ConcurrentQueue<Point3d?> HostPoints { get; } = new ConcurrentQueue<Point3d?>();
 
         private Point3d _point = Point3d.Unset;
 
@@ -61,7 +62,9 @@ namespace Rhino.Input.Custom
         public GetResult Get(bool onMouseUp, bool get2DPoint)
         {
             if (TakeCustomMessage()) return GetResult.CustomMessage;
-            if (!HostPoints.TryDequeue(out var p)) return GetResult.Cancel;
+            if (!HostPoints.TryDequeue(out var pick)) return GetResult.Cancel;
+            if (pick == null) return AcceptsNothing ? GetResult.Nothing : GetResult.Cancel;
+            var p = pick.Value;
             _point = p;
             MouseDown?.Invoke(this, new GetPointMouseEventArgs { WindowPoint = RhinoViewport.ToClient(p) });
             DynamicDraw?.Invoke(this, new GetPointDrawEventArgs());

@@ -120,7 +120,7 @@ namespace BellaNex.Domain.Network
             identity = $"{agentName}-{globalSeed}-{row}-{column}";
 
             // Hash canonical string to produce deterministic GUID
-            hash = SHA256.HashData(Encoding.UTF8.GetBytes(identity));
+            hash = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(identity));
 
             // Extract first 16 bytes for GUID and mask version bits
             guidBytes = new byte[16];

@@ -181,6 +181,91 @@ namespace BellaNex.Domain.CA {
             _History._SocializationData.Add(StateTextExtensions.ToDisplayText(_State._CurrentStatus));
         }
 
+        /// <summary>
+        /// Creates the agents of every agent type, grouped by the ground cell of their gate.
+        /// IsActive is set when the creation was cancelled.
+        /// </summary>
+        internal static AgentIndex CreateAgents(
+            List<Melvofen_CA_AgentType> agentTypes,
+            IReadOnlyList<Position2D> rulesets,
+            Mesh groundMesh,
+            int globalSeed,
+            Func<bool> isCancelled)
+        {
+            var result = new AgentIndex();
+
+            for (int i = 0; i < agentTypes.Count; i++)
+            {
+                for (int j = 0; j < agentTypes[i]._Count; j++)
+                {
+                    if (isCancelled())
+                    {
+                        result.IsActive = true;
+                        return result;
+                    }
+
+                    var agent = new Melvofen_CA_AgentInstance(agentTypes[i], rulesets[i], groundMesh, globalSeed, i, j);
+                    var gate = agent._State._CurrentLocation;
+
+                    if (!result.Groups.TryGetValue(gate, out var group))
+                    {
+                        group = new List<Melvofen_CA_AgentInstance>();
+                        result.Groups.Add(gate, group);
+                    }
+
+                    group.Add(agent);
+                    result.Members.Add(agent);
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Weighs the neighbouring cells the agent can step on: their sociability, the sociability seen ahead
+        /// within its personal space, the progress they make towards its current target, less the
+        /// movement history influence for recently visited cells.
+        /// </summary>
+        private WeightedTargets BuildWeightedTargets(
+            Dictionary<int, GroundCellClass> environment,
+            List<int> neighborhood,
+            Melvofen_CA_SimulationDefaults agentSimParams,
+            out double maxWeight,
+            out double minWeight)
+        {
+            var targets = _weightedTargets;
+            targets.Reset(neighborhood.Count);
+            maxWeight = double.MinValue;
+            minWeight = double.MaxValue;
+
+            var current = environment[_State._CurrentLocation];
+            var targetIndex = _Characteristics._Targets != null && _Characteristics._Targets.Count > 0 ? _Characteristics._Targets[0].Index : -1;
+            var hasTarget = environment.TryGetValue(targetIndex, out var target);
+            var currentDistance = hasTarget ? current._Location.DistanceTo(target._Location) : 0.0;
+
+            for (int i = 0; i < neighborhood.Count; i++)
+            {
+                var index = neighborhood[i];
+                if (!environment.TryGetValue(index, out var cell) || !cell._Visitable) continue;
+                if ((cell.IsBlocked && index != targetIndex) || cell.Agents.Count >= cell.Capacity) continue;
+
+                var weight = cell.Sociability + current.GetVisitWeight(index, _Characteristics._PersonalSpace, environment, out _);
+
+                var stepLength = current._Location.DistanceTo(cell._Location);
+                if (hasTarget && stepLength > 0.0)
+                    weight += (currentDistance - cell._Location.DistanceTo(target._Location)) / stepLength;
+
+                if (_State.VisitedGates.Contains(index))
+                    weight -= agentSimParams._MovementHistoryInfluence;
+
+                targets.Add(index, weight);
+                maxWeight = Math.Max(maxWeight, weight);
+                minWeight = Math.Min(minWeight, weight);
+            }
+
+            return targets;
+        }
+
         private int GetInitialExit(
           Dictionary<int, GroundCellClass> environment,
           WeightedTargets targets,

@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 
 [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
@@ -17,4 +18,17 @@ sealed class CategoryTagAttribute : Attribute
 
     }
 
+}
+
+// Persistence modes carried by the field attributes (CategoryTag, FieldKey).
+internal enum PersistMode
+{
+    Default,
+    Always
+}
+
+internal enum PersistMode2
+{
+    Default,
+    Default2
 }

@@ -62,7 +62,150 @@ namespace BellaNex.Components.Common
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            
+            inParameterIndex = pManager.AddTextParameter("Type", "Type", "Name of the Melvofen Domain or Defaults type to construct (e.g. Melvofen_Ruleset); Construct rebuilds the inputs to its constructor's parameters.", GH_ParamAccess.item);
+            pManager[inParameterIndex].WireDisplay = GH_ParamWireDisplay.faint;
+        }
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            // the type: as typed into the Type input, else the one the inputs were built for
+            string typeName = null;
+            DA.GetData(inParameterIndex, ref typeName);
+            if (string.IsNullOrWhiteSpace(typeName)) typeName = tName;
+            if (string.IsNullOrWhiteSpace(typeName))
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Give the name of a Melvofen Domain or Defaults type to the Type input.");
+                return;
+            }
+
+            if (tType == null || typeName.Trim() != tName)
+            {
+                Type type = FindMelvofenType(typeName.Trim());
+                if (type == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"No Melvofen Domain or Defaults type is named {typeName}.");
+                    return;
+                }
+                tName = typeName.Trim();
+                tType = type;
+                tCode = type.FullName;
+                tFlag = BindingFlags.Public | BindingFlags.Instance;
+                tParams = new List<Tuple<string, Type>> { new Tuple<string, Type>("Type", typeof(string)) };
+                tParams.AddRange(ConstructorClass.GetConstructorParameters(tType, tFlag));
+                Log.Log($"Type {tCode}: {tParams.Count - 1} constructor parameter(s)", "Resolve Type");
+            }
+
+            // the inputs are rebuilt by the Construct button
+            if (tParamsCopy == null || !tParams.SequenceEqual(tParamsCopy))
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, $"Click Construct to build the inputs of the {tType.Name} constructor.");
+                return;
+            }
+
+            Type[] parameterTypes = tParams.Skip(1).Select(p => p.Item2).ToArray();
+            ConstructorInfo constructor = tType.GetConstructor(tFlag, null, parameterTypes, null);
+            ParameterInfo[] parameters = constructor.GetParameters();
+            object[] arguments = new object[parameters.Length];
+            List<string> missing = new List<string>();
+            for (var i = 0; i < parameters.Length; i++)
+            {
+                if (!TryReadArgument(DA, i + 1, parameters[i], out arguments[i], out bool given))
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"The value of {parameters[i].Name} cannot be converted to {parameters[i].ParameterType.Name}.");
+                    return;
+                }
+                if (!given) missing.Add(parameters[i].Name);
+            }
+            if (missing.Count > 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Give values to the inputs: " + string.Join(", ", missing) + ".");
+                return;
+            }
+
+            try
+            {
+                tAgent = constructor.Invoke(arguments);
+            }
+            catch (TargetInvocationException ex)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"{tType.Name} could not be constructed: {ex.InnerException?.Message ?? ex.Message}");
+                return;
+            }
+
+            DA.SetData(ipgParameterIndex, tAgent);
+        }
+
+        // A Domain or Defaults class of the plug-in, by its name or full name.
+        private static Type FindMelvofenType(string typeName)
+        {
+            return typeof(ConstructorClass).Assembly.GetTypes().FirstOrDefault(t =>
+                t.IsClass && !t.IsAbstract && t.Namespace != null &&
+                (t.Namespace.StartsWith("BellaNex.Domain") || t.Namespace.StartsWith("BellaNex.Defaults")) &&
+                (t.Name == typeName || t.FullName == typeName));
+        }
+
+        // One constructor argument from its input: a list parameter takes the input's list, others its item; the values
+        // are converted to the parameter's type. A units parameter left empty takes the model units; an optional one its default.
+        private bool TryReadArgument(IGH_DataAccess DA, int index, ParameterInfo parameter, out object argument, out bool given)
+        {
+            argument = null;
+            given = true;
+            Type target = parameter.ParameterType;
+
+            if (Params.Input[index].Access == GH_ParamAccess.list)
+            {
+                var items = new List<object>();
+                given = DA.GetDataList(index, items) && items.Count > 0;
+                var list = (System.Collections.IList)Activator.CreateInstance(target);
+                Type itemType = target.IsGenericType ? target.GetGenericArguments()[0] : typeof(object);
+                foreach (object item in items)
+                {
+                    if (!TryConvertValue(Unwrap(item), itemType, out object converted)) return false;
+                    list.Add(converted);
+                }
+                argument = list;
+                return true;
+            }
+
+            object value = null;
+            if (DA.GetData(index, ref value) && value != null)
+            {
+                return TryConvertValue(Unwrap(value), target, out argument);
+            }
+
+            if (target == typeof(string) && parameter.Name == "units" && !string.IsNullOrEmpty(tNickname)) argument = tNickname;
+            else if (parameter.HasDefaultValue) argument = parameter.DefaultValue;
+            else given = false;
+            return true;
+        }
+
+        private static object Unwrap(object value)
+        {
+            return value is Grasshopper.Kernel.Types.IGH_Goo goo ? goo.ScriptVariable() : value;
+        }
+
+        private static bool TryConvertValue(object value, Type target, out object converted)
+        {
+            converted = value;
+            if (value == null || target.IsInstanceOfType(value)) return true;
+            try
+            {
+                if (target.IsEnum)
+                {
+                    converted = value is string text ? Enum.Parse(target, text.Trim(), true) : Enum.ToObject(target, Convert.ToInt32(value));
+                    return true;
+                }
+                if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(target))
+                {
+                    converted = Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
+                    return true;
+                }
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is ArgumentException || ex is OverflowException)
+            {
+            }
+            converted = null;
+            return false;
         }
         
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
@@ -116,7 +259,7 @@ namespace BellaNex.Components.Common
                     Params.Input[i].Name = nickname ?? "";
                     
                     Params.Input[i].NickName = nickname ?? "";
-                    Params.Input[i].Access = GH_ParamAccess.item;
+                    Params.Input[i].Access = typeof(System.Collections.IList).IsAssignableFrom(paramType) ? GH_ParamAccess.list : GH_ParamAccess.item;
                     Params.Input[i].Optional = true;
                     Params.Input[i].MutableNickName = false;
                 }
@@ -153,7 +296,7 @@ namespace BellaNex.Components.Common
                 }
             }
             
-            tParams = ConstructorClass.DeepCopy(inputs);
+            tParamsCopy = ConstructorClass.DeepCopy(inputs);
             
             VariableParameterMaintenance();
             
@@ -161,7 +304,7 @@ namespace BellaNex.Components.Common
             Params.OnParametersChanged();
             
             Log.Log($"Number of inputs {inputs.Count}", "Count Input Parameters");
-            Log.Log($"Number of cached inputs {tParams.Count}", "Count Input Parameters");
+            Log.Log($"Number of cached inputs {tParamsCopy.Count}", "Count Input Parameters");
         }
 
         private void ClearInputs()
@@ -188,7 +331,7 @@ namespace BellaNex.Components.Common
             var document = OnPingDocument();
             if (document != null)
             {
-                document.ScheduleSolution(5, ExpireOnSchedule);
+                document.ScheduleSolution(5, tParams != null ? new ScheduleClosure { Owner = this, Inputs = tParams }.Run : ExpireOnSchedule);
             }
         }
     }

@@ -59,16 +59,16 @@ namespace BellaNex.Components.Common
             }
         }
 
-        public override IEnumerable<string> Keywords => new string[5] { "", "", "", "", "" };
+        public override IEnumerable<string> Keywords => new string[5] { "Select", "Element", "Agent", "Pick", "Melvofen" };
 
         public override GH_Exposure Exposure => GH_Exposure.primary;
 
         protected override Bitmap Icon => Properties.Resources.ResourceImage58;
 
-        public override Guid ComponentGuid => new Guid("");
+        public override Guid ComponentGuid => new Guid("8a3c0ef2-2763-448f-a77d-54aa3998d242");
 
         public SelectMelvofenElement()
-            : base("", "", "", "", "")
+            : base("Select Melvofen Element", "Select Element", "Select elements (agents) of a Melvofen simulation in the Rhino viewport.", "Melvofen", "Common")
         {
             InitializeComponentState(false, false);
         }
@@ -87,13 +87,13 @@ namespace BellaNex.Components.Common
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            networkInputIndex = pManager.AddGenericParameter("", "", "", GH_ParamAccess.item);
+            networkInputIndex = pManager.AddGenericParameter("Simulation Data", "Simulation Data", "Melvofen simulation data (CA, Network or Physics) whose elements are selected.", GH_ParamAccess.item);
             pManager[networkInputIndex].WireDisplay = GH_ParamWireDisplay.faint;
         }
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            selectionOutputIndex = pManager.AddGenericParameter("", "", "", GH_ParamAccess.list);
+            selectionOutputIndex = pManager.AddGenericParameter("Selection", "Selection", "The selected elements.", GH_ParamAccess.list);
         }
 
         protected override void BeforeSolveInstance()

@@ -7,8 +7,11 @@ using Rhino.Display;
 using Grasshopper.Kernel;
 using GH_IO.Serialization;
 using Color = Eto.Drawing.Color;
+using BellaNex.Defaults.Physics;
 using BellaNex.Domain.Physics;
 using BellaNex.Infrastructure.Grasshopper;
+using BellaNex.Infrastructure.Algorithms;
+using Newtonsoft.Json.Linq;
 
 namespace BellaNex.Components.Physics
 {
@@ -162,6 +165,7 @@ namespace BellaNex.Components.Physics
             _Input_Index_UseNetwork_Count = pManager.AddBooleanParameter("Use Network", "Use Network", "(Optional) If you would like to use a predefined network setup, disjoint from physics, plug a boolean here.\n\n" +
                                                                                                        "Northgate Studio | Step 6",
                                                                                                        GH_ParamAccess.item, false);
+            pManager[_Input_Index_SimulationData].Optional = true;
 
             for (int i = 0; i < pManager.ParamCount; i++)
                 pManager[i].WireDisplay = GH_ParamWireDisplay.faint;
@@ -249,7 +253,7 @@ namespace BellaNex.Components.Physics
 
                 try
                 {
-                    if (!instance.character.IsVisible ||
+                    if (!instance.character.IsEnabled ||
                         instance._History._ActiveTime == 0) continue;
 
                     if (instance.character._Geometry.Count == 0) continue;
@@ -257,7 +261,7 @@ namespace BellaNex.Components.Physics
                     var geomObj = instance.character._Geometry[instance._History._ActiveTime % instance.character._Geometry.Count];
                     if (geomObj == null || !geomObj.IsValid) continue;
 
-                    var drawMaterial = (instance._State._CurrentStatus == Melvofen_Physics_AgentInstance.Status_Types.Active) ? Material1 : Material2;
+                    var drawMaterial = (instance._State._CurrentStatus == AgentStatus.Walking) ? Material1 : Material2;
 
                     switch (geomObj)
                     {
@@ -271,9 +275,198 @@ namespace BellaNex.Components.Physics
             }
         }
 
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            Melvofen_Physics_Simulation simulation = null;
+            int steps = 0;
+            bool useNetwork = false;
+
+            DA.GetData(_Input_Index_SimulationData, ref simulation);
+            DA.GetData(_Input_Index_Steps_Count, ref steps);
+            DA.GetData(_Input_Index_UseNetwork_Count, ref useNetwork);
+
+            if (simulation == null || simulation.AgentsByOrigin == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No physics simulation connected: connect the Simulation output of Compile Physics Simulation.");
+                return;
+            }
+            if (steps <= 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The number of physics steps must be greater than zero.");
+                return;
+            }
+            Cache.UseNetwork = useNetwork;
+
+            // A newly compiled simulation, or a reset, starts the run over from a copy of the compiled one; that solution shows the start
+            bool started = false;
+            if (!ReferenceEquals(simulation, _ActiveSimulation) || _ShouldRunNonInteractiveSimulation)
+            {
+                _ActiveSimulation = simulation;
+                StartSimulation();
+                started = true;
+            }
+
+            // Steps while running: the given number of physics steps per solution while playing, or once per step request
+            bool stepRequested = IsExpanded;
+            IsExpanded = false;
+            bool agentsLeft = true;
+            if (IsRunning && !started && (AutoStart || stepRequested))
+            {
+                StartMeasurement();
+                for (int i = 0; i < steps && agentsLeft; i++)
+                    agentsLeft = StepPhysics();
+                EndMeasurement("Physics steps");
+            }
+
+            if (!IsRunning)
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Physics simulation stopped: click the run button to start it.");
+            else if (!agentsLeft)
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, $"Physics simulation completed after {_StepResults._TotalIterations} steps: every agent arrived.");
+
+            DA.SetDataList(_Output_Index_Agents, _RenderAgentInstances);
+            DA.SetData(_Output_Index_SimulationJson, SimulationToJson());
+
+            if (!agentsLeft)
+            {
+                AutoStart = false;
+                return;
+            }
+
+            if (IsRunning && AutoStart)
+                OnPingDocument()?.ScheduleSolution(1, new GH_Document.GH_ScheduleDelegate(Step_OnSchedule));
+        }
+
         #endregion
 
         #region Component Methods
+
+        // Starts the run from a copy of the compiled simulation: no agent has entered yet.
+        void StartSimulation()
+        {
+            _RenderSimulation = _ActiveSimulation.CreateCopy();
+            _ActiveAgentsInstances_PerPosition = _RenderSimulation.AgentsByOrigin;
+            _ActiveAgentInstances.Clear();
+            _RenderAgentInstances.Clear();
+            _LastMarkers.Clear();
+            _LastVisitedMarkers.Clear();
+            _StepResults = new Melvofen_Physics_SimulationData();
+            _StepResults.ConfigureSimulation(_RenderAgentInstances, _ActiveAgentInstances, _RenderSimulation.GroundCells.Values.ToList(), 0);
+            _ShouldRunNonInteractiveSimulation = false;
+        }
+
+        // One physics step: agents due at their gates enter, arrived agents leave, reached waypoints give way to the next,
+        // socializing agents count their interaction down, walking agents may start an interaction with a neighbour,
+        // walking agents move by the forces acting on them, and the ground cells around each agent record its visit.
+        // Returns false when no agent is left in the simulation or waiting to enter.
+        bool StepPhysics()
+        {
+            int runtime = _StepResults._TotalIterations;
+            Melvofen_Physics_Environment environment = _RenderSimulation._Environment;
+            Melvofen_Physics_SimulationDefaults defaults = _RenderSimulation._SimulationDefaults;
+
+            _RenderSimulation.AddNewAgents(_ActiveAgentsInstances_PerPosition, _ActiveAgentInstances, _RenderAgentInstances, runtime, out bool agentsWaiting);
+            foreach (Melvofen_Physics_AgentInstance agent in _ActiveAgentInstances)
+            {
+                if (agent._State._CurrentStatus == AgentStatus.FALSE)
+                    agent._State._CurrentStatus = AgentStatus.Walking;
+            }
+
+            SpatialHashGrid<Melvofen_Physics_AgentInstance> population = _RenderSimulation.CollectFinishedAgents(_ActiveAgentInstances);
+            _RenderSimulation.UpdateAgentsInParallel(_ActiveAgentInstances);
+
+            foreach (Melvofen_Physics_AgentInstance agent in _ActiveAgentInstances)
+            {
+                if (agent._State._CurrentStatus != AgentStatus.Socializing) continue;
+
+                agent._History._TimeSocializing += 1;
+                agent._State.Index -= 1;
+                if (agent._State.Index <= 0)
+                    agent.RestoreVelocity();
+            }
+
+            HashSet<Melvofen_Physics_AgentInstance> available = new HashSet<Melvofen_Physics_AgentInstance>(_ActiveAgentInstances.Where(agent => agent._State._CurrentStatus == AgentStatus.Walking));
+            foreach (Melvofen_Physics_AgentInstance agent in _ActiveAgentInstances)
+            {
+                if (!available.Contains(agent) || agent._State._CurrentStatus != AgentStatus.Walking) continue;
+
+                if (agent.TryInteractWithNeighbors(agent.FindNeighbors(population), environment, defaults, available))
+                    _StepResults._TotalSocialInteractions += 1;
+            }
+
+            _RenderSimulation.StepAgents(_ActiveAgentInstances, population, out List<Point3d> movedLocations, out List<Point3d> standingLocations);
+            _LastMarkers = movedLocations;
+            _LastVisitedMarkers = standingLocations;
+
+            int[] palette = GradientColors.Select(color => AppTheme.ToSystemColor(color).ToArgb()).ToArray();
+            foreach (Melvofen_Physics_AgentInstance agent in _ActiveAgentInstances)
+            {
+                agent.RecordHistory();
+
+                double personalSpace = agent._Characteristics._PersonalSpace;
+                _RenderSimulation.Waypoints.CollectInRadius(agent._State._CurrentLocation, personalSpace, out List<int> cellIndices);
+                foreach (int index in cellIndices)
+                {
+                    Melvofen_Physics_GroundCell cell = _RenderSimulation.GroundCells[_RenderSimulation.CellIndices[index]];
+                    double density = EasingMapper.Map(agent._State._CurrentLocation.DistanceTo(cell._Location), 0, personalSpace, 1, 0, EasingMapper.Linear);
+                    cell.AddFieldVector(agent._State._CurrentVelocity);
+                    cell.ApplyVisit(true, palette, null, 0, MaximumIndex, density);
+                }
+            }
+
+            _StepResults.ConfigureSimulation(_RenderAgentInstances, _ActiveAgentInstances, _RenderSimulation.GroundCells.Values.ToList(), runtime + 1);
+
+            return agentsWaiting || _ActiveAgentInstances.Count > 0;
+        }
+
+        // The simulation data as JSON: the environment's extent, the number of steps, the totals, and per agent its
+        // status and, step by step, its location, velocity and state.
+        string SimulationToJson()
+        {
+            JArray agents = new JArray();
+            foreach (Melvofen_Physics_AgentInstance agent in _RenderAgentInstances)
+            {
+                JArray steps = new JArray();
+                for (int i = agent._History._StartIteration; i < agent._History._Footpath.Count; i++)
+                {
+                    Point3d location = agent._History._Footpath[i];
+                    Vector3d velocity = agent._History._VelocityData[i];
+                    steps.Add(new JObject
+                    {
+                        ["step"] = i,
+                        ["location"] = new JArray(Math.Round(location.X, 3), Math.Round(location.Y, 3), Math.Round(location.Z, 3)),
+                        ["velocity"] = new JArray(Math.Round(velocity.X, 3), Math.Round(velocity.Y, 3), Math.Round(velocity.Z, 3)),
+                        ["state"] = agent._History._SocializationData[i]
+                    });
+                }
+
+                agents.Add(new JObject
+                {
+                    ["id"] = $"{agent._Characteristics._ID.Item1}-{agent._Characteristics._ID.Item2}",
+                    ["agentType"] = agent._Characteristics._AgentType,
+                    ["status"] = agent._State._CurrentStatus.ToString(),
+                    ["startStep"] = agent._History._StartIteration,
+                    ["activeTime"] = agent._History._ActiveTime,
+                    ["socialInteractions"] = agent._History._SocialInteractions,
+                    ["steps"] = steps
+                });
+            }
+
+            BoundingBox extent = _RenderSimulation._Environment?._Boundary?.GetBoundingBox(false) ?? BoundingBox.Empty;
+            JObject data = new JObject
+            {
+                ["environment"] = new JObject
+                {
+                    ["min"] = new JArray(extent.Min.X, extent.Min.Y, extent.Min.Z),
+                    ["max"] = new JArray(extent.Max.X, extent.Max.Y, extent.Max.Z)
+                },
+                ["steps"] = _StepResults._TotalIterations,
+                ["totalSocialInteractions"] = _StepResults._TotalSocialInteractions,
+                ["maxActiveAgents"] = _StepResults._MaxActiveAgents,
+                ["averageSocialInteractions"] = _StepResults._AverageSocialInteractions,
+                ["agents"] = agents
+            };
+            return data.ToString(Newtonsoft.Json.Formatting.None);
+        }
 
         void ToggleRunning()
         {

@@ -9,6 +9,9 @@ namespace BellaNex
         public override string AuthorName => "Alex Carter, Sam Rivera";
         public override string AuthorContact => "";
         public override string AssemblyVersion => GetType().Assembly.GetName().Version.ToString();
+        // Ribbon tab and CA subcategory of the components
+        internal const string TabName = "Melvofen";
+        internal const string CA_SubcategoryName = "CA";
         public BellaNexInfo()
             : base()
         {

@@ -12,6 +12,9 @@ namespace BellaNex.Domain.CA
         internal List<int> VisitedGates =         // Journey order
             new List<int>();
 
+        // The recently visited cells, as the simulation reads them.
+        internal List<int> b => VisitedGates;
+
         public Melvofen_CA_AgentState()
         {
         }

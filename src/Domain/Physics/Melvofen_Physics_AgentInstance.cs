@@ -163,6 +163,89 @@ public class Melvofen_Physics_AgentInstance
         return Vector3d.Multiply(velocity, toDestination) < 0.0;
     }
 
+    // Computes agent's movement for one step from the forces acting on it and stores it as its velocity
+    internal Vector3d UpdateLocation(SpatialHashGrid<Melvofen_Physics_AgentInstance> grid, Melvofen_Physics_Environment environment, List<Melvofen_Physics_Program> programs, Melvofen_Physics_SimulationDefaults defaults)
+    {
+        // Requests agent's location and traits
+        Point3d location = _State._CurrentLocation;
+        double range = 2.0 * _Characteristics._PersonalSpace;
+
+        // Collects obstacles whose bounds overlap the search box around the agent
+        BoundingBox searchBox = new BoundingBox(location - new Vector3d(range, range, range), location + new Vector3d(range, range, range));
+        List<int> obstacleIndices = new List<int>();
+        for (int index = 0; index < environment._Obstacles.Count; index++)
+        {
+            if (BoxesOverlap(GetSurfaceBounds(environment, index), searchBox))
+            {
+                obstacleIndices.Add(index);
+            }
+        }
+
+        // Seeks current destination
+        Vector3d seek = Melvofen_Formulas.ScaledDirection(location, _State.Destination, _Characteristics._BaseVelocity);
+
+        // Sums seek, separation, obstacle avoidance, program attraction and wander
+        Vector3d movement = seek + ComputeSeparation(grid) + ComputeObstacleAvoidance(environment, obstacleIndices) + ComputeProgramAttraction(environment.PointIndex, programs, defaults) + ComputeWander(defaults);
+
+        // Weights movement by agent's age, mass and height
+        movement *= CurveMath.CombineTriple(_Characteristics._Age, _Characteristics._Mass, _Characteristics._Height, defaults._AgeInfluence, defaults._MassInfluence, defaults._HeightInfluence);
+
+        // Finds an obstacle the movement would end in
+        int blocking = FindBlockingObstacle(environment, obstacleIndices, location + movement);
+
+        // Slides along a blocking obstacle, or stops when sliding is blocked too
+        if (blocking >= 0)
+        {
+            Curve obstacle = environment._Obstacles[blocking];
+            if (obstacle.ClosestPoint(location, out double parameter))
+            {
+                Vector3d tangent = obstacle.TangentAt(parameter);
+                tangent.Unitize();
+                movement = tangent * (movement * tangent);
+
+                if (FindBlockingObstacle(environment, obstacleIndices, location + movement) >= 0)
+                {
+                    movement = Vector3d.Zero;
+                }
+            }
+            else
+            {
+                movement = Vector3d.Zero;
+            }
+
+            // Counts blocked steps
+            SeedOffset += 1;
+        }
+        else
+        {
+            SeedOffset = 0;
+        }
+
+        _State._CurrentVelocity = movement;
+        return movement;
+    }
+
+    // Returns index of the first obstacle that contains given point, or -1
+    private static int FindBlockingObstacle(Melvofen_Physics_Environment environment, List<int> obstacleIndices, Point3d point)
+    {
+        foreach (int index in obstacleIndices)
+        {
+            // Skips obstacles whose bounds don't hold the point
+            if (!IsPointInBox(GetSurfaceBounds(environment, index), point))
+            {
+                continue;
+            }
+
+            PointContainment containment = GetPolygonContainment(GetObstaclePolyline(environment, index), point, environment.AbsoluteTolerance);
+            if (containment == PointContainment.Inside || containment == PointContainment.Coincident)
+            {
+                return index;
+            }
+        }
+
+        return -1;
+    }
+
     // Requests bounding box of a surface of the environment
     private static BoundingBox GetSurfaceBounds(Melvofen_Physics_Environment environment, int index)
     {

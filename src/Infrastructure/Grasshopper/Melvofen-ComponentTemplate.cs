@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Eto.Drawing;
 using Eto.Forms;
 using Grasshopper.Kernel;
-using BellaNex.Archive.v1._1._0.UIUX;
 using Label = Eto.Forms.Label;
 using TableCell = Eto.Forms.TableCell;
 using TableLayout = Eto.Forms.TableLayout;
@@ -42,7 +41,7 @@ namespace BellaNex.Infrastructure.Grasshopper
                 index++;
             }
 
-            int logWidth = AppTheme.ContentWidth - 68 * AppTheme.TopMargin;
+            int logWidth = AppTheme.ContentWidth - ConstantSource.a(68) * AppTheme.TopMargin;
             tableLogMain.Width = logWidth;
 
             Scrollable scrollableLog = new()

@@ -26,6 +26,8 @@ namespace BellaNex.Infrastructure.Grasshopper
         #region Utility Constants
         internal static readonly Logger Log;
 
+        internal static Logger MessageLog => Log;
+
         internal static readonly Benchmark PerformanceBenchmark;
 
         internal static readonly string LabelText;
@@ -70,7 +72,7 @@ namespace BellaNex.Infrastructure.Grasshopper
 
         internal Drawing.Color FirstPickerColor = AppTheme.SystemPalette[0];
 
-        internal Drawing.Color SecondPickerColor = AppTheme.SystemPalette[45];
+        internal Drawing.Color SecondPickerColor = AppTheme.SystemPalette[ConstantSource.a(45)];
 
         internal Drawing.Color AccentColor = Drawing.Color.Black;
 
@@ -84,7 +86,7 @@ namespace BellaNex.Infrastructure.Grasshopper
 
         internal bool SecondToggleOn;
 
-        internal readonly List<Eto.Drawing.Color> GradientColors = new List<Eto.Drawing.Color>() { AppTheme.Palette[0], AppTheme.Palette[4], AppTheme.Palette[15], AppTheme.Palette[45], AppTheme.Palette[16] };
+        internal List<Eto.Drawing.Color> GradientColors = new List<Eto.Drawing.Color>() { AppTheme.Palette[0], AppTheme.Palette[4], AppTheme.Palette[ConstantSource.a(15)], AppTheme.Palette[ConstantSource.a(45)], AppTheme.Palette[ConstantSource.a(16)] };
 
         internal int ChangeCount = 0;
 
@@ -241,6 +243,24 @@ namespace BellaNex.Infrastructure.Grasshopper
             {
                 ghDoc.ScheduleSolution(1, new GH_Document.GH_ScheduleDelegate(this.OnDocumentChanged));
             }
+        }
+        protected void PauseSimulation()
+        {
+            if (!IsRunning || !AutoStart)
+            {
+                return;
+            }
+
+            GH_Document ghDoc = OnPingDocument();
+            if (ghDoc != null)
+            {
+                ghDoc.ScheduleSolution(1, new GH_Document.GH_ScheduleDelegate(this.OnDocumentReset));
+            }
+        }
+
+        protected void CleanCurrentMessages()
+        {
+            ClearRuntimeMessages();
         }
         protected void StepSimulation()
         {

@@ -56,28 +56,28 @@ namespace BellaNex.Infrastructure.Grasshopper
             Label lbl_FirstValue = FormsUi.CreateWrappedLabel("", AppTheme.SubheadingFont, null, TextAlignment.Left);
             bindings.FirstKey = "";
             bindings.FirstLabel = FormsUi.CreateWrappedLabel(bindings.FirstKey, AppTheme.CaptionFont, AppTheme.MutedColor, TextAlignment.Left);
-            bindings.FirstTextBox = new CustomTextBox(Cache.DelayDivisor.ToString(), AppTheme.ThumbWidth, AppTheme.ThumbHeight, TextAlignment.Right, 1, CustomTextBox.InputFilter.Numeric);
+            bindings.FirstTextBox = new CustomTextBox(Cache.DelayDivisor.ToString(), AppTheme.ThumbWidth, AppTheme.ThumbHeight, TextAlignment.Right, 1, CustomTextBox.InputFilter.Numbers);
             bindings.FirstTextBox.TextChanged += bindings.HandleFirstValueChanged;
 
             // Second value
             Label lbl_SecondValue = FormsUi.CreateWrappedLabel("", AppTheme.SubheadingFont, null, TextAlignment.Left);
             bindings.IdSource = "";
             bindings.SecondLabel = FormsUi.CreateWrappedLabel(bindings.IdSource, AppTheme.CaptionFont, AppTheme.MutedColor, TextAlignment.Left);
-            bindings.SecondTextBox = new CustomTextBox(Cache.CaptureInterval.ToString(), AppTheme.ThumbWidth, AppTheme.ThumbHeight, TextAlignment.Right, 1, CustomTextBox.InputFilter.Numeric);
+            bindings.SecondTextBox = new CustomTextBox(Cache.CaptureInterval.ToString(), AppTheme.ThumbWidth, AppTheme.ThumbHeight, TextAlignment.Right, 1, CustomTextBox.InputFilter.Numbers);
             bindings.SecondTextBox.TextChanged += bindings.HandleSecondValueChanged;
 
             // Third value
             Label lbl_ThirdValue = FormsUi.CreateWrappedLabel("", AppTheme.SubheadingFont, null, TextAlignment.Left);
             bindings.ThirdKey = "";
             bindings.ThirdLabel = FormsUi.CreateWrappedLabel(bindings.ThirdKey, AppTheme.CaptionFont, AppTheme.MutedColor, TextAlignment.Left);
-            bindings.ThirdTextBox = new CustomTextBox(Cache.CaptureWidth.ToString(), AppTheme.ThumbWidth, AppTheme.ThumbHeight, TextAlignment.Right, 1, CustomTextBox.InputFilter.Numeric);
+            bindings.ThirdTextBox = new CustomTextBox(Cache.CaptureWidth.ToString(), AppTheme.ThumbWidth, AppTheme.ThumbHeight, TextAlignment.Right, 1, CustomTextBox.InputFilter.Numbers);
             bindings.ThirdTextBox.TextChanged += bindings.HandleThirdValueChanged;
 
             // Fourth value
             Label lbl_FourthValue = FormsUi.CreateWrappedLabel("", AppTheme.SubheadingFont, null, TextAlignment.Left);
             bindings.FourthKey = "";
             bindings.FourthLabel = FormsUi.CreateWrappedLabel(bindings.FourthKey, AppTheme.CaptionFont, AppTheme.MutedColor, TextAlignment.Left);
-            bindings.FourthTextBox = new CustomTextBox(Cache.CaptureHeight.ToString(), AppTheme.ThumbWidth, AppTheme.ThumbHeight, TextAlignment.Right, 1, CustomTextBox.InputFilter.Numeric);
+            bindings.FourthTextBox = new CustomTextBox(Cache.CaptureHeight.ToString(), AppTheme.ThumbWidth, AppTheme.ThumbHeight, TextAlignment.Right, 1, CustomTextBox.InputFilter.Numbers);
             bindings.FourthTextBox.TextChanged += bindings.HandleFourthValueChanged;
 
             TableLayout table_Values = new TableLayout()

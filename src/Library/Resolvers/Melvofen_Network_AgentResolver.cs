@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Rhino.Geometry;
+using Grasshopper.Kernel.Data;
 
 using BellaNex.Domain.Common;
 using BellaNex.Infrastructure.Algorithms;
@@ -43,6 +44,83 @@ namespace BellaNex.Domain.Network
                 Character = _AgentType._BehaviorDefaults._AgentCharacter.DuplicateCharacter();
                 _State.Frame = Character._Plane;
             }
+        }
+
+        //======| Generation |========================================
+
+        /// <summary>
+        /// Generates the agents of every agent type and their paths along the path network: one branch per target,
+        /// from the gate to the first target and on from target to target, sampled at the agent's step length.
+        /// Agents are grouped by the location of their gate.
+        /// </summary>
+        /// <param name="agentTypes">The agent types</param>
+        /// <param name="positions">The ruleset adjustment of each agent type</param>
+        /// <param name="pathNetwork">The path network the agents walk on</param>
+        /// <param name="globalSeed">The simulation seed</param>
+        /// <param name="isCancelled">Returns true when the generation is to stop</param>
+        internal static AgentBuffer GenerateNetworkAgents(List<Melvofen_Network_AgentType> agentTypes, IReadOnlyList<Position2D> positions, Melvofen_PathNetwork pathNetwork, int globalSeed, Func<bool> isCancelled)
+        {
+            AgentBuffer buffer = new AgentBuffer();
+
+            for (int i = 0; i < agentTypes.Count; i++)
+            {
+                Melvofen_Network_AgentType agentType = agentTypes[i];
+
+                if (agentType._Gates == null || agentType._Gates.Count == 0 || agentType._Targets == null || agentType._Targets.Count == 0)
+                {
+                    buffer.Labels.Add($"Agent type '{agentType._Name}' has no gates or no targets; no agents generated.");
+                    continue;
+                }
+
+                int generated = 0;
+
+                for (int j = 0; j < agentType._Count; j++)
+                {
+                    if (isCancelled())
+                    {
+                        buffer.Flagged = true;
+                        return buffer;
+                    }
+
+                    Melvofen_Network_AgentInstance agent = new Melvofen_Network_AgentInstance(agentType, positions[i], globalSeed, i, j);
+                    Point3d from = agent._Characteristics._Gate._Location;
+
+                    for (int k = 0; k < agent._Characteristics._Targets.Count; k++)
+                    {
+                        Point3d to = agent._Characteristics._Targets[k]._Location;
+                        List<Point3d> path = pathNetwork.FindWeightedPath(from, to);
+
+                        if (path.Count == 0)
+                        {
+                            buffer.Labels.Add($"Agent {agent._Characteristics._ID}: no path from {from} to {to}.");
+                            break;
+                        }
+
+                        agent._Characteristics.PathPoints.AddRange(Melvofen_Network_Environment.SamplePathPoints(agent, path), new GH_Path(k));
+                        from = to;
+                    }
+
+                    if (agent._Characteristics.PathPoints.BranchCount != agent._Characteristics._Targets.Count)
+                    {
+                        continue;
+                    }
+
+                    Point3d key = agent._Characteristics._Gate._Location;
+
+                    if (!buffer.AgentsByPoint.ContainsKey(key))
+                    {
+                        buffer.AgentsByPoint[key] = new List<Melvofen_Network_AgentInstance>();
+                    }
+
+                    buffer.AgentsByPoint[key].Add(agent);
+                    buffer.Agents.Add(agent);
+                    generated += 1;
+                }
+
+                buffer.Tags.Add($"Agent type '{agentType._Name}': {generated} of {agentType._Count} agents generated.");
+            }
+
+            return buffer;
         }
 
         //======| Instance Methods |===================================
@@ -207,6 +285,32 @@ namespace BellaNex.Domain.Network
             _State._CurrentStatus = AgentStatus._Dwelling;
         }
 
+        /// <summary>
+        /// Starts a new agent walking, counts down its dwell time at a target and, at the end of a branch,
+        /// moves it on to its next target.
+        /// </summary>
+        internal void UpdateStatus(int seed, int iteration)
+        {
+            if (_State._CurrentStatus == AgentStatus.Starting)
+            {
+                _State._CurrentStatus = AgentStatus.C;
+            }
+            else if (_State._CurrentStatus == AgentStatus._Dwelling)
+            {
+                if (_State.Cycle > 0)
+                {
+                    _State.Cycle -= 1;
+                    return;
+                }
+                _State._CurrentStatus = AgentStatus.C;
+            }
+
+            if (_State._CurrentStatus == AgentStatus.C && _State.Step < _Characteristics.PathPoints.BranchCount && HasNextStep())
+            {
+                Advance(seed, iteration);
+            }
+        }
+
         internal Point3d NextPosition()
         {
             if (_State.Step < 0 || _State.Step >= _Characteristics.PathPoints.BranchCount)
@@ -277,7 +381,7 @@ namespace BellaNex.Domain.Network
             }
 
             // exposed method through the Interface used to process all agents that are not prior
-            public bool Matches(Melvofen_Network_AgentInstance Out_Agent)
+            public bool Process(Melvofen_Network_AgentInstance Out_Agent)
             {
                 return _Ref1.Melvofen_NetworkComps(
                     Out_Agent,

@@ -17,7 +17,7 @@ internal partial class GooConverter
 	internal static Interval ToInterval(GH_String a, out bool b)
 	{
 		string input = ToText(a);
-		b = TryParseInterval(input, out Interval A);
+		b = GhValueReader.TryParseInterval(input, out Interval A);
 
 		return A;
 	}

@@ -68,6 +68,26 @@ internal class GeometryHelpers2
 		return Point;
 	}
 
+	// Obstacle outlines (CA environment): a curve is kept as it is, other geometry gives the closed outline of its bounding box on the XY plane.
+	internal static Curve ConvertToCurve(Curve curve) => curve?.DuplicateCurve();
+	internal static Curve ConvertToCurve(Brep brep) => OutlineCurve(brep);
+	internal static Curve ConvertToCurve(Extrusion extrusion) => OutlineCurve(extrusion);
+	internal static Curve ConvertToCurve(Mesh mesh, double tolerance) => OutlineCurve(mesh);
+	internal static Curve ConvertToCurve(SubD subd, double tolerance) => OutlineCurve(subd);
+
+	private static Curve OutlineCurve(GeometryBase geometry)
+	{
+		if (geometry == null) return null;
+		BoundingBox box = geometry.GetBoundingBox(true);
+		if (!box.IsValid) return null;
+		return new PolylineCurve(new[]
+		{
+			new Point3d(box.Min.X, box.Min.Y, box.Min.Z), new Point3d(box.Max.X, box.Min.Y, box.Min.Z),
+			new Point3d(box.Max.X, box.Max.Y, box.Min.Z), new Point3d(box.Min.X, box.Max.Y, box.Min.Z),
+			new Point3d(box.Min.X, box.Min.Y, box.Min.Z)
+		});
+	}
+
 	internal static Mesh CurveToQuadMesh(Curve boundary, List<Curve> holes, double quadSize, double tolerance = 0.001)
 	{
 		boundary.Transform(xform: Transform.PlanarProjection(Plane.WorldXY));
@@ -114,5 +134,72 @@ internal class GeometryHelpers2
 		}
 
 		return Curve.CreateFilletCornersCurve(curve, radius, tolerance, angleToleranceRadiants);
+	}
+
+	// Closed curve: its copy projected to the world XY plane.
+	internal static Curve Convert_ObstacleGeometryTo2DCurve(Curve curve)
+	{
+		if (curve == null) return null;
+		Curve flat = curve.DuplicateCurve();
+		flat.Transform(Transform.PlanarProjection(Plane.WorldXY));
+		return flat;
+	}
+
+	// Brep: the footprint of its render mesh.
+	internal static Curve Convert_ObstacleGeometryTo2DCurve(Brep brep)
+	{
+		Mesh[] meshes = brep == null ? null : Mesh.CreateFromBrep(brep, MeshingParameters.Default);
+		if (meshes == null || meshes.Length == 0) return null;
+		Mesh mesh = new Mesh();
+		foreach (Mesh m in meshes) mesh.Append(m);
+		return Convert_ObstacleGeometryTo2DCurve(mesh, 0.001);
+	}
+
+	// Extrusion: the footprint of its mesh.
+	internal static Curve Convert_ObstacleGeometryTo2DCurve(Extrusion extrusion)
+	{
+		return extrusion == null ? null : Convert_ObstacleGeometryTo2DCurve(Mesh.CreateFromSurface(extrusion, MeshingParameters.Default), 0.001);
+	}
+
+	// SubD: the footprint of its mesh.
+	internal static Curve Convert_ObstacleGeometryTo2DCurve(SubD subD, double tolerance)
+	{
+		return subD == null ? null : Convert_ObstacleGeometryTo2DCurve(Mesh.CreateFromSubD(subD, 1), tolerance);
+	}
+
+	// Mesh: the footprint on the world XY plane, as the closed convex outline of its vertices.
+	internal static Curve Convert_ObstacleGeometryTo2DCurve(Mesh mesh, double tolerance)
+	{
+		if (mesh == null || mesh.Vertices.Count < 3) return null;
+
+		List<Point3d> points = new List<Point3d>();
+		for (int i = 0; i < mesh.Vertices.Count; i++)
+		{
+			Point3d p = mesh.Vertices[i];
+			points.Add(new Point3d(p.X, p.Y, 0));
+		}
+		points = points.OrderBy(p => p.X).ThenBy(p => p.Y).ToList();
+
+		// monotone chain hull, counter-clockwise
+		List<Point3d> hull = new List<Point3d>();
+		for (int pass = 0; pass < 2; pass++)
+		{
+			int start = hull.Count;
+			foreach (Point3d p in pass == 0 ? points : Enumerable.Reverse(points))
+			{
+				while (hull.Count >= start + 2 && Cross(hull[hull.Count - 2], hull[hull.Count - 1], p) <= tolerance * tolerance)
+					hull.RemoveAt(hull.Count - 1);
+				hull.Add(p);
+			}
+			hull.RemoveAt(hull.Count - 1);
+		}
+		if (hull.Count < 3) return null;
+		hull.Add(hull[0]);
+		return new PolylineCurve(hull);
+	}
+
+	private static double Cross(Point3d o, Point3d a, Point3d b)
+	{
+		return (a.X - o.X) * (b.Y - o.Y) - (a.Y - o.Y) * (b.X - o.X);
 	}
 }

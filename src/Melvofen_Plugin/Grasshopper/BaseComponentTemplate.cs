@@ -3,13 +3,19 @@ using System.Collections.Generic;
 
 using Grasshopper.Kernel;
 
-using BellaNex.Infrastructure.UIUX;
-using BellaNex.Infrastructure.Defaults;
 
 namespace BellaNex.Infrastructure.Grasshopper
 {
     public class BaseComponentTemplate : Melvofen_ComponentTemplate
     {
+        private const string ForFormSelection = "Base Component Template";
+        private const string ForModelChoice = "Base";
+        private const string ForSolveReset = "The skeleton every Melvofen component is built on.";
+        private const string ForPrepareBeforeSolveInstance = "Melvofen";
+        private const string ForSolveInstance = "Common";
+        private const string ForSearchKeywords = "Template";
+        private const string ForComponentGuid = "2E88EDE4-83C4-41E6-A8AC-579ABA3A1BC1";
+
         public BaseComponentTemplate() : base(ForFormSelection, ForModelChoice, ForSolveReset, ForPrepareBeforeSolveInstance, ForSolveInstance)
         { InitializeComponentState(false, false); }
 

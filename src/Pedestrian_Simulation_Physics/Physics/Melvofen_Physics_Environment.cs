@@ -2,11 +2,7 @@ using Grasshopper.Kernel.Geometry.Delaunay;
 using Grasshopper.Kernel.Geometry;
 using Grasshopper.Kernel.Special;
 using BellaNex.Domain.Common;
-using BellaNex.Domain.Environment;
 using BellaNex.Domain.Network;
-using BellaNex.Domain.Utilities;
-using BellaNex.Geometry.Environment;
-using BellaNex.Geometry.Physics;
 using Rhino.Collections;
 using Rhino.Display;
 using Rhino.DocObjects;
@@ -19,9 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Grasshopper.GUI.Base;
-using BellaNex.Infrastructure.Geometry;
 using BellaNex.Defaults.Physics;
-using BellaNex.Infrastructure.Logic;
 
 namespace BellaNex.Domain.Physics
 {

@@ -31,7 +31,7 @@ namespace BellaNex.UI.Controls
         {
             _ToggleState = false;
             _TrueColor = AppTheme.Palette[1];
-            _FalseColor = AppTheme.Palette[14];
+            _FalseColor = AppTheme.Palette[ConstantSource.a(14)];
             _ToggleColor = Colors.White;
             _BorderColor = Colors.Black;
 
@@ -48,7 +48,7 @@ namespace BellaNex.UI.Controls
         {
             _ToggleState = false;
             _TrueColor = AppTheme.Palette[1];
-            _FalseColor = AppTheme.Palette[14];
+            _FalseColor = AppTheme.Palette[ConstantSource.a(14)];
             _ToggleColor = Colors.White;
             _BorderColor = Colors.Black;
 

@@ -158,7 +158,7 @@ namespace BellaNex.Domain.Network
 
             agentVelocity = Math.Max(agentVelocity, 0.1);
 
-            agentVelocity = ResponseCalculator.ScaleByWeight(agentVelocity, agent._Characteristics._ImpedimentVelocity);
+            agentVelocity = ResponseCalculator.ScaleByWeight(agentVelocity, agent._Characteristics.Margin);
 
             int n = pathPoints.Count - 1;
 
@@ -213,6 +213,27 @@ namespace BellaNex.Domain.Network
         internal void SetNoiseLevel(int agentCount)
         {
             _NoiseLevel = DataHandling.SampleInterval(_MilieuDefaults._NoiseDomain, agentCount);
+        }
+
+        /// <summary>
+        /// Creates a copy with its own curves, rulesets and programs.
+        /// </summary>
+        internal Melvofen_Network_Environment Duplicate()
+        {
+            Melvofen_Network_Environment copy = new Melvofen_Network_Environment
+            {
+                _Sociability = _Sociability,
+                _NoiseLevel = _NoiseLevel,
+                _MilieuDefaults = _MilieuDefaults,
+                _InputNetworkCurves = _InputNetworkCurves.Select(curve => curve?.DuplicateCurve()).ToList(),
+                _Rulesets = _Rulesets.Select(ruleset => ruleset?.Clone()).ToList(),
+                _ExternalData = new List<Melvofen_ExternalData>(_ExternalData),
+                Programs = Programs.Select(program => program.Clone()).ToList(),
+                NetworkCurves = NetworkCurves.Select(curve => new Melvofen_Network_Curve(curve.Geometry?.DuplicateCurve(), curve.AgentCount, curve.Color)).ToList(),
+                CurveCache = new List<Curve>(CurveCache),
+                Bounds = Bounds
+            };
+            return copy;
         }
 
         /// <summary>

@@ -19,8 +19,8 @@ namespace BellaNex.Infrastructure.Diagnostics
         #region Fields
 
         public bool _Enabled = false;
-        private readonly Dictionary<string, Stopwatch> activeTimers = new Dictionary<string, Stopwatch>();
-        private readonly Dictionary<string, List<double>> measurements = new Dictionary<string, List<double>>();
+        private protected readonly Dictionary<string, Stopwatch> activeTimers = new Dictionary<string, Stopwatch>();
+        private protected readonly Dictionary<string, List<double>> measurements = new Dictionary<string, List<double>>();
 
         #endregion
 

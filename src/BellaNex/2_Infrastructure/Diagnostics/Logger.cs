@@ -53,6 +53,14 @@ namespace BellaNex.Infrastructure.Diagnostics
                 this.WriteToFile(logMsg);
             }
         }
+        internal void Write(string message, string logLevel = "DEBUG") => Log(message, logLevel);
+
+        internal void a(string message, string logLevel = "DEBUG") => Log(message, logLevel);
+
+        internal void Add(string message, string logLevel = "DEBUG") => Log(message, logLevel);
+
+        internal void SetProgress(string message, string logLevel = "DEBUG") => Log(message, logLevel);
+
         private void WriteToFile(string logMessage)
         {
             try

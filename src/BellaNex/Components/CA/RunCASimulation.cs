@@ -19,20 +19,20 @@ namespace BellaNex.Components.CA
         private int messageOutputIndex;
 
         private Melvofen_CA_Simulation baseSimulation;
-        private Melvofen_CA_Simulation simulation;
-        private Dictionary<int, List<Melvofen_CA_AgentInstance>> scheduledAgents;
-        private SimulationController simulationController;
+        private Melvofen_CA_Simulation simulation = new Melvofen_CA_Simulation();
+        private Dictionary<int, List<Melvofen_CA_AgentInstance>> scheduledAgents = new Dictionary<int, List<Melvofen_CA_AgentInstance>>();
+        private SimulationController simulationController = new SimulationController();
         private bool isExporting;
-        public List<Melvofen_CA_AgentInstance> _ActiveAgentInstances;
-        private List<Melvofen_CA_AgentInstance> pendingAgents;
-        private Melvofen_CA_SimulationData simulationData;
-        private List<Melvofen_CA_AgentInstance> completedAgents;
-        private bool resetPending;
-        private bool rebuildPending;
+        public List<Melvofen_CA_AgentInstance> _ActiveAgentInstances = new List<Melvofen_CA_AgentInstance>();
+        private List<Melvofen_CA_AgentInstance> pendingAgents = new List<Melvofen_CA_AgentInstance>();
+        private Melvofen_CA_SimulationData simulationData = new Melvofen_CA_SimulationData();
+        private List<Melvofen_CA_AgentInstance> completedAgents = new List<Melvofen_CA_AgentInstance>();
+        private bool resetPending = true;
+        private bool rebuildPending = true;
 
         public RunCASimulation() : base(
             "Run CA Simulation", "Run CA Simulation",
-            "Run the C.A. Simulation for Rhino objects.", "", "")
+            "Run the C.A. Simulation for Rhino objects.", BellaNexInfo.TabName, BellaNexInfo.CA_SubcategoryName)
         {
             PerformanceBenchmark._Enabled = false;
             Cache.sx = false;
@@ -167,6 +167,121 @@ namespace BellaNex.Components.CA
         {
             Log.a("tempTextCoords", "tempTextCoordsDesc");
             base.AfterSolveInstance();
+        }
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            int startPoints = 0;
+            bool initialize = false;
+            Melvofen_CA_Simulation compiledSimulation = null;
+
+            DA.GetData(startPointsInputIndex, ref startPoints);
+            DA.GetData(resetInputIndex, ref initialize);
+            if (!DA.GetData(simulationInputIndex, ref compiledSimulation) || compiledSimulation == null || !compiledSimulation.IsEnabled)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "RunCASimulation Input \"S\" has no compiled CA simulation");
+                return;
+            }
+
+            // A newly compiled simulation, or Initialize, starts the run over
+            if (initialize || !ReferenceEquals(baseSimulation, compiledSimulation))
+            {
+                baseSimulation = compiledSimulation;
+                ResetSimulationData();
+            }
+
+            if (!IsRunning)
+            {
+                DA.SetData(parametersOutputIndex, simulationData);
+                DA.SetData(messageOutputIndex, "CA simulation stopped: click the run button to start it.");
+                return;
+            }
+
+            if (rebuildPending)
+            {
+                simulation = baseSimulation.Clone();
+                scheduledAgents = simulation.AgentsByCell;
+                rebuildPending = false;
+            }
+
+            // Playing steps once per solution, a step request once; right after a reset the start is shown first
+            bool stepRequested = IsExpanded;
+            IsExpanded = false;
+            bool completed = false;
+            if (resetPending)
+            {
+                simulationData.Initialize(new List<Melvofen_CA_AgentInstance>(), _ActiveAgentInstances, new List<GroundCellClass>(simulation.GroundCells.Values), 0);
+                resetPending = false;
+            }
+            else if (AutoStart || stepRequested)
+            {
+                completed = AdvanceSimulation(simulationData._TotalIterations, startPoints);
+            }
+
+            string state = completed ? "completed, every agent retired" : AutoStart ? "running" : "paused";
+            List<string> lines = new List<string>
+            {
+                $"CA simulation {state}: step {simulationData._TotalIterations}, {_ActiveAgentInstances.Count} active, {completedAgents.Count} retired, {scheduledAgents.Values.Sum(g => g.Count) - _ActiveAgentInstances.Count - completedAgents.Count} waiting"
+            };
+            foreach (Melvofen_CA_AgentInstance agent in _ActiveAgentInstances)
+            {
+                Point3d location = simulation.GroundCells[agent._State._CurrentLocation]._Location;
+                lines.Add($"agent {agent._Characteristics._ID.Item1}-{agent._Characteristics._ID.Item2}: cell {agent._State._CurrentLocation} at {location.X:0.##},{location.Y:0.##},{location.Z:0.##}");
+            }
+            foreach (Melvofen_CA_AgentInstance agent in pendingAgents)
+            {
+                lines.Add($"agent {agent._Characteristics._ID.Item1}-{agent._Characteristics._ID.Item2}: entered at cell {agent._Characteristics._Gate.Index}");
+            }
+            foreach (Melvofen_CA_AgentInstance agent in completedAgents)
+            {
+                lines.Add($"agent {agent._Characteristics._ID.Item1}-{agent._Characteristics._ID.Item2}: retired at cell {agent._State._CurrentLocation} after {agent._History._ActiveTime} steps");
+            }
+
+            DA.SetData(parametersOutputIndex, simulationData);
+            DA.SetData(messageOutputIndex, string.Join("\n", lines));
+
+            if (completed)
+            {
+                AutoStart = false;
+                return;
+            }
+
+            if (AutoStart)
+            {
+                OnPingDocument()?.ScheduleSolution(1, new GH_Document.GH_ScheduleDelegate(Refresh));
+            }
+        }
+
+        // One step of the simulation: agents due at their gates enter, agents on their last target retire,
+        // reached targets give way to the next, and every active agent moves to a neighbouring cell.
+        // Returns true when no agent is active or left to enter.
+        private bool AdvanceSimulation(int iteration, int startPoints)
+        {
+            pendingAgents.Clear();
+            bool hasAgentsToSpawn = false;
+            if (iteration < startPoints)
+            {
+                simulation.ReleaseDelayedAgents(scheduledAgents, _ActiveAgentInstances, pendingAgents, simulation.GroundCells, iteration, out hasAgentsToSpawn);
+            }
+            foreach (Melvofen_CA_AgentInstance agent in pendingAgents)
+            {
+                agent._State._CurrentStatus = AgentStatus.Active;
+            }
+
+            simulation.CollectArrivedAgents(_ActiveAgentInstances, simulation.GroundCells, out List<Melvofen_CA_AgentInstance> steppingAgents, out List<Melvofen_CA_AgentInstance> retiredAgents);
+            completedAgents.AddRange(retiredAgents);
+            _ActiveAgentInstances.Clear();
+            _ActiveAgentInstances.AddRange(steppingAgents);
+
+            simulation.AdvanceReachedTargets(_ActiveAgentInstances);
+            simulation.RenderAgents(_ActiveAgentInstances, SecondToggleOn, GradientColors, FirstIntValue, MaximumIndex);
+
+            List<Melvofen_CA_AgentInstance> simulationAgents = new List<Melvofen_CA_AgentInstance>(_ActiveAgentInstances);
+            simulationAgents.AddRange(completedAgents);
+            simulationData._TotalSocialInteractions = simulationAgents.Sum(agent => agent._History._SocialInteractions);
+            simulationData.Initialize(simulationAgents, _ActiveAgentInstances, new List<GroundCellClass>(simulation.GroundCells.Values), iteration + 1);
+
+            return !hasAgentsToSpawn && _ActiveAgentInstances.Count == 0;
         }
 
         public override void DrawViewportMeshes(IGH_PreviewArgs args)

@@ -22,8 +22,8 @@ namespace BellaNex.Components.Common
         private int _inputSeedSpeed = -1;
         private int _inputEasingName = -1;
         private string _inputEasingFunction = string.Empty;
-        private string _inputInQueue = string.Empty;
-        private string _inputOutQueue = string.Empty;
+        private string _inputInQueue = "Linear";
+        private string _inputOutQueue = "Linear";
 
         private readonly List<string> _queueLoadFormulaMethods = new() { "Linear", "Exponential" };
 
@@ -113,7 +113,7 @@ namespace BellaNex.Components.Common
             _inputDecayRate = pManager.AddIntervalParameter("Decay Rate", "DecayRate", "The decay rate of the ruleset.", GH_ParamAccess.item);
             _inputEase = pManager.AddNumberParameter("Ease", "Ease", "The ease of the ruleset.", GH_ParamAccess.item);
             _inputSeedSpeed = pManager.AddNumberParameter("Seed Speed", "SeedSpeed", "The seeding speed of the ruleset.", GH_ParamAccess.item, 0.05);
-            _inputEasingName = pManager.AddTextParameter("Easing Function", "EasingFunction", "The easing function of the ruleset.", GH_ParamAccess.item, "linear");
+            _inputEasingName = pManager.AddTextParameter("Easing Function", "EasingFunction", "The easing function of the ruleset.", GH_ParamAccess.item, "Linear");
 
             for (var i = 0; i < pManager.ParamCount; i++)
             {
@@ -152,6 +152,7 @@ namespace BellaNex.Components.Common
             if (fetch == false) return;
 
             MessageLog.Write("Inputs read", "Solve");
+            if (ValueChecks.HasText(_inputEasingFunction)) tryEasingFunction = _inputEasingFunction;
             if (ValueChecks.HasText(tryEasingFunction) is false)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The easing function is invalid.");
@@ -181,9 +182,9 @@ namespace BellaNex.Components.Common
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Click Issue {_inputOutQueue} is not valid (warning).");
             }
-            else if (EasingMapper.TryGetEasing(_inputEasingFunction, out var mappedEasing) is false)
+            else if (EasingMapper.TryGetEasing(tryEasingFunction, out var mappedEasing) is false)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Easing function {_inputEasingFunction} is not valid (warning).");
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Easing function {tryEasingFunction} is not valid (warning).");
             }
             else
             {
@@ -192,7 +193,7 @@ namespace BellaNex.Components.Common
 
                 var ruleset = new Melvofen_Ruleset(tryEasingFunction, inSlides, inDecayRate, inEase, inSeedSpeed,
                     // Easing function:
-                    _inputEasingFunction,
+                    tryEasingFunction,
                     // Queue Clearing Calculation:
                     _inputInQueue,
                     // Queue Clearing Viz (in preview):
@@ -207,6 +208,11 @@ namespace BellaNex.Components.Common
         {
             MessageLog.Write("After solve", "Ruleset");
             base.AfterSolveInstance();
+        }
+        private bool TryGetResponseProfile(string key, out Melvofen_RulesetResponseProfile profile)
+        {
+            profile = default;
+            return string.IsNullOrEmpty(key) is false && Enum.TryParse(key, out profile) && _responseProfiles.Contains(profile);
         }
         private string GetResponseProfileDescription(string key)
         {

@@ -152,7 +152,7 @@ namespace BellaNex.Components.Network
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid External Data Sets");
                 return;
             }
-            if (rulesetsInputs.Count > 0)
+            if (rulesetsInputs.Count == 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "RuleSets Input is null");
             }

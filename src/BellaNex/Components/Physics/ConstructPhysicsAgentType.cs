@@ -1,8 +1,13 @@
 using BellaNex.Infrastructure.Grasshopper;
+using BellaNex.Defaults.Physics;
+using BellaNex.Domain.Common;
+using BellaNex.Domain.Physics;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 
 namespace BellaNex.Components.Physics;
@@ -97,6 +102,65 @@ public class ConstructPhysicsAgentType : Melvofen_ComponentTemplate
         MessageLog.a("Physics Agent Type", "Before solve instance");
         PrepareBeforeSolveInstance(false);
     }
+    protected override void SolveInstance(IGH_DataAccess DA)
+    {
+        string name = string.Empty;
+        Interval sociability = new Interval();
+        int count = 0;
+        List<Melvofen_Physics_Program> gates = new List<Melvofen_Physics_Program>();
+        List<Melvofen_Physics_Program> targets = new List<Melvofen_Physics_Program>();
+        List<IGH_Goo> modifierItems = new List<IGH_Goo>();
+
+        if (!DA.GetData(_nameIndex, ref name)) return;
+        if (!DA.GetData(_maxFpsIndex, ref sociability)) return;
+        if (!DA.GetData(_maxNearbyIndex, ref count)) return;
+        if (!DA.GetDataList(_physicsIndex, gates)) return;
+        if (!DA.GetDataList(_attributesIndex, targets)) return;
+        DA.GetDataList(_modifiersIndex, modifierItems);
+
+        // programs: the first list holds the gates (entries), the second the targets; IsGhost and GroupSize have no field in the agent type
+        // modifiers: defaults that replace the unit defaults, and rulesets
+        List<object> modifiers = modifierItems.Where(item => item != null).Select(item => item.ScriptVariable()).ToList();
+        Melvofen_Physics_BehaviorDefaults behaviorDefaults = modifiers.OfType<Melvofen_Physics_BehaviorDefaults>().FirstOrDefault() ?? new Melvofen_Physics_BehaviorDefaults(ModelUnits);
+        Melvofen_Physics_SociabilityDefaults sociabilityDefaults = modifiers.OfType<Melvofen_Physics_SociabilityDefaults>().FirstOrDefault() ?? new Melvofen_Physics_SociabilityDefaults(ModelUnits);
+        List<Melvofen_Ruleset> rulesets = modifiers.OfType<Melvofen_Ruleset>().ToList();
+
+        if (!ValueChecks.HasText(name))
+        {
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No name assigned to the agent type.");
+            return;
+        }
+        if (!ValueChecks.IsPositive(count))
+        {
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The agent count must be greater than zero.");
+            return;
+        }
+        if (!ValueChecks.HasItems(gates) || !ValueChecks.ContainsNonNull(gates))
+        {
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "PhysicsModel must hold the physics programs the agents start from.");
+            return;
+        }
+        if (!ValueChecks.HasItems(targets) || !ValueChecks.ContainsNonNull(targets))
+        {
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "PhysicsModelAttributes must hold the physics programs the agents walk to.");
+            return;
+        }
+        if (!ValueChecks.IsWithinUnitRange(sociability) || !ValueChecks.IsOrdered(sociability))
+        {
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The sociability interval must be increasing and within 0 to 1.");
+            return;
+        }
+
+        Melvofen_Physics_AgentType agentType = new Melvofen_Physics_AgentType(name, sociability, count, gates, targets, behaviorDefaults, sociabilityDefaults, rulesets);
+
+        // a journey length below zero means: all targets
+        if (agentType._JourneyLength < 0)
+            agentType._JourneyLength = targets.Count;
+
+        DA.SetData(_outIndex, agentType);
+        MessageLog.a("Physics Agent Type", "Agent type created");
+    }
+
     protected override void AfterSolveInstance()
     {
         base.AfterSolveInstance();

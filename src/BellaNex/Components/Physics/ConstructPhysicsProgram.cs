@@ -5,7 +5,6 @@ using Grasshopper.Kernel;
 using Rhino.Geometry;
 using BellaNex.Domain.Common;
 using BellaNex.Domain.Physics;
-using BellaNex.Domain.Physics.Enum;
 using BellaNex.Infrastructure.Grasshopper;
 using BellaNex.Defaults.Physics;
 using BellaNex.Properties;
@@ -116,7 +115,7 @@ namespace BellaNex.Components.Physics
                 return;
             }
 
-            if (!ValueChecks.IsValid(origin))
+            if (!ValueChecks.IsValidPoint(origin))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Origin is invalid.");
                 return;

@@ -14,19 +14,19 @@ namespace BellaNex.Defaults.Network
         public Melvofen_Network_AttributesDefaults() { }
         public Melvofen_Network_AttributesDefaults(string units)
         {
-            if (units == "FEET")
+            if (units == "foot")
             {
                 _ProgramSociabilityRadius = 5.0;
             }
-            else if (units == "METERS")
+            else if (units == "meter")
             {
                 _ProgramSociabilityRadius = 1.25;
             }
-            else if (units == "INCHES")
+            else if (units == "inch")
             {
                 _ProgramSociabilityRadius = 61.4173228346;
             }
-            else if (units == "MILLIMETERS")
+            else if (units == "millimeter")
             {
                 _ProgramSociabilityRadius = 1570.3937007874;
             }
@@ -50,19 +50,19 @@ namespace BellaNex.Defaults.Network
 
         public Melvofen_Network_BehaviorDefaults(string units)
         {
-            if (units == "FEET")
+            if (units == "foot")
             {
                 _BaseVelocityDomain = new Interval(10, 15);
             }
-            else if (units == "METERS")
+            else if (units == "meter")
             {
                 _BaseVelocityDomain = new Interval(3, 4.57142857143);
             }
-            else if (units == "INCHES")
+            else if (units == "inch")
             {
                 _BaseVelocityDomain = new Interval(120, 180);
             }
-            else if (units == "MILLIMETERS")
+            else if (units == "millimeter")
             {
                 _BaseVelocityDomain = new Interval(3048, 4571.42857143);
             }
@@ -107,19 +107,19 @@ namespace BellaNex.Defaults.Network
         public Melvofen_Network_SettingsDefaults() { }
         public Melvofen_Network_SettingsDefaults(string units)
         {
-            if (units == "FEET")
+            if (units == "foot")
             {
                 _Display_CurveDiscretization = 1.5;
             }
-            else if (units == "METERS")
+            else if (units == "meter")
             {
                 _Display_CurveDiscretization = 0.45;
             }
-            else if (units == "INCHES")
+            else if (units == "inch")
             {
                 _Display_CurveDiscretization = 18;
             }
-            else if (units == "MILLIMETERS")
+            else if (units == "millimeter")
             {
                 _Display_CurveDiscretization = 450;
             }
@@ -142,34 +142,34 @@ namespace BellaNex.Defaults.Network
         internal double _Display_CurveDiscretization;
         internal Interval DistanceRange = new Interval(0, 10);
         [FieldKey(PersistMode2.Default2)]
-        internal double _AgeInfluence = 3.0;
+        internal double _AgeInfluence = 0.5;
         [FieldKey(PersistMode2.Default2)]
-        internal double _TimeMonthInfluence = 27.0;
+        internal double _TimeMonthInfluence = 0.3;
         [FieldKey(PersistMode2.Default2)]
-        internal double _ProgramSociabilityInfluence = 26.0;
+        internal double _ProgramSociabilityInfluence = 0.25;
         [FieldKey(PersistMode2.Default2)]
-        internal double _ExternalDataInfluence = 3.0;
+        internal double _ExternalDataInfluence = 0.5;
         internal int ExtraCount;
         internal int StepLimit = 20;
 
         public Melvofen_Network_SimulationDefaults(string units)
         {
-            if (units == "FEET")
+            if (units == "foot")
             {
                 _Display_CurveDiscretization = 1.5;
                 ExtraCount = 16;
             }
-            else if (units == "METERS")
+            else if (units == "meter")
             {
                 _Display_CurveDiscretization = 0.45;
                 ExtraCount = 5;
             }
-            else if (units == "INCHES")
+            else if (units == "inch")
             {
                 _Display_CurveDiscretization = 18;
                 ExtraCount = 484;
             }
-            else if (units == "MILLIMETERS")
+            else if (units == "millimeter")
             {
                 _Display_CurveDiscretization = 450;
                 ExtraCount = 12106;
@@ -190,19 +190,19 @@ namespace BellaNex.Defaults.Network
 
         public Melvofen_Network_SociabilityDefaults(string units)
         {
-            if (units == "FEET")
+            if (units == "foot")
             {
                 _PersonalSpaceDomain = new Interval(0, 1.5);
             }
-            else if (units == "METERS")
+            else if (units == "meter")
             {
                 _PersonalSpaceDomain = new Interval(0, 0.45);
             }
-            else if (units == "INCHES")
+            else if (units == "inch")
             {
                 _PersonalSpaceDomain = new Interval(0, 18);
             }
-            else if (units == "MILLIMETERS")
+            else if (units == "millimeter")
             {
                 _PersonalSpaceDomain = new Interval(0, 450);
             }
@@ -214,30 +214,33 @@ namespace BellaNex.Defaults.Network
     }
     public class Melvofen_Network_WeightingsDefaults
     {
+        internal const double _ZeroTolerance = 2.32830643653869629E-10; // RhinoMath.ZeroTolerance
+        internal const double _pf = 0.0;
+        internal const string AGENT = "Agent ";
         [FieldKey(PersistMode2.Default2)]
-        internal double _AgeInfluence = 3;
+        internal double _AgeInfluence = 0.5;
         [FieldKey(PersistMode2.Default2)]
-        internal double _TimeMonthInfluence = 27;
+        internal double _TimeMonthInfluence = 0.3;
         [FieldKey(PersistMode2.Default2)]
-        internal double _ProgramSociabilityInfluence = 26;
+        internal double _ProgramSociabilityInfluence = 0.25;
         [FieldKey(PersistMode2.Default2)]
         internal double _ProgramSociabilityRadius;
         public Melvofen_Network_WeightingsDefaults() { }
         public Melvofen_Network_WeightingsDefaults(string units)
         {
-            if (units == "FEET")
+            if (units == "foot")
             {
                 _ProgramSociabilityRadius = 5;
             }
-            else if (units == "METERS")
+            else if (units == "meter")
             {
                 _ProgramSociabilityRadius = 1.25;
             }
-            else if (units == "INCHES")
+            else if (units == "inch")
             {
                 _ProgramSociabilityRadius = 61.4173228346;
             }
-            else if (units == "MILLIMETERS")
+            else if (units == "millimeter")
             {
                 _ProgramSociabilityRadius = 1570.3937007874;
             }

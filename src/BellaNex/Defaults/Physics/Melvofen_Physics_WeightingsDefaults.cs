@@ -19,19 +19,19 @@ namespace BellaNex.Defaults.Physics
         public Melvofen_Physics_WeightingsDefaults() { }
         public Melvofen_Physics_WeightingsDefaults(string units)
         {
-            if (units == "FEET")
+            if (units == "foot")
             {
                 _ProgramSociabilityRadius = 5;
             }
-            else if (units == "METERS")
+            else if (units == "meter")
             {
                 _ProgramSociabilityRadius = 1.25;
             }
-            else if (units == "INCHES")
+            else if (units == "inch")
             {
                 _ProgramSociabilityRadius = 61.4173228346;
             }
-            else if (units == "MILLIMETERS")
+            else if (units == "millimeter")
             {
                 _ProgramSociabilityRadius = 1570.3937007874;
             }

@@ -206,6 +206,25 @@ namespace BellaNex.Domain.Common
         }
         
         /// <summary>
+        /// Get the parameters of a type's constructor (the one with the most parameters among those the flags find)
+        /// Parameter names and types are returned as tuples, like GetFields does for fields
+        /// </summary>
+        public static List<Tuple<string, Type>> GetConstructorParameters(Type type, BindingFlags flags)
+        {
+            List<Tuple<string, Type>> typeList = new List<Tuple<string, Type>>();
+
+            ConstructorInfo constructor = type.GetConstructors(flags).OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+            if (constructor == null) return typeList;
+
+            foreach (ParameterInfo parameter in constructor.GetParameters())
+            {
+                typeList.Add(new Tuple<string, Type>(parameter.Name, parameter.ParameterType));
+            }
+
+            return typeList;
+        }
+
+        /// <summary>
         /// Deep copy a specific List of Type keys/values
         /// </summary>
         /// <param name="initList">Initial list to copy</param>

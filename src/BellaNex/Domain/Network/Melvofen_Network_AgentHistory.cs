@@ -22,6 +22,9 @@ namespace BellaNex.Domain.Network
         [FieldKey(PersistMode2.Default2)]
         internal List<Point3d> _Footpath = new List<Point3d>();
 
+        /// <summary>The iteration the agent was last updated at.</summary>
+        internal int _AddIteration = 0;
+
 
 
         // Constructor

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BellaNex.Defaults.Physics;
-using BellaNex.Defaults.Simulation;
 using BellaNex.Domain.Common;
 using BellaNex.Defaults.Network;
 using BellaNex.Domain.Physics;

@@ -143,17 +143,17 @@ namespace BellaNex.Domain.Network
             HashSet<Melvofen_Network_AgentInstance> readySet = new HashSet<Melvofen_Network_AgentInstance>(readyAgents);
             foreach (var agent in indices)
             {
-                if (agent._State._CurrentStatus != AgentStatus.S)
+                if (agent._State._CurrentStatus != AgentStatus._Socializing)
                     continue;
                 if (agent._History._ActiveTime < _SimulationDefaults.WarmupDelay)
                     continue;
-                if (agent._State.d == 0)
+                if (agent._State.Phase == 0)
                 {
                     agent._State._CurrentStatus = AgentStatus.C;
                     continue;
                 }
                 agent._History._TimeSocializing++;
-                agent._State.d--;
+                agent._State.Phase--;
             }
             List<Melvofen_Network_AgentInstance> agentBuffers = new List<Melvofen_Network_AgentInstance>();
             for (int idx = 0; idx < readyAgents.Count; idx++)
@@ -190,6 +190,7 @@ namespace BellaNex.Domain.Network
             System.Threading.Tasks.Parallel.For(0, agents.Count, i =>
             {
                 agents[i]._History._AddIteration = iterationNumber;
+                agents[i].UpdateStatus(_Seed, iterationNumber);
             });
         }
         /// <summary>
@@ -227,11 +228,11 @@ namespace BellaNex.Domain.Network
                 {
                     newAgents.Add(agent._State._CurrentLocation);
                 }
-                else if (agent._State._CurrentStatus == AgentStatus.S)
+                else if (agent._State._CurrentStatus == AgentStatus._Socializing)
                 {
                     socializingAgents.Add(agent._State._CurrentLocation);
                 }
-                else if (agent._State._CurrentStatus == AgentStatus.R)
+                else if (agent._State._CurrentStatus == AgentStatus._Dwelling)
                 {
                     arrivedAgents.Add(agent._State._CurrentLocation);
                 }
@@ -480,7 +481,7 @@ namespace BellaNex.Domain.Network
             {
                 _ProgramsTemp.Add(program.Clone());
             }
-            Melvofen_Network_Environment _EnvironmentTemp = _Environment.e();
+            Melvofen_Network_Environment _EnvironmentTemp = _Environment.Duplicate();
             Melvofen_Network_Simulation _SimulationTemp = new Melvofen_Network_Simulation(_PathNetwork, _AgentsInstanceTemp, _EnvironmentTemp, _ProgramsTemp, _Seed, _SimulationDefaults);
             return _SimulationTemp;
         }

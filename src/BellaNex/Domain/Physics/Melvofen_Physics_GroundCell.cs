@@ -372,7 +372,7 @@ public class Melvofen_Physics_GroundCell
         }
 
         if ((groundCellColorLibrary.Length == 1) || (maxVisits <= minVisits))
-            return groundCellColorLibrary[^1];
+            return groundCellColorLibrary[groundCellColorLibrary.Length - 1];
 
 
         // Pick the palette entry of the band the visits fall into

@@ -179,7 +179,7 @@ namespace BellaNex.Infrastructure.Grasshopper
             internal void HandleAction(object sender, EventArgs e)
             {
                 this.Window.Close();
-                this.Owner.FormsUi.mn = ConstantSource.a(0) != 0;
+                this.Owner.FormsUi.IsOpen = ConstantSource.a(0) != 0;
             }
 
             internal void HandleMinimize(object sender, EventArgs e) => this.Window.Minimize();

@@ -61,8 +61,8 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
             rowLayouts[i].Visible = flag;
             if (flag)
             {
-                this.SetLabelText($"Seed Combination {i}", scenario.Pairs[i].Role);
-                this.SetLabelText($"Variation {i}", scenario.Pairs[i].Content);
+                this.SetLabelText($"Seed Combination {i}", scenario.Pairs[i].Key);
+                this.SetLabelText($"Variation {i}", scenario.Pairs[i].Value);
             }
         }
 
@@ -76,6 +76,11 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
             value.Text = text ?? "";
             value.Invalidate();
         }
+    }
+
+    private static string FormatDuration(System.TimeSpan duration)
+    {
+        return duration.ToString(@"hh\:mm\:ss", System.Globalization.CultureInfo.InvariantCulture);
     }
 
     private static string GetModeName(SimulationState state)

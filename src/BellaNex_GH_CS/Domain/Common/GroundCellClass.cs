@@ -183,6 +183,45 @@ public partial class GroundCellClass
         val = optionsB[index];
         return val;
     }
+    // Fills, once per neighbouring cell, the weight (sociability) and the index of the most sociable
+    // visitable cell of each ring that lies behind that neighbour.
+    private void createNeighbourhoodMap(int _refCellIndex, Dictionary<int, List<int>> _rings, Dictionary<int, GroundCellClass> _cachedGroundCells)
+    {
+        if (this.WeightSeries.ContainsKey(_refCellIndex) && this.TickHistory.ContainsKey(_refCellIndex))
+        {
+            return;
+        }
+
+        List<double> weights = [];
+        List<long> indices = [];
+        foreach (int ring in _rings.Keys.OrderBy(k => k))
+        {
+            double bestWeight = double.MinValue;
+            long bestIndex = -1;
+            foreach (int faceID in _rings[ring])
+            {
+                if (!_cachedGroundCells.TryGetValue(faceID, out GroundCellClass cell) || !cell._Visitable)
+                {
+                    continue;
+                }
+                if (cell.Sociability > bestWeight)
+                {
+                    bestWeight = cell.Sociability;
+                    bestIndex = faceID;
+                }
+            }
+            if (bestIndex < 0)
+            {
+                continue;
+            }
+            weights.Add(bestWeight);
+            indices.Add(bestIndex);
+        }
+
+        this.WeightSeries[_refCellIndex] = weights;
+        this.TickHistory[_refCellIndex] = indices;
+    }
+
     internal void ApplyVisit(bool _simulateMovement, int[] _colorArray, Dictionary<int, Color> _colorCache, int _gradientLower, int _gradientUpper, double _markerAgentCount, Melvofen_ComponentTemplate.Choice _toggleToDestinationField)
     {
         int num = 0;

@@ -6,13 +6,10 @@ using Grasshopper.Kernel;               // Required for Grasshopper Components
 using Rhino.Geometry;
 using BellaNex.Domain.CA;
 using BellaNex.Defaults.CA;
-using BellaNex.Components.Simulation;
 using BellaNex.Components.Network;
 using BellaNex.Domain.Common;
-using BellaNex.Infrastructure.Logging;
 using BellaNex.Properties;
 using BellaNex.Infrastructure.Grasshopper;
-using BellaNex.Utils;
 
 
 namespace BellaNex.Components.CA
@@ -253,10 +250,10 @@ namespace BellaNex.Components.CA
             // Initialize CA Environment
             {
                 var caEnvironment = new Domain.CA.Melvofen_CA_Environment(
-                    mode: mode,
-                    geometry: geometry,
-                    obstacles: obstacles,
-                    milieu: milieu,
+                    sociability: mode,
+                    ground: geometry,
+                    obstacleGeometry: obstacles,
+                    milieuDefaults: milieu,
                     AbsoluteTolerance,
                     rulesets: rulesets,
                     externalData: externalData

@@ -44,6 +44,15 @@ internal class AppTheme
     internal static readonly int ArrowHeight;
     internal static readonly int SeparatorWidth;
 
+    // Tool tips of the settings window's side and bottom buttons, and the id and caption of its info panel.
+    internal const string kx = "Settings";
+    internal const string ky = "Dashboard";
+    internal const string kz = "Log";
+    internal const string kB = "Guide";
+    internal const string kA = "Help";
+    internal const string ki = "Info";
+    internal const string kv = "Melvofen";
+
     static AppTheme()
     {
         bool isWindows = BellaNex.Infrastructure.Rhino.OperatingSystemClass._IsWindows;
@@ -94,12 +103,12 @@ internal class AppTheme
         PanelWidth = ConstantSource.a(39);
         PanelHeight = ConstantSource.a(40);
         LeftMargin = ConstantSource.a(41);
-        ContentWidth = PanelWidth - (LeftMargin + TopMargin + RightMargin);
-        ContentHeight = PanelHeight - (ConstantSource.a(15) * RowHeight + RowPadding);
         RowHeight = ConstantSource.a(13);
         RowPadding = ConstantSource.a(13);
         RightMargin = ConstantSource.a(13);
         TopMargin = ConstantSource.a(13);
+        ContentWidth = PanelWidth - (LeftMargin + TopMargin + RightMargin);
+        ContentHeight = PanelHeight - (ConstantSource.a(15) * RowHeight + RowPadding);
         IconWidth = ConstantSource.a(14);
         IconHeight = ConstantSource.a(13);
         ButtonWidth = ConstantSource.a(42);

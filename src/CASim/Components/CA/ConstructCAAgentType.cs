@@ -1,7 +1,7 @@
 using Grasshopper.Kernel;
 using BellaNex.Components;
-using BellaNex.Constructs;
-using BellaNex.Core.Type;
+using BellaNex.Defaults.CA;
+using BellaNex.Domain.CA;
 using Rhino.Geometry;
 using System;
 using System.Collections.Generic;
@@ -31,8 +31,8 @@ namespace BellaNex.Components.CA
         private int _group;
         private int _ghParamOut_AgentType;
         public ConstructCAAgentType()
-        : base(Name: "Create CA Agent", NickName: "CAAgent", Description: "Create a generic agent for CA simulation",
-          Category: Melvofen_Wordings.Melvofen, SubCategory: Melvofen_Wordings.Construct)
+        : base(name: "Create CA Agent", nickname: "CAAgent", description: "Create a generic agent for CA simulation",
+          category: Melvofen_Wordings.Melvofen, subcategory: Melvofen_Wordings.Construct)
         {
             InitializeComponentState(false, false);
         }
@@ -80,8 +80,52 @@ namespace BellaNex.Components.CA
         /// </summary>
         protected override void BeforeSolveInstance()
         {
-            PrepareBeforeSolveInstance(disableRegularCancellationCheck: false);
+            PrepareBeforeSolveInstance(cacheGrasshopperDocument: false);
             MessageLog.Write("", "");
+        }
+
+        /// <summary>
+        /// Build the CA agent type: UID names it, the target locations are its targets, the nodes its gates
+        /// (else agents enter at the targets), the wayfinding performance its awareness and the first group value its count
+        /// </summary>
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            int uid = 0;
+            List<Melvofen_CA_Program> targets = new List<Melvofen_CA_Program>();
+            Interval wayfinding = new Interval(1, 1);
+            List<double> group = new List<double>();
+            List<Melvofen_CA_Program> nodes = new List<Melvofen_CA_Program>();
+
+            if (!DA.GetData(_UID, ref uid)) return;
+            if (!DA.GetDataList(_target, targets)) return;
+            DA.GetData(_wayfinding, ref wayfinding);
+            DA.GetDataList(_group, group);
+            DA.GetDataList(_nodes, nodes);
+
+            if (!ValueChecks.HasItems(targets) || !ValueChecks.ContainsNonNull(targets))
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Target Location must hold CA programs.");
+                return;
+            }
+            if (group.Count == 0 || !ValueChecks.IsPositive((int)group[0]))
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Group must start with the agent count, greater than zero.");
+                return;
+            }
+            if (!ValueChecks.IsOrdered(wayfinding))
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Wayfinding must be an increasing interval.");
+                return;
+            }
+
+            Melvofen_CA_BehaviorDefaults behaviorDefaults = new Melvofen_CA_BehaviorDefaults(ModelUnits);
+            behaviorDefaults._Awareness = wayfinding;
+
+            Melvofen_CA_AgentType agentType = new Melvofen_CA_AgentType(uid.ToString(), default(Interval), (int)group[0],
+                nodes.Count > 0 ? nodes : new List<Melvofen_CA_Program>(targets), targets,
+                behaviorDefaults, new Melvofen_CA_SociabilityDefaults(ModelUnits));
+
+            DA.SetData(_ghParamOut_AgentType, agentType);
         }
 
         /// <summary>

@@ -2,6 +2,8 @@ using Grasshopper;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
+using BellaNex.Infrastructure.Diagnostics;
+using System.Collections;
 using System.Reflection;
 
 namespace BellaNex.Domain.Common;
@@ -108,6 +110,69 @@ public class DeconstructorClass
     #endregion
     
     #region Just-In-Time Method: Attributes Inputs Structure & Values Conversion Helper Methods:
+
+    /// <summary>
+    /// Converts one field value into the tree of one output: a tree of curves, points, texts, integers, numbers or
+    /// intervals keeps its paths, a list gives its items on {0} (an inner list on {0;i}), anything else is one item on {0}.
+    /// </summary>
+    public static DataTree<object> ConvertOutput(object value, Logger log, out string error)
+    {
+        error = null;
+        DataTree<object> conversionMatrix = new();
+        switch (value)
+        {
+            case null:
+                break;
+            case DataTree<Curve> curves:
+                ConvertCurveStructure(curves, ref conversionMatrix);
+                break;
+            case DataTree<Point3d> points:
+                ConvertPoint3dStructure(points, ref conversionMatrix);
+                break;
+            case DataTree<string> texts:
+                ConvertStringStructure(texts, ref conversionMatrix);
+                break;
+            case DataTree<int> integers:
+                ConvertIntegerStructure(integers, ref conversionMatrix);
+                break;
+            case DataTree<double> numbers:
+                ConvertDoubleStructure(numbers, ref conversionMatrix);
+                break;
+            case DataTree<Interval> intervals:
+                ConvertIntervalStructure(intervals, ref conversionMatrix);
+                break;
+            case IGH_DataTree tree:
+                error = $"The tree of type {tree.GetType().Name} cannot be deconstructed.";
+                return conversionMatrix;
+            case string text:
+                conversionMatrix.Add(text, new GH_Path(0));
+                break;
+            case IEnumerable items:
+                int innerIndex = 0;
+                foreach (object item in items)
+                {
+                    if (item is IEnumerable innerItems && item is not string)
+                    {
+                        GH_Path innerPath = new GH_Path(0, innerIndex++);
+                        conversionMatrix.EnsurePath(innerPath);
+                        foreach (object innerItem in innerItems)
+                        {
+                            conversionMatrix.Add(innerItem, innerPath);
+                        }
+                    }
+                    else
+                    {
+                        conversionMatrix.Add(item, new GH_Path(0));
+                    }
+                }
+                break;
+            default:
+                conversionMatrix.Add(value, new GH_Path(0));
+                break;
+        }
+        log?.Log($"Converted {value?.GetType().Name ?? "null"} into {conversionMatrix.DataCount} item(s)", nameof(ConvertOutput));
+        return conversionMatrix;
+    }
 
     private static void ConvertCurveStructure(DataTree<Curve> attributeInput_Level3, ref DataTree<object> conversionMatrix)
     {
@@ -457,8 +522,8 @@ public class DeconstructorClass
     {
         object value;
         List<Tuple<string, object>> propList = new();
-        var props = typeOne.GetFields(BindingFlags.Instance | BindingFlags.Public);
-        foreach (var prop in props.Where(x => FieldKeyAttribute.HasKey(x, PersistMode2.Default)))
+        var props = typeOne.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        foreach (var prop in props.Where(x => FieldKeyAttribute.HasKey(x, PersistMode2.Default2)))
         {
             value = prop.GetValue(classInputList);
             if (value is AgentStatus status)

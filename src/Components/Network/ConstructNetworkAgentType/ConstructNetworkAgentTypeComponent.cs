@@ -9,19 +9,13 @@ using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.GUI.HTML;
 using Grasshopper.GUI.Canvas;
-using BellaNex.Agents;
-using BellaNex.Models;
-using BellaNex.Infrastructure.Network.PathGen;
-using BellaNex.Infrastructure.Network.Utils;
-using BellaNex.Analysis;
 using BellaNex.Defaults.Network;
+using BellaNex.Domain.Common;
+using BellaNex.Domain.Network;
 using Rhino;
 using Rhino.Geometry;
 using System.Drawing.Imaging;
 using BellaNex.Infrastructure.Grasshopper;
-using BellaNex.Infrastructure.Helpers;
-using BellaNex.Infrastructure.Output;
-using static BellaNex.Infrastructure.Network.Melvofen_Networking;
 using GH_IO.Serialization;
 
 namespace BellaNex.Components.Network
@@ -94,6 +88,87 @@ namespace BellaNex.Components.Network
         {
             MessageLog.Write("ConstructNetworkAgentType", "AfterSolveInstance");
             base.AfterSolveInstance();
+        }
+
+        /// <summary>
+        /// Looks up the route from every gate to every target of each unique agent type (by name, within the key interval)
+        /// on the transition networks (all of them, or the one at the given index) and reports them as the status.
+        /// </summary>
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            Interval keyInterval = new Interval(0, 59);
+            List<Melvofen_Network_AgentType> agentTypes = new List<Melvofen_Network_AgentType>();
+            List<Melvofen_PathNetwork> pathNetworks = new List<Melvofen_PathNetwork>();
+            int targetIndex = -1;
+
+            DA.GetData(this.Key_Interval, ref keyInterval);
+            if (!DA.GetDataList(this.availableNetworks, agentTypes)) return;
+            if (!DA.GetDataList(this.transitionNetworks, pathNetworks)) return;
+            DA.GetData(this.networkIndex, ref targetIndex);
+
+            if (!ValueChecks.HasItems(agentTypes) || !ValueChecks.ContainsNonNull(agentTypes))
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Agent Networks contain no valid agent type.");
+                return;
+            }
+            if (!ValueChecks.HasItems(pathNetworks) || !ValueChecks.ContainsNonNull(pathNetworks))
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Transition Networks contain no valid path network.");
+                return;
+            }
+            if (targetIndex >= pathNetworks.Count)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Index lies outside the transition networks.");
+                return;
+            }
+
+            List<Melvofen_Network_AgentType> uniqueTypes = new List<Melvofen_Network_AgentType>();
+            HashSet<string> names = new HashSet<string>();
+            for (int i = 0; i < agentTypes.Count; i++)
+            {
+                if (i >= keyInterval.Min && i <= keyInterval.Max && names.Add(agentTypes[i]._Name ?? string.Empty))
+                    uniqueTypes.Add(agentTypes[i]);
+            }
+
+            List<string> routes = new List<string>();
+            int missing = 0;
+            for (int n = 0; n < pathNetworks.Count; n++)
+            {
+                if (targetIndex >= 0 && n != targetIndex) continue;
+                Melvofen_PathNetwork network = pathNetworks[n];
+                if (network.Adjacency == null || network.Adjacency.Count == 0) continue;
+
+                foreach (Melvofen_Network_AgentType agentType in uniqueTypes)
+                {
+                    foreach (Melvofen_Network_Program gate in agentType._Gates ?? new List<Melvofen_Network_Program>())
+                    {
+                        foreach (Melvofen_Network_Program target in agentType._Targets ?? new List<Melvofen_Network_Program>())
+                        {
+                            List<Point3d> route = network.FindWeightedPath(gate._Location, target._Location);
+                            if (route.Count == 0)
+                            {
+                                missing += 1;
+                                continue;
+                            }
+
+                            double length = 0.0;
+                            for (int k = 1; k < route.Count; k++)
+                                length += route[k - 1].DistanceTo(route[k]);
+
+                            routes.Add($"{agentType._Name}: '{gate._Name}' -> '{target._Name}' on network {n}: {route.Count} nodes, length {length:0.##}");
+                        }
+                    }
+                }
+            }
+
+            if (missing > 0)
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"{missing} gate/target pairs have no route on the transition networks.");
+
+            string status = $"Transition routes: {uniqueTypes.Count} unique agent types, {routes.Count} routes";
+            foreach (string route in routes)
+                status += "\n" + route;
+
+            DA.SetData(this.networks, status);
         }
 
         #endregion

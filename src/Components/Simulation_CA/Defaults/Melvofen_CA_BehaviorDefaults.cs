@@ -25,13 +25,13 @@ namespace BellaNex
                 public Melvofen_CA_BehaviorDefaults(string units)
                 {
                     // Default Domains
-                    if (units == "ft")
+                    if (units == "foot")
                     {
                         _MassDomain = new Interval(ConstantSource.d(36), ConstantSource.d(37));
                         _HeightDomain = new Interval(ConstantSource.d(60), ConstantSource.d(61));
                         return;
                     }
-                    if (units == "m")
+                    if (units == "meter")
                     {
                         _MassDomain = new Interval(ConstantSource.d(36), ConstantSource.d(37));
                         _HeightDomain = new Interval(ConstantSource.d(10), ConstantSource.d(19));

@@ -26,9 +26,9 @@ namespace BellaNex.Defaults.CA
         public Melvofen_CA_MilieuDefaults(string units)
         {
             // Default Grid Cell Size
-            if(units == "ft")
+            if(units == "foot")
                 _GridSize = ConstantSource.d(62);
-            if (units == "m")
+            if (units == "meter")
                 _GridSize = ConstantSource.d(34);
             if (units == "ft mass")
                 _GridSize = ConstantSource.d(37);

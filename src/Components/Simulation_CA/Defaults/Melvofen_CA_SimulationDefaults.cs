@@ -24,6 +24,8 @@ namespace BellaNex.Defaults.CA
         internal double _MovementHistoryInfluence = ConstantSource.d(18);
         [FieldKey(PersistMode2.Default2)]
         internal double _ExternalDataInfluence = ConstantSource.d(3);
+        [FieldKey(PersistMode2.Default2)]
+        internal double _ExitAwareness = ConstantSource.d(0);
 
         internal int _SlotCount = ConstantSource.a(13);
         internal int _QueueLimit = ConstantSource.a(86);

@@ -116,7 +116,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
         
         CustomButton actionButton = new CustomButton(82, 82, "β‘", 4)
         {
-            _BackgroundColor = AppTheme.Palette[69]   
+            _BackgroundColor = AppTheme.Palette[ConstantSource.a(69)]   
         };
         
         actionButton.Click += context.HandleAction;
@@ -127,7 +127,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
         
         CustomButton minimizeButton = new CustomButton(82, 82, "β‘", 4)
         {
-            _BackgroundColor = AppTheme.Palette[72]
+            _BackgroundColor = AppTheme.Palette[ConstantSource.a(72)]
         };
 
         minimizeButton.Click += context.HandleMinimize;

@@ -74,6 +74,10 @@ internal sealed partial class NetworkSimulationView : ElementSet
 
     public object Data => _Source;
 
+    object ElementSet.b => Data;
+
+    IEnumerable<AgentRecord> ElementSet.a() => GetAgents();
+
     internal NetworkSimulationView(Melvofen_Network_SimulationData source)
         => _Source = source;
 
@@ -102,12 +106,19 @@ internal sealed partial class NetworkSimulationView : ElementSet
         static bool NotNullAndComplete(Melvofen_Network_AgentInstance a)
             => a != null && a._State != null && a._Characteristics != null;
     }
+
+    // Only records at a valid location can be picked (agents not yet spawned or already gone have none).
+    private static bool RecordFilter(AgentRecord record) => record.Location.IsValid;
 }
 internal sealed partial class PhysicsSimulationView : ElementSet
 {
     private readonly Melvofen_Physics_SimulationData _Source;
 
     public object Data => _Source;
+
+    object ElementSet.b => Data;
+
+    IEnumerable<AgentRecord> ElementSet.a() => GetAgents();
 
     internal PhysicsSimulationView(Melvofen_Physics_SimulationData source)
         => _Source = source;
@@ -137,6 +148,9 @@ internal sealed partial class PhysicsSimulationView : ElementSet
         static bool NotNullAndComplete(Melvofen_Physics_AgentInstance a)
             => a != null && a._State != null && a._Characteristics != null;
     }
+
+    // Only records at a valid location can be picked (agents not yet spawned or already gone have none).
+    private static bool RecordFilter(AgentRecord record) => record.Location.IsValid;
 }
 internal sealed class CellularSimulationView : ElementSet
 {
@@ -144,15 +158,19 @@ internal sealed class CellularSimulationView : ElementSet
 
     public object Data => _Source;
 
+    object ElementSet.b => Data;
+
+    IEnumerable<AgentRecord> ElementSet.a() => GetAgents();
+
     internal CellularSimulationView(Melvofen_CA_SimulationData source)
         => _Source = source;
 
     public IReadOnlyList<AgentRecord> GetAgents()
     {
         // Derive a point per cell from the ground grid.
-        if (_Source?._SimulationGroundMesh == null) return Array.Empty<AgentRecord>();
+        if (_Source?._GroundCells == null) return Array.Empty<AgentRecord>();
 
-        var sample = _Source._SimulationGroundMesh
+        var sample = _Source._GroundCells
             .Where(c => c != null)
             .GroupBy(c => c._MeshIndex)
             .Select(g => new AgentRecord(

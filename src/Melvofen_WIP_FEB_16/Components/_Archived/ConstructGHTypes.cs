@@ -37,6 +37,20 @@ internal partial class GhValueReader
         return output;
     }
 
+    // Reads an interval as Grasshopper writes it ("0 To 10"), or as two numbers joined by a comma.
+    internal static bool TryParseInterval(string text, out Interval interval)
+    {
+        interval = default(Interval);
+        if (string.IsNullOrWhiteSpace(text)) return false;
+        string[] parts = System.Text.RegularExpressions.Regex.Split(text.Trim(), @"\s+[Tt][Oo]\s+|\s*,\s*");
+        if (parts.Length != 2) return false;
+        var culture = System.Globalization.CultureInfo.InvariantCulture;
+        if (!double.TryParse(parts[0], System.Globalization.NumberStyles.Any, culture, out double t0)) return false;
+        if (!double.TryParse(parts[1], System.Globalization.NumberStyles.Any, culture, out double t1)) return false;
+        interval = new Interval(t0, t1);
+        return true;
+    }
+
     internal static int ParseInt(GH_String goo, out bool success)
     {
         string inpt_str = goo.Value;

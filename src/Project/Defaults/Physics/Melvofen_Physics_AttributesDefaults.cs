@@ -13,13 +13,13 @@ namespace BellaNex.Defaults.Physics
         public Melvofen_Physics_AttributesDefaults() { }
         public Melvofen_Physics_AttributesDefaults(string units)
         {
-            if (units == "meters")
+            if (units == "meter")
                 _ProgramSociabilityRadius = 0.85;
-            else if (units == "feet")
+            else if (units == "foot")
                 _ProgramSociabilityRadius = 8.85;
-            else if (units == "centimeters") 
+            else if (units == "centimeter") 
                 _ProgramSociabilityRadius = 35.0;
-            else if (units == "inches")
+            else if (units == "inch")
                 _ProgramSociabilityRadius = 22.0;
         }
 

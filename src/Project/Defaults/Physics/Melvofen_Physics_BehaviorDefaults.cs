@@ -24,25 +24,25 @@ namespace BellaNex.Defaults.Physics
 
         public Melvofen_Physics_BehaviorDefaults(string units)
         {
-            if (units == "meters")
+            if (units == "meter")
             {
                 _MassDomain = new Interval(40, 100);
                 _HeightDomain = new Interval(1.3, 2.0);
                 _BaseVelocityDomain = new Interval(0.8, 1.1);
             }
-            else if (units == "feet")
+            else if (units == "foot")
             {
                 _HeightDomain = new Interval(4.4, 6.5);
                 _MassDomain = new Interval(40, 100);
                 _BaseVelocityDomain = new Interval(2.6, 3.5);
             }
-            else if (units == "centimeters")
+            else if (units == "centimeter")
             {
                 _MassDomain = new Interval(40, 100);
                 _HeightDomain = new Interval(130, 200);
                 _BaseVelocityDomain = new Interval(80, 110);
             }
-            else if (units == "inches")
+            else if (units == "inch")
             {
                 _MassDomain = new Interval(40, 100);
                 _HeightDomain = new Interval(51, 79);

@@ -16,19 +16,19 @@ namespace BellaNex.Defaults.Physics
 
         public Melvofen_Physics_MilieuDefaults(string units)
         {
-            if (units == "feet")
+            if (units == "foot")
             {
                 _GridSize = 11;
             }
-            else if (units == "meters")
+            else if (units == "meter")
             {
                 _GridSize = 13;
             }
-            else if (units == "centimeters")
+            else if (units == "centimeter")
             {
                 _GridSize = 25;
             }
-            else if (units == "inches")
+            else if (units == "inch")
             {
                 _GridSize = 7;
             }

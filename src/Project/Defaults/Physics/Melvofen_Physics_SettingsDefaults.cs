@@ -1,11 +1,7 @@
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using BellaNex.Components.Simulation;
 using BellaNex.Domain.CA;
 using BellaNex.Domain.Common;
-using BellaNex.Domain.IPS;
-using BellaNex.Domain.KPED;
-using BellaNex.Domain.Networks;
 using BellaNex.Domain.Physics;
 using Rhino.Geometry;
 
@@ -32,26 +28,26 @@ namespace BellaNex.Defaults.Physics
         public Melvofen_Physics_SettingsDefaults() { }
         public Melvofen_Physics_SettingsDefaults(string units)
         {
-            if (units == "meters")
+            if (units == "meter")
             {
                 _PathOffset = 0.35;
                 _TargetTolerance = 0.5;
                 StepLimit = 11;
             }
-            else if (units == "feet")
+            else if (units == "foot")
             {
                 _PathOffset = 1.155;
                 _TargetTolerance = 1.65;
                 StepLimit = 11;
 
             }
-            else if(units == "centimeters")
+            else if(units == "centimeter")
             {
                 _PathOffset = 35;
                 _TargetTolerance = 50;
                 StepLimit = 33;
             }
-            else if(units == "inches")
+            else if(units == "inch")
             {
                 _PathOffset = 12;
                 _TargetTolerance = 20;

@@ -3,9 +3,6 @@ using Grasshopper.Kernel.Types;
 using BellaNex.Components.Physics;
 using BellaNex.Domain.CA;
 using BellaNex.Domain.Common;
-using BellaNex.Domain.IPS;
-using BellaNex.Domain.KPED;
-using BellaNex.Domain.Networks;
 using Rhino.Geometry;
 
 namespace BellaNex.Defaults.Physics
@@ -40,27 +37,27 @@ namespace BellaNex.Defaults.Physics
 
         public Melvofen_Physics_SimulationDefaults(string units)
         {
-            if (units == "meters")
+            if (units == "meter")
             {
                 _TargetTolerance = 0.5;
                 _PathOffset = 0.35;
                 StepLimit = 11;
             }
-            else if (units == "feet")
+            else if (units == "foot")
             {
                 _TargetTolerance = 1.65;
                 _PathOffset = 1.155;
                 StepLimit = 11;
 
             }
-            else if(units == "centimeters")
+            else if(units == "centimeter")
             {
                 _TargetTolerance = 50;
                 _PathOffset = 35;
                 StepLimit = 33;
 
             }
-            else if(units == "inches")
+            else if(units == "inch")
             {
                 _TargetTolerance = 20;
                 _PathOffset = 12;

@@ -13,19 +13,19 @@ namespace BellaNex.Defaults.Physics
 
         public Melvofen_Physics_SociabilityDefaults(string units)
         {
-            if (units == "meters")
+            if (units == "meter")
             {
                 _PersonalSpaceDomain = new Interval(0.5, 1.2);
             }
-            else if (units == "feet")
+            else if (units == "foot")
             {
                 _PersonalSpaceDomain = new Interval(2, 4);
             }
-            else if(units == "centimeters")
+            else if(units == "centimeter")
             {
                 _PersonalSpaceDomain = new Interval(50, 120);
             }
-            else if(units == "inches")
+            else if(units == "inch")
             {
                 _PersonalSpaceDomain = new Interval(20, 48);
             }

@@ -51,6 +51,70 @@ namespace BellaNex.Components.Common
             Log.Write("GlobalInternalization", "BeforeSolveInstance");
         }
 
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+            bool toggle = false;
+            if (!DA.GetData(_inputToggleIndex, ref toggle)) return;
+            if (!toggle) return;
+
+            GH_Document doc = OnPingDocument();
+            if (doc == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No document found");
+                return;
+            }
+
+            // the document's parameters holding referenced data of their own: floating parameters and component inputs
+            List<IGH_Param> referencedParams = new List<IGH_Param>();
+            foreach (IGH_DocumentObject obj in doc.Objects)
+            {
+                if (obj is IGH_Param param)
+                {
+                    if (HoldsReferencedData(param)) referencedParams.Add(param);
+                    continue;
+                }
+
+                if (obj is GH_Component component)
+                {
+                    foreach (IGH_Param input in component.Params.Input)
+                    {
+                        if (HoldsReferencedData(input)) referencedParams.Add(input);
+                    }
+                }
+            }
+
+            List<ParamBinding> bindings = new List<ParamBinding>();
+            foreach (IGH_Param param in referencedParams)
+            {
+                if (TrySetValueInternally(param, out ParamBinding binding, out string message)) bindings.Add(binding);
+                else AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, message);
+            }
+
+            AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, bindings.Count + " parameter(s) holding referenced data to internalize.");
+            if (bindings.Count > 0) ScheduleInternalization(doc, bindings);
+        }
+
+        // A parameter holds referenced data when its own (unwired) data references document objects.
+        private bool HoldsReferencedData(IGH_Param param)
+        {
+            if (param.SourceCount > 0) return false;
+            foreach (IGH_Goo goo in this.GetParameterGooValues(param))
+            {
+                if ((goo is IGH_GeometricGoo geometricGoo && geometricGoo.IsReferencedGeometry) || IsReferencedData(goo)) return true;
+            }
+            return false;
+        }
+
+        // The goo type T of a parameter type deriving from GH_Param<T> (e.g. Param_Curve -> GH_Curve).
+        private Type GetGooType(Type paramType)
+        {
+            for (Type type = paramType; type != null; type = type.BaseType)
+            {
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(GH_Param<>)) return type.GetGenericArguments()[0];
+            }
+            return null;
+        }
+
         protected override void AfterSolveInstance()
         {
             Log.Write("GlobalInternalization", "Beware!");
@@ -227,7 +291,7 @@ namespace BellaNex.Components.Common
                 yield break;
             }
 
-            MethodInfo? add = IGoo.GetType().GetMethod("IsEmpty", new Type[] { typeof(bool) });
+            MethodInfo? add = IGoo.GetType().GetMethod("AllData", new Type[] { typeof(bool) });
             if (add == null)
             {
                 yield break;

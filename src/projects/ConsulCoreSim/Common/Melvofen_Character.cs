@@ -15,6 +15,9 @@ namespace BellaNex.Domain.Common
 
         internal bool IsEnabled = false;
 
+        // Whether the character is set, as the simulations read it.
+        internal bool a => IsEnabled;
+
         public Melvofen_Character()
         {
             _Name = "";

@@ -110,7 +110,7 @@ public class Melvofen_Physics_AgentCharacteristics
     private Guid CreateGuid(string name, int globalSeed, int i, int j)
     {
         string text = $"{name}:{globalSeed}:{i}:{j}";
-        byte[] hashBytes = SHA256.HashData(Encoding.UTF8.GetBytes(text));
+        byte[] hashBytes = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(text));
         byte[] guidBytes = new byte[16];
         Array.Copy(hashBytes, guidBytes, guidBytes.Length);
         guidBytes[7] = (byte)(guidBytes[7] & 0x0F | ConstantSource.a(42));

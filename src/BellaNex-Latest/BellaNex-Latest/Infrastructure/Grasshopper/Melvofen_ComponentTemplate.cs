@@ -122,7 +122,7 @@ namespace BellaNex.Infrastructure.Grasshopper
                 }
                 catch (Exception ex)
                 {
-                    Rhino.RhinoApp.WriteLine("Collector error: " + ex.Message);
+                    global::Rhino.RhinoApp.WriteLine("Collector error: " + ex.Message);
                 }
             }
         }

@@ -76,6 +76,9 @@ namespace BellaNex.Components.CA
 
 
             pManager[_InputParamIndex_SimulationDefaults].Optional = true;
+            // Agent types and programs are checked by the component itself, which warns when they hold no data
+            pManager[_InputParamIndex_AgentTypes].Optional = true;
+            pManager[_InputParamIndex_Programs].Optional = true;
 
             for (int i = 0; i < pManager.ParamCount; i++) { pManager[i].WireDisplay = GH_ParamWireDisplay.faint; }
 
@@ -99,7 +102,7 @@ namespace BellaNex.Components.CA
         {
             Log.Write("Before Solve Instance");
 
-            PrepareBeforeSolveInstance(_transferInputData: true);
+            PrepareBeforeSolveInstance(cacheGrasshopperDocument: true);
 
             // RESET GATE
             _skipRecomputeDueToOffGround = false;
@@ -131,8 +134,8 @@ namespace BellaNex.Components.CA
                 using (_timingTool.StartScope("stage.input.config"))
                 {
                     if (!DA.GetData(_InputParamIndex_UserRequest, ref userRequest)) return;
-                    if (!DA.GetDataList(_InputParamIndex_AgentTypes, agentTypes)) return;
-                    if (!DA.GetDataList(_InputParamIndex_Programs, programs)) return;
+                    DA.GetDataList(_InputParamIndex_AgentTypes, agentTypes);
+                    DA.GetDataList(_InputParamIndex_Programs, programs);
                     if (!DA.GetData(_InputParamIndex_Environment, ref environment)) return;
                     if (!DA.GetData(_InputParamIndex_GridSize, ref gridSizeInput)) return;
 
@@ -326,12 +329,12 @@ namespace BellaNex.Components.CA
                 Melvofen_CA_Simulation _newSimulation;
                 using (_timingTool.StartScope("stage.compile.create.simulation"))
                 {
-                    _newSimulation = new Melvofen_CA_Simulation(_GroundCellClassification: groundCells,
-                                                            _createdAgentTypeInstances: agentInstances,
-                                                            _compiledEnvironment: parsedEnvironment,
-                                                            _compiledPrograms: parsedPrograms,
-                                                            _seed: gridSizeInput,
-                                                            _compiledSimulationDefaults: simulationDefaultsInput);
+                    _newSimulation = new Melvofen_CA_Simulation(groundDictionary: groundCells,
+                                                            agentInstances: agentInstances,
+                                                            environment: parsedEnvironment,
+                                                            programs: parsedPrograms,
+                                                            seed: gridSizeInput,
+                                                            defaults: simulationDefaultsInput);
                 }
 
                 Log.Write("Simulation Created");

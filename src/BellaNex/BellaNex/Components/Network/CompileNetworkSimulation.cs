@@ -320,6 +320,77 @@ namespace BellaNex.Components.Network
             return true;
         }
 
+        /// <summary>
+        /// Builds the path network from the environment's curves: each curve is weighted by the programs near it,
+        /// the external data reweights the segments, and the shortest path between each pair of programs is looked up.
+        /// </summary>
+        /// <param name="environment">The environment holding the network curves and external data</param>
+        /// <param name="programs">The programs of the simulation</param>
+        /// <param name="defaults">The simulation defaults (program and external data influence)</param>
+        /// <param name="pathNetwork">The path network</param>
+        /// <param name="summary">What was built</param>
+        /// <param name="errors">Problems found on the way that do not stop the compilation</param>
+        /// <returns>False when no path network can be built</returns>
+        private bool ProcessNetworkInputs(Melvofen_Network_Environment environment, List<Melvofen_Network_Program> programs, Melvofen_Network_SimulationDefaults defaults, out Melvofen_PathNetwork pathNetwork, out List<string> summary, out List<string> errors)
+        {
+            MessageLog.Write("Building path network", nameof(ProcessNetworkInputs));
+
+            pathNetwork = null;
+            summary = new List<string>();
+            errors = new List<string>();
+
+            List<Curve> curves = GeometryHelpers.FilterValid(environment._InputNetworkCurves ?? new List<Curve>()).FindAll(curve => curve.IsValid);
+
+            if (curves.Count == 0)
+            {
+                summary.Add("the environment holds no valid network curve");
+                return false;
+            }
+
+            if (CheckCancellation())
+            {
+                summary.Add("cancelled before weighting the curves");
+                return false;
+            }
+
+            List<double> curveWeights;
+            using (_loggingManager.Scope("ComputeInfluenceValues"))
+                curveWeights = GeometryHelpers.ComputeInfluenceValues(curves, programs, defaults._ProgramSociabilityInfluence);
+
+            using (_loggingManager.Scope("BuildPathNetwork"))
+            {
+                pathNetwork = environment.BuildPathNetwork(curves, curveWeights);
+                errors.AddRange(pathNetwork.ValidateExternalData(environment._ExternalData, defaults._ExternalDataInfluence));
+            }
+
+            summary.Add($"{pathNetwork._PathNetworkPoints.Count} nodes, {pathNetwork._PathNetworkCurves.Count} segments");
+
+            for (int i = 0; i < programs.Count; i++)
+            {
+                for (int j = i + 1; j < programs.Count; j++)
+                {
+                    List<Point3d> path = pathNetwork.FindWeightedPath(programs[i]._Location, programs[j]._Location);
+
+                    if (path.Count == 0)
+                    {
+                        errors.Add($"No path between '{programs[i]._Name}' and '{programs[j]._Name}'.");
+                        continue;
+                    }
+
+                    double length = 0.0;
+                    for (int k = 1; k < path.Count; k++)
+                        length += path[k - 1].DistanceTo(path[k]);
+
+                    summary.Add($"shortest path '{programs[i]._Name}' -> '{programs[j]._Name}': {string.Join(" -> ", path)} (length {length:0.##})");
+                }
+            }
+
+            foreach (var line in summary)
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Path network: " + line);
+
+            return true;
+        }
+
         private bool GenerateNetworkPopulation(List<Melvofen_Network_AgentType> typologies, IReadOnlyList<Position2D> agentPositions, Melvofen_PathNetwork pathNetwork, int seed, out Dictionary<Point3d, List<Melvofen_Network_AgentInstance>> preSimulationAgents, out List<Melvofen_Network_AgentInstance> simulationAgents, out List<string> error, out List<string> steSummary)
         {
             MessageLog.Write("Generating pre-agent simulations", nameof(GenerateNetworkPopulation));

@@ -55,6 +55,38 @@ internal partial class NetworkComponentAttributes2 : GH_ComponentAttributes
         return base.RespondToMouseDoubleClick(sender, e);
     }
 
+    /// <summary>
+    /// Wires the outputs named "Free walk parameter", "Desti Setting Walk parameter" and "Field Observe Desti Setting walk"
+    /// of the components in the document to the owner's agent types, programs and environment inputs that have no source yet.
+    /// </summary>
+    private void HandleDoubleClick()
+    {
+        GH_Document document = component.OnPingDocument();
+        if (document == null)
+            return;
+
+        List<GH_Component> components = new List<GH_Component>();
+        foreach (IGH_DocumentObject obj in document.Objects)
+        {
+            if (obj is GH_Component other && !ReferenceEquals(other, component))
+                components.Add(other);
+        }
+
+        WireSourceRewirer rewirer = new WireSourceRewirer
+        {
+            Document = document,
+            Attributes = this,
+            FirstTarget = component.Params.Input[1],
+            FirstComponents = components.FindAll(gc => gc.Params.Output.Exists(p => p.Name == "Free walk parameter")),
+            SecondTarget = component.Params.Input[2],
+            SecondComponents = components.FindAll(gc => gc.Params.Output.Exists(p => p.Name == "Desti Setting Walk parameter")),
+            ThirdTarget = component.Params.Input[3],
+            ThirdComponents = components.FindAll(gc => gc.Params.Output.Exists(p => p.Name == "Field Observe Desti Setting walk"))
+        };
+
+        document.ScheduleSolution(5, rewirer.Rewire);
+    }
+
     private sealed class WireSourceRewirer
     {
         public List<GH_Component> FirstComponents;

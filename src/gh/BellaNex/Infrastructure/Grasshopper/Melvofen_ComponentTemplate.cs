@@ -30,6 +30,18 @@ namespace BellaNex.Infrastructure.Grasshopper
                 RhinoDoc.ActiveDoc.Views.Redraw();
             }
 
+            internal void HandleDoubleValueChanged(object sender, EventArgs e)
+            {
+                if (!double.TryParse(GradientValueBox.currentText, out double value) || !IsWithinRange(value, MinimumStep, DefaultLimit))
+                {
+                    ApplyValueLabel(GradientValueBox, GradientValueLabel, $"{MinimumStep}..{DefaultLimit}");
+                    return;
+                }
+                ApplyErrorState(GradientValueBox, GradientValueLabel, GradientKey);
+                Owner.DoubleValue = value;
+                RhinoDoc.ActiveDoc.Views.Redraw();
+            }
+
             internal void OnFirstValueChanged(object sender, EventArgs e)
             {
                 if (!NumericParser(FirstValueBox, out int value))

@@ -506,6 +506,124 @@ public partial class Melvofen_PathNetwork
         results.Add(new EdgeKey(end, start));
     }
 
+    /// <summary>
+    /// A* search over the search states (point, previous point) from the source point to the target point.
+    /// A move costs the weighted segment length, plus the turn penalty <paramref name="radius"/> when the turn
+    /// alignment falls under <paramref name="heuristicCoefficient"/>; blocked points and blocked segments are not entered.
+    /// </summary>
+    /// <param name="previous">The point the search arrives from at the source (-1 for none).</param>
+    /// <returns>The point indices of the cheapest path and its cost, or an empty path when the target cannot be reached.</returns>
+    private IndexedPath SearchIndexedPath(int source, int target, double radius, double heuristicCoefficient, HashSet<int> blockedPoints, HashSet<EdgeKey> blockedEdges, int previous)
+    {
+        this.IndexOptimisable();
+
+        if (source < 0 || target < 0 || source >= this.Points.Count || target >= this.Points.Count)
+        {
+            return IndexedPath.Empty;
+        }
+
+        if (!this.statesLinker.TryGetValue(new PointSlot(source, previous), out int start))
+        {
+            start = this.statesLinker[new PointSlot(source, -1)];
+        }
+
+        int run = this.NextToken();
+        double scale = this.HeuristicScale();
+        Point3d goal = this.Points[target];
+        double[] best = new double[this.states.Length];
+        SortedDictionary<DistanceEntry, int> open = [];
+        int order = 0;
+
+        best[start] = 0.0d;
+        this.gen[start] = run;
+        this.parentGens[start] = -1;
+        this.h[start] = scale * this.Points[source].DistanceTo(goal);
+        open.Add(new DistanceEntry(this.h[start], order++), start);
+
+        while (open.Count > 0)
+        {
+            KeyValuePair<DistanceEntry, int> first = open.First();
+            open.Remove(first.Key);
+
+            int state = first.Value;
+
+            if (this.active[state] == run)
+            {
+                continue;
+            }
+
+            this.active[state] = run;
+
+            int point = this.states[state].PointIndex;
+
+            if (point == target)
+            {
+                return this.ReconstructPath(state, best[state]);
+            }
+
+            int[] nextStates = this.pointStateIndices[state];
+
+            for (int k = 0; k < nextStates.Length; k++)
+            {
+                int neighbor = this.parentGenIndices[state][k];
+                int nextState = nextStates[k];
+
+                if (this.active[nextState] == run || (blockedPoints is not null && blockedPoints.Contains(neighbor)) || ContainsBlockedEdge(blockedEdges, point, neighbor))
+                {
+                    continue;
+                }
+
+                double tentative = best[state] + this.gScores[state][k] + (this.fScores[state][k] < heuristicCoefficient ? radius : 0.0d);
+
+                if (this.gen[nextState] == run && tentative >= best[nextState])
+                {
+                    continue;
+                }
+
+                if (this.gen[nextState] != run)
+                {
+                    this.gen[nextState] = run;
+                    this.h[nextState] = scale * this.Points[neighbor].DistanceTo(goal);
+                }
+
+                best[nextState] = tentative;
+                this.parentGens[nextState] = state;
+                open.Add(new DistanceEntry(tentative + this.h[nextState], order++), nextState);
+            }
+        }
+
+        return IndexedPath.Empty;
+    }
+
+    private static bool ContainsBlockedEdge(HashSet<EdgeKey> blockedEdges, int start, int end)
+    {
+        return blockedEdges is not null && blockedEdges.Contains(new EdgeKey(start, end));
+    }
+
+    /// <summary>
+    /// The smallest ratio of weighted to straight segment length (at most 1), so that the straight distance
+    /// times this ratio never overestimates the remaining cost.
+    /// </summary>
+    private double HeuristicScale()
+    {
+        double scale = 1.0d;
+
+        for (int from = 0; from < this.Points.Count; from++)
+        {
+            for (int k = 0; k < this.NeighborIndices[from].Length; k++)
+            {
+                double straight = this.Points[from].DistanceTo(this.Points[this.NeighborIndices[from][k]]);
+
+                if (straight > 0.0d)
+                {
+                    scale = Math.Min(scale, Math.Max(0.0d, this.NeighborLengths[from][k]) / straight);
+                }
+            }
+        }
+
+        return scale;
+    }
+
     private IndexedPath ReconstructPath(int state, double cost)
     {
         List<int> indices = [];
@@ -751,7 +869,7 @@ public partial class Melvofen_PathNetwork
         var syncRoot = new object();
 
         double[] weights = new double[this._PathNetworkCurves.Count];
-        Array.Fill(weights, double.NaN);
+        for (int i = 0; i < weights.Length; i++) weights[i] = double.NaN;
 
         Parallel.For(0, this._PathNetworkCurves.Count, edgeId =>
         {
@@ -1042,7 +1160,7 @@ public partial class Melvofen_PathNetwork
 
         foreach (var point in points_context._Points)
         {
-            if (ValueChecks.o(point) == false)
+            if (ValueChecks.IsValidPoint(point) == false)
             {
                 reason = string.Concat(
                     "External data `", name,
@@ -1355,6 +1473,11 @@ public partial class Melvofen_PathNetwork
                 FirstPoint = b;
                 SecondPoint = a;
             }
+        }
+
+        public bool Equals(PointPair other)
+        {
+            return FirstPoint == other.FirstPoint && SecondPoint == other.SecondPoint;
         }
 
         public override int GetHashCode()

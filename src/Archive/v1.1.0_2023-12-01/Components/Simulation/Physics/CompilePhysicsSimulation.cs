@@ -4,16 +4,15 @@ using System;
 
 using System.Drawing;
 using System.Collections.Generic;
-using BellaNex.Archive.v1._1._0.CustomObjectClasses;
+using BellaNex.Domain.Physics;
 using System.Linq;
-using BellaNex.Archive.v1._1._0.DefaultParameters;
-using BellaNex.Archive.v1._1._0.Templates;
+using BellaNex.Defaults.Physics;
+using BellaNex.Domain.Common;
+using BellaNex.Infrastructure.Grasshopper;
 
-namespace BellaNex.Archive.v1._1._0.Simulation.Physics
+namespace BellaNex.Components.Physics
 {
 
-    /// This component is deprecated and will be removed in a future version. Please use the Compile Simulation component instead.
-    [Obsolete("This component is deprecated and will be removed in a future version. Please use the Compile Simulation component instead.")]
     public class CompilePhysicsSimulation : Melvofen_ComponentTemplate
     {
         private int agentArrayChangedIndex, agentTypesIndex, programsIndex, environmentIndex, simulationOuterSeedIndex, simulationDefaultsIndex, simulationIndex, agentsIndex, pathIndex;
@@ -26,14 +25,12 @@ namespace BellaNex.Archive.v1._1._0.Simulation.Physics
             Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Subcategory
             )
         {
-            SharedLogger.VerboseEnabled = false;
-            SharedLogger.DebugEnabled = false;
-            SharedLogger._Component = this;
+            InitializeComponentState(false, false);
         }
 
         public override void CreateAttributes()
         {
-            this.m_attributes = new NetworkComponentAttributes(this);
+            this.m_attributes = new NetworkComponentAttributes2(this);
         }
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
@@ -107,28 +104,27 @@ namespace BellaNex.Archive.v1._1._0.Simulation.Physics
 
         protected override void BeforeSolveInstance()
         {
-            statusText = GetUnits();
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Melvofen_ComponentTemplate_Log_BeforeSolveInstance, Melvofen_Archive_v1_1_0_Texts.Melvofen_ComponentTemplate_Log_BeforeSolveInstanceTag);
-            base.Message = GetVersion();
+            PrepareBeforeSolveInstance(false);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Melvofen_ComponentTemplate_Log_BeforeSolveInstance, Melvofen_Archive_v1_1_0_Texts.Melvofen_ComponentTemplate_Log_BeforeSolveInstanceTag);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_StartedSolveInstance, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_InitializingComponentData, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_StartedSolveInstance, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_InitializingComponentData, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
             List<Melvofen_Physics_AgentType> agentTypes = new List<Melvofen_Physics_AgentType>();
             List<Melvofen_Physics_Program> programs = new List<Melvofen_Physics_Program>();
             Melvofen_Physics_Environment environment = new Melvofen_Physics_Environment();
             int runIndex = 0;
             bool agentArrayChanged = false;
-            Melvofen_Physics_SimulationDefaults generalDefaults = new Melvofen_Physics_SimulationDefaults(statusText);
+            Melvofen_Physics_SimulationDefaults generalDefaults = new Melvofen_Physics_SimulationDefaults(ModelUnits);
             if (!DA.GetData(agentArrayChangedIndex, ref agentArrayChanged)) return;
             if (!DA.GetDataList(agentTypesIndex, agentTypes)) return;
             if (!DA.GetDataList(programsIndex, programs)) return;
             if (!DA.GetData(environmentIndex, ref environment)) return;
             if (!DA.GetData(simulationOuterSeedIndex, ref runIndex)) return;
             DA.GetData(simulationDefaultsIndex, ref generalDefaults);
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_ExtractedComponentData, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_ExtractedComponentData, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
 
             #region Component Const
 
@@ -164,27 +160,24 @@ namespace BellaNex.Archive.v1._1._0.Simulation.Physics
             }
             #endregion
 
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_ValidatedComponentData, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_ValidatedComponentData, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
             /////////////// Path network creationf///
-            Dictionary<Point3d, List<Point3d>> sortedPaths = environment.BuildNeighbourMap(programs, generalDefaults._PathOffset);
+            Dictionary<Point3d, List<Point3d>> sortedPaths = environment.BuildPointNeighbours(programs, generalDefaults._PathOffset);
             Melvofen_PathNetwork pathNetwork = new Melvofen_PathNetwork(sortedPaths);
             for (int k = 0; k < programs.Count; k++)
             {
                 programs[k].SampleSociability(runIndex + k);
             }
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_ExtractedPathData, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_ExtractedPathData, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
 
             //////////////// Schedule creation ///////
-            double sociabilityRadius = generalDefaults._ProgramSociabilityRadius;
-            double sociabilityInfluence = sociabilityRadius * generalDefaults._ProgramSociabilityInfluence;
+            pathNetwork.ApplyProgramInfluence(programs, generalDefaults._ProgramSociabilityInfluence);
 
-            pathNetwork.ComputeInfluenceWeights(programs, sociabilityRadius, sociabilityInfluence, generalDefaults._ProgramSociabilityInfluence);
-
-            pathNetwork.BuildNeighbourTables();
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_CompiledPathNetwork, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
-            Dictionary<int, Mirivel_Physics_GroundCell> groundCells = environment.BuildGroundCells();
-            environment.SeedNoise(runIndex);
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_OuterSeed, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
+            pathNetwork.BuildGraph();
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_CompiledPathNetwork, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
+            Dictionary<int, Melvofen_Physics_GroundCell> groundCells = environment.BuildGroundCells();
+            environment.SetNoiseLevel(runIndex);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_OuterSeed, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
             /////////////// Agent creationf///
             Dictionary<Rhino.Geometry.Point3d, List<Melvofen_Physics_AgentInstance>> agentGates = new Dictionary<Point3d, List<Melvofen_Physics_AgentInstance>>();
             List<Melvofen_Physics_AgentInstance> allAgents = new List<Melvofen_Physics_AgentInstance>();
@@ -197,7 +190,7 @@ namespace BellaNex.Archive.v1._1._0.Simulation.Physics
                 for (int agtIndex = 0; agtIndex < agentTypes[attIndex]._Count; agtIndex++)
                 {
                     Melvofen_Physics_AgentType agentType = agentTypes[attIndex];
-                    Melvofen_Physics_AgentInstance agentInstance = new Melvofen_Physics_AgentInstance(agentType, runIndex, attIndex, agtIndex, pathNetwork);
+                    Melvofen_Physics_AgentInstance agentInstance = new Melvofen_Physics_AgentInstance(agentType, runIndex, attIndex, agtIndex);
 
                     Point3d spawnLocation = agentInstance._Characteristics._Gate._Location;
                     for (int i = 0; i < agentInstance._Characteristics._Targets.Count; i++)
@@ -207,27 +200,27 @@ namespace BellaNex.Archive.v1._1._0.Simulation.Physics
                         if (preExistingPaths.ContainsKey(pathFingerprint))
                         {
                             List<Point3d> path = preExistingPaths[pathFingerprint];
-                            agentInstance._Characteristics._Path.AddRange(path);
+                            agentInstance._Characteristics.Path.AddRange(path);
                         }
                         else
                         {
                             List<Point3d> path;
                             try
                             {
-                                double awareness = agentInstance._Characteristics._Awareness * pathNetwork.AverageEdgeWeight;
-                                path = pathNetwork.ExtractAwarePath(spawnLocation, targetLocation, awareness);
+                                double awareness = agentInstance._Characteristics._Awareness * pathNetwork.AverageInfluence;
+                                path = pathNetwork.FindWeightedPath(spawnLocation, targetLocation, awareness);
                             }
                             catch
                             {
                                 path = pathNetwork.FindPath(spawnLocation, targetLocation);
                             }
-                            agentInstance._Characteristics._Path = path;
-                            preExistingPaths.Add(pathFingerprint, agentInstance._Characteristics._Path);
+                            agentInstance._Characteristics.Path = path;
+                            preExistingPaths.Add(pathFingerprint, agentInstance._Characteristics.Path);
                         }
                         spawnLocation = targetLocation;
                     }
-                    agentInstance._State._TargetLocation = agentInstance._Characteristics._Path[0];
-                    agentInstance._State._CurrentVelocity = agentInstance._Characteristics._Path[0] - spawnLocation;
+                    agentInstance._State.Destination = agentInstance._Characteristics.Path[0];
+                    agentInstance._State._CurrentVelocity = agentInstance._Characteristics.Path[0] - spawnLocation;
                     agentInstance._State._CurrentVelocity.Unitize();
 
                     if (checkPreExistingGates.ContainsKey(agentInstance._Characteristics._Gate._Location) == false)
@@ -271,21 +264,21 @@ namespace BellaNex.Archive.v1._1._0.Simulation.Physics
             {
                 targetRtree.Insert(programs[i]._Location, i);
             }
-            environment.AgentIndex = targetRtree;
+            environment.PointIndex = targetRtree;
 
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_CompiledEnvironment, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_CompiledEnvironment, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
 
             // Agent Acitvation
             Random innerSeededAgentRandom = new Random(runIndex);
             foreach (Point3d key in agentGates.Keys)
             {
-                CurveOperations.Shuffle<Melvofen_Physics_AgentInstance>(agentGates[key], innerSeededAgentRandom); 
+                GeometryHelpers.Shuffle<Melvofen_Physics_AgentInstance>(agentGates[key], innerSeededAgentRandom); 
             }
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_ActivatedAgents, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_ActivatedAgents, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
 
             // Simulation creation
             Melvofen_Physics_Simulation simulation = new Melvofen_Physics_Simulation(pathNetwork, groundCells, agentGates, environment, programs, runIndex, generalDefaults);
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_CompiledSimulation, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_CompiledSimulation, Melvofen_Archive_v1_1_0_Texts.Simulation_Physics_CompilePhysicsSimulation_Log_Tag);
 
             #region Component Output
             DA.SetData(simulationIndex, simulation);
@@ -299,7 +292,7 @@ namespace BellaNex.Archive.v1._1._0.Simulation.Physics
 
         protected override void AfterSolveInstance()
         {
-            SharedLogger.LogRuntimeInformation(Melvofen_Archive_v1_1_0_Texts.Melvofen_ComponentTemplate_Log_AfterSolveInstance, Melvofen_Archive_v1_1_0_Texts.Melvofen_ComponentTemplate_Log_AfterSolveInstanceTag);
+            MessageLog.Write(Melvofen_Archive_v1_1_0_Texts.Melvofen_ComponentTemplate_Log_AfterSolveInstance, Melvofen_Archive_v1_1_0_Texts.Melvofen_ComponentTemplate_Log_AfterSolveInstanceTag);
             base.AfterSolveInstance();
         }
 
@@ -315,7 +308,7 @@ namespace BellaNex.Archive.v1._1._0.Simulation.Physics
             }
         }
 
-        public override GH_Exposure Exposure => GH_Exposure.hidden;
+        public override GH_Exposure Exposure => GH_Exposure.primary;
 
         protected override System.Drawing.Bitmap Icon
         {

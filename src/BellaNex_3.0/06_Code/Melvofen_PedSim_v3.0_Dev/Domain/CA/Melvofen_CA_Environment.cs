@@ -359,8 +359,8 @@ public class Melvofen_CA_Environment
 
         string dataName = string.IsNullOrWhiteSpace(dataContainer._Name) ? "Unknown" : dataContainer._Name;
         if (!dataContainer._ValueDomain.IsValid || 
-            !double.IsFinite(dataContainer._ValueDomain.T0) ||
-            !double.IsFinite(dataContainer._ValueDomain.T1) ||
+            !ValueChecks.IsFinite(dataContainer._ValueDomain.T0) ||
+            !ValueChecks.IsFinite(dataContainer._ValueDomain.T1) ||
             dataContainer._ValueDomain.T0 == dataContainer._ValueDomain.T1)
         {
             errorMessage =
@@ -392,14 +392,14 @@ public class Melvofen_CA_Environment
 
         foreach (double value in dataContainer._Values)
         {
-            if (!double.IsFinite(value) || value < 0)
+            if (!ValueChecks.IsFinite(value) || value < 0)
             {
                 errorMessage = $"Invalid value ({value}) found in external data for dataContainer '{dataName}'";
                 return false;
             }
         }
 
-        if (!double.IsFinite(dataContainer._Influence) || dataContainer._Influence < 0)
+        if (!ValueChecks.IsFinite(dataContainer._Influence) || dataContainer._Influence < 0)
         {
             errorMessage =
                 $"Invalid influence value ({dataContainer._Influence}) found in external data for dataContainer '{dataName}'";

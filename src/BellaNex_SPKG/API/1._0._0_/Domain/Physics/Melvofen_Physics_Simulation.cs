@@ -59,7 +59,7 @@ namespace BellaNex.Domain.Physics
                 Melvofen_Physics_AgentInstance agentInstance = agentInstances[i];
 
                 // agents that are not active keep their location
-                bool agentActive = agentInstance._State._CurrentStatus == AgentStatus.Active;
+                bool agentActive = agentInstance._State._CurrentStatus == AgentStatus.Walking;
                 if (!agentActive)
                 {
                     agentPath.Add(agentInstance._State._CurrentLocation);
@@ -105,14 +105,14 @@ namespace BellaNex.Domain.Physics
         private bool ContainsLocationQueueHeadTarget(Melvofen_Physics_AgentInstance agentInstance)
         {
             // empty agent-target queue: nothing to reach
-            int currentQueueLength = agentInstance._Characteristics._MovementQueue.Count;
+            int currentQueueLength = agentInstance._Characteristics.Path.Count;
             if (currentQueueLength == 0)
                 return false;
 
             // cached as currentTarget
-            Point3d currentTarget = agentInstance._Characteristics._MovementQueue.Last();
+            Point3d currentTarget = agentInstance._Characteristics.Path.Last();
 
-            bool goalMatches = agentInstance._State._CurrentGoal == currentTarget;
+            bool goalMatches = agentInstance._State.Destination == currentTarget;
             if (!goalMatches)
                 return false;
 
@@ -130,7 +130,7 @@ namespace BellaNex.Domain.Physics
             // no velocity: fall back to the direction of the current goal
             if (!heading.Unitize())
             {
-                heading = agentInstance._State._CurrentGoal - agentInstance._State._CurrentLocation;
+                heading = agentInstance._State.Destination - agentInstance._State._CurrentLocation;
                 heading.Z = 0;
                 if (!heading.Unitize())
                     return true;
@@ -157,10 +157,10 @@ namespace BellaNex.Domain.Physics
                     return;
 
                 // drop the reached waypoint and head to the next one
-                agentInstance._Characteristics._MovementQueue.RemoveAt(0);
-                bool hasNextTarget = agentInstance._Characteristics._MovementQueue.Count > 0;
+                agentInstance._Characteristics.Path.RemoveAt(0);
+                bool hasNextTarget = agentInstance._Characteristics.Path.Count > 0;
                 if (hasNextTarget)
-                    agentInstance._State._CurrentGoal = agentInstance._Characteristics._MovementQueue[0];
+                    agentInstance._State.Destination = agentInstance._Characteristics.Path[0];
             });
         }
 

@@ -211,7 +211,6 @@ internal partial class ImageCapture
                 QuantizerOptions options = new QuantizerOptions
                 {
                     MaxColors = 256,
-                    ColorMatchingMode = ColorMatchingMode.Exact,
                     Dither = KnownDitherings.FloydSteinberg,
                     DitherScale = 1f
                 };

@@ -180,6 +180,34 @@ namespace BellaNex.UI.Attributes
         }
 
         /// <inheritdoc/>
+        public override GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e)
+        {
+            //validate click type
+            if (e.Button != MouseButtons.Left)
+            {
+                return base.RespondToMouseDown(sender, e);
+            }
+
+            //Start dragging the scroll bar
+            if (!_scrollBar.IsEmpty && _scrollBar.Contains(e.CanvasLocation))
+            {
+                _dragStartY = e.CanvasLocation.Y;
+                _isDragging = true;
+                return GH_ObjectResponse.Capture;
+            }
+
+            //A press on a button or into an open options box is answered on mouse up
+            for (int i = 0; i < _contents.Count; i++)
+            {
+                if (_buttonBounds[i].Contains(e.CanvasLocation) || (_expanded[i] && _optionsBounds[i].Contains(e.CanvasLocation)))
+                {
+                    return GH_ObjectResponse.Handled;
+                }
+            }
+            return base.RespondToMouseDown(sender, e);
+        }
+
+        /// <inheritdoc/>
         public override GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e)
         {
             //validate click type
@@ -426,6 +454,15 @@ namespace BellaNex.UI.Attributes
                 pen2.EndCap = LineCap.Round;
                 graphics.DrawLine(pen2, _scrollBar.X + 4, _scrollBar.Y + 4, _scrollBar.X + 4, _scrollBar.Bottom - 4);
             }
+        }
+
+        /// <summary>
+        /// Is the dropdown still showing its initial description (nothing chosen yet)?
+        /// </summary>
+        /// <param name="index">The index of the dropdown.</param>
+        private bool g(int index)
+        {
+            return _initialDescriptions != null && index < _initialDescriptions.Count && _selections[index] == _initialDescriptions[index];
         }
 
         /// <summary>

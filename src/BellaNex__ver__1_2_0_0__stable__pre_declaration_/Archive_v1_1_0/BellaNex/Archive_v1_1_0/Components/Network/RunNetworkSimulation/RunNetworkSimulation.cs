@@ -139,24 +139,24 @@ namespace BellaNex.Components.Network
         private int _outputDataIndex;
         private int _outputTextIndex;
         private Melvofen_Network_Simulation _previousSimulation;
-        private Melvofen_Network_Simulation _simulation;
-        private Dictionary<Point3d, List<Melvofen_Network_AgentInstance>> _agentsByLocation;
-        private SimulationController _controller;
+        private Melvofen_Network_Simulation _simulation = new Melvofen_Network_Simulation();
+        private Dictionary<Point3d, List<Melvofen_Network_AgentInstance>> _agentsByLocation = new Dictionary<Point3d, List<Melvofen_Network_AgentInstance>>();
+        private SimulationController _controller = new SimulationController();
 
-        private bool _controllerIdle;
+        private bool _controllerIdle = true;
 
         //vars for visualization
-        public List<Melvofen_Network_AgentInstance> _ActiveAgentInstances;
-        private List<Melvofen_Network_AgentInstance> _queuedAgents;
-        private List<Melvofen_Network_AgentInstance> _selectedAgents;
-        private List<Point3d> _groupLocations;
+        public List<Melvofen_Network_AgentInstance> _ActiveAgentInstances = new List<Melvofen_Network_AgentInstance>();
+        private List<Melvofen_Network_AgentInstance> _queuedAgents = new List<Melvofen_Network_AgentInstance>();
+        private List<Melvofen_Network_AgentInstance> _selectedAgents = new List<Melvofen_Network_AgentInstance>();
+        private List<Point3d> _groupLocations = new List<Point3d>();
 
-        private Melvofen_Network_SimulationData _simulationData;
-        private List<Melvofen_Network_AgentInstance> _waitingAgents;
-        private List<Point3d> _primaryPoints;
-        private List<Point3d> _secondaryPoints;
-        private List<Point3d> _accentPoints;
-        private List<Point3d> _otherPoints;
+        private Melvofen_Network_SimulationData _simulationData = new Melvofen_Network_SimulationData();
+        private List<Melvofen_Network_AgentInstance> _waitingAgents = new List<Melvofen_Network_AgentInstance>();
+        private List<Point3d> _primaryPoints = new List<Point3d>();
+        private List<Point3d> _secondaryPoints = new List<Point3d>();
+        private List<Point3d> _accentPoints = new List<Point3d>();
+        private List<Point3d> _otherPoints = new List<Point3d>();
         private bool _groupLocationsDirty;
         private bool _agentLocationsDirty;
         #endregion
@@ -228,6 +228,85 @@ namespace BellaNex.Components.Network
                     document.ScheduleSolution(85, StopCallback);
             }
         }
+        /// <summary>
+        /// While running: takes a copy of the compiled simulation when none is ready, advances it one iteration
+        /// (releasing agents at their gates, pairing and counting down socializing agents, moving walking agents
+        /// along their paths, counting agents on the curves) and schedules the next iteration; outputs the
+        /// simulation data and the state.
+        /// </summary>
+        protected override void SolveInstance(g.IGH_DataAccess DA)
+        {
+            Melvofen_Network_Simulation input = null;
+            int executionSpeed = 0;
+            if (!DA.GetData(_inputDataIndex, ref input)) return;
+            DA.GetData(_inputIntegerIndex, ref executionSpeed);
+
+            if (input == null || !input.IsReady)
+            {
+                AddRuntimeMessage(g.GH_RuntimeMessageLevel.Warning, "Network2 holds no compiled network simulation.");
+                return;
+            }
+
+            if (!IsRunning)
+            {
+                StopController();
+                DA.SetData(_outputDataIndex, _simulationData);
+                DA.SetData(_outputTextIndex, "Stopped. Press the run button to start the simulation.");
+                return;
+            }
+
+            if (!_simulation.IsReady || !ReferenceEquals(_previousSimulation, input))
+            {
+                _previousSimulation = input;
+                _simulation = input.Clone();
+                _agentsByLocation = _simulation.AgentsByPoint;
+                _simulation._Environment.NetworkCurves = _simulation._PathNetwork._PathNetworkCurves
+                    .Select(curve => new Melvofen_Network_Curve(curve, 0, Color.Empty)).ToList();
+                _simulationData = new Melvofen_Network_SimulationData();
+                _ActiveAgentInstances.Clear();
+                _queuedAgents.Clear();
+                ChangeCount = 0;
+            }
+
+            int iteration = ChangeCount;
+
+            _simulation.AssignFootpathAgents(_agentsByLocation, _queuedAgents, _ActiveAgentInstances, iteration, out bool added);
+            var interactionTree = _simulation.GetAgentPool(_ActiveAgentInstances, _selectedAgents, _waitingAgents, _groupLocations);
+            _ActiveAgentInstances.Clear();
+            _ActiveAgentInstances.AddRange(_selectedAgents);
+
+            _simulation.RunSocialStep(_selectedAgents, interactionTree, _simulationData, iteration);
+            _simulation.RunParallelBatches(_selectedAgents, iteration);
+            _simulation.UpdateAgentLocations(_selectedAgents);
+            _simulation.CollectAgentLocations(_selectedAgents, _primaryPoints, _secondaryPoints, _accentPoints);
+            _simulation.ResolveCurveColors(_simulation._Environment.NetworkCurves, _primaryPoints, GradientColors,
+                (int)_simulation._SimulationDefaults.DistanceRange.T0, (int)_simulation._SimulationDefaults.DistanceRange.T1);
+            _simulationData.Refresh(_queuedAgents, _ActiveAgentInstances, iteration + 1);
+
+            ChangeCount += 1;
+
+            bool finished = !added && _ActiveAgentInstances.Count == 0;
+            string message;
+            if (finished)
+            {
+                StopController();
+                message = $"Finished after {ChangeCount} iterations: {_queuedAgents.Count} agents reached their last target.";
+            }
+            else
+            {
+                message = $"Iteration {ChangeCount}: {_primaryPoints.Count} walking, {_secondaryPoints.Count} socializing, {_accentPoints.Count} at a target, {_queuedAgents.Count - _ActiveAgentInstances.Count} arrived.";
+                if (AutoStart)
+                {
+                    var document = OnPingDocument();
+                    if (document != null)
+                        document.ScheduleSolution(Math.Max(1, executionSpeed), ExpireCallback);
+                }
+            }
+
+            DA.SetData(_outputDataIndex, _simulationData);
+            DA.SetData(_outputTextIndex, message);
+        }
+
         private void ExpireCallback ( g.GH_Document document )
         {
             ExpireSolution(false);
@@ -255,11 +334,11 @@ namespace BellaNex.Components.Network
             if (FirstToggleOn == false)
                 return;
 
-            if (_simulation == null || _simulation._Environment == null || _simulation._Environment.Curves == null || _simulation._Environment.Curves.Count <= 0)
+            if (_simulation == null || _simulation._Environment == null || _simulation._Environment.NetworkCurves == null || _simulation._Environment.NetworkCurves.Count <= 0)
             {
                 return;
             }
-            var curves = _simulation._Environment.Curves.ToArray();
+            var curves = _simulation._Environment.NetworkCurves.ToArray();
             for (var index = 0; index < curves.Length; index++)
             {
                 var curve = curves[index];
@@ -296,11 +375,11 @@ namespace BellaNex.Components.Network
                 var agent = agents[index];
                 try
                 {
-                    if (!agent.Character.IsVisible || agent._History._ActiveTime == 0) continue;
+                    if (!agent.Character.IsEnabled || agent._History._ActiveTime == 0) continue;
                     if (agent.Character._Geometry.Count == 0) continue;
                     var geometry = agent.Character._Geometry[agent._History._ActiveTime % agent.Character._Geometry.Count];
                     if (geometry == null || !geometry.IsValid) continue;
-                    var material = agent._State._CurrentStatus == PetriNetAgent.Melvofen_Agent_CurrentStatus.Active ? firstMaterial : secondMaterial;
+                    var material = agent._State._CurrentStatus == AgentStatus.C ? firstMaterial : secondMaterial;
 
                     switch (geometry)
                     {

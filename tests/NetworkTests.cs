@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using BellaNex.Components.Network;
+using BellaNex.Defaults.Network;
+using BellaNex.Domain.Network;
+using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
+using Xunit;
+
+namespace BellaNex.Tests
+{
+    // The path-network chain through the stand-in document: Create Network -> programs -> compile -> routes -> run.
+    public class NetworkTests
+    {
+        // corridors: main (0,0)-(20,0), crossing x=8, side x=20 up to the exit, and a diagonal (8,10)-(20,15)
+        private static readonly Curve[] Corridors =
+        {
+            Line(0, 0, 20, 0), Line(8, -10, 8, 10), Line(20, 0, 20, 15), Line(8, 10, 20, 15)
+        };
+
+        private static Curve Line(double x0, double y0, double x1, double y1) =>
+            new PolylineCurve(new[] { new Point3d(x0, y0, 0), new Point3d(x1, y1, 0) });
+
+        private static Melvofen_Network_Program Program(string name, double x, double y) =>
+            new Melvofen_Network_Program(name, new Interval(0.2, 0.6), new Point3d(x, y, 0), new Melvofen_Network_AttributesDefaults("meter"));
+
+        private static Melvofen_Network_AgentType AgentType(Melvofen_Network_Program gate, Melvofen_Network_Program target, int count) =>
+            new Melvofen_Network_AgentType("Walkers", new Interval(0.2, 0.8), count, new List<Melvofen_Network_Program> { gate },
+                new List<Melvofen_Network_Program> { target }, new Melvofen_Network_BehaviorDefaults("meter"), new Melvofen_Network_SociabilityDefaults("meter"));
+
+        private static T Add<T>(GH_Document doc, T component) where T : GH_Component
+        {
+            doc.AddObject(component, false);
+            return component;
+        }
+
+        private static List<object> Output(GH_Component component, int index) =>
+            component.Params.Output[index].VolatileData.AllData(true).Select(g => g is GH_ObjectWrapper w ? w.Value : g.ScriptVariable()).ToList();
+
+        // Create Network over the curves, two programs and one agent type of the given count, compiled with seed 7.
+        private static CompileNetworkSimulation Compile(GH_Document doc, IEnumerable<Curve> curves, Point3d spawn, Point3d exit, int count = 1)
+        {
+            var env = Add(doc, new ConstructNetworkEnvironment());
+            GH_Document.SetPersistentData(env.Params.Input[1], curves.Cast<object>().ToArray());
+            var gate = Program("Spawn", spawn.X, spawn.Y);
+            var target = Program("Exit", exit.X, exit.Y);
+            var compile = Add(doc, new CompileNetworkSimulation());
+            GH_Document.SetPersistentData(compile.Params.Input[0], true);
+            GH_Document.SetPersistentData(compile.Params.Input[1], AgentType(gate, target, count));
+            GH_Document.SetPersistentData(compile.Params.Input[2], gate, target);
+            compile.Params.Input[3].AddSource(env.Params.Output[0]);
+            GH_Document.SetPersistentData(compile.Params.Input[4], 7);
+            return compile;
+        }
+
+        [Fact]
+        public void CreateNetworkBuildsAnEnvironmentAndRejectsAnEmptyTerrain()
+        {
+            var doc = new GH_Document();
+            var env = Add(doc, new ConstructNetworkEnvironment());
+            GH_Document.SetPersistentData(env.Params.Input[1], Corridors.Cast<object>().ToArray());
+            doc.NewSolution(false);
+            Assert.IsType<Melvofen_Network_Environment>(Assert.Single(Output(env, 0)));
+
+            GH_Document.SetPersistentData(env.Params.Input[1], new PolylineCurve(new[] { new Point3d(1, 1, 0) }));
+            doc.NewSolution(false);
+            Assert.Contains("Invalid Terrain", env.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+            Assert.Empty(Output(env, 0));
+        }
+
+        [Fact]
+        public void ConstructNetworkProgramBuildsAProgramOnlyForASpawningRateWithinZeroAndOne()
+        {
+            var doc = new GH_Document();
+            var program = Add(doc, new ConstructNetworkProgram());
+            GH_Document.SetPersistentData(program.Params.Input[0], "Spawn");
+            GH_Document.SetPersistentData(program.Params.Input[1], new Interval(0.2, 0.6));
+            GH_Document.SetPersistentData(program.Params.Input[2], new Point3d(0, 0, 0));
+            doc.NewSolution(false);
+            Assert.Equal("Program: Spawn", Assert.Single(Output(program, 0)).ToString());
+
+            GH_Document.SetPersistentData(program.Params.Input[1], new Interval(75, 125));
+            doc.NewSolution(false);
+            Assert.Contains("Not a valid maximumSpawningRange.", program.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
+        public void CompileBuildsTheSimulationAndReportsTheNetworkAndTheShortestPath()
+        {
+            var doc = new GH_Document();
+            var compile = Compile(doc, Corridors, new Point3d(0, 0, 0), new Point3d(20, 15, 0), count: 2);
+            doc.NewSolution(false);
+
+            Assert.IsType<Melvofen_Network_Simulation>(Assert.Single(Output(compile, 1)));
+            Assert.Equal(2, Output(compile, 0).Count);
+            var remarks = compile.RuntimeMessages(GH_RuntimeMessageLevel.Remark);
+            // the crossing at (8,0) splits the main and the crossing corridor: six segments over six nodes
+            Assert.Contains("Path network: 6 nodes, 6 segments", remarks);
+            // the diagonal (length 31) beats the way round by the side corridor (length 35)
+            Assert.Contains(remarks, r => r.StartsWith("Path network: shortest path 'Spawn' -> 'Exit'") && r.Contains("8,10,0") && r.EndsWith("(length 31)"));
+        }
+
+        [Fact]
+        public void CompileWithoutCurvesGivesItsOwnMessage()
+        {
+            var doc = new GH_Document();
+            var compile = Compile(doc, Corridors, new Point3d(0, 0, 0), new Point3d(20, 15, 0));
+            compile.Params.Input[3].RemoveAllSources();
+            GH_Document.SetPersistentData(compile.Params.Input[3], new Melvofen_Network_Environment(0.0, new List<Curve>(), new Melvofen_Network_MilieuDefaults()));
+            doc.NewSolution(false);
+
+            Assert.Contains("Path network: the environment holds no valid network curve (processing stopped)", compile.RuntimeMessages(GH_RuntimeMessageLevel.Remark));
+            Assert.Empty(Output(compile, 1));
+        }
+
+        [Fact]
+        public void CompileWarnsWhenTheExitCannotBeReachedFromTheSpawn()
+        {
+            var doc = new GH_Document();
+            var compile = Compile(doc, new[] { Line(0, 0, 10, 0), Line(0, 20, 10, 20) }, new Point3d(0, 0, 0), new Point3d(10, 20, 0));
+            doc.NewSolution(false);
+
+            Assert.Contains("No path between 'Spawn' and 'Exit'.", compile.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
+            Assert.DoesNotContain(compile.RuntimeMessages(GH_RuntimeMessageLevel.Remark), r => r.Contains("shortest path"));
+        }
+
+        [Fact]
+        public void ConstructNetworkAgentTypeReportsTheRouteOfEachUniqueAgentType()
+        {
+            var doc = new GH_Document();
+            var compile = Compile(doc, Corridors, new Point3d(0, 0, 0), new Point3d(20, 15, 0));
+            var routes = Add(doc, new ConstructNetworkAgentType());
+            var walkers = AgentType(Program("Spawn", 0, 0), Program("Exit", 20, 15), 1);
+            GH_Document.SetPersistentData(routes.Params.Input[3], walkers, walkers);
+            routes.Params.Input[4].AddSource(compile.Params.Output[2]);
+            doc.NewSolution(false);
+
+            Assert.Equal("Transition routes: 1 unique agent types, 1 routes\nWalkers: 'Spawn' -> 'Exit' on network 0: 4 nodes, length 31",
+                Assert.Single(Output(routes, 0)));
+        }
+
+        // The run button: the first of the texts the simulation attributes draw.
+        private static void ClickRun(GH_Document doc, GH_Component run)
+        {
+            var attributes = run.Attributes;
+            attributes.PerformLayout();
+            var fields = new List<object>();
+            for (var t = attributes.GetType(); t != null; t = t.BaseType)
+                fields.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly).Select(f => f.GetValue(attributes)));
+            int count = fields.OfType<List<string>>().First().Count;
+            var box = fields.OfType<List<RectangleF>>().First(r => r.Count == count)[0];
+            var e = new GH_CanvasMouseEvent(new PointF(box.X + box.Width / 2f, box.Y + box.Height / 2f));
+            var canvas = new GH_Canvas { Document = doc };
+            attributes.RespondToMouseDown(canvas, e);
+            attributes.RespondToMouseUp(canvas, e);
+        }
+
+        private static List<Point3d> Locations(string data) =>
+            Regex.Matches(data, @" at ([^,\s]+),([^,\s]+),([^,\s]+),").Cast<Match>()
+                .Select(m => new Point3d(Number(m.Groups[1].Value), Number(m.Groups[2].Value), Number(m.Groups[3].Value))).ToList();
+
+        private static double Number(string text) => double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+
+        [Fact]
+        public void RunStepsTheAgentAlongThePathFromSpawnTowardsExit()
+        {
+            var doc = new GH_Document();
+            var compile = Compile(doc, Corridors, new Point3d(0, 0, 0), new Point3d(20, 15, 0));
+            var run = Add(doc, new RunNetworkSimulation());
+            run.Params.Input[0].AddSource(compile.Params.Output[1]);
+            doc.NewSolution(false);
+            Assert.StartsWith("Stopped", Output(run, 1).Single().ToString());
+
+            ClickRun(doc, run);
+            var exit = new Point3d(20, 15, 0);
+            double previous = exit.DistanceTo(Point3d.Origin);
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.True(doc.RunScheduledSolution());
+                var agent = Assert.Single(Locations(Output(run, 0).Single().ToString()));
+                Assert.True(exit.DistanceTo(agent) < previous, $"step {i}: {agent} is no nearer to the exit");
+                previous = exit.DistanceTo(agent);
+            }
+
+            doc.SolveUntilIdle();
+            Assert.StartsWith("Finished after", Output(run, 1).Single().ToString());
+            Assert.Equal(exit, Assert.Single(Locations(Output(run, 0).Single().ToString())));
+        }
+    }
+}
