@@ -61,7 +61,7 @@ namespace BellaNex.Tests
         }
 
         [Fact]
-        public void CreateNetworkBuildsAnEnvironmentAndRejectsAnEmptyTerrain()
+        public void CreateNetworkBuildsAnEnvironmentForATimeStampWithinTheDay()
         {
             var doc = new GH_Document();
             var env = Add(doc, new ConstructNetworkEnvironment());
@@ -69,9 +69,9 @@ namespace BellaNex.Tests
             doc.NewSolution(false);
             Assert.IsType<Melvofen_Network_Environment>(Assert.Single(Output(env, 0)));
 
-            GH_Document.SetPersistentData(env.Params.Input[1], new PolylineCurve(new[] { new Point3d(1, 1, 0) }));
+            GH_Document.SetPersistentData(env.Params.Input[0], 24 * 3600 + 1.0);
             doc.NewSolution(false);
-            Assert.Contains("Invalid Terrain", env.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+            Assert.Contains("Invalid Time Stamp", env.RuntimeMessages(GH_RuntimeMessageLevel.Error));
             Assert.Empty(Output(env, 0));
         }
 

@@ -32,7 +32,7 @@ internal static class StringLookup
         { 63235, ControlPanelId },
         { 60050, WikiLink },
         { 58268, RepositoryLink },
-        { 63095, WikiLink },
+        { 63095, "" }, // LabelText, the suffix of the version the components show: not inferable, kept plain
         { 62310, WikiLink },
         { 63607, ChatLink },
         { 61156, SiteLink },

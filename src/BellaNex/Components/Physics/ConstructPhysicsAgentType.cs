@@ -114,12 +114,12 @@ public class ConstructPhysicsAgentType : Melvofen_ComponentTemplate
         if (!DA.GetData(_nameIndex, ref name)) return;
         if (!DA.GetData(_maxFpsIndex, ref sociability)) return;
         if (!DA.GetData(_maxNearbyIndex, ref count)) return;
+        // programs: the first list holds the gates (entries), the second the targets
         if (!DA.GetDataList(_physicsIndex, gates)) return;
         if (!DA.GetDataList(_attributesIndex, targets)) return;
         DA.GetDataList(_modifiersIndex, modifierItems);
 
-        // programs: the first list holds the gates (entries), the second the targets; IsGhost and GroupSize have no field in the agent type
-        // modifiers: defaults that replace the unit defaults, and rulesets
+        // modifiers: defaults that replace the unit defaults, and rulesets (IsGhost and GroupSize have no field in the agent type)
         List<object> modifiers = modifierItems.Where(item => item != null).Select(item => item.ScriptVariable()).ToList();
         Melvofen_Physics_BehaviorDefaults behaviorDefaults = modifiers.OfType<Melvofen_Physics_BehaviorDefaults>().FirstOrDefault() ?? new Melvofen_Physics_BehaviorDefaults(ModelUnits);
         Melvofen_Physics_SociabilityDefaults sociabilityDefaults = modifiers.OfType<Melvofen_Physics_SociabilityDefaults>().FirstOrDefault() ?? new Melvofen_Physics_SociabilityDefaults(ModelUnits);
