@@ -204,8 +204,6 @@ namespace Rhino.Geometry
             var plane = new Plane(pts[0], normal);
             var uv = pts.Select(p => { plane.ClosestParameter(p, out double u, out double v); return new Point2d(u, v); }).ToList();
 
-            if (pts.Count == 4 && IsConvex(uv)) { mesh.Faces.AddFace(0, 1, 2, 3); return mesh; }
-
             var remaining = Enumerable.Range(0, pts.Count).ToList();
             int guard = 0;
             while (remaining.Count > 3 && guard++ < 10000)
@@ -232,11 +230,6 @@ namespace Rhino.Geometry
 
         private static double Cross(Point2d a, Point2d b, Point2d c) => (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
         private static bool InTriangle(Point2d p, Point2d a, Point2d b, Point2d c) => Cross(a, b, p) >= 0 && Cross(b, c, p) >= 0 && Cross(c, a, p) >= 0;
-        private static bool IsConvex(List<Point2d> q)
-        {
-            for (int i = 0; i < q.Count; i++) if (Cross(q[i], q[(i + 1) % q.Count], q[(i + 2) % q.Count]) <= 0) return false;
-            return true;
-        }
     }
 }
 
