@@ -85,6 +85,12 @@ namespace BellaNex.Example
                     GH_Document.SetPersistentData(Param(ids[m.Groups[1].Value].Params.Input, m.Groups[2].Value), m.Groups[3].Value.Split(new[] { " | " }, StringSplitOptions.None).Select(Value).ToArray());
                 else if ((m = Regex.Match(line, @"^click\s+(\w+)\s+""(.*)""$")).Success)
                     Click(canvas, ids[m.Groups[1].Value], m.Groups[2].Value);
+                else if ((m = Regex.Match(line, @"^window\s+(toggle|button|text)\s+(\d+)(?:\s*=\s*""(.*)"")?$")).Success)
+                    Window(m.Groups[1].Value, int.Parse(m.Groups[2].Value), m.Groups[3].Value);
+                else if ((m = Regex.Match(line, @"^file\s+""(.*)""$")).Success)
+                    Eto.Forms.SaveFileDialog.HostFileNames.Enqueue(m.Groups[1].Value);
+                else if ((m = Regex.Match(line, @"^pick\s+(.+)$")).Success)
+                    Rhino.Input.Custom.GetPoint.HostPoints.Enqueue(m.Groups[1].Value.Trim() == "enter" ? (Point3d?)null : (Point3d)Value(m.Groups[1].Value));
                 else if ((m = Regex.Match(line, @"^solve\s+(\d+)$")).Success)
                 {
                     int max = int.Parse(m.Groups[1].Value), n = 1;
@@ -140,7 +146,8 @@ namespace BellaNex.Example
         }
 
         // A click on a button the component's attributes draw: found by the text drawn on it (a list of texts beside a
-        // list of rectangles, or the options of a drop-down), or by the handler it runs (e.g. "Play" -> PlaySimulation).
+        // list of rectangles, or the options of a drop-down), by the handler it runs (e.g. "Play" -> PlaySimulation), or by
+        // the name of the rectangle the attributes keep for it (e.g. "PreviewButton" -> PreviewButtonBounds).
         private static void Click(GH_Canvas canvas, GH_Component component, string label)
         {
             var attributes = component.Attributes;
@@ -153,6 +160,33 @@ namespace BellaNex.Example
                 return;
             }
             throw new InvalidDataException($"{component.Name} draws no button '{label}'");
+        }
+
+        // A person's hand in the open Eto windows: the n-th switch, button or text box (layout order) is clicked or typed into.
+        private static void Window(string kind, int n, string text)
+        {
+            var typeName = kind == "toggle" ? "CustomToggle" : kind == "button" ? "CustomButton" : "CustomTextBox";
+            var control = Eto.Forms.Application.Instance.Windows.SelectMany(w => w.AllControls)
+                .Where(c => c.GetType().Name == typeName).ElementAtOrDefault(n - 1)
+                ?? throw new InvalidDataException($"no {kind} {n} in an open window");
+            void Raise(string handler, EventArgs e) => typeof(Eto.Forms.Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+            void Key(Eto.Forms.Keys key, char? ch)
+            {
+                Raise("OnKeyDown", new Eto.Forms.KeyEventArgs(key, Eto.Forms.KeyEventType.KeyDown, ch));
+                Raise("OnKeyUp", new Eto.Forms.KeyEventArgs(key, Eto.Forms.KeyEventType.KeyUp, ch));
+            }
+            if (kind != "text")
+            {
+                var e = new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, new Eto.Drawing.PointF(1, 1));
+                Raise("OnMouseDown", e);
+                Raise("OnMouseUp", e);
+                return;
+            }
+            Raise("OnGotFocus", EventArgs.Empty);
+            var current = (string)control.GetType().GetProperty("Text").GetValue(control);
+            for (int i = current.Length; i > 0; i--) Key(Eto.Forms.Keys.Backspace, null);
+            foreach (var ch in text)
+                Key(char.IsDigit(ch) ? Eto.Forms.Keys.D0 + (ch - '0') : char.IsLetter(ch) ? Eto.Forms.Keys.A + (char.ToUpperInvariant(ch) - 'A') : ch == ' ' ? Eto.Forms.Keys.Space : Eto.Forms.Keys.None, ch);
         }
 
         private static IEnumerable<RectangleF> Candidates(object attributes, string label)
@@ -175,10 +209,12 @@ namespace BellaNex.Example
                             foreach (var rects in nestedRects.Where(r => r.Count == groups.Count && r[g].Count > i)) yield return rects[g][i];
             foreach (var handler in fields.Where(f => f.Value is Delegate d && d.Method.Name.IndexOf(label, StringComparison.OrdinalIgnoreCase) >= 0))
             {
-                var prefix = handler.Name.Replace("Action", "");
+                var prefix = handler.Name.Replace("Action", "").TrimStart('_');
                 foreach (var rect in fields.Where(f => f.Value is RectangleF && f.Name.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)))
                     yield return (RectangleF)rect.Value;
             }
+            foreach (var rect in fields.Where(f => f.Value is RectangleF && f.Name.StartsWith(label, StringComparison.OrdinalIgnoreCase)))
+                yield return (RectangleF)rect.Value;
         }
 
         private static void Print(string id, GH_Component component)

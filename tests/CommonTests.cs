@@ -232,6 +232,36 @@ namespace BellaNex.Tests
             Assert.Empty(Out(c, 0));
         }
 
+        [Fact]
+        public void ElementPickerSelectsTheElementPickedInTheViewport()
+        {
+            var ground = new Mesh();
+            foreach (var x in new[] { 0.0, 1.5, 3.0 }) { ground.Vertices.Add(x, 0, 0); ground.Vertices.Add(x, 1.5, 0); }
+            ground.Faces.AddFace(0, 2, 3, 1);
+            ground.Faces.AddFace(2, 4, 5, 3);
+            var data = new Melvofen_CA_SimulationData();
+            typeof(Melvofen_CA_SimulationData).GetField("_GroundCells", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(data, Enumerable.Range(0, 2).Select(i => new GroundCellClass(ground, i, 0, 1, 1, new Melvofen_Character())).ToList());
+            var source = new Param_GenericObject();
+            var c = new SelectMelvofenElement();
+            var doc = Doc(source, c);
+            c.Params.Input[0].AddSource(source);
+            source.PersistentData.Append(new GH_ObjectWrapper(data), new GH_Path(0));
+            Solve(doc);
+
+            // the person clicks the second cell in the viewport, then presses Enter
+            Rhino.Input.Custom.GetPoint.HostPoints.Enqueue(new Point3d(2.25, 0.75, 0));
+            Rhino.Input.Custom.GetPoint.HostPoints.Enqueue(null);
+            var attributes = c.Attributes;
+            attributes.PerformLayout();
+            var button = (RectangleF)attributes.GetType().GetField("PreviewButtonBounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(attributes);
+            var e = new GH_CanvasMouseEvent(new PointF(button.X + button.Width / 2f, button.Y + button.Height / 2f));
+            attributes.RespondToMouseDown(new GH_Canvas { Document = doc }, e);
+            attributes.RespondToMouseUp(new GH_Canvas { Document = doc }, e);
+
+            Assert.Equal(new object[] { 1 }, Out(c, 0));
+        }
+
         // Helpers (issue 8): internal classes, reached by reflection.
         private static readonly Assembly Plugin = typeof(ConstructExternalData).Assembly;
 

@@ -115,5 +115,75 @@ namespace BellaNex.Tests
             typeof(Eto.Forms.Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(settings, new object[] { press });
             Assert.Single(panels, p => p.Visible);
         }
+
+        private static object Field(object target, string name)
+            => target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+
+        private static readonly PropertyInfo ChildrenOf = typeof(Eto.Forms.Control).GetProperty("Children", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        private static IEnumerable<Eto.Forms.Control> All(Eto.Forms.Control c)
+            => new[] { c }.Concat(((IEnumerable<Eto.Forms.Control>)ChildrenOf.GetValue(c)).Where(x => x != null).SelectMany(All));
+
+        // The controls of the settings window's panel that holds `count` text boxes.
+        private static List<Eto.Forms.Control> Panel(Host host, int count)
+        {
+            host.Open();
+            var panels = (List<Eto.Forms.TableLayout>)typeof(Melvofen_ComponentTemplate).GetField("LayoutPanels", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host);
+            return panels.Select(p => All(p).ToList()).Single(c => c.OfType<BellaNex.UI.Controls.CustomTextBox>().Count() == count);
+        }
+
+        private static void Raise(Eto.Forms.Control control, string method, EventArgs e)
+            => typeof(Eto.Forms.Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+
+        private static void Type(Eto.Forms.Control box, Eto.Forms.Keys key)
+            => Raise(box, "OnKeyDown", new Eto.Forms.KeyEventArgs(key, Eto.Forms.KeyEventType.KeyDown));
+
+        private static void Press(Eto.Forms.Control control)
+        {
+            var press = new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, new Eto.Drawing.PointF(1, 1));
+            Raise(control, "OnMouseDown", press);
+            Raise(control, "OnMouseUp", press);
+        }
+
+        [Fact]
+        public void TypingIntoTheRecordingPanelSetsTheCaptureDelayIntervalAndSizeThroughTheNumberFilter()
+        {
+            var host = new Host();
+            var boxes = Panel(host, 4).OfType<BellaNex.UI.Controls.CustomTextBox>().ToList();
+            var cache = Field(host, "Cache");
+            var settings = new[] { "DelayDivisor", "CaptureInterval", "CaptureWidth", "CaptureHeight" };
+            for (int i = 0; i < 4; i++)
+            {
+                foreach (var _ in boxes[i].Text.ToList()) Type(boxes[i], Eto.Forms.Keys.Backspace);
+                Type(boxes[i], Eto.Forms.Keys.D1);
+                Type(boxes[i], Eto.Forms.Keys.X); // no digit: the filter rejects it
+                Type(boxes[i], Eto.Forms.Keys.D2 + i);
+                Assert.Equal("1" + (2 + i), boxes[i].Text);
+                Assert.Equal(12 + i, Field(cache, settings[i]));
+            }
+        }
+
+        [Fact]
+        public void TheRecordingPanelsFileToggleSwitchesCapturingOnAndOff()
+        {
+            var host = new Host();
+            var toggle = Panel(host, 4).OfType<BellaNex.UI.Controls.CustomToggle>().First();
+            var cache = Field(host, "Cache");
+            Press(toggle);
+            Assert.True(toggle._ToggleState);
+            Assert.Equal(true, Field(cache, "IsCapturing"));
+            Press(toggle);
+            Assert.Equal(false, Field(cache, "IsCapturing"));
+        }
+
+        [Fact]
+        public void APickedColourInTheSettingsPanelBecomesTheComponentsColour()
+        {
+            var host = new Host();
+            var picker = Panel(host, 3).OfType<BellaNex.UI.Controls.CustomColorPicker>().First();
+            picker.SelectedColor = Eto.Drawing.Color.FromArgb(10, 120, 200, 255);
+            Assert.Equal("#FF0A78C8", picker._Text);
+            Assert.Equal(System.Drawing.Color.FromArgb(255, 10, 120, 200).ToArgb(), ((System.Drawing.Color)Field(host, "FirstPickerColor")).ToArgb());
+        }
     }
 }

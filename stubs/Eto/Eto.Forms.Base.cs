@@ -74,6 +74,8 @@ namespace Eto.Forms
         public virtual SizeF GetPreferredSize() => new SizeF(Math.Max(0, Width), Math.Max(0, Height));
 
         internal virtual IEnumerable<Control> Children => Enumerable.Empty<Control>();
+        // Host entry point: every control inside this one, in layout order.
+        public IEnumerable<Control> AllControls => Children.Where(c => c != null).SelectMany(c => new[] { c }.Concat(c.AllControls));
 
         // Raises UnLoad on this control and everything it holds (a window closing unloads its content).
         internal void UnLoadTree()
@@ -107,8 +109,9 @@ namespace Eto.Forms
 
     public class KeyEventArgs : EventArgs
     {
-        public KeyEventArgs(Keys keyData, KeyEventType keyEventType) { KeyData = keyData; KeyEventType = keyEventType; }
+        public KeyEventArgs(Keys keyData, KeyEventType keyEventType, char? keyChar = null) { KeyData = keyData; KeyEventType = keyEventType; KeyChar = keyChar; }
         public Keys KeyData { get; }
+        public char? KeyChar { get; }
         public Keys Key => KeyData & ~Keys.ModifierMask;
         public KeyEventType KeyEventType { get; }
         public bool Handled { get; set; }
@@ -119,7 +122,11 @@ namespace Eto.Forms
     public enum Keys
     {
         None = 0,
+        Backspace = 0x08, Space = 0x20, Delete = 0x7F,
+        D0 = 0x30, D1, D2, D3, D4, D5, D6, D7, D8, D9,
+        A = 0x41, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V,
         W = 0x57,
+        X, Y, Z,
         Escape = 0x100, Enter, NumpadEnter,
         Shift = 0x1000, Alt = 0x2000, Control = 0x4000, Application = 0x8000,
         ModifierMask = Shift | Alt | Control | Application,
@@ -147,6 +154,9 @@ namespace Eto.Forms
         // No UI thread waits here: the action runs at once.
         public void AsyncInvoke(Action action) => action();
         public void Invoke(Action action) => action();
+
+        // The windows shown and not closed yet.
+        public IList<Window> Windows { get; } = new List<Window>();
     }
 
     public class Screen
@@ -197,5 +207,15 @@ namespace Eto.Forms
     {
         public string Title { get; set; }
         public string FileName { get; set; }
+
+        // Host entry point: the file names a person would choose, one a dialog; none -> the dialog is cancelled.
+        public static Queue<string> HostFileNames { get; } = new Queue<string>();
+
+        public new DialogResult ShowDialog(Control parent)
+        {
+            if (HostFileNames.Count == 0) return DialogResult.None;
+            FileName = HostFileNames.Dequeue();
+            return DialogResult.Ok;
+        }
     }
 }

@@ -32,6 +32,7 @@ namespace Eto.Forms
         {
             closed = false;
             Visible = true;
+            if (!Application.Instance.Windows.Contains(this)) Application.Instance.Windows.Add(this);
             OnShown(EventArgs.Empty);
         }
 
@@ -41,6 +42,7 @@ namespace Eto.Forms
             if (closed) return;
             closed = true;
             Visible = false;
+            Application.Instance.Windows.Remove(this);
             OnClosed(EventArgs.Empty);
             UnLoadTree();
         }

@@ -295,7 +295,6 @@ namespace BellaNex.Components.Physics
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The number of physics steps must be greater than zero.");
                 return;
             }
-            Cache.UseNetwork = useNetwork;
 
             // A newly compiled simulation, or a reset, starts the run over from a copy of the compiled one; that solution shows the start
             bool started = false;
@@ -316,6 +315,7 @@ namespace BellaNex.Components.Physics
                 for (int i = 0; i < steps && agentsLeft; i++)
                     agentsLeft = StepPhysics();
                 EndMeasurement("Physics steps");
+                Cache.RequestCapture(_StepResults._TotalIterations);
             }
 
             if (!IsRunning)
@@ -328,6 +328,8 @@ namespace BellaNex.Components.Physics
 
             if (!agentsLeft)
             {
+                Cache.CaptureIfChanged(_StepResults._TotalIterations);
+                Cache.ExportGif(true);
                 AutoStart = false;
                 return;
             }

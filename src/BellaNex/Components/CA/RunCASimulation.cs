@@ -216,6 +216,7 @@ namespace BellaNex.Components.CA
             else if (AutoStart || stepRequested)
             {
                 completed = AdvanceSimulation(simulationData._TotalIterations, startPoints);
+                Cache.RequestCapture(simulationData._TotalIterations);
             }
 
             string state = completed ? "completed, every agent retired" : AutoStart ? "running" : "paused";
@@ -242,6 +243,8 @@ namespace BellaNex.Components.CA
 
             if (completed)
             {
+                Cache.CaptureIfChanged(simulationData._TotalIterations);
+                Cache.ExportGif(true);
                 AutoStart = false;
                 return;
             }

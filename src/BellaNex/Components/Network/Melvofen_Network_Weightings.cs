@@ -158,6 +158,23 @@ internal class CounterAttributes : GH_ComponentAttributes
         return base.RespondToMouseDown(canvas, e);
     }
 
+    /// <summary>
+    /// override left mouse up: a button pressed and released runs its action
+    /// </summary>
+    public override GH_ObjectResponse RespondToMouseUp(GH_Canvas canvas, GH_CanvasMouseEvent e)
+    {
+        if (!IsMouseDownUpdate && !IsMouseDownMouseOver && !IsMouseDownUndo && !IsMouseDownLock)
+            return base.RespondToMouseUp(canvas, e);
+
+        Action action = IsMouseDownUpdate && UpdateButtonBounds.Contains(e.CanvasLocation) ? _clicked
+            : IsMouseDownMouseOver && PreviewButtonBounds.Contains(e.CanvasLocation) ? _preview
+            : IsMouseDownUndo && UndoButtonBounds.Contains(e.CanvasLocation) ? _undo
+            : IsMouseDownLock && LockButtonBounds.Contains(e.CanvasLocation) ? _Locked : null;
+        RefreshState();
+        action?.Invoke();
+        return GH_ObjectResponse.Release;
+    }
+
     private static void DrawButton(Graphics graphics, RectangleF bounds, bool isMouseDown, bool isMouseOverMouseOver)
     {
         Brush buttonBrush = isMouseDown ? Palette3.DimBrush : isMouseOverMouseOver ? Palette3.BlendedBrush : Palette3.BaseBrush;

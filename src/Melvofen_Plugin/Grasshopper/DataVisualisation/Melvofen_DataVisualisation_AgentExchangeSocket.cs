@@ -176,7 +176,7 @@ internal sealed class CellularSimulationView : ElementSet
             .Select(g => new AgentRecord(
                 g.Key,
                 g.First()._Location,
-                Guid.Empty,
+                new Guid(g.Key, 0, 0, new byte[8]),
                 Melvofen_CompilerMessageStorage.ForMark
             ))
             .ToList();

@@ -9,13 +9,13 @@ using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 
-namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
+namespace BellaNex.Domain.Physics
     {
     public class GridCellClass
         {
-        [Persist(PersistTarget.Always)]
+        [FieldKey(PersistMode2.Default2)]
         internal Point3d _Location;
-        [Persist(PersistTarget.Always)]
+        [FieldKey(PersistMode2.Default2)]
         internal List<Melvofen_Physics_AgentInstance> _Agents = new List<Melvofen_Physics_AgentInstance>();
 
         public GridCellClass()

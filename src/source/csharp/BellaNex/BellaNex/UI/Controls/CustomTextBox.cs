@@ -132,6 +132,7 @@ namespace BellaNex.UI.Controls
             LostFocus += (sender, e) => OnLostFocus(sender, e);
             MouseUp += (sender, e) => OnMouseUp(sender, e);
             MouseLeave += (sender, e) => OnMouseLeave(sender, e);
+            KeyDown += (sender, e) => OnKeyDown(sender, e);
             _cursorTimer = new UITimer { Interval = 0.5 };
             _cursorTimer.Elapsed += (sender, e) => OnTimerElapsed(sender, e);
             CanFocus = true;
@@ -263,6 +264,31 @@ namespace BellaNex.UI.Controls
         private void OnMouseLeave(object sender, MouseEventArgs e)
         {
             _isMouseDown = false;
+        }
+
+        private void OnKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Keys.Backspace || e.Key == Keys.Delete)
+            {
+                int index = e.Key == Keys.Backspace ? _cursorPosition - 1 : _cursorPosition;
+                if (!RemoveSelectedText())
+                {
+                    if (index < 0 || index >= currentText.Length) return;
+                    currentText = currentText.Remove(index, 1);
+                    _cursorPosition = index;
+                }
+            }
+            else if (CustomControls.GetPrintableChar(e, out char c) && InputChecker(c))
+            {
+                RemoveSelectedText();
+                currentText = currentText.Insert(_cursorPosition, c.ToString());
+                _cursorPosition++;
+            }
+            else return;
+
+            e.Handled = true;
+            Invalidate();
+            OnTextChanged();
         }
 
         private void OnGotFocus(object sender, EventArgs e)

@@ -284,12 +284,15 @@ namespace BellaNex.Components.Network
             _simulationData.Refresh(_queuedAgents, _ActiveAgentInstances, iteration + 1);
 
             ChangeCount += 1;
+            Cache.RequestCapture(ChangeCount);
 
             bool finished = !added && _ActiveAgentInstances.Count == 0;
             string message;
             if (finished)
             {
                 StopController();
+                Cache.CaptureIfChanged(ChangeCount);
+                Cache.ExportGif(true);
                 message = $"Finished after {ChangeCount} iterations: {_queuedAgents.Count} agents reached their last target.";
             }
             else
