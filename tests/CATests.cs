@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -183,5 +185,30 @@ namespace BellaNex.Tests
             Assert.Equal(1, Count(c, "retired"));
             Assert.Equal(1, Count(c, "waiting"));
         }
+
+        [Fact]
+        public void AReachedTargetGivesWayToTheNextAndAnUnreachedOneStays()
+        {
+            var c = Build(1, 200);
+            object simulation = Output(c.Compile, 1).Single();
+            object agent = ((IList)Field(simulation, "_AgentInstancesList"))[0];
+            var targets = (IList)Field(Field(agent, "_Characteristics"), "_Targets");
+            object exit = targets[0];
+            object here = Activator.CreateInstance(exit.GetType(), true);
+            here.GetType().GetField("Index", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(here, 5);
+            targets.Insert(0, here);
+            object state = Field(agent, "_State");
+            state.GetType().GetField("_CurrentLocation", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(state, 5);
+
+            var agents = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(agent.GetType()));
+            agents.Add(agent);
+            MethodInfo advance = simulation.GetType().GetMethod("AdvanceReachedTargets", BindingFlags.Instance | BindingFlags.NonPublic);
+            advance.Invoke(simulation, new[] { agents });
+            Assert.Same(exit, targets[0]);
+            advance.Invoke(simulation, new[] { agents });
+            Assert.Single(targets);
+        }
+
+        private static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
     }
 }
