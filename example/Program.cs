@@ -51,11 +51,11 @@ namespace BellaNex.Example
                 foreach (var c in group.OrderBy(c => c.Name))
                     Console.WriteLine($"  {c.Name} ({c.NickName}){(c.Exposure == GH_Exposure.hidden ? " [hidden]" : "")}");
             }
-            return args.Length > 0 ? Solve(args[0], components.Select(c => c.GetType()).ToList()) : 0;
+            return args.Length > 0 ? Solve(args[0], components) : 0;
         }
 
         // Solves a definition file: one statement a line (see README).
-        private static int Solve(string path, List<Type> componentTypes)
+        private static int Solve(string path, List<GH_Component> components)
         {
             var doc = new GH_Document();
             var canvas = new GH_Canvas { Document = doc };
@@ -72,10 +72,10 @@ namespace BellaNex.Example
                 if ((m = Regex.Match(line, @"^(\w+)\s*=\s*([^.=<""]+)$")).Success && !ids.ContainsKey(m.Groups[1].Value))
                 {
                     var name = m.Groups[2].Value.Trim();
-                    var type = componentTypes.FirstOrDefault(t => Create(t).Name.Equals(name, StringComparison.OrdinalIgnoreCase))
-                        ?? componentTypes.FirstOrDefault(t => Create(t).NickName.Equals(name, StringComparison.OrdinalIgnoreCase))
+                    var known = components.FirstOrDefault(c => c.Name.Equals(name, StringComparison.OrdinalIgnoreCase))
+                        ?? components.FirstOrDefault(c => c.NickName.Equals(name, StringComparison.OrdinalIgnoreCase))
                         ?? throw new InvalidDataException($"line {lineNo}: no component named {name}");
-                    var component = Create(type);
+                    var component = (GH_Component)Activator.CreateInstance(known.GetType());
                     doc.AddObject(component, false);
                     ids[m.Groups[1].Value] = component;
                 }
@@ -103,8 +103,6 @@ namespace BellaNex.Example
             }
             return 0;
         }
-
-        private static GH_Component Create(Type type) => (GH_Component)Activator.CreateInstance(type);
 
         private static IGH_Param Param(IList<IGH_Param> list, string key)
         {

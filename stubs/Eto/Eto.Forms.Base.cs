@@ -30,7 +30,6 @@ namespace Eto.Forms
         public Cursor Cursor { get; set; }
         public string ToolTip { get; set; }
         public string ID { get; set; }
-        public bool HasFocus => focused == this;
 
         // An image stands where a control is expected (PixelLayout.Add(bitmap, x, y)): an ImageView shows it.
         public static implicit operator Control(Image image) => new ImageView { Image = image };

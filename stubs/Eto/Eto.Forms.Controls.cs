@@ -57,14 +57,12 @@ namespace Eto.Forms
     {
         public event EventHandler<EventArgs> Click;
         protected virtual void OnClick(EventArgs e) => Click?.Invoke(this, e);
-        public void PerformClick() => OnClick(EventArgs.Empty);
     }
 
     public class LinkButton : TextControl
     {
         public event EventHandler<EventArgs> Click;
         protected virtual void OnClick(EventArgs e) => Click?.Invoke(this, e);
-        public void PerformClick() => OnClick(EventArgs.Empty);
     }
 
     public class TextBox : TextControl { }
@@ -80,10 +78,7 @@ namespace Eto.Forms
 
     public class CheckBox : TextControl
     {
-        bool? isChecked = false;
-        public bool? Checked { get => isChecked; set { if (isChecked == value) return; isChecked = value; OnCheckedChanged(EventArgs.Empty); } }
-        public event EventHandler<EventArgs> CheckedChanged;
-        protected virtual void OnCheckedChanged(EventArgs e) => CheckedChanged?.Invoke(this, e);
+        public bool? Checked { get; set; } = false;
     }
 
     public class NumericStepper : Control
@@ -92,7 +87,7 @@ namespace Eto.Forms
         public double Value
         {
             get => value;
-            set { var v = Math.Max(MinValue, Math.Min(MaxValue, value)); if (this.value == v) return; this.value = v; OnValueChanged(EventArgs.Empty); }
+            set { this.value = Math.Max(MinValue, Math.Min(MaxValue, value)); }
         }
         public double MinValue { get; set; } = double.MinValue;
         public double MaxValue { get; set; } = double.MaxValue;
@@ -100,17 +95,12 @@ namespace Eto.Forms
         public int DecimalPlaces { get; set; }
         public Color TextColor { get; set; } = Colors.Black;
         public Font Font { get; set; }
-        public event EventHandler<EventArgs> ValueChanged;
-        protected virtual void OnValueChanged(EventArgs e) => ValueChanged?.Invoke(this, e);
     }
 
     public class ColorPicker : Control
     {
-        Color value = Colors.Black;
-        public Color Value { get => value; set { if (this.value == value) return; this.value = value; OnValueChanged(EventArgs.Empty); } }
+        public Color Value { get; set; } = Colors.Black;
         public bool AllowAlpha { get; set; }
-        public event EventHandler<EventArgs> ValueChanged;
-        protected virtual void OnValueChanged(EventArgs e) => ValueChanged?.Invoke(this, e);
     }
 
     public class ProgressBar : Control

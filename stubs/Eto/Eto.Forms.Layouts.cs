@@ -32,17 +32,13 @@ namespace Eto.Forms
     public class PixelLayout : Control
     {
         readonly List<Control> controls = new List<Control>();
-        readonly Dictionary<Control, Point> locations = new Dictionary<Control, Point>();
 
         public IEnumerable<Control> Controls => controls;
-        public Point GetLocation(Control control) => locations[control];
-
         public void Add(Control control, int x, int y) => Add(control, new Point(x, y));
 
         public void Add(Control control, Point location)
         {
-            if (!locations.ContainsKey(control)) controls.Add(control);
-            locations[control] = location;
+            if (!controls.Contains(control)) controls.Add(control);
         }
 
         internal override IEnumerable<Control> Children => controls;

@@ -19,8 +19,6 @@ namespace Grasshopper.GUI.Canvas
     {
         public GH_Document Document { get; set; }
         public Cursor Cursor { get; set; }
-        // Set by a host that wants Render to draw somewhere; null otherwise.
-        public Graphics Graphics { get; set; }
         public static explicit operator Control(GH_Canvas canvas) => null;
     }
 
@@ -99,7 +97,6 @@ namespace Grasshopper.Kernel
         RectangleF Bounds { get; set; }
         PointF Pivot { get; set; }
         void PerformLayout();
-        void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel);
         GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e);
         GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e);
         GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e);
@@ -118,8 +115,7 @@ namespace Grasshopper.Kernel.Attributes
         public virtual PointF Pivot { get; set; }
         public void PerformLayout() => Layout();
         protected virtual void Layout() { Bounds = new RectangleF(Pivot.X, Pivot.Y, 50f, 24f); }
-        // Calls Render with the canvas's Graphics (null unless the host gave one).
-        public void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel) => Render(canvas, canvas?.Graphics, channel);
+        // Nothing renders here: the canvas draws nothing.
         protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
         public virtual GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
         public virtual GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;

@@ -18,7 +18,6 @@ namespace GH_IO.Serialization
     public interface GH_IReader
     {
         string Name { get; }
-        bool ItemExists(string itemName);
         bool TryGetBoolean(string itemName, ref bool value);
         bool TryGetInt32(string itemName, ref int value);
         bool TryGetDouble(string itemName, ref double value);
@@ -38,7 +37,6 @@ namespace GH_IO.Serialization
         public void SetString(string itemName, string value) => m_items[itemName] = value;
         public void SetDrawingColor(string itemName, Color value) => m_items[itemName] = value;
 
-        public bool ItemExists(string itemName) => m_items.ContainsKey(itemName);
         private bool TryGet<T>(string itemName, ref T value) { if (m_items.TryGetValue(itemName, out var v) && v is T t) { value = t; return true; } return false; }
         public bool TryGetBoolean(string itemName, ref bool value) => TryGet(itemName, ref value);
         public bool TryGetInt32(string itemName, ref int value) => TryGet(itemName, ref value);

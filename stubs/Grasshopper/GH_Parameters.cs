@@ -174,66 +174,55 @@ namespace Grasshopper.Kernel.Parameters
     public class Param_GenericObject : GH_PersistentParam<IGH_Goo>
     {
         public Param_GenericObject() : base("Data", "D", "Contains a collection of generic data", "Params", "Primitive") { }
-        public override string TypeName => "Generic Data";
     }
 
     public class Param_Number : GH_PersistentParam<GH_Number>
     {
         public Param_Number() : base("Number", "Num", "Contains a collection of floating point numbers", "Params", "Primitive") { }
-        public override string TypeName => "Number";
     }
 
     public class Param_Integer : GH_PersistentParam<GH_Integer>
     {
         public Param_Integer() : base("Integer", "Int", "Contains a collection of integer numbers", "Params", "Primitive") { }
-        public override string TypeName => "Integer";
     }
 
     public class Param_String : GH_PersistentParam<GH_String>
     {
         public Param_String() : base("Text", "Txt", "Contains a collection of text fragments", "Params", "Primitive") { }
-        public override string TypeName => "Text";
     }
 
     public class Param_Boolean : GH_PersistentParam<GH_Boolean>
     {
         public Param_Boolean() : base("Boolean", "Bool", "Contains a collection of boolean values", "Params", "Primitive") { }
-        public override string TypeName => "Boolean";
     }
 
     public class Param_Interval : GH_PersistentParam<GH_Interval>
     {
         public Param_Interval() : base("Domain", "Dom", "Contains a collection of numeric domains", "Params", "Primitive") { }
-        public override string TypeName => "Domain";
     }
 
     public class Param_Plane : GH_PersistentParam<GH_Plane>
     {
         public Param_Plane() : base("Plane", "Pln", "Contains a collection of planes", "Params", "Geometry") { }
-        public override string TypeName => "Plane";
     }
 
     public class Param_Point : GH_PersistentGeometryParam<GH_Point>
     {
         public Param_Point() : base("Point", "Pt", "Contains a collection of points", "Params", "Geometry") { }
-        public override string TypeName => "Point";
     }
 
     public class Param_Curve : GH_PersistentGeometryParam<GH_Curve>
     {
         public Param_Curve() : base("Curve", "Crv", "Contains a collection of generic curves", "Params", "Geometry") { }
-        public override string TypeName => "Curve";
     }
 
     public class Param_Mesh : GH_PersistentGeometryParam<GH_Mesh>
     {
         public Param_Mesh() : base("Mesh", "Mesh", "Contains a collection of polygon meshes", "Params", "Geometry") { }
-        public override string TypeName => "Mesh";
     }
 
     public class Param_Geometry : GH_PersistentGeometryParam<IGH_GeometricGoo>
     {
         public Param_Geometry() : base("Geometry", "Geo", "Contains a collection of generic geometry", "Params", "Geometry") { }
-        public override string TypeName => "Geometry";
     }
 }

@@ -26,10 +26,8 @@ namespace Grasshopper.Kernel
 
     public class GH_ComponentServer
     {
-        public Dictionary<string, Bitmap> CategoryIcons { get; } = new Dictionary<string, Bitmap>();
-        public Dictionary<string, char> CategorySymbolNames { get; } = new Dictionary<string, char>();
-        public void AddCategoryIcon(string category, Bitmap icon) { CategoryIcons[category] = icon; }
-        public void AddCategorySymbolName(string category, char symbol) { CategorySymbolNames[category] = symbol; }
+        public void AddCategoryIcon(string category, Bitmap icon) { }
+        public void AddCategorySymbolName(string category, char symbol) { }
     }
 }
 

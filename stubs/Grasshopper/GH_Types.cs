@@ -67,7 +67,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Number() { }
         public GH_Number(double value) : base(value) { }
-        public override string TypeName => "Number";
         public override IGH_Goo Duplicate() => new GH_Number(m_value);
     }
 
@@ -75,7 +74,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Integer() { }
         public GH_Integer(int value) : base(value) { }
-        public override string TypeName => "Integer";
         public override IGH_Goo Duplicate() => new GH_Integer(m_value);
     }
 
@@ -83,7 +81,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_String() { }
         public GH_String(string value) : base(value) { }
-        public override string TypeName => "Text";
         public override IGH_Goo Duplicate() => new GH_String(m_value);
         public override string ToString() => m_value;
     }
@@ -92,7 +89,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Boolean() { }
         public GH_Boolean(bool value) : base(value) { }
-        public override string TypeName => "Boolean";
         public override IGH_Goo Duplicate() => new GH_Boolean(m_value);
         public override string ToString() => m_value ? "True" : "False";
     }
@@ -101,7 +97,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Interval() { }
         public GH_Interval(Interval value) : base(value) { }
-        public override string TypeName => "Domain";
         public override IGH_Goo Duplicate() => new GH_Interval(m_value);
     }
 
@@ -109,7 +104,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Plane() { }
         public GH_Plane(Plane value) : base(value) { }
-        public override string TypeName => "Plane";
         public override IGH_Goo Duplicate() => new GH_Plane(m_value);
     }
 
@@ -117,7 +111,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Point() { }
         public GH_Point(Point3d value) : base(value) { }
-        public override string TypeName => "Point";
         public override IGH_Goo Duplicate() => new GH_Point(m_value) { ReferenceID = ReferenceID };
     }
 
@@ -125,7 +118,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Curve() { }
         public GH_Curve(Curve value) : base(value) { }
-        public override string TypeName => "Curve";
         public override IGH_Goo Duplicate() => new GH_Curve((Curve)m_value?.Duplicate()) { ReferenceID = ReferenceID };
     }
 
@@ -133,7 +125,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Mesh() { }
         public GH_Mesh(Mesh value) : base(value) { }
-        public override string TypeName => "Mesh";
         public override IGH_Goo Duplicate() => new GH_Mesh((Mesh)m_value?.Duplicate()) { ReferenceID = ReferenceID };
     }
 
@@ -141,7 +132,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Brep() { }
         public GH_Brep(Brep value) : base(value) { }
-        public override string TypeName => "Brep";
         public override IGH_Goo Duplicate() => new GH_Brep((Brep)m_value?.Duplicate()) { ReferenceID = ReferenceID };
     }
 
@@ -150,7 +140,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_GeometryGoo() { }
         public GH_GeometryGoo(GeometryBase value) : base(value) { }
-        public override string TypeName => "Geometry";
         public override IGH_Goo Duplicate() => new GH_GeometryGoo(m_value?.Duplicate()) { ReferenceID = ReferenceID };
     }
 }

@@ -134,17 +134,6 @@ namespace Rhino.Geometry
 
         public Point3d PointAtNormalizedLength(double length) => PointAt(ParameterAtLength(length * GetLength()));
 
-        public double[] DivideByCount(int segmentCount, bool includeEnds)
-        {
-            if (segmentCount < 1 || _points.Count < 2) return null;
-            double total = GetLength();
-            var result = new List<double>();
-            int first = includeEnds ? 0 : 1;
-            int last = (includeEnds && !IsClosed) ? segmentCount : segmentCount - 1;
-            for (int i = first; i <= last; i++) result.Add(ParameterAtLength(total * i / segmentCount));
-            return result.ToArray();
-        }
-
         public bool TryGetPolyline(out Polyline polyline)
         {
             polyline = new Polyline(_points);

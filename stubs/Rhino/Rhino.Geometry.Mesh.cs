@@ -47,8 +47,8 @@ namespace Rhino.Geometry
         {
             Vertices = new MeshVertexList(this);
             Faces = new MeshFaceList(this);
-            Normals = new MeshVertexNormalList(this);
-            FaceNormals = new MeshFaceNormalList(this);
+            Normals = new MeshVertexNormalList();
+            FaceNormals = new MeshFaceNormalList();
             VertexColors = new MeshVertexColorList(this);
         }
 
@@ -63,8 +63,6 @@ namespace Rhino.Geometry
         public override bool Transform(Transform xform)
         {
             for (int i = 0; i < Vertices.Count; i++) Vertices[i] = (Point3f)(xform * (Point3d)Vertices[i]);
-            if (FaceNormals.Count > 0) FaceNormals.ComputeFaceNormals();
-            if (Normals.Count > 0) Normals.ComputeNormals();
             return true;
         }
 
@@ -90,8 +88,6 @@ namespace Rhino.Geometry
             for (int i = 0; i < other.Vertices.Count; i++) Vertices.Add(other.Vertices[i]);
             foreach (var f in other.Faces) Faces.AddFace(new MeshFace(f.A + offset, f.B + offset, f.C + offset, f.D + offset));
             if (colours) foreach (var c in other.VertexColors) VertexColors.Add(c);
-            if (other.Normals.Count > 0) Normals.ComputeNormals();
-            if (other.FaceNormals.Count > 0) FaceNormals.ComputeFaceNormals();
         }
 
         // Removes vertices no face uses.
@@ -109,8 +105,6 @@ namespace Rhino.Geometry
             foreach (var v in verts) Vertices.Add(v);
             foreach (var f in faces) Faces.AddFace(f);
             foreach (var c in cols) VertexColors.Add(c);
-            if (Normals.Count > 0) Normals.ComputeNormals();
-            if (FaceNormals.Count > 0) FaceNormals.ComputeFaceNormals();
             return true;
         }
 
@@ -375,50 +369,15 @@ namespace Rhino.Geometry.Collections
         IEnumerator IEnumerable.GetEnumerator() => _f.GetEnumerator();
     }
 
+    // Normals are not kept: nothing reads them.
     public class MeshVertexNormalList
     {
-        private readonly Mesh _mesh;
-        private readonly List<Vector3f> _n = new List<Vector3f>();
-        internal MeshVertexNormalList(Mesh mesh) { _mesh = mesh; }
-        public int Count => _n.Count;
-
-        // Each vertex normal is the unitized sum of the normals of the faces around it.
-        public bool ComputeNormals()
-        {
-            var sums = new Vector3d[_mesh.Vertices.Count];
-            for (int i = 0; i < _mesh.Faces.Count; i++)
-            {
-                var n = MeshFaceNormalList.FaceNormal(_mesh, i);
-                foreach (int v in _mesh.Faces[i].Indices) sums[v] += n;
-            }
-            _n.Clear();
-            foreach (var s in sums) { var u = s; u.Unitize(); _n.Add(new Vector3f((float)u.X, (float)u.Y, (float)u.Z)); }
-            return true;
-        }
+        public bool ComputeNormals() => true;
     }
 
     public class MeshFaceNormalList
     {
-        private readonly Mesh _mesh;
-        private readonly List<Vector3f> _n = new List<Vector3f>();
-        internal MeshFaceNormalList(Mesh mesh) { _mesh = mesh; }
-        public int Count => _n.Count;
-
-        public bool ComputeFaceNormals()
-        {
-            _n.Clear();
-            for (int i = 0; i < _mesh.Faces.Count; i++) { var n = FaceNormal(_mesh, i); _n.Add(new Vector3f((float)n.X, (float)n.Y, (float)n.Z)); }
-            return true;
-        }
-
-        internal static Vector3d FaceNormal(Mesh mesh, int faceIndex)
-        {
-            var f = mesh.Faces[faceIndex]; var v = mesh.Vertices;
-            Point3d a = v[f.A], b = v[f.B], c = v[f.C], d = v[f.D];
-            var n = f.IsQuad ? Vector3d.CrossProduct(c - a, d - b) : Vector3d.CrossProduct(b - a, c - a);
-            n.Unitize();
-            return n;
-        }
+        public bool ComputeFaceNormals() => true;
     }
 
     public class MeshVertexColorList : IEnumerable<Color>

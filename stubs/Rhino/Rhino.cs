@@ -13,10 +13,10 @@ namespace Rhino
         public static void WriteLine(string message) => Console.WriteLine(message);
     }
 
-    internal static class RhinoMath
+    public static class RhinoMath
     {
         public const double UnsetValue = -1.23432101234321e+308;
-        public const double ZeroTolerance = 1.0e-12;
+        public const double ZeroTolerance = 2.32830643653869629E-10;
         public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
     }
 

@@ -160,7 +160,7 @@ namespace BellaNex.Components.Common
                 Type itemType = target.IsGenericType ? target.GetGenericArguments()[0] : typeof(object);
                 foreach (object item in items)
                 {
-                    if (!TryConvertValue(Unwrap(item), itemType, out object converted)) return false;
+                    if (!TryConvertValue(DeconstructorClass.UnwrapGhGoo(item), itemType, out object converted)) return false;
                     list.Add(converted);
                 }
                 argument = list;
@@ -170,18 +170,13 @@ namespace BellaNex.Components.Common
             object value = null;
             if (DA.GetData(index, ref value) && value != null)
             {
-                return TryConvertValue(Unwrap(value), target, out argument);
+                return TryConvertValue(DeconstructorClass.UnwrapGhGoo(value), target, out argument);
             }
 
             if (target == typeof(string) && parameter.Name == "units" && !string.IsNullOrEmpty(tNickname)) argument = tNickname;
             else if (parameter.HasDefaultValue) argument = parameter.DefaultValue;
             else given = false;
             return true;
-        }
-
-        private static object Unwrap(object value)
-        {
-            return value is Grasshopper.Kernel.Types.IGH_Goo goo ? goo.ScriptVariable() : value;
         }
 
         private static bool TryConvertValue(object value, Type target, out object converted)

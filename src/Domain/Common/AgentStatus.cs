@@ -10,8 +10,6 @@ internal enum AgentStatus
     // Network
     Starting,
     C,
-    S,
-    R,
     F,
     _Grouping,
     _Dwelling,

@@ -214,7 +214,7 @@ namespace BellaNex.Defaults.Network
     }
     public class Melvofen_Network_WeightingsDefaults
     {
-        internal const double _ZeroTolerance = 2.32830643653869629E-10; // RhinoMath.ZeroTolerance
+        internal const double _ZeroTolerance = Rhino.RhinoMath.ZeroTolerance;
         internal const double _pf = 0.0;
         internal const string AGENT = "Agent ";
         [FieldKey(PersistMode2.Default2)]

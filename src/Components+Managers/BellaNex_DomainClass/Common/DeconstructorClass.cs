@@ -79,7 +79,7 @@ public class DeconstructorClass
         return needsUpdate;
     }
 
-    private static object UnwrapGhGoo(object value)
+    internal static object UnwrapGhGoo(object value)
     {
         if (value is IGH_Goo goo)
         {
