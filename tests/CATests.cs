@@ -1,17 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
-using BellaNex.Components.CA;
-using Grasshopper.GUI;
-using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Xunit;
-
 using static BellaNex.Tests.TestHost;
 
 namespace BellaNex.Tests
@@ -42,12 +36,16 @@ namespace BellaNex.Tests
         [Fact]
         public void ProgramComponentPlacesAProgramAtItsLocation()
         {
-            var c = CAChain.Build(3, 200);
+            var c = CAChain.Build(1, 200);
             object exit = Output(c.ExitProgram, 0).Single();
             Assert.Equal("100", Get(exit, "_Name"));
             Assert.Equal(Exit, Get(exit, "_Location"));
-            Assert.Equal(19, Get(exit, "Index")); // the compile placed it in its ground cell
-            Assert.Equal(20, Get(Output(c.EntranceProgram, 0).Single(), "Index"));
+            // compiled, the agent enters at the entrance's ground cell and walks to the exit's
+            object agent = Get(((IList)Get(Output(c.Compile, 1).Single(), "_AgentInstancesList"))[0], "_Characteristics");
+            object target = ((IList)Get(agent, "_Targets")).Cast<object>().Single();
+            Assert.Equal(Exit, Get(target, "_Location"));
+            Assert.Equal(19, Get(target, "Index"));
+            Assert.Equal(20, Get(Get(agent, "_Gate"), "Index"));
         }
 
         [Fact]
@@ -148,10 +146,9 @@ namespace BellaNex.Tests
             var targets = (IList)Get(Get(agent, "_Characteristics"), "_Targets");
             object exit = targets[0];
             object here = Activator.CreateInstance(exit.GetType(), true);
-            here.GetType().GetGet("Index", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(here, 5);
+            Set(here, "Index", 5);
             targets.Insert(0, here);
-            object state = Get(agent, "_State");
-            state.GetType().GetGet("_CurrentLocation", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(state, 5);
+            Set(Get(agent, "_State"), "_CurrentLocation", 5);
 
             var agents = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(agent.GetType()));
             agents.Add(agent);

@@ -1,83 +1,23 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using BellaNex.Components.CA;
-using BellaNex.Infrastructure.Grasshopper;
 using BellaNex.UI.Controls;
-using Grasshopper.GUI;
-using Grasshopper.GUI.Canvas;
-using Grasshopper.Kernel;
-using Rhino.Geometry;
 using Xunit;
+using static BellaNex.Tests.TestHost;
 
 namespace BellaNex.Tests
 {
     // Viewport capture (ImageCapture) switched on in the settings window's recording panel, during a CA run.
     public class CaptureTests
     {
-        private const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        // One agent walks from an entrance to an exit over a 15 x 6 ground; the run is not started yet.
-        private static (GH_Document doc, RunCASimulation run) Chain()
-        {
-            var doc = new GH_Document();
-            var env = new ConstructCAEnvironment();
-            var entrance = new ConstructCAProgram();
-            var exit = new ConstructCAProgram();
-            var agent = new ConstructCAAgentType();
-            var compile = new Melvofen_CompileCASimulation();
-            var run = new RunCASimulation();
-            foreach (GH_Component component in new GH_Component[] { env, entrance, exit, agent, compile, run })
-                doc.AddObject(component, false);
-
-            var outline = new Polyline(new[] { new Point3d(0, 0, 0), new Point3d(15, 0, 0), new Point3d(15, 3, 0), new Point3d(15, 6, 0), new Point3d(0, 6, 0), new Point3d(0, 3, 0), new Point3d(0, 0, 0) });
-            GH_Document.SetPersistentData(env.Params.Input[1], Mesh.CreateFromClosedPolyline(outline));
-            GH_Document.SetPersistentData(entrance.Params.Input[2], new Point3d(0.75, 3.75, 0));
-            GH_Document.SetPersistentData(exit.Params.Input[2], new Point3d(14.25, 2.25, 0));
-            agent.Params.Input[1].AddSource(exit.Params.Output[0]);
-            agent.Params.Input[7].AddSource(entrance.Params.Output[0]);
-            GH_Document.SetPersistentData(agent.Params.Input[6], 1.0);
-            GH_Document.SetPersistentData(compile.Params.Input[0], true);
-            compile.Params.Input[1].AddSource(agent.Params.Output[0]);
-            compile.Params.Input[2].AddSource(entrance.Params.Output[0]);
-            compile.Params.Input[2].AddSource(exit.Params.Output[0]);
-            compile.Params.Input[3].AddSource(env.Params.Output[0]);
-            GH_Document.SetPersistentData(run.Params.Input[0], 200);
-            run.Params.Input[2].AddSource(compile.Params.Output[1]);
-            doc.NewSolution(false);
-            return (doc, run);
-        }
-
-        private static void Raise(Eto.Forms.Control control, string method, EventArgs e)
-            => typeof(Eto.Forms.Control).GetMethod(method, Hidden).Invoke(control, new object[] { e });
-
-        private static void Press(Eto.Forms.Control control)
-        {
-            var press = new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, new Eto.Drawing.PointF(1, 1));
-            Raise(control, "OnMouseDown", press);
-            Raise(control, "OnMouseUp", press);
-        }
-
-        private static void Type(CustomTextBox box, string digits)
-        {
-            while (box.Text.Length > 0) Raise(box, "OnKeyDown", new Eto.Forms.KeyEventArgs(Eto.Forms.Keys.Backspace, Eto.Forms.KeyEventType.KeyDown));
-            foreach (char d in digits) Raise(box, "OnKeyDown", new Eto.Forms.KeyEventArgs(Eto.Forms.Keys.D0 + (d - '0'), Eto.Forms.KeyEventType.KeyDown));
-        }
-
-        private static IEnumerable<Eto.Forms.Control> All(Eto.Forms.Control c)
-            => new[] { c }.Concat(((IEnumerable<Eto.Forms.Control>)typeof(Eto.Forms.Control).GetProperty("Children", Hidden).GetValue(c)).Where(x => x != null).SelectMany(All));
-
         // Opens the run's settings window; in its recording panel presses the given toggles (0: frames as files,
         // 1: frames kept for the GIF), types the interval and a small capture size, and picks the folder with its button.
         private static string SwitchOn(RunCASimulation run, int interval, params int[] toggles)
         {
-            typeof(Melvofen_ComponentTemplate).GetMethod("OpenMelvofenSettings", Hidden).Invoke(run, null);
-            var panels = (List<Eto.Forms.TableLayout>)typeof(Melvofen_ComponentTemplate).GetField("LayoutPanels", Hidden).GetValue(run);
-            var recording = panels.Select(p => All(p).ToList()).Single(c => c.OfType<CustomTextBox>().Count() == 4);
+            var recording = Panel(run, 4);
             foreach (int t in toggles) Press(recording.OfType<CustomToggle>().ElementAt(t));
             var boxes = recording.OfType<CustomTextBox>().ToList();
             Type(boxes[1], interval.ToString());
@@ -91,18 +31,10 @@ namespace BellaNex.Tests
         }
 
         // Clicks the run button, then solves until the run has completed.
-        private static int RunToTheEnd(GH_Document doc, RunCASimulation run)
+        private static int RunToTheEnd(RunCASimulation run)
         {
-            var attributes = run.Attributes;
-            attributes.PerformLayout();
-            object boxes = attributes.GetType().GetField("Boxs", Hidden).GetValue(attributes);
-            RectangleF rect = boxes is List<RectangleF> list ? list[0] : (RectangleF)boxes;
-            var e = new GH_CanvasMouseEvent(new PointF(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f));
-            var canvas = new GH_Canvas { Document = doc };
-            attributes.RespondToMouseDown(canvas, e);
-            attributes.RespondToMouseUp(canvas, e);
-            doc.SolveUntilIdle(2000);
-            string message = (string)run.Params.Output[1].VolatileData.AllData(true).Single().ScriptVariable();
+            Click(run, "Boxs").SolveUntilIdle(2000);
+            string message = (string)Output(run, 1).Single();
             Assert.StartsWith("CA simulation completed", message);
             return int.Parse(Regex.Match(message, @"step (\d+)").Groups[1].Value);
         }
@@ -113,9 +45,9 @@ namespace BellaNex.Tests
         [Fact]
         public void WithBothRecordingSwitchesOnARunWritesEachStepAsPngAndItsEndAsGif()
         {
-            var (doc, run) = Chain();
+            var run = CAChain.Build(1, 200).Run;
             string folder = SwitchOn(run, 1, 0, 1);
-            int steps = RunToTheEnd(doc, run);
+            int steps = RunToTheEnd(run);
 
             Assert.Equal(Enumerable.Range(1, steps), Frames(folder));
             using (var png = System.Drawing.Image.FromFile(Path.Combine(folder, "frame_1.png")))
@@ -129,9 +61,9 @@ namespace BellaNex.Tests
         [Fact]
         public void TheFileSwitchAloneWritesEveryIntervalthStepAndTheLastButNoGif()
         {
-            var (doc, run) = Chain();
+            var run = CAChain.Build(1, 200).Run;
             string folder = SwitchOn(run, 4, 0);
-            int steps = RunToTheEnd(doc, run);
+            int steps = RunToTheEnd(run);
 
             Assert.NotEqual(0, steps % 4);
             Assert.Equal(Enumerable.Range(1, steps / 4).Select(i => 4 * i).Concat(new[] { steps }), Frames(folder));

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using BellaNex.Components.Common;
 using BellaNex.Domain.CA;
 using BellaNex.Domain.Common;
-using Grasshopper.GUI;
-using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Parameters;
@@ -15,6 +11,7 @@ using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Xunit;
+using static BellaNex.Tests.TestHost;
 
 namespace BellaNex.Tests
 {
@@ -37,24 +34,10 @@ namespace BellaNex.Tests
         private static void Set(GH_Component c, string input, params object[] values) =>
             GH_Document.SetPersistentData(c.Params.Input.First(p => p.Name == input), values);
 
-        private static List<object> Out(GH_Component c, int index) =>
-            c.Params.Output[index].VolatileData.AllData(true).Select(g => g.ScriptVariable()).ToList();
-
         // The fields of a Domain object as the deconstructor reads them (name -> value).
         private static Dictionary<string, object> Fields(object domainObject) =>
             DeconstructorClass.GetProperties(new List<IGH_Goo> { new GH_ObjectWrapper(domainObject) }, out _, out _)
                 .Branch(0).ToDictionary(t => t.Item1, t => t.Item2);
-
-        private static void ClickConstruct(GH_Component c)
-        {
-            var attributes = c.Attributes;
-            attributes.PerformLayout();
-            var button = ((List<RectangleF>)attributes.GetType().GetField("buttonBounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(attributes))[0];
-            var e = new GH_CanvasMouseEvent(new PointF(button.X + button.Width / 2f, button.Y + button.Height / 2f));
-            var canvas = new GH_Canvas { Document = c.OnPingDocument() };
-            attributes.RespondToMouseDown(canvas, e);
-            attributes.RespondToMouseUp(canvas, e);
-        }
 
         [Fact]
         public void ExternalDataHoldsThePointsAndTheTimesScaledToTheTimeRange()
@@ -67,7 +50,7 @@ namespace BellaNex.Tests
             Set(c, "Name", "Sensors");
             Solve(doc);
 
-            var data = Assert.IsType<Melvofen_ExternalData>(Assert.Single(Out(c, 0)));
+            var data = Assert.IsType<Melvofen_ExternalData>(Assert.Single(Output(c, 0)));
             var fields = Fields(data);
             Assert.Equal("Sensors", fields["_Name"]);
             Assert.Equal(3, ((List<Point3d>)fields["_Points"]).Count);
@@ -90,7 +73,7 @@ namespace BellaNex.Tests
             Set(c, "Times", 1.0, 2.0);
             Solve(doc);
             Assert.Contains(c.RuntimeMessages(GH_RuntimeMessageLevel.Error), m => m.Contains("invalid point"));
-            Assert.Empty(Out(c, 0));
+            Assert.Empty(Output(c, 0));
         }
 
         [Fact]
@@ -104,13 +87,13 @@ namespace BellaNex.Tests
                 new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(0, 0, 1.8) }));
             Solve(doc);
 
-            var character = Assert.IsType<Melvofen_Character>(Assert.Single(Out(c, 0)));
+            var character = Assert.IsType<Melvofen_Character>(Assert.Single(Output(c, 0)));
             Assert.Equal("MelvofenCharacterType:Walker", character.ToString());
             Assert.Equal(2, ((List<GeometryBase>)Fields(character)["_Geometry"]).Count);
         }
 
         [Fact]
-        public void ConstructorButtonRebuildsTheInputsToTheTypesConstructorParameters()
+        public void ConstructorButtonRebuildsTheInputsToTheTypesConstructorParametersAndBuildsTheObjectFromTheirValues()
         {
             var c = new DynamicConstructor();
             var doc = Doc(c);
@@ -119,23 +102,17 @@ namespace BellaNex.Tests
             Assert.Single(c.Params.Input);
             Assert.Contains(c.RuntimeMessages(GH_RuntimeMessageLevel.Remark), m => m.Contains("Click Construct"));
 
-            ClickConstruct(c);
+            Click(c, "buttonBounds");
             Solve(doc);
-
             Assert.Equal(new[] { "Type", "name", "geometry", "plane" }, c.Params.Input.Select(p => p.Name));
             Assert.Equal(GH_ParamAccess.list, c.Params.Input[2].Access);
             Assert.Equal(GH_ParamAccess.item, c.Params.Input[3].Access);
             Assert.Contains(c.RuntimeMessages(GH_RuntimeMessageLevel.Warning), m => m.Contains("name, geometry, plane"));
-        }
 
-        [Fact]
-        public void ConstructorBuildsTheObjectFromTheValuesGivenToTheRebuiltInputs()
-        {
-            var c = new DynamicConstructor();
-            var doc = Doc(c);
+            // another type: a click rebuilds the inputs again, and their values build the object
             Set(c, "Type", "Melvofen_Ruleset");
             Solve(doc);
-            ClickConstruct(c);
+            Click(c, "buttonBounds");
             Solve(doc);
 
             Set(c, "name", "Noise");
@@ -148,7 +125,7 @@ namespace BellaNex.Tests
             Set(c, "responseProfile", "Quadratic");
             Solve(doc);
 
-            var ruleset = Assert.IsType<Melvofen_Ruleset>(Assert.Single(Out(c, 0)));
+            var ruleset = Assert.IsType<Melvofen_Ruleset>(Assert.Single(Output(c, 0)));
             var fields = Fields(ruleset);
             Assert.Equal("Noise", fields["_Name"]);
             Assert.Equal(0.8, fields["_Influence"]);
@@ -168,10 +145,10 @@ namespace BellaNex.Tests
             Solve(doc);
 
             Assert.Equal(new[] { "_Name", "_Points", "_Values", "_ValueDomain", "_Influence" }, c.Params.Output.Select(p => p.Name));
-            Assert.Equal(new object[] { "Sensors" }, Out(c, 0));
-            Assert.Equal(new object[] { new Point3d(1, 2, 0), new Point3d(3, 4, 0) }, Out(c, 1));
-            Assert.Equal(new object[] { 0.0, 1.0 }, Out(c, 2));
-            Assert.Equal(new object[] { 0.7 }, Out(c, 4));
+            Assert.Equal(new object[] { "Sensors" }, Output(c, 0));
+            Assert.Equal(new object[] { new Point3d(1, 2, 0), new Point3d(3, 4, 0) }, Output(c, 1));
+            Assert.Equal(new object[] { 0.0, 1.0 }, Output(c, 2));
+            Assert.Equal(new object[] { 0.7 }, Output(c, 4));
         }
 
         [Fact]
@@ -229,7 +206,7 @@ namespace BellaNex.Tests
             source.ExpireSolution(false);
             Solve(doc);
             Assert.Equal(new[] { "Loading a network, but the network has no elements." }, c.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
-            Assert.Empty(Out(c, 0));
+            Assert.Empty(Output(c, 0));
         }
 
         [Fact]
@@ -240,8 +217,7 @@ namespace BellaNex.Tests
             ground.Faces.AddFace(0, 2, 3, 1);
             ground.Faces.AddFace(2, 4, 5, 3);
             var data = new Melvofen_CA_SimulationData();
-            typeof(Melvofen_CA_SimulationData).GetField("_GroundCells", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(data, Enumerable.Range(0, 2).Select(i => new GroundCellClass(ground, i, 0, 1, 1, new Melvofen_Character())).ToList());
+            TestHost.Set(data, "_GroundCells", Enumerable.Range(0, 2).Select(i => new GroundCellClass(ground, i, 0, 1, 1, new Melvofen_Character())).ToList());
             var source = new Param_GenericObject();
             var c = new SelectMelvofenElement();
             var doc = Doc(source, c);
@@ -252,44 +228,35 @@ namespace BellaNex.Tests
             // the person clicks the second cell in the viewport, then presses Enter
             Rhino.Input.Custom.GetPoint.HostPoints.Enqueue(new Point3d(2.25, 0.75, 0));
             Rhino.Input.Custom.GetPoint.HostPoints.Enqueue(null);
-            var attributes = c.Attributes;
-            attributes.PerformLayout();
-            var button = (RectangleF)attributes.GetType().GetField("PreviewButtonBounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(attributes);
-            var e = new GH_CanvasMouseEvent(new PointF(button.X + button.Width / 2f, button.Y + button.Height / 2f));
-            attributes.RespondToMouseDown(new GH_Canvas { Document = doc }, e);
-            attributes.RespondToMouseUp(new GH_Canvas { Document = doc }, e);
+            Click(c, "PreviewButtonBounds");
 
-            Assert.Equal(new object[] { 1 }, Out(c, 0));
+            Assert.Equal(new object[] { 1 }, Output(c, 0));
         }
 
         // Helpers (issue 8): internal classes, reached by reflection.
-        private static readonly Assembly Plugin = typeof(ConstructExternalData).Assembly;
-
-        private static object Call(string type, string method, params object[] args) =>
-            Plugin.GetType(type).GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, args);
+        private static readonly Type Deflate = Plugin.GetType("DeflateTables");
 
         [Fact]
         public void KdTreeAnswersNearestRadiusAndKNearestQueriesLikeABruteForceSearch()
         {
             var random = new Random(7);
             var points = Enumerable.Range(0, 100).Select(_ => new Point3d(random.NextDouble() * 10, random.NextDouble() * 10, random.NextDouble() * 3)).ToList();
-            var tree = Activator.CreateInstance(Plugin.GetType("PointKdTree"), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { points }, null);
-            var type = tree.GetType();
+            var tree = New(Plugin.GetType("PointKdTree"), points);
             for (int q = 0; q < 20; q++)
             {
                 var target = new Point3d(random.NextDouble() * 10, random.NextDouble() * 10, random.NextDouble() * 3);
                 var byDistance = Enumerable.Range(0, points.Count).OrderBy(i => points[i].DistanceTo(target)).ToList();
 
                 var args = new object[] { target, -1 };
-                type.GetMethod("NearestWithIndex", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, args);
+                Call(tree, "NearestWithIndex", args);
                 Assert.Equal(byDistance[0], (int)args[1]);
 
                 args = new object[] { target, 2.5, null };
-                type.GetMethod("CollectWithinRadius", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, args);
+                Call(tree, "CollectWithinRadius", args);
                 Assert.Equal(byDistance.Where(i => points[i].DistanceTo(target) <= 2.5).OrderBy(i => i), ((List<int>)args[2]).OrderBy(i => i));
 
                 args = new object[] { target, 4, null };
-                type.GetMethod("KNearestWithIndices", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, args);
+                Call(tree, "KNearestWithIndices", args);
                 Assert.Equal(byDistance.Take(4).OrderBy(i => i), ((List<int>)args[2]).OrderBy(i => i));
             }
         }
@@ -298,16 +265,14 @@ namespace BellaNex.Tests
         public void DeflateCodeLengthsAreHuffmansAndTheirCodesCanonical()
         {
             // frequencies 5, 9, 12, 13, 16, 45 -> Huffman lengths 4, 4, 3, 3, 3, 1
-            Assert.Equal(new[] { 4, 4, 3, 3, 3, 1 }, (int[])Call("DeflateTables", "BuildLengths", new[] { 5, 9, 12, 13, 16, 45 }));
+            Assert.Equal(new[] { 4, 4, 3, 3, 3, 1 }, (int[])Call(Deflate, "BuildLengths", new[] { 5, 9, 12, 13, 16, 45 }));
             // a length limit holds and the code stays complete (Kraft sum 1)
-            var limited = (int[])Call("DeflateTables", "BuildLengthsLimited", new[] { 1, 1, 2, 4, 8, 16, 32, 64, 128, 256 }, 4);
+            var limited = (int[])Call(Deflate, "BuildLengthsLimited", new[] { 1, 1, 2, 4, 8, 16, 32, 64, 128, 256 }, 4);
             Assert.True(limited.Max() <= 4);
             Assert.Equal(1.0, limited.Sum(l => Math.Pow(2, -l)), 9);
             // RFC 1951 3.2.2: lengths (3,3,3,3,3,2,4,4) -> codes 010 011 100 101 110 00 1110 1111
-            var codes = (Array)Call("DeflateTables", "CreateCodes", new[] { 3, 3, 3, 3, 3, 2, 4, 4 });
-            var type = codes.GetType().GetElementType();
-            var bits = codes.Cast<object>().Select(code => Convert.ToString((int)type.GetField("a", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(code), 2)
-                .PadLeft((int)type.GetField("b", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(code), '0'));
+            var codes = (Array)Call(Deflate, "CreateCodes", new[] { 3, 3, 3, 3, 3, 2, 4, 4 });
+            var bits = codes.Cast<object>().Select(code => Convert.ToString((int)Get(code, "a"), 2).PadLeft((int)Get(code, "b"), '0'));
             Assert.Equal(new[] { "010", "011", "100", "101", "110", "00", "1110", "1111" }, bits);
         }
 
@@ -319,8 +284,7 @@ namespace BellaNex.Tests
                 { Tuple.Create(0, 0), new List<Point3d> { new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(2, 0, 0), new Point3d(2.1, 0, 0) } },
                 { Tuple.Create(0, 1), new List<Point3d> { new Point3d(5, 1, 0), new Point3d(4, 1, 0), new Point3d(3, 1, 0), new Point3d(1, 1, 0) } },
             };
-            var footpath = (BellaNex.Infrastructure.Algorithms.Footpath)Activator.CreateInstance(typeof(BellaNex.Infrastructure.Algorithms.Footpath),
-                BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { track }, null);
+            var footpath = (BellaNex.Infrastructure.Algorithms.Footpath)New(typeof(BellaNex.Infrastructure.Algorithms.Footpath), track);
 
             Assert.Equal(6.1 / 6, footpath._AverageSpeed, 9);
             Assert.Equal(0.5, footpath._BidirectionalFlowRatio, 9);

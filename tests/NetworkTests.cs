@@ -1,18 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using BellaNex.Components.Network;
 using BellaNex.Defaults.Network;
 using BellaNex.Domain.Network;
-using Grasshopper.GUI;
-using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Xunit;
+using static BellaNex.Tests.TestHost;
 
 namespace BellaNex.Tests
 {
@@ -40,9 +36,6 @@ namespace BellaNex.Tests
             doc.AddObject(component, false);
             return component;
         }
-
-        private static List<object> Output(GH_Component component, int index) =>
-            component.Params.Output[index].VolatileData.AllData(true).Select(g => g is GH_ObjectWrapper w ? w.Value : g.ScriptVariable()).ToList();
 
         // Create Network over the curves, two programs and one agent type of the given count, compiled with seed 7.
         private static CompileNetworkSimulation Compile(GH_Document doc, IEnumerable<Curve> curves, Point3d spawn, Point3d exit, int count = 1)
@@ -146,22 +139,6 @@ namespace BellaNex.Tests
                 Assert.Single(Output(routes, 0)));
         }
 
-        // The run button: the first of the texts the simulation attributes draw.
-        private static void ClickRun(GH_Document doc, GH_Component run)
-        {
-            var attributes = run.Attributes;
-            attributes.PerformLayout();
-            var fields = new List<object>();
-            for (var t = attributes.GetType(); t != null; t = t.BaseType)
-                fields.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly).Select(f => f.GetValue(attributes)));
-            int count = fields.OfType<List<string>>().First().Count;
-            var box = fields.OfType<List<RectangleF>>().First(r => r.Count == count)[0];
-            var e = new GH_CanvasMouseEvent(new PointF(box.X + box.Width / 2f, box.Y + box.Height / 2f));
-            var canvas = new GH_Canvas { Document = doc };
-            attributes.RespondToMouseDown(canvas, e);
-            attributes.RespondToMouseUp(canvas, e);
-        }
-
         private static List<Point3d> Locations(string data) =>
             Regex.Matches(data, @" at ([^,\s]+),([^,\s]+),([^,\s]+),").Cast<Match>()
                 .Select(m => new Point3d(Number(m.Groups[1].Value), Number(m.Groups[2].Value), Number(m.Groups[3].Value))).ToList();
@@ -178,7 +155,7 @@ namespace BellaNex.Tests
             doc.NewSolution(false);
             Assert.StartsWith("Stopped", Output(run, 1).Single().ToString());
 
-            ClickRun(doc, run);
+            Click(run, "Boxs"); // the run button
             var exit = new Point3d(20, 15, 0);
             double previous = exit.DistanceTo(Point3d.Origin);
             for (int i = 0; i < 4; i++)

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using BellaNex.Components.Physics;
 using BellaNex.Domain.Physics;
 using Grasshopper.Kernel;
 using Newtonsoft.Json.Linq;
 using Rhino.Geometry;
 using Xunit;
+using static BellaNex.Tests.TestHost;
 
 namespace BellaNex.Tests
 {
@@ -57,9 +57,6 @@ namespace BellaNex.Tests
             return c;
         }
 
-        private static List<object> Output(GH_Component component, int index) =>
-            component.Params.Output[index].VolatileData.AllData(true).Select(g => g.ScriptVariable()).ToList();
-
         private static JObject Json(Chain c) => JObject.Parse((string)Output(c.Run, 1).Single());
 
         private static void Solve(Chain c, int solutions)
@@ -74,7 +71,7 @@ namespace BellaNex.Tests
             var c = Build(3);
             Solve(c, 1);
             var environment = Output(c.Environment, 0).Single();
-            var obstacles = (List<Curve>)typeof(Melvofen_Physics_Environment).GetField("_Obstacles", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(environment);
+            var obstacles = (List<Curve>)Get(environment, "_Obstacles");
             Assert.Single(obstacles);
             Assert.True(obstacles[0].IsClosed);
         }
@@ -95,7 +92,11 @@ namespace BellaNex.Tests
         {
             var c = Build(3);
             Solve(c, 1);
-            Assert.Equal("Agent PhysicsAgentType", Output(c.Agent, 0).Single().ToString());
+            object agentType = Output(c.Agent, 0).Single();
+            Assert.Equal("PhysicsAgentType", Get(agentType, "_Name"));
+            Assert.Equal(3, Get(agentType, "_Count"));
+            Assert.Equal(new object[] { Entry }, ((List<Melvofen_Physics_Program>)Get(agentType, "_Gates")).Select(p => Get(p, "_Location")));
+            Assert.Equal(new object[] { Exit }, ((List<Melvofen_Physics_Program>)Get(agentType, "_Targets")).Select(p => Get(p, "_Location")));
 
             var withoutTargets = Build(3);
             withoutTargets.Agent.Params.Input[4].RemoveAllSources();
@@ -146,15 +147,6 @@ namespace BellaNex.Tests
 
         // --- rules (the domain members are internal: reached by reflection) ---
 
-        private static readonly Assembly Plugin = typeof(RunPhysicsSimulation).Assembly;
-        private const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-
-        private static object Call(object target, string name, params object[] args) =>
-            (target as Type ?? target.GetType()).GetMethods(All).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(target is Type ? null : target, args);
-
-        private static void Set(object target, string field, object value) => target.GetType().GetField(field, All).SetValue(target, value);
-        private static object Get(object target, string field) => target.GetType().GetField(field, All).GetValue(target);
-
         private static Melvofen_Physics_AgentInstance Agent(int id, Point3d location, Point3d destination)
         {
             var agent = new Melvofen_Physics_AgentInstance();
@@ -171,7 +163,7 @@ namespace BellaNex.Tests
 
         private static object Grid(params Melvofen_Physics_AgentInstance[] agents)
         {
-            var grid = Activator.CreateInstance(Plugin.GetType("SpatialHashGrid`1").MakeGenericType(typeof(Melvofen_Physics_AgentInstance)), All, null, new object[] { 11.0 }, null);
+            var grid = New(Plugin.GetType("SpatialHashGrid`1").MakeGenericType(typeof(Melvofen_Physics_AgentInstance)), 11.0);
             foreach (var agent in agents) Call(grid, "Add2", agent);
             return grid;
         }
@@ -208,15 +200,15 @@ namespace BellaNex.Tests
         public void KdTreeFindsTheNearestPointAndThePointsInARadius()
         {
             var points = new List<Point3d> { new Point3d(0, 0, 0), new Point3d(5, 0, 0), new Point3d(5, 5, 0), new Point3d(9, 1, 0), new Point3d(1, 8, 0) };
-            var tree = Activator.CreateInstance(Plugin.GetType("KdTree"), All, null, new object[] { points }, null);
+            var tree = New(Plugin.GetType("KdTree"), points);
 
             var args = new object[] { new Point3d(8, 0.5, 0), -1 };
-            var nearest = (Point3d)tree.GetType().GetMethod("FindNearest", All).Invoke(tree, args);
+            var nearest = (Point3d)Call(tree, "FindNearest", args);
             Assert.Equal(points[3], nearest);
             Assert.Equal(3, (int)args[1]);
 
             var radiusArgs = new object[] { new Point3d(5, 1, 0), 4.5, null };
-            var found = (List<Point3d>)tree.GetType().GetMethod("CollectInRadius", All).Invoke(tree, radiusArgs);
+            var found = (List<Point3d>)Call(tree, "CollectInRadius", radiusArgs);
             Assert.Equal(new[] { 1, 2, 3 }, ((List<int>)radiusArgs[2]).OrderBy(i => i));
             Assert.Equal(3, found.Count);
         }

@@ -1,10 +1,10 @@
 using System;
 using System.IO;
-using System.Reflection;
 using BellaNex.Infrastructure.Grasshopper;
 using BellaNex.Infrastructure.Legal;
 using Grasshopper.Kernel;
 using Xunit;
+using static BellaNex.Tests.TestHost;
 
 namespace BellaNex.Tests
 {
@@ -21,7 +21,7 @@ namespace BellaNex.Tests
 
             EULAStore.SaveAcceptance();
             // a new session: only what SaveAcceptance stored on disk counts
-            typeof(EULAStore).GetField("acceptedInMemory", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            Set(typeof(EULAStore), "acceptedInMemory", false);
 
             Assert.Equal(GH_LoadingInstruction.Proceed, new OnGHLoad().PriorityLoad());
         }

@@ -26,15 +26,16 @@ namespace BellaNex.Tests
 
         // --- internals, by reflection (private members of base types included) ---
 
+        // A field of an object, or a static one of a Type.
         private static FieldInfo FieldOf(object target, string name)
         {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
+            for (var t = target as Type ?? target.GetType(); t != null; t = t.BaseType)
                 if (t.GetField(name, Hidden) is FieldInfo f) return f;
-            throw new MissingFieldException(target.GetType().Name, name);
+            throw new MissingFieldException(target.ToString(), name);
         }
 
-        internal static object Get(object target, string field) => FieldOf(target, field).GetValue(target);
-        internal static void Set(object target, string field, object value) => FieldOf(target, field).SetValue(target, value);
+        internal static object Get(object target, string field) => FieldOf(target, field).GetValue(target is Type ? null : target);
+        internal static void Set(object target, string field, object value) => FieldOf(target, field).SetValue(target is Type ? null : target, value);
 
         // A method of an object, or a static one of a Type; an object[] given as args receives the out values.
         internal static object Call(object target, string name, params object[] args)

@@ -326,16 +326,8 @@ namespace BellaNex.Components.Physics
             DA.SetDataList(_Output_Index_Agents, _RenderAgentInstances);
             DA.SetData(_Output_Index_SimulationJson, SimulationToJson());
 
-            if (!agentsLeft)
-            {
-                Cache.CaptureIfChanged(_StepResults._TotalIterations);
-                Cache.ExportGif(true);
+            if (IsRunning && EndSimulationStep(!agentsLeft, _StepResults._TotalIterations, 1, Step_OnSchedule))
                 AutoStart = false;
-                return;
-            }
-
-            if (IsRunning && AutoStart)
-                OnPingDocument()?.ScheduleSolution(1, new GH_Document.GH_ScheduleDelegate(Step_OnSchedule));
         }
 
         #endregion

@@ -275,6 +275,20 @@ namespace BellaNex.Infrastructure.Grasshopper
                 ghDoc.ScheduleSolution(1, new GH_Document.GH_ScheduleDelegate(this.OnDocumentModified));
             }
         }
+        // End of a run's solution: a finished run captures its last frame and writes the GIF; a playing one schedules the next solution.
+        protected bool EndSimulationStep(bool finished, int frame, int delay, GH_Document.GH_ScheduleDelegate next)
+        {
+            if (finished)
+            {
+                Cache.CaptureIfChanged(frame);
+                Cache.ExportGif(true);
+            }
+            else if (AutoStart)
+            {
+                OnPingDocument()?.ScheduleSolution(delay, next);
+            }
+            return finished;
+        }
 
 
         private protected virtual SimulationScenario CreateSimulationDashboardSnapshot()

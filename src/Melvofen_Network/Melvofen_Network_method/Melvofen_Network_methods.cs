@@ -68,26 +68,6 @@ internal class GeometryHelpers2
 		return Point;
 	}
 
-	// Obstacle outlines (CA environment): a curve is kept as it is, other geometry gives the closed outline of its bounding box on the XY plane.
-	internal static Curve ConvertToCurve(Curve curve) => curve?.DuplicateCurve();
-	internal static Curve ConvertToCurve(Brep brep) => OutlineCurve(brep);
-	internal static Curve ConvertToCurve(Extrusion extrusion) => OutlineCurve(extrusion);
-	internal static Curve ConvertToCurve(Mesh mesh, double tolerance) => OutlineCurve(mesh);
-	internal static Curve ConvertToCurve(SubD subd, double tolerance) => OutlineCurve(subd);
-
-	private static Curve OutlineCurve(GeometryBase geometry)
-	{
-		if (geometry == null) return null;
-		BoundingBox box = geometry.GetBoundingBox(true);
-		if (!box.IsValid) return null;
-		return new PolylineCurve(new[]
-		{
-			new Point3d(box.Min.X, box.Min.Y, box.Min.Z), new Point3d(box.Max.X, box.Min.Y, box.Min.Z),
-			new Point3d(box.Max.X, box.Max.Y, box.Min.Z), new Point3d(box.Min.X, box.Max.Y, box.Min.Z),
-			new Point3d(box.Min.X, box.Min.Y, box.Min.Z)
-		});
-	}
-
 	internal static Mesh CurveToQuadMesh(Curve boundary, List<Curve> holes, double quadSize, double tolerance = 0.001)
 	{
 		boundary.Transform(xform: Transform.PlanarProjection(Plane.WorldXY));

@@ -241,18 +241,8 @@ namespace BellaNex.Components.CA
             DA.SetData(parametersOutputIndex, simulationData);
             DA.SetData(messageOutputIndex, string.Join("\n", lines));
 
-            if (completed)
-            {
-                Cache.CaptureIfChanged(simulationData._TotalIterations);
-                Cache.ExportGif(true);
+            if (EndSimulationStep(completed, simulationData._TotalIterations, 1, Refresh))
                 AutoStart = false;
-                return;
-            }
-
-            if (AutoStart)
-            {
-                OnPingDocument()?.ScheduleSolution(1, new GH_Document.GH_ScheduleDelegate(Refresh));
-            }
         }
 
         // One step of the simulation: agents due at their gates enter, agents on their last target retire,

@@ -151,9 +151,7 @@ namespace BellaNex.Components.Network
                                 continue;
                             }
 
-                            double length = 0.0;
-                            for (int k = 1; k < route.Count; k++)
-                                length += route[k - 1].DistanceTo(route[k]);
+                            double length = new PolylineCurve(route).GetLength();
 
                             routes.Add($"{agentType._Name}: '{gate._Name}' -> '{target._Name}' on network {n}: {route.Count} nodes, length {length:0.##}");
                         }

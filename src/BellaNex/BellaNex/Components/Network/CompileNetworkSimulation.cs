@@ -377,9 +377,7 @@ namespace BellaNex.Components.Network
                         continue;
                     }
 
-                    double length = 0.0;
-                    for (int k = 1; k < path.Count; k++)
-                        length += path[k - 1].DistanceTo(path[k]);
+                    double length = new PolylineCurve(path).GetLength();
 
                     summary.Add($"shortest path '{programs[i]._Name}' -> '{programs[j]._Name}': {string.Join(" -> ", path)} (length {length:0.##})");
                 }

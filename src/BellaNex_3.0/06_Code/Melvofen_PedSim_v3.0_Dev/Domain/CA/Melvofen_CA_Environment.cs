@@ -112,23 +112,23 @@ public class Melvofen_CA_Environment
             switch (geometry)
             {
                 case Brep brep:
-                    processedCurve = GeometryHelpers2.ConvertToCurve(brep);
+                    processedCurve = GeometryHelpers2.Convert_ObstacleGeometryTo2DCurve(brep);
                     break;
                 
                 case Mesh mesh:
-                    processedCurve = GeometryHelpers2.ConvertToCurve(mesh, ModelTolerance);
+                    processedCurve = GeometryHelpers2.Convert_ObstacleGeometryTo2DCurve(mesh, ModelTolerance);
                     break;
                 
                 case Rhino.Geometry.Curve curve:
-                    processedCurve = GeometryHelpers2.ConvertToCurve(curve);
+                    processedCurve = GeometryHelpers2.Convert_ObstacleGeometryTo2DCurve(curve);
                     break;
                 
                 case Rhino.Geometry.SubD subd:
-                    processedCurve = GeometryHelpers2.ConvertToCurve(subd, ModelTolerance);
+                    processedCurve = GeometryHelpers2.Convert_ObstacleGeometryTo2DCurve(subd, ModelTolerance);
                     break;
                 
                 case Rhino.Geometry.Extrusion extrusion:
-                    processedCurve = GeometryHelpers2.ConvertToCurve(extrusion);
+                    processedCurve = GeometryHelpers2.Convert_ObstacleGeometryTo2DCurve(extrusion);
                     break;
             }
             

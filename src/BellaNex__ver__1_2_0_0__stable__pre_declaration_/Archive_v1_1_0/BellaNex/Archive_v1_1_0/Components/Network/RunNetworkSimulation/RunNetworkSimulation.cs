@@ -287,24 +287,11 @@ namespace BellaNex.Components.Network
             Cache.RequestCapture(ChangeCount);
 
             bool finished = !added && _ActiveAgentInstances.Count == 0;
-            string message;
             if (finished)
-            {
                 StopController();
-                Cache.CaptureIfChanged(ChangeCount);
-                Cache.ExportGif(true);
-                message = $"Finished after {ChangeCount} iterations: {_queuedAgents.Count} agents reached their last target.";
-            }
-            else
-            {
-                message = $"Iteration {ChangeCount}: {_primaryPoints.Count} walking, {_secondaryPoints.Count} socializing, {_accentPoints.Count} at a target, {_queuedAgents.Count - _ActiveAgentInstances.Count} arrived.";
-                if (AutoStart)
-                {
-                    var document = OnPingDocument();
-                    if (document != null)
-                        document.ScheduleSolution(Math.Max(1, executionSpeed), ExpireCallback);
-                }
-            }
+            string message = EndSimulationStep(finished, ChangeCount, Math.Max(1, executionSpeed), ExpireCallback)
+                ? $"Finished after {ChangeCount} iterations: {_queuedAgents.Count} agents reached their last target."
+                : $"Iteration {ChangeCount}: {_primaryPoints.Count} walking, {_secondaryPoints.Count} socializing, {_accentPoints.Count} at a target, {_queuedAgents.Count - _ActiveAgentInstances.Count} arrived.";
 
             DA.SetData(_outputDataIndex, _simulationData);
             DA.SetData(_outputTextIndex, message);
