@@ -12,6 +12,10 @@ using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 
+// Grasshopper and Eto run on one UI thread, and the plug-in and its stand-ins keep static state (the focused
+// control, the open windows, the host's pick queues): the tests run one at a time, as a person's actions do.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BellaNex.Tests
 {
     // What the tests share: outputs, canvas clicks, the settings window's controls, reflection on internals, the CA chain.
