@@ -128,9 +128,22 @@ namespace BellaNex.Tests
         {
             var host = new Host();
             var picker = Panel(host, 3).OfType<BellaNex.UI.Controls.CustomColorPicker>().First();
-            picker.SelectedColor = Eto.Drawing.Color.FromArgb(10, 120, 200, 255);
+            Eto.Forms.ColorDialog.HostColors.Enqueue(Eto.Drawing.Color.FromArgb(10, 120, 200, 255));
+            Press(picker);
             Assert.Equal("#FF0A78C8", picker._Text);
             Assert.Equal(System.Drawing.Color.FromArgb(255, 10, 120, 200).ToArgb(), ((System.Drawing.Color)Get(host, "FirstPickerColor")).ToArgb());
+        }
+
+        [Fact]
+        public void ARecolouredGradientStopChangesTheComponentsGradient()
+        {
+            var host = new Host();
+            var editor = Panel(host, 3).OfType<BellaNex.UI.Controls.CustomGradientEditor>().First();
+            var stop = ((System.Collections.IList)Get(editor, "stops"))[1];
+            var at = (Eto.Drawing.PointF)Call(editor, "GetMarkerPosition", stop);
+            Eto.Forms.ColorDialog.HostColors.Enqueue(Eto.Drawing.Colors.Black);
+            Call(editor, "OnMouseDown", new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, at));
+            Assert.Equal(Eto.Drawing.Colors.Black, ((List<Eto.Drawing.Color>)Get(host, "GradientColors"))[1]);
         }
     }
 }

@@ -194,12 +194,22 @@ namespace Eto.Forms
     // Nobody picks anything: ShowDialog leaves the properties as they are and returns None.
     public abstract class CommonDialog
     {
-        public DialogResult ShowDialog(Control parent) => DialogResult.None;
+        public virtual DialogResult ShowDialog(Control parent) => DialogResult.None;
     }
 
     public class ColorDialog : CommonDialog
     {
         public Color Color { get; set; }
+
+        // Host entry point: the colours a person would pick, one a dialog; none -> the dialog is cancelled.
+        public static Queue<Color> HostColors { get; } = new Queue<Color>();
+
+        public override DialogResult ShowDialog(Control parent)
+        {
+            if (HostColors.Count == 0) return DialogResult.None;
+            Color = HostColors.Dequeue();
+            return DialogResult.Ok;
+        }
     }
 
     public class SaveFileDialog : CommonDialog
@@ -210,7 +220,7 @@ namespace Eto.Forms
         // Host entry point: the file names a person would choose, one a dialog; none -> the dialog is cancelled.
         public static Queue<string> HostFileNames { get; } = new Queue<string>();
 
-        public new DialogResult ShowDialog(Control parent)
+        public override DialogResult ShowDialog(Control parent)
         {
             if (HostFileNames.Count == 0) return DialogResult.None;
             FileName = HostFileNames.Dequeue();
