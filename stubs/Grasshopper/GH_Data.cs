@@ -37,28 +37,14 @@ namespace Grasshopper.Kernel.Data
         IEnumerable<IGH_Goo> AllData(bool skipNulls);
     }
 
-    public class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo
+    // What GH_Structure<T> and DataTree<T> share: branches kept by path, paths in order.
+    public abstract class GH_PathStore<T> : IEnumerable<T>
     {
-        private readonly List<GH_Path> m_paths = new List<GH_Path>();
-        private readonly Dictionary<GH_Path, List<T>> m_data = new Dictionary<GH_Path, List<T>>();
-
-        public GH_Structure() { }
-        public GH_Structure(GH_Structure<T> other, bool shallowCopy)
-        {
-            foreach (var p in other.m_paths)
-                AppendRange(shallowCopy ? other.m_data[p] : other.m_data[p].Select(x => x == null ? x : (T)x.Duplicate()), p);
-        }
+        private protected readonly List<GH_Path> m_paths = new List<GH_Path>();
+        private protected readonly Dictionary<GH_Path, List<T>> m_data = new Dictionary<GH_Path, List<T>>();
 
         public IList<GH_Path> Paths => m_paths.AsReadOnly();
-        public IList<List<T>> Branches => m_paths.Select(p => m_data[p]).ToList();
-        public int PathCount => m_paths.Count;
         public int DataCount => m_data.Values.Sum(b => b.Count);
-        public bool IsEmpty => DataCount == 0;
-        public List<T> this[GH_Path path] => m_data.TryGetValue(path, out var b) ? b : null;
-        public List<T> get_Branch(GH_Path path) => this[path];
-        public List<T> get_Branch(int index) => m_data[m_paths[index]];
-        IList IGH_Structure.get_Branch(GH_Path path) => this[path];
-        IList IGH_Structure.get_Branch(int index) => get_Branch(index);
 
         public List<T> EnsurePath(GH_Path path)
         {
@@ -69,6 +55,29 @@ namespace Grasshopper.Kernel.Data
             m_data[path] = b;
             return b;
         }
+        public IEnumerator<T> GetEnumerator() => m_paths.SelectMany(p => m_data[p]).GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class GH_Structure<T> : GH_PathStore<T>, IGH_Structure where T : IGH_Goo
+    {
+
+        public GH_Structure() { }
+        public GH_Structure(GH_Structure<T> other, bool shallowCopy)
+        {
+            foreach (var p in other.m_paths)
+                AppendRange(shallowCopy ? other.m_data[p] : other.m_data[p].Select(x => x == null ? x : (T)x.Duplicate()), p);
+        }
+
+        public IList<List<T>> Branches => m_paths.Select(p => m_data[p]).ToList();
+        public int PathCount => m_paths.Count;
+        public bool IsEmpty => DataCount == 0;
+        public List<T> this[GH_Path path] => m_data.TryGetValue(path, out var b) ? b : null;
+        public List<T> get_Branch(GH_Path path) => this[path];
+        public List<T> get_Branch(int index) => m_data[m_paths[index]];
+        IList IGH_Structure.get_Branch(GH_Path path) => this[path];
+        IList IGH_Structure.get_Branch(int index) => get_Branch(index);
+
         public void Append(T data, GH_Path path) => EnsurePath(path).Add(data);
         public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
         public void Clear() { m_paths.Clear(); m_data.Clear(); }
@@ -76,8 +85,6 @@ namespace Grasshopper.Kernel.Data
         public List<T> FlattenData() => this.ToList();
         public void Flatten() => Flatten(new GH_Path(0));
         public void Flatten(GH_Path path) { var all = FlattenData(); Clear(); EnsurePath(path).AddRange(all); }
-        public IEnumerator<T> GetEnumerator() => m_paths.SelectMany(p => m_data[p]).GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public override string ToString() => $"Tree (PathCount={PathCount} DataCount={DataCount})";
     }
 }
@@ -92,36 +99,21 @@ namespace Grasshopper
         IList Branch(int index);
     }
 
-    public class DataTree<T> : IGH_DataTree, IEnumerable<T>
+    public class DataTree<T> : Kernel.Data.GH_PathStore<T>, IGH_DataTree
     {
-        private readonly List<GH_Path> m_paths = new List<GH_Path>();
-        private readonly Dictionary<GH_Path, List<T>> m_data = new Dictionary<GH_Path, List<T>>();
 
         public DataTree() { }
 
-        public IList<GH_Path> Paths => m_paths.AsReadOnly();
         public List<List<T>> Branches => m_paths.Select(p => m_data[p]).ToList();
         public int BranchCount => m_paths.Count;
-        public int DataCount => m_data.Values.Sum(b => b.Count);
         public List<T> Branch(GH_Path path) => m_data.TryGetValue(path, out var b) ? b : null;
         public List<T> Branch(int index) => m_data[m_paths[index]];
         IList IGH_DataTree.Branch(GH_Path path) => Branch(path);
         IList IGH_DataTree.Branch(int index) => Branch(index);
 
-        public List<T> EnsurePath(GH_Path path)
-        {
-            if (m_data.TryGetValue(path, out var b)) return b;
-            b = new List<T>();
-            int i = m_paths.BinarySearch(path);
-            m_paths.Insert(i < 0 ? ~i : i, path);
-            m_data[path] = b;
-            return b;
-        }
         public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
         public void AddRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
         public List<T> AllData() => this.ToList();
-        public IEnumerator<T> GetEnumerator() => m_paths.SelectMany(p => m_data[p]).GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public override string ToString() => $"Tree {{{BranchCount}}}";
     }
 }
