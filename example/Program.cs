@@ -98,6 +98,10 @@ namespace BellaNex.Example
                     while (n < max && doc.RunScheduledSolution()) n++;
                     Console.WriteLine($"{n} solution(s){(doc.HasScheduledSolution ? ", more scheduled" : "")}");
                     foreach (var pair in ids) Print(pair.Key, pair.Value);
+                    foreach (var group in doc.Objects.OfType<Grasshopper.Kernel.Special.GH_Group>())
+                        Console.WriteLine($"group {group.Name} ({group.NickName}): " + string.Join(", ", ids.SelectMany(pair => pair.Value.Params.Input
+                            .Where(input => group.ObjectIDs.Contains(input.InstanceGuid))
+                            .Select(input => pair.Key + "." + input.Name + " = " + string.Join(" | ", Own(input).Select(Text))))));
                 }
                 else throw new InvalidDataException($"line {lineNo}: cannot read '{line}'");
             }
@@ -120,6 +124,7 @@ namespace BellaNex.Example
             Match m;
             if (text.StartsWith("\"") && text.EndsWith("\"")) return text.Substring(1, text.Length - 2);
             if (text == "true" || text == "false") return text == "true";
+            if (text.StartsWith("ref ")) return Reference(Value(text.Substring(4)));
             if (double.TryParse(text, NumberStyles.Float, culture, out double number)) return number;
             if ((m = Regex.Match(text, @"^(\S+)\s+To\s+(\S+)$")).Success)
                 return new Interval(double.Parse(m.Groups[1].Value, culture), double.Parse(m.Groups[2].Value, culture));
@@ -136,6 +141,23 @@ namespace BellaNex.Example
             }
             throw new InvalidDataException($"cannot read the value '{text}'");
         }
+
+        // Geometry added to the Rhino document and referenced from there, as Grasshopper's "Set one curve" does.
+        private static IGH_GeometricGoo Reference(object value)
+        {
+            var goo = GH_Convert.ToGeometricGoo(value);
+            goo.ReferenceID = Rhino.RhinoDoc.ActiveDoc.Objects.Add(value is Point3d p ? new Rhino.Geometry.Point(p) : (GeometryBase)value);
+            return goo;
+        }
+
+        // The data an input holds of its own (its persistent data): what a person set, referenced or typed in.
+        private static IEnumerable<IGH_Goo> Own(IGH_Param input) =>
+            (input.GetType().GetProperty("PersistentData")?.GetValue(input) as Grasshopper.Kernel.Data.IGH_Structure)?.AllData(true) ?? Enumerable.Empty<IGH_Goo>();
+
+        // Referenced or internalized data as a definition writes it (a curve as its points).
+        private static string Text(IGH_Goo goo) => goo?.ScriptVariable() is Curve curve && curve.TryGetPolyline(out var points)
+            ? "[" + string.Join("; ", points) + "]"
+            : goo?.ToString();
 
         private static Point3d Point(string text)
         {
@@ -221,6 +243,9 @@ namespace BellaNex.Example
             foreach (var level in new[] { GH_RuntimeMessageLevel.Error, GH_RuntimeMessageLevel.Warning, GH_RuntimeMessageLevel.Remark })
                 foreach (var message in component.RuntimeMessages(level))
                     Console.WriteLine($"  {level}: {message}");
+            foreach (var input in component.Params.Input)
+                foreach (var goo in Own(input).OfType<IGH_GeometricGoo>().Where(g => g.IsReferencedGeometry))
+                    Console.WriteLine($"  {input.Name} references {goo.ReferenceID}: {Text(goo)}");
             foreach (var output in component.Params.Output)
             {
                 var items = output.VolatileData.AllData(true).Select(g => g is GH_ObjectWrapper w ? w.Value : g.ScriptVariable()).ToList();

@@ -74,7 +74,7 @@ namespace BellaNex.Tests
         public void CompileWithoutAgentTypeWarns()
         {
             var c = CAChain.Build(3, 200, withAgentType: false);
-            Assert.Contains("CompileCASimulation Input \"Agent Types\" has no data", c.Compile.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
+            Assert.Contains("Input parameter Agent Types failed to collect data", c.Compile.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
             Assert.Empty(Output(c.Compile, 1));
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using BellaNex.Components.Network;
 using BellaNex.Defaults.Network;
 using BellaNex.Domain.Network;
@@ -139,11 +138,9 @@ namespace BellaNex.Tests
                 Assert.Single(Output(routes, 0)));
         }
 
-        private static List<Point3d> Locations(string data) =>
-            Regex.Matches(data, @" at ([^,\s]+),([^,\s]+),([^,\s]+),").Cast<Match>()
-                .Select(m => new Point3d(Number(m.Groups[1].Value), Number(m.Groups[2].Value), Number(m.Groups[3].Value))).ToList();
-
-        private static double Number(string text) => double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+        // Where the run's agents stand, read from the simulation data's fields (as the Dynamic Deconstructor splits them).
+        private static List<Point3d> Locations(object data) =>
+            ((IEnumerable<Melvofen_Network_AgentInstance>)Get(data, "_SimulationAgents")).Select(a => (Point3d)Get(Get(a, "_State"), "_CurrentLocation")).ToList();
 
         [Fact]
         public void RunStepsTheAgentAlongThePathFromSpawnTowardsExit()
@@ -161,14 +158,14 @@ namespace BellaNex.Tests
             for (int i = 0; i < 4; i++)
             {
                 Assert.True(doc.RunScheduledSolution());
-                var agent = Assert.Single(Locations(Output(run, 0).Single().ToString()));
+                var agent = Assert.Single(Locations(Output(run, 0).Single()));
                 Assert.True(exit.DistanceTo(agent) < previous, $"step {i}: {agent} is no nearer to the exit");
                 previous = exit.DistanceTo(agent);
             }
 
             doc.SolveUntilIdle();
             Assert.StartsWith("Finished after", Output(run, 1).Single().ToString());
-            Assert.Equal(exit, Assert.Single(Locations(Output(run, 0).Single().ToString())));
+            Assert.Equal(exit, Assert.Single(Locations(Output(run, 0).Single())));
         }
     }
 }

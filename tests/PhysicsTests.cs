@@ -114,13 +114,13 @@ namespace BellaNex.Tests
         }
 
         [Fact]
-        public void RunWithoutSimulationGivesItsOwnMessage()
+        public void RunWithoutSimulationIsReportedAsARequiredInput()
         {
             var doc = new GH_Document();
             var run = new RunPhysicsSimulation();
             doc.AddObject(run, false);
             doc.NewSolution(false);
-            Assert.Contains(run.RuntimeMessages(GH_RuntimeMessageLevel.Warning), m => m.Contains("No physics simulation connected"));
+            Assert.Contains("Input parameter _Melvofen_SimulationData_InputParam failed to collect data", run.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
         }
 
         [Fact]

@@ -170,7 +170,6 @@ namespace Eto.Forms
         public double Interval { get; set; } = 1;
         public bool Started { get; private set; }
         public event EventHandler<EventArgs> Elapsed;
-        protected virtual void OnElapsed(EventArgs e) => Elapsed?.Invoke(this, e);
         public void Start() => Started = true;
         public void Stop() => Started = false;
         public void Dispose() => Stop();

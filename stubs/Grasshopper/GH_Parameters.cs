@@ -149,7 +149,7 @@ namespace Grasshopper.Kernel
         internal override void SetPersistentValues(object[] values)
         {
             PersistentData.Clear();
-            foreach (var v in values ?? new object[] { null }) PersistentData.Append(v == null ? null : PreferredCast(v), new GH_Path(0));
+            foreach (var v in values ?? new object[] { null }) PersistentData.Append(v == null ? null : v as T ?? PreferredCast(v), new GH_Path(0));
         }
         protected override void CollectVolatileData_Custom()
         {

@@ -49,7 +49,15 @@ namespace Grasshopper.Kernel.Types
         protected GH_GeometricGoo(T value) : base(value) { }
         public Guid ReferenceID { get; set; }
         public bool IsReferencedGeometry => ReferenceID != Guid.Empty;
-        public bool LoadGeometry() => true;
+        // Referenced geometry is (re)loaded from the Rhino document's object of that id.
+        public bool LoadGeometry()
+        {
+            if (!IsReferencedGeometry) return true;
+            var geometry = Rhino.RhinoDoc.ActiveDoc.Objects.FindId(ReferenceID)?.Geometry;
+            if (geometry == null || !GH_Convert.TryConvert(geometry is Point p ? (object)p.Location : geometry.Duplicate(), out T value)) return false;
+            m_value = value;
+            return true;
+        }
         public IGH_GeometricGoo DuplicateGeometry() => (IGH_GeometricGoo)Duplicate();
     }
 

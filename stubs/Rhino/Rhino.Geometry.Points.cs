@@ -120,15 +120,6 @@ namespace Rhino.Geometry
     }
 
     [Serializable]
-    public struct Vector3f
-    {
-        public float X { get; set; }
-        public float Y { get; set; }
-        public float Z { get; set; }
-        public Vector3f(float x, float y, float z) { X = x; Y = y; Z = z; }
-    }
-
-    [Serializable]
     public struct Interval
     {
         public double T0 { get; set; }

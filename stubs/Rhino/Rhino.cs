@@ -1,7 +1,8 @@
-// Stand-in for RhinoCommon (not served here): namespace Rhino - RhinoApp (writes to the console), RhinoDoc.ActiveDoc with its view table, RhinoMath, UnitSystem; plus the namespaces Rhino.DocObjects(.Tables) and Rhino.Collections the callers import.
+// Stand-in for RhinoCommon (not served here): namespace Rhino - RhinoApp (writes to the console), RhinoDoc.ActiveDoc with its view and object tables, RhinoMath, UnitSystem; plus the namespaces Rhino.DocObjects(.Tables) and Rhino.Collections the callers import.
 using System;
 using System.Collections.Generic;
 using Rhino.Display;
+using Rhino.DocObjects;
 using Rhino.DocObjects.Tables;
 
 namespace Rhino
@@ -29,6 +30,7 @@ namespace Rhino
         public double ModelAngleToleranceRadians { get; set; } = Math.PI / 180.0;
         public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Meters;
         public ViewTable Views { get; } = new ViewTable();
+        public ObjectTable Objects { get; } = new ObjectTable();
     }
 }
 
@@ -39,12 +41,34 @@ namespace Rhino.DocObjects.Tables
         public RhinoView ActiveView { get; } = new RhinoView();
         public void Redraw() { }
     }
+
+    // The document's objects: geometry added to it (by the host, as a person draws it), found again by its id.
+    public class ObjectTable
+    {
+        private readonly Dictionary<Guid, RhinoObject> m_objects = new Dictionary<Guid, RhinoObject>();
+
+        public Guid Add(Rhino.Geometry.GeometryBase geometry)
+        {
+            var obj = new RhinoObject(geometry.Duplicate());
+            m_objects[obj.Id] = obj;
+            return obj.Id;
+        }
+
+        public RhinoObject FindId(Guid id) => m_objects.TryGetValue(id, out var obj) ? obj : null;
+    }
 }
 
 namespace Rhino.DocObjects
 {
     // Present so that `using Rhino.DocObjects;` resolves; no member is called.
     public enum ObjectType : uint { None = 0 }
+
+    public class RhinoObject
+    {
+        internal RhinoObject(Rhino.Geometry.GeometryBase geometry) { Geometry = geometry; }
+        public Guid Id { get; } = Guid.NewGuid();
+        public Rhino.Geometry.GeometryBase Geometry { get; }
+    }
 }
 
 namespace Rhino.Collections

@@ -165,7 +165,6 @@ namespace BellaNex.Components.Physics
             _Input_Index_UseNetwork_Count = pManager.AddBooleanParameter("Use Network", "Use Network", "(Optional) If you would like to use a predefined network setup, disjoint from physics, plug a boolean here.\n\n" +
                                                                                                        "Northgate Studio | Step 6",
                                                                                                        GH_ParamAccess.item, false);
-            pManager[_Input_Index_SimulationData].Optional = true;
 
             for (int i = 0; i < pManager.ParamCount; i++)
                 pManager[i].WireDisplay = GH_ParamWireDisplay.faint;
@@ -281,15 +280,9 @@ namespace BellaNex.Components.Physics
             int steps = 0;
             bool useNetwork = false;
 
-            DA.GetData(_Input_Index_SimulationData, ref simulation);
+            if (!DA.GetData(_Input_Index_SimulationData, ref simulation)) return;
             DA.GetData(_Input_Index_Steps_Count, ref steps);
             DA.GetData(_Input_Index_UseNetwork_Count, ref useNetwork);
-
-            if (simulation == null || simulation.AgentsByOrigin == null)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No physics simulation connected: connect the Simulation output of Compile Physics Simulation.");
-                return;
-            }
             if (steps <= 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The number of physics steps must be greater than zero.");

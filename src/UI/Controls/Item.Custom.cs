@@ -74,6 +74,51 @@ public class CustomButton : Drawable
         this.KeyDown += this.KeyDownHandler;
         this.KeyUp += this.KeyUpHandler;
     }
+    protected override void OnPaint(PaintEventArgs e)
+    {
+
+        base.OnPaint(e);
+        Graphics graphics = e.Graphics;
+
+        
+        //Assign button fill color
+        var fillColor = _BackgroundColor;
+        var buttonIcon = (_selected || _clicked) ? _ClickedIcon : _isHovering ? _HoverIcon : _BaseIcon;
+
+        float borderThickness = _Selected ? 2f : _BorderThickness;
+
+        using (var path = new GraphicsPath())
+        {
+            path.AddRoundedRectangle(Width - borderThickness, Height - borderThickness, _NWCornerRadius, _NECornerRadius, _SECornerRadius, _SWCornerRadius);
+            graphics.FillPath(fillColor, path);
+
+            if (borderThickness > 0)
+            {
+                var pen = new Pen(_BorderColor, borderThickness);
+                graphics.DrawPath(pen, path);
+            }
+        }
+
+        float textWidth = (float)Math.Ceiling(CustomControls.MeasureTextWidth(graphics, _Text, _Font)) + 3f;
+        float textHeight = (float)Math.Ceiling(CustomControls.MeasureTextHeight(graphics, _Text, _Font)) + 3f;
+
+        float iconGap = 4f;
+
+        if (!String.IsNullOrEmpty(_Text) && buttonIcon != null)
+        {
+            float buttonWidth = textWidth + buttonIcon.Width + iconGap;
+            
+
+            graphics.DrawImage(buttonIcon, (Width - buttonWidth) / 2 + buttonIcon.Width, (float)((Height - buttonIcon.Height) / 2));
+            graphics.DrawText(_Font, _TextColor, (Width - textWidth) / 2 + iconGap, (Height - textHeight) / 2, _Text);
+        } else if(buttonIcon != null)
+        {
+            graphics.DrawImage(buttonIcon, (float)((Width - buttonIcon.Width) / 2), (float)((Height - buttonIcon.Height) / 2));
+        } else if(!String.IsNullOrEmpty(_Text))
+        {
+            graphics.DrawText(_Font, _TextColor, (Width - textWidth) / 2, (Height - textHeight) / 2, _Text);
+        }
+    }
     private void MouseEnterHandler(object sender, MouseEventArgs e)
     {
         this._isHovering = true;

@@ -116,6 +116,59 @@ namespace BellaNex.UI.Controls
         }
         #endregion
 
+        #region Paint
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            
+            Graphics _graphics = e.Graphics;
+
+            _graphics.AntiAlias = true;
+
+            // Colour of the background. (Switch logic)
+            Color _color = _ToggleState == true ? _TrueColor : _FalseColor;
+
+            using (GraphicsPath _backgroundBorderPath = new GraphicsPath())
+            {
+                GraphicsPathExtensions.AddRoundedRectangle(
+                    _backgroundBorderPath,
+                    Width - _BorderThickness,
+                    Height - _BorderThickness,
+                    _NWCornerRadius,
+                    _NECornerRadius,
+                    _SECornerRadius,
+                    _SWCornerRadius,
+                    (float)2,
+                    (float)2
+                );
+                _graphics.FillPath(_color, _backgroundBorderPath);
+            }
+
+            using (GraphicsPath _togglePath = new GraphicsPath())
+            {
+                _graphics.AntiAlias = true;
+                
+                float _width = this.Width;
+                float _height = this.Height;
+                float _padding = _ToggleState == true ? _width - (_height - 1 * _Padding) - _Padding : _Padding;
+
+                GraphicsPathExtensions.AddRoundedRectangle(
+                        _togglePath,
+                        _height - 1 * _Padding,
+                        _height - 1 * _Padding,
+                        _NWCornerRadius,
+                        _NECornerRadius,
+                        _SECornerRadius,
+                        _SWCornerRadius,
+                        _padding,
+                        _Padding
+                    );
+
+                _graphics.FillPath(_ToggleColor, _togglePath);
+            }
+        }
+        #endregion
+
         #region Toggle
         private void Toggle()
         {

@@ -76,9 +76,6 @@ namespace BellaNex.Components.CA
 
 
             pManager[_InputParamIndex_SimulationDefaults].Optional = true;
-            // Agent types and programs are checked by the component itself, which warns when they hold no data
-            pManager[_InputParamIndex_AgentTypes].Optional = true;
-            pManager[_InputParamIndex_Programs].Optional = true;
 
             for (int i = 0; i < pManager.ParamCount; i++) { pManager[i].WireDisplay = GH_ParamWireDisplay.faint; }
 
@@ -134,8 +131,8 @@ namespace BellaNex.Components.CA
                 using (_timingTool.StartScope("stage.input.config"))
                 {
                     if (!DA.GetData(_InputParamIndex_UserRequest, ref userRequest)) return;
-                    DA.GetDataList(_InputParamIndex_AgentTypes, agentTypes);
-                    DA.GetDataList(_InputParamIndex_Programs, programs);
+                    if (!DA.GetDataList(_InputParamIndex_AgentTypes, agentTypes)) return;
+                    if (!DA.GetDataList(_InputParamIndex_Programs, programs)) return;
                     if (!DA.GetData(_InputParamIndex_Environment, ref environment)) return;
                     if (!DA.GetData(_InputParamIndex_GridSize, ref gridSizeInput)) return;
 

@@ -41,11 +41,7 @@ namespace BellaNex.Domain.Network
 
         public override string ToString()
         {
-            string result = $"Network simulation data: iteration {_TotalIterations}, {_SimulationAgents?.Count ?? 0} agents released, at most {_MaxActiveAgents} active, {_TotalSocialInteractions} social interactions";
-            foreach (Melvofen_Network_AgentInstance agent in _SimulationAgents ?? new List<Melvofen_Network_AgentInstance>())
-            {
-                result += $"\n{agent._Characteristics._AgentType} {agent._Characteristics._ID}: {agent._State._CurrentStatus} at {agent._State._CurrentLocation}, target {agent._State.Step + 1} of {agent._Characteristics._Targets.Count}";
-            }
+            string result = "";
             return result;
         }
     }

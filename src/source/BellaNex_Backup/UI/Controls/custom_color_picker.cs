@@ -64,6 +64,29 @@ public class CustomColorPicker : Drawable {
 			CanFocus = true;
 		}
 
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			base.OnPaint(e);
+			var graphics = e.Graphics;
+			var bgColor = _BackgroundColor;
+			var borderThickness = _Selected ? 2 : _BorderThickness;
+			using (var path = new GraphicsPath())
+			{
+				path.AddRoundedRectangle(Width - borderThickness, Height - borderThickness, _CornerRadius, _CornerRadius, _CornerRadius, _CornerRadius);
+				graphics.FillPath(bgColor, path);
+				if (borderThickness > 0)
+				{
+					var borderPen = new Pen(_BorderColor, borderThickness);
+					graphics.DrawPath(borderPen, path);
+				}
+			}
+
+			var textWidth = (float)Math.Ceiling(CustomControls.MeasureTextWidth(graphics, _Text, _Font)) + 3;
+			var textHeight = (float)Math.Ceiling(CustomControls.MeasureTextHeight(graphics, _Text, _Font)) + 3;
+			if (!string.IsNullOrEmpty(_Text))
+				graphics.DrawText(_Font, _TextColor, (Width - textWidth) / 2, (Height - textHeight) / 2, _Text);
+		}
+
 		private void OnMouseEnter(object? obj, MouseEventArgs e) {
 			Cursor = Cursors.Pointer;
 			mb = true;

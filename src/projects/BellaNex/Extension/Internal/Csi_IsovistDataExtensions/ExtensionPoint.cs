@@ -10,7 +10,7 @@ internal static class StateTextExtensions
             case AgentStatus.Generic:     result = ""; break;
             case AgentStatus.Module:      result = ""; break;
             case AgentStatus.Preview:     result = ""; break;
-            default:                      result = status.ToString(); break;
+            default:                      result = ""; break;
         }
 
         return result;
