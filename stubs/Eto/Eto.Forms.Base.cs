@@ -15,7 +15,8 @@ namespace Eto
 
 namespace Eto.Forms
 {
-    // Events are raised by the protected virtual OnXxx methods (a subclass or a test calls them).
+    // Events are raised by the protected virtual OnXxx methods (a subclass, a test or the host calls them);
+    // MouseMove, MouseEnter and MouseLeave have none: their handlers are added, and nothing raises them here.
     public class Control : IDisposable
     {
         static Control focused;
@@ -50,9 +51,6 @@ namespace Eto.Forms
         protected virtual void OnUnLoad(EventArgs e) => UnLoad?.Invoke(this, e);
         protected virtual void OnMouseDown(MouseEventArgs e) => MouseDown?.Invoke(this, e);
         protected virtual void OnMouseUp(MouseEventArgs e) => MouseUp?.Invoke(this, e);
-        protected virtual void OnMouseMove(MouseEventArgs e) => MouseMove?.Invoke(this, e);
-        protected virtual void OnMouseEnter(MouseEventArgs e) => MouseEnter?.Invoke(this, e);
-        protected virtual void OnMouseLeave(MouseEventArgs e) => MouseLeave?.Invoke(this, e);
         protected virtual void OnKeyDown(KeyEventArgs e) => KeyDown?.Invoke(this, e);
         protected virtual void OnKeyUp(KeyEventArgs e) => KeyUp?.Invoke(this, e);
 
@@ -66,7 +64,7 @@ namespace Eto.Forms
             OnGotFocus(EventArgs.Empty);
         }
 
-        // Nothing is repainted here: a test paints by calling OnPaint from a Drawable subclass.
+        // Nothing is repainted here: no stand-in calls Drawable.OnPaint.
         public void Invalidate() { }
 
         // The size a layout would give: the set size, or for text its measure.
@@ -93,10 +91,9 @@ namespace Eto.Forms
     {
         public MouseEventArgs(MouseButtons buttons, Keys modifiers, PointF location)
         {
-            Buttons = buttons; Modifiers = modifiers; Location = location;
+            Buttons = buttons; Location = location;
         }
         public MouseButtons Buttons { get; }
-        public Keys Modifiers { get; }
         public PointF Location { get; }
         public bool Handled { get; set; }
     }
@@ -135,8 +132,7 @@ namespace Eto.Forms
 
     public class Cursor
     {
-        public Cursor(CursorType type) { Type = type; }
-        public CursorType Type { get; }
+        public Cursor(CursorType type) { }
     }
 
     public static class Cursors
@@ -152,7 +148,6 @@ namespace Eto.Forms
 
         // No UI thread waits here: the action runs at once.
         public void AsyncInvoke(Action action) => action();
-        public void Invoke(Action action) => action();
 
         // The windows shown and not closed yet.
         public IList<Window> Windows { get; } = new List<Window>();
@@ -165,14 +160,13 @@ namespace Eto.Forms
     }
 
     // No message loop runs here, so the timer never elapses by itself; Start/Stop keep Started.
-    public class UITimer : IDisposable
+    public class UITimer
     {
         public double Interval { get; set; } = 1;
         public bool Started { get; private set; }
         public event EventHandler<EventArgs> Elapsed;
         public void Start() => Started = true;
         public void Stop() => Started = false;
-        public void Dispose() => Stop();
     }
 
     public enum MessageBoxButtons { OK, OKCancel, YesNo, YesNoCancel }

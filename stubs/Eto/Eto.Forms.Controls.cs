@@ -6,12 +6,10 @@ namespace Eto.Forms
 {
     public class PaintEventArgs : EventArgs
     {
-        public PaintEventArgs(Graphics graphics, RectangleF clipRectangle) { Graphics = graphics; ClipRectangle = clipRectangle; }
         public Graphics Graphics { get; }
-        public RectangleF ClipRectangle { get; }
     }
 
-    // Invalidate() paints nothing; a subclass (or a test's subclass) runs the painting by calling OnPaint.
+    // Invalidate() paints nothing and nothing here calls OnPaint (the plug-in's controls override it).
     public class Drawable : Panel
     {
         public bool CanFocus { get; set; }
@@ -29,8 +27,7 @@ namespace Eto.Forms
         public string Text { get => text; set { value = value ?? ""; if (text == value) return; text = value; OnTextChanged(EventArgs.Empty); } }
         public Color TextColor { get; set; } = Colors.Black;
         public Font Font { get; set; }
-        public event EventHandler<EventArgs> TextChanged;
-        protected virtual void OnTextChanged(EventArgs e) => TextChanged?.Invoke(this, e);
+        protected virtual void OnTextChanged(EventArgs e) { }
     }
 
     public class Label : TextControl
@@ -53,16 +50,11 @@ namespace Eto.Forms
         }
     }
 
-    public class Button : TextControl
-    {
-        public event EventHandler<EventArgs> Click;
-        protected virtual void OnClick(EventArgs e) => Click?.Invoke(this, e);
-    }
+    public class Button : TextControl { }
 
     public class LinkButton : TextControl
     {
         public event EventHandler<EventArgs> Click;
-        protected virtual void OnClick(EventArgs e) => Click?.Invoke(this, e);
     }
 
     public class TextBox : TextControl { }
@@ -90,7 +82,7 @@ namespace Eto.Forms
             set { this.value = Math.Max(MinValue, Math.Min(MaxValue, value)); }
         }
         public double MinValue { get; set; } = double.MinValue;
-        public double MaxValue { get; set; } = double.MaxValue;
+        public double MaxValue { get; } = double.MaxValue;
         public double Increment { get; set; } = 1;
         public int DecimalPlaces { get; set; }
         public Color TextColor { get; set; } = Colors.Black;

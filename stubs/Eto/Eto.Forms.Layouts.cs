@@ -33,7 +33,6 @@ namespace Eto.Forms
     {
         readonly List<Control> controls = new List<Control>();
 
-        public IEnumerable<Control> Controls => controls;
         public void Add(Control control, int x, int y) => Add(control, new Point(x, y));
 
         public void Add(Control control, Point location)

@@ -30,7 +30,6 @@ namespace Grasshopper.Kernel.Data
     {
         IList<GH_Path> Paths { get; }
         int PathCount { get; }
-        int DataCount { get; }
         bool IsEmpty { get; }
         IList get_Branch(GH_Path path);
         IList get_Branch(int index);
@@ -94,9 +93,7 @@ namespace Grasshopper
     public interface IGH_DataTree
     {
         IList<GH_Path> Paths { get; }
-        int BranchCount { get; }
         IList Branch(GH_Path path);
-        IList Branch(int index);
     }
 
     public class DataTree<T> : Kernel.Data.GH_PathStore<T>, IGH_DataTree
@@ -109,7 +106,6 @@ namespace Grasshopper
         public List<T> Branch(GH_Path path) => m_data.TryGetValue(path, out var b) ? b : null;
         public List<T> Branch(int index) => m_data[m_paths[index]];
         IList IGH_DataTree.Branch(GH_Path path) => Branch(path);
-        IList IGH_DataTree.Branch(int index) => Branch(index);
 
         public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
         public void AddRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);

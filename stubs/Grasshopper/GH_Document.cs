@@ -127,8 +127,7 @@ namespace Grasshopper.Kernel.Undo
 
     public class GH_UndoRecord
     {
-        public GH_UndoRecord(string name) { Name = name; }
-        public string Name { get; }
+        public GH_UndoRecord(string name) { }
         public List<IGH_UndoAction> Actions { get; } = new List<IGH_UndoAction>();
         public void AddAction(IGH_UndoAction action) => Actions.Add(action);
     }
@@ -146,8 +145,7 @@ namespace Grasshopper.Kernel.Undo.Actions
 {
     public class GH_WireAction : IGH_UndoAction
     {
-        public GH_WireAction(IGH_Param param) { Param = param; }
-        public IGH_Param Param { get; }
+        public GH_WireAction(IGH_Param param) { }
     }
 }
 

@@ -19,7 +19,6 @@ namespace Grasshopper.GUI.Canvas
     {
         public GH_Document Document { get; set; }
         public Cursor Cursor { get; set; }
-        public static explicit operator Control(GH_Canvas canvas) => null;
     }
 
     public static class GH_FontServer
@@ -52,7 +51,6 @@ namespace Grasshopper.GUI
 
     public class GH_CursorServer
     {
-        public void ResetCursor(Control control) { }
         public void ResetCursor(GH_Canvas canvas) { if (canvas != null) canvas.Cursor = null; }
     }
 
@@ -65,7 +63,8 @@ namespace Grasshopper.GUI
 
 namespace Grasshopper.GUI.HTML
 {
-    // Namespace placeholder: callers import it without using its types.
+    // Namespace placeholders (this one and the three below): callers import the namespace without using its types.
+    // Grasshopper.Kernel.Geometry resolves through its Delaunay namespace.
     internal static class GH_HtmlFormatter { }
 }
 
@@ -79,11 +78,6 @@ namespace Grasshopper.Kernel.Expressions
     internal static class GH_ExpressionParser { }
 }
 
-namespace Grasshopper.Kernel.Geometry
-{
-    internal static class Node2 { }
-}
-
 namespace Grasshopper.Kernel.Geometry.Delaunay
 {
     internal static class Solver { }
@@ -93,14 +87,11 @@ namespace Grasshopper.Kernel
 {
     public interface IGH_Attributes
     {
-        IGH_Attributes Parent { get; set; }
         RectangleF Bounds { get; set; }
         PointF Pivot { get; set; }
         void PerformLayout();
         GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e);
         GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e);
-        GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e);
-        GH_ObjectResponse RespondToMouseDoubleClick(GH_Canvas sender, GH_CanvasMouseEvent e);
     }
 }
 

@@ -7,7 +7,6 @@ namespace GH_IO.Serialization
 {
     public interface GH_IWriter
     {
-        string Name { get; }
         void SetBoolean(string itemName, bool value);
         void SetInt32(string itemName, int value);
         void SetDouble(string itemName, double value);
@@ -17,7 +16,6 @@ namespace GH_IO.Serialization
 
     public interface GH_IReader
     {
-        string Name { get; }
         bool TryGetBoolean(string itemName, ref bool value);
         bool TryGetInt32(string itemName, ref int value);
         bool TryGetDouble(string itemName, ref double value);
@@ -28,8 +26,7 @@ namespace GH_IO.Serialization
     public class GH_Chunk : GH_IWriter, GH_IReader
     {
         private readonly Dictionary<string, object> m_items = new Dictionary<string, object>();
-        public GH_Chunk(string name) { Name = name; }
-        public string Name { get; }
+        public GH_Chunk(string name) { }
 
         public void SetBoolean(string itemName, bool value) => m_items[itemName] = value;
         public void SetInt32(string itemName, int value) => m_items[itemName] = value;

@@ -26,30 +26,23 @@ namespace Grasshopper.Kernel
         string Name { get; set; }
         string NickName { get; set; }
         string Description { get; set; }
-        string Category { get; set; }
-        string SubCategory { get; set; }
         Guid InstanceGuid { get; }
     }
 
     public interface IGH_DocumentObject : IGH_InstanceDescription
     {
-        Guid ComponentGuid { get; }
         IGH_Attributes Attributes { get; set; }
         void CreateAttributes();
         GH_Document OnPingDocument();
         void ExpireSolution(bool recompute);
         void OnDisplayExpired(bool redraw);
         void RecordUndoEvent(string name);
-        bool Write(GH_IWriter writer);
-        bool Read(GH_IReader reader);
     }
 
     public interface IGH_ActiveObject : IGH_DocumentObject
     {
         GH_SolutionPhase Phase { get; set; }
-        GH_RuntimeMessageLevel RuntimeMessageLevel { get; }
         void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text);
-        IList<string> RuntimeMessages(GH_RuntimeMessageLevel level);
         void ClearRuntimeMessages();
         void ClearData();
         void CollectData();
@@ -61,8 +54,6 @@ namespace Grasshopper.Kernel
         bool Hidden { get; set; }
         bool IsPreviewCapable { get; }
         BoundingBox ClippingBox { get; }
-        void DrawViewportWires(IGH_PreviewArgs args);
-        void DrawViewportMeshes(IGH_PreviewArgs args);
     }
 
     public interface IGH_PreviewArgs
@@ -73,17 +64,9 @@ namespace Grasshopper.Kernel
     public interface IGH_Component : IGH_ActiveObject
     {
         GH_ComponentParamServer Params { get; }
-        string Message { get; set; }
     }
 
-    public interface IGH_VariableParameterComponent
-    {
-        bool CanInsertParameter(GH_ParameterSide side, int index);
-        bool CanRemoveParameter(GH_ParameterSide side, int index);
-        IGH_Param CreateParameter(GH_ParameterSide side, int index);
-        bool DestroyParameter(GH_ParameterSide side, int index);
-        void VariableParameterMaintenance();
-    }
+    public interface IGH_VariableParameterComponent { }
 
     public abstract class GH_DocumentObject : IGH_DocumentObject
     {
@@ -100,7 +83,7 @@ namespace Grasshopper.Kernel
         public string Description { get; set; }
         public string Category { get; set; }
         public string SubCategory { get; set; }
-        public Guid InstanceGuid { get; internal set; } = Guid.NewGuid();
+        public Guid InstanceGuid { get; } = Guid.NewGuid();
         public abstract Guid ComponentGuid { get; }
         public virtual GH_Exposure Exposure => GH_Exposure.primary;
         public virtual IEnumerable<string> Keywords => null;
@@ -321,19 +304,12 @@ namespace Grasshopper.Kernel
 
     public interface IGH_DataAccess
     {
-        int Iteration { get; }
         bool GetData<T>(int index, ref T destination);
-        bool GetData<T>(string name, ref T destination);
         bool GetDataList<T>(int index, List<T> list);
-        bool GetDataList<T>(string name, List<T> list);
         bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
-        bool GetDataTree<T>(string name, out GH_Structure<T> tree) where T : IGH_Goo;
         bool SetData(int index, object data);
-        bool SetData(string name, object data);
         bool SetDataList(int index, IEnumerable data);
-        bool SetDataList(string name, IEnumerable data);
         bool SetDataTree(int index, IGH_DataTree tree);
-        bool SetDataTree(int index, IGH_Structure tree);
     }
 
     // Iterates a component's inputs as Grasshopper does: branch by branch, and within a branch once per item of the
@@ -385,9 +361,6 @@ namespace Grasshopper.Kernel
             }
         }
 
-        private int InputIndex(string name) => m_owner.Params.Input.FindIndex(p => p.Name == name || p.NickName == name);
-        private int OutputIndex(string name) => m_owner.Params.Output.FindIndex(p => p.Name == name || p.NickName == name);
-
         private bool Convert<T>(IGH_Goo goo, IGH_Param param, out T value)
         {
             value = default;
@@ -407,7 +380,6 @@ namespace Grasshopper.Kernel
             destination = value;
             return true;
         }
-        public bool GetData<T>(string name, ref T destination) => GetData(InputIndex(name), ref destination);
 
         public bool GetDataList<T>(int index, List<T> list)
         {
@@ -416,7 +388,6 @@ namespace Grasshopper.Kernel
                 if (Convert(goo, m_owner.Params.Input[index], out T value)) list.Add(value);
             return true;
         }
-        public bool GetDataList<T>(string name, List<T> list) => GetDataList(InputIndex(name), list);
 
         public bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo
         {
@@ -431,7 +402,6 @@ namespace Grasshopper.Kernel
             }
             return true;
         }
-        public bool GetDataTree<T>(string name, out GH_Structure<T> tree) where T : IGH_Goo => GetDataTree(InputIndex(name), out tree);
 
         private IGH_ParamInternal Output(int index) => index >= 0 && index < m_owner.Params.Output.Count ? m_owner.Params.Output[index] as IGH_ParamInternal : null;
 
@@ -442,7 +412,6 @@ namespace Grasshopper.Kernel
             p.AppendVolatile(m_path, data);
             return true;
         }
-        public bool SetData(string name, object data) => SetData(OutputIndex(name), data);
 
         public bool SetDataList(int index, IEnumerable data)
         {
@@ -453,20 +422,12 @@ namespace Grasshopper.Kernel
             if (data != null) foreach (var item in data) p.AppendVolatile(path, item);
             return true;
         }
-        public bool SetDataList(string name, IEnumerable data) => SetDataList(OutputIndex(name), data);
 
         public bool SetDataTree(int index, IGH_DataTree tree)
         {
             var p = Output(index);
             if (p == null || tree == null) return false;
             foreach (var path in tree.Paths) { p.EnsureVolatilePath(path); foreach (var item in tree.Branch(path)) p.AppendVolatile(path, item); }
-            return true;
-        }
-        public bool SetDataTree(int index, IGH_Structure tree)
-        {
-            var p = Output(index);
-            if (p == null || tree == null) return false;
-            foreach (var path in tree.Paths) { p.EnsureVolatilePath(path); foreach (var item in tree.get_Branch(path)) p.AppendVolatile(path, item); }
             return true;
         }
     }

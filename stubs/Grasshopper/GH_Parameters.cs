@@ -11,7 +11,6 @@ namespace Grasshopper.Kernel
 {
     public interface IGH_Param : IGH_ActiveObject
     {
-        string TypeName { get; }
         GH_ParamAccess Access { get; set; }
         bool Optional { get; set; }
         GH_DataMapping DataMapping { get; set; }
@@ -164,8 +163,6 @@ namespace Grasshopper.Kernel
         public bool Hidden { get; set; }
         public bool IsPreviewCapable => true;
         public BoundingBox ClippingBox => BoundingBox.Empty;
-        public void DrawViewportWires(IGH_PreviewArgs args) { }
-        public void DrawViewportMeshes(IGH_PreviewArgs args) { }
     }
 }
 

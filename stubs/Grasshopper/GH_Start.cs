@@ -21,7 +21,6 @@ namespace Grasshopper.Kernel
         public virtual string AuthorName => null;
         public virtual string AuthorContact => null;
         public virtual string AssemblyVersion => null;
-        public virtual string Version => AssemblyVersion;
     }
 
     public class GH_ComponentServer

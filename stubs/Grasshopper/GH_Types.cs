@@ -8,7 +8,6 @@ namespace Grasshopper.Kernel.Types
 {
     public interface IGH_Goo
     {
-        bool IsValid { get; }
         string TypeName { get; }
         IGH_Goo Duplicate();
         bool CastFrom(object source);
@@ -29,8 +28,7 @@ namespace Grasshopper.Kernel.Types
         protected T m_value;
         protected GH_Goo() { }
         protected GH_Goo(T value) { m_value = value; }
-        public virtual T Value { get => m_value; set => m_value = value; }
-        public virtual bool IsValid => m_value != null;
+        public virtual T Value => m_value;
         public virtual string TypeName => typeof(T).Name;
         public abstract IGH_Goo Duplicate();
         public virtual object ScriptVariable() => m_value;
@@ -63,7 +61,6 @@ namespace Grasshopper.Kernel.Types
 
     public class GH_ObjectWrapper : GH_Goo<object>
     {
-        public GH_ObjectWrapper() { }
         public GH_ObjectWrapper(object value) : base(value) { }
         public override string TypeName => m_value == null ? "Null" : m_value.GetType().Name;
         public override IGH_Goo Duplicate() => new GH_ObjectWrapper(m_value);
@@ -138,7 +135,6 @@ namespace Grasshopper.Kernel.Types
 
     public class GH_Brep : GH_GeometricGoo<Brep>
     {
-        public GH_Brep() { }
         public GH_Brep(Brep value) : base(value) { }
         public override IGH_Goo Duplicate() => new GH_Brep((Brep)m_value?.Duplicate()) { ReferenceID = ReferenceID };
     }
@@ -146,7 +142,6 @@ namespace Grasshopper.Kernel.Types
     // Geometry of any kind (what Param_Geometry holds when the value is no point/curve/mesh/brep).
     public class GH_GeometryGoo : GH_GeometricGoo<GeometryBase>
     {
-        public GH_GeometryGoo() { }
         public GH_GeometryGoo(GeometryBase value) : base(value) { }
         public override IGH_Goo Duplicate() => new GH_GeometryGoo(m_value?.Duplicate()) { ReferenceID = ReferenceID };
     }

@@ -33,7 +33,7 @@ namespace Rhino.Geometry
     }
 
     // A curve here is a polyline under the hood: a list of vertices, each with its parameter
-    // (linear in between). Setting the Domain rescales the parameters.
+    // (linear in between).
     [Serializable]
     public abstract class Curve : GeometryBase
     {
@@ -47,16 +47,7 @@ namespace Rhino.Geometry
             _params = parameters?.ToArray() ?? Enumerable.Range(0, _points.Count).Select(i => (double)i).ToArray();
         }
 
-        public Interval Domain
-        {
-            get => _params.Length == 0 ? new Interval(0, 0) : new Interval(_params[0], _params[_params.Length - 1]);
-            set
-            {
-                var old = Domain;
-                for (int i = 0; i < _params.Length; i++)
-                    _params[i] = old.Length == 0 ? value.T0 : value.T0 + (_params[i] - old.T0) / old.Length * value.Length;
-            }
-        }
+        public Interval Domain => _params.Length == 0 ? new Interval(0, 0) : new Interval(_params[0], _params[_params.Length - 1]);
         public override bool IsValid => _points.Count >= 2 && Domain.Length != 0;
         public bool IsClosed => _points.Count > 2 && _points[0].DistanceTo(_points[_points.Count - 1]) <= RhinoMath.ZeroTolerance;
         public Point3d PointAtStart => _points.Count > 0 ? _points[0] : Point3d.Unset;

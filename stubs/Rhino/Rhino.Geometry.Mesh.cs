@@ -45,7 +45,7 @@ namespace Rhino.Geometry
     {
         public Mesh()
         {
-            Vertices = new MeshVertexList(this);
+            Vertices = new MeshVertexList();
             Faces = new MeshFaceList(this);
             Normals = new MeshVertexNormalList();
             FaceNormals = new MeshFaceNormalList();
@@ -231,9 +231,8 @@ namespace Rhino.Geometry.Collections
 {
     public class MeshVertexList : IEnumerable<Point3f>
     {
-        private readonly Mesh _mesh;
         private readonly List<Point3f> _v = new List<Point3f>();
-        internal MeshVertexList(Mesh mesh) { _mesh = mesh; }
+        internal MeshVertexList() { }
 
         public int Count => _v.Count;
         public Point3f this[int index] { get => _v[index]; set => _v[index] = value; }

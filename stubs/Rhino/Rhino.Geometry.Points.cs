@@ -230,7 +230,6 @@ namespace Rhino.Geometry
             if (!IsValid) { this = other; return; }
             Union(other.Min); Union(other.Max);
         }
-        public static BoundingBox Union(BoundingBox a, BoundingBox b) { var r = a; r.Union(b); return r; }
 
         public static BoundingBox Intersection(BoundingBox a, BoundingBox b)
         {

@@ -26,9 +26,9 @@ namespace Rhino
     {
         public static RhinoDoc ActiveDoc { get; } = new RhinoDoc();
 
-        public double ModelAbsoluteTolerance { get; set; } = 0.01;
-        public double ModelAngleToleranceRadians { get; set; } = Math.PI / 180.0;
-        public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Meters;
+        public double ModelAbsoluteTolerance { get; } = 0.01;
+        public double ModelAngleToleranceRadians { get; } = Math.PI / 180.0;
+        public UnitSystem ModelUnitSystem { get; } = UnitSystem.Meters;
         public ViewTable Views { get; } = new ViewTable();
         public ObjectTable Objects { get; } = new ObjectTable();
     }
@@ -60,9 +60,6 @@ namespace Rhino.DocObjects.Tables
 
 namespace Rhino.DocObjects
 {
-    // Present so that `using Rhino.DocObjects;` resolves; no member is called.
-    public enum ObjectType : uint { None = 0 }
-
     public class RhinoObject
     {
         internal RhinoObject(Rhino.Geometry.GeometryBase geometry) { Geometry = geometry; }
@@ -74,5 +71,5 @@ namespace Rhino.DocObjects
 namespace Rhino.Collections
 {
     // Present so that `using Rhino.Collections;` resolves; no member is called.
-    public class Point3dList : List<Rhino.Geometry.Point3d> { }
+    internal static class Point3dList { }
 }
