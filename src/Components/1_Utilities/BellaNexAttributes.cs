@@ -23,12 +23,9 @@ sealed class CategoryTagAttribute : Attribute
 // Persistence modes carried by the field attributes (CategoryTag, FieldKey).
 internal enum PersistMode
 {
-    Default,
-    Always
 }
 
 internal enum PersistMode2
 {
-    Default,
     Default2
 }
