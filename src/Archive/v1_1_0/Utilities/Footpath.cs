@@ -180,13 +180,22 @@ namespace BellaNex.Archive.v1._1._0.Utilities
             var paths = agents.Values.ToList();
             int agentCount = paths.Count == 0 ? 0 : paths.Min(path => path.Count);
             int overtakes = 0;
+            int[] prevRank = null;
             for (int i = 0; i < agentCount; i++)
             {
                 var agentOrder = paths.Select((path, k) => new { k, x = path[i].X }).OrderBy(o => o.x).ToList();
-                for (int j = 1; j < agentOrder.Count; j++)
+                var rank = new int[agentOrder.Count];
+                for (int j = 0; j < agentOrder.Count; j++)
                 {
-                    if (agentOrder[j].k < agentOrder[j - 1].k) overtakes += 1;
+                    rank[agentOrder[j].k] = j;
                 }
+                if (prevRank != null)
+                {
+                    for (int a = 0; a < rank.Length; a++)
+                        for (int b = a + 1; b < rank.Length; b++)
+                            if ((rank[a] < rank[b]) != (prevRank[a] < prevRank[b])) overtakes += 1;
+                }
+                prevRank = rank;
             }
             return agentCount > 0 ? (double)overtakes / agentCount : 0;
         }
