@@ -21,7 +21,7 @@ namespace BellaNex.Archive.v1._1._0.UIUX
             {
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    bitmap.Save(ms, ImageFormat.Png);
+                    bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
                     byte[] bytes = ms.ToArray();
                     return new Bitmap(new MemoryStream(bytes));
                 }
