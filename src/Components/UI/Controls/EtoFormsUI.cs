@@ -32,7 +32,7 @@ namespace BellaNex.UI.Controls
             // Key Commands on Window
             UI_Form.KeyDown += (sender, e_1) =>
             {
-                if (e_1.IsKeyDown(Keys.W)) // Cross Platform
+                if (e_1.IsKeyDown(Keys.Application | Keys.W)) // Cross Platform
                 {
                     UI_Form.Close();
                 }
@@ -66,7 +66,7 @@ namespace BellaNex.UI.Controls
             // Key Commands on Window
             UI_Form.KeyDown += (sender, e_1) =>
             {
-                if (e_1.IsKeyDown(Keys.W)) // Cross Platform
+                if (e_1.IsKeyDown(Keys.Application | Keys.W)) // Cross Platform
                 {
                     UI_Form.Close();
                     UI_Form.Dispose();
