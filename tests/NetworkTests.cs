@@ -100,6 +100,16 @@ namespace BellaNex.Tests
         }
 
         [Fact]
+        public void AProgramLowersTheWeightOfACorridorPassingItMoreThanThatOfOneAtTheEdgeOfItsRadius()
+        {
+            var cafe = Program("Cafe", 0, 0);
+            Set(cafe, "_Sociability", 0.5);
+            var weights = (List<double>)Call(Plugin.GetType("GeometryHelpers"), "ComputeInfluenceValues",
+                new List<Curve> { Line(-5, 0, 5, 0), Line(-5, 1, 5, 1) }, new List<Melvofen_Network_Program> { cafe }, 0.5, 3.0);
+            Assert.True(weights[0] < weights[1], $"passing: {weights[0]}, at the edge: {weights[1]}");
+        }
+
+        [Fact]
         public void CompileWithoutCurvesGivesItsOwnMessage()
         {
             var doc = new GH_Document();

@@ -509,7 +509,7 @@ internal partial class GeometryHelpers
 			{
 				attraction = ConstantSource.d(0) / (ConstantSource.d(0) + Math.Exp(-influence + this.Bias));
 				remainder = ConstantSource.d(0) - attraction;
-				cost = length * (ConstantSource.d(0) - remainder * this.Weight);
+				cost = length * (ConstantSource.d(0) - attraction * this.Weight);
 			}
 
 			// lower bound
