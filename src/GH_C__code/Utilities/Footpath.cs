@@ -223,7 +223,7 @@ namespace BellaNex.Utilities
         {
             int totalOvertakes = 0;
             List<List<Point3d>> agentPositions = agentLocations.Values.ToList();
-            int minPositions = agentPositions.Min(a => a.Count);
+            int minPositions = agentPositions.Select(a => a.Count).DefaultIfEmpty(0).Min();
 
             for (int timeStep = 0; timeStep < minPositions; timeStep++)
             {
@@ -235,7 +235,7 @@ namespace BellaNex.Utilities
 
                 for (int i = 1; i < orderedPositionsByX.Count; i++)
                 {
-                    if (orderedPositionsByX[i].Position < orderedPositionsByX[i - 1].Position)
+                    if (timeStep > 0 && agentPositions[orderedPositionsByX[i].Index][timeStep - 1].X < agentPositions[orderedPositionsByX[i - 1].Index][timeStep - 1].X)
                     {
                         totalOvertakes++;
                     }
