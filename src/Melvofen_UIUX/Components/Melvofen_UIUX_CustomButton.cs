@@ -157,8 +157,8 @@ namespace BellaNex.UIUX
                 SizeF textAndImageSize = new SizeF(textSize.Width + buttonIcon.Width + offsetX,
                                                     textSize.Height);
 
-                graphics.DrawText(this._Font, this._TextColor, (this.Width - textSize.Width) / 2 + offsetX, (this.Height - textSize.Height) / 2, this._Text);
-                graphics.DrawImage(buttonIcon,(this.Width - textAndImageSize.Width) / 2 +buttonIcon.Width,(int)((this.Height - buttonIcon.Height) / 4));
+                graphics.DrawText(this._Font, this._TextColor, (this.Width - textAndImageSize.Width) / 2 + buttonIcon.Width + offsetX, (this.Height - textSize.Height) / 2, this._Text);
+                graphics.DrawImage(buttonIcon,(this.Width - textAndImageSize.Width) / 2,(int)((this.Height - buttonIcon.Height) / 4));
             }
         }
         
