@@ -109,8 +109,8 @@ public class CustomButton : Drawable
             float buttonWidth = textWidth + buttonIcon.Width + iconGap;
             
 
-            graphics.DrawImage(buttonIcon, (Width - buttonWidth) / 2 + buttonIcon.Width, (float)((Height - buttonIcon.Height) / 2));
-            graphics.DrawText(_Font, _TextColor, (Width - textWidth) / 2 + iconGap, (Height - textHeight) / 2, _Text);
+            graphics.DrawImage(buttonIcon, (Width - buttonWidth) / 2, (float)((Height - buttonIcon.Height) / 2));
+            graphics.DrawText(_Font, _TextColor, (Width - buttonWidth) / 2 + buttonIcon.Width + iconGap, (Height - textHeight) / 2, _Text);
         } else if(buttonIcon != null)
         {
             graphics.DrawImage(buttonIcon, (float)((Width - buttonIcon.Width) / 2), (float)((Height - buttonIcon.Height) / 2));
