@@ -167,6 +167,14 @@ namespace BellaNex.UIUX
                             return GH_ObjectResponse.Release;
                         }
                     }
+                    else if (this.pressed[i])
+                    {
+                        this.pressed[i] = false;
+
+                        this.Owner.OnDisplayExpired(false);
+
+                        return GH_ObjectResponse.Release;
+                    }
                 }
             return base.RespondToMouseUp(sender, e);
         }
