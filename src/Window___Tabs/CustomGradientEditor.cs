@@ -75,7 +75,7 @@ namespace BellaNex.UIUX
         private void OnMouseDown(object sender, MouseEventArgs e)
         {
             int barTop = Height - 20;
-            int barY = barTop + 6;
+            int barY = Height / 2;
             int stopSize = 6;
 
             foreach (var stop in color_stop.ToList()) // ToList to avoid modification errors
@@ -111,7 +111,7 @@ namespace BellaNex.UIUX
         private void OnMouseMove(object sender, MouseEventArgs e)
         {
             int barTop = Height - 20;
-            int barY = barTop + 6;
+            int barY = Height / 2;
             int stopSize = 6;
             ColorStop closestStop = null;
 
