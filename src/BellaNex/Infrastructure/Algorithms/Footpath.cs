@@ -177,7 +177,7 @@ public class Footpath
             List<IndexXPair<int, double>> list2 = orderedAgents.ToList();
             for (int j = 1; j < list2.Count; j++)
             {
-                if (list2[j].Index < list2[j - 1].Index)
+                if (i > 0 && list[list2[j].Index][i - 1].X < list[list2[j - 1].Index][i - 1].X)
                 {
                     num++;
                 }
