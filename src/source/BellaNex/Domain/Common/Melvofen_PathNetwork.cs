@@ -956,7 +956,7 @@ public partial class Melvofen_PathNetwork
         if (sum > 0.0d)
         {
             double logistic = 1.0d / (1.0d + Math.Exp(-sum + subtract));
-            double attraction = 1.0d - logistic;
+            double attraction = logistic;
 
             weighted = length * (1.0d - attraction * influence);
         }
