@@ -204,6 +204,14 @@ namespace BellaNex.UI.Attributes
                         }
 
                     }
+                    else if (stayToggled[i])
+                    {
+                        stayToggled[i] = false;
+                        this.Owner.OnDisplayExpired(false);
+                        response = GH_ObjectResponse.Release;
+
+                        return response;
+                    }
                 }
             }
 
