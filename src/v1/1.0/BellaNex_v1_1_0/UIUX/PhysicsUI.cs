@@ -336,6 +336,14 @@ class SimulationComponentAttributes : GH_ComponentAttributes
                 this.moreAction?.Invoke();
                 return GH_ObjectResponse.Release;
             }
+            if (this.isActive.Contains(true) || this.activePress || this.lessPress || this.editPress || this.morePress)
+            {
+                for (int index = 0; index < this.isActive.Count; ++index)
+                    this.isActive[index] = false;
+                this.activePress = this.lessPress = this.editPress = this.morePress = false;
+                this.Owner.OnDisplayExpired(false);
+                return GH_ObjectResponse.Release;
+            }
         }
         return base.RespondToMouseUp(canvas, e);
     }
