@@ -15,7 +15,7 @@ using static BellaNex.Tests.TestHost;
 
 namespace BellaNex.Tests
 {
-    // The common components (issue 4) through the stand-in document, and the helpers of issue 8 that jobs rest on.
+    // The common components through the stand-in document, and the helpers that jobs rest on.
     public class CommonTests
     {
         private static GH_Document Doc(params IGH_DocumentObject[] objects)
@@ -233,7 +233,7 @@ namespace BellaNex.Tests
             Assert.Equal(new object[] { 1 }, Output(c, 0));
         }
 
-        // Helpers (issue 8): internal classes, reached by reflection.
+        // Helpers: internal classes, reached by reflection.
         private static readonly Type Deflate = Plugin.GetType("DeflateTables");
 
         [Fact]
