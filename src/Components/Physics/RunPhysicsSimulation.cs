@@ -50,9 +50,9 @@ namespace BellaNex.Components.Physics
             ActiveState = Choice.Second;
             PerformanceBenchmark._Enabled = false;
             FirstToggleOn = false;
-            Cache.UseMultithreading = false;
-            Cache.UseCuda = false;
-            Cache.UseNetwork = false;
+            Cache.IsCapturing = false;
+            Cache.SkipMemoryCache = false;
+            Cache.SkipFileSave = false;
             InitializeComponentState(false, false);
             SecondToggleOn = true;
         }
@@ -87,13 +87,13 @@ namespace BellaNex.Components.Physics
             writer.SetDouble("_Melvofen_RenderMarkerThicknessNum", DoubleValue);
             writer.SetInt32("_Melvofen_SimulationStepsSlider", MaximumIndex);
             writer.SetBoolean("_Melvofen_ListenForConnections", IsRunning);
-            writer.SetInt32("_Melvofen_StepsCount", Cache.StepsCount);
-            writer.SetInt32("physicsStepsSlider", Cache.PhysicsStepsPerSecond);
-            writer.SetInt32("numberOfThreadsPerBlock", Cache.ThreadsPerBlock);
-            writer.SetInt32("numberOfBlocks", Cache.BlockCount);
-            writer.SetString("_Melvofen_SliderName", Cache.SliderName);
+            writer.SetInt32("_Melvofen_StepsCount", Cache.DelayDivisor);
+            writer.SetInt32("physicsStepsSlider", Cache.CaptureInterval);
+            writer.SetInt32("numberOfThreadsPerBlock", Cache.CaptureHeight);
+            writer.SetInt32("numberOfBlocks", Cache.CaptureWidth);
+            writer.SetString("_Melvofen_SliderName", Cache.FileNamePrefix);
             writer.SetBoolean("_Melvofen_ReactivateUntilStopSignal", SecondToggleOn);
-            writer.SetString("_Melvofen_LoadedUserSettings", Cache.LoadedUserSettings);
+            writer.SetString("_Melvofen_LoadedUserSettings", Cache.OutputFolder);
             writer.SetInt32("_Melvofen_FrameGraph_Count", GradientColors.Count);
 
             for (int i = 0; i < GradientColors.Count; i++)
@@ -111,15 +111,15 @@ namespace BellaNex.Components.Physics
             reader.TryGetDouble("_Melvofen_RenderMarkerThicknessNum", ref DoubleValue);
             reader.TryGetInt32("_Melvofen_SimulationStepsSlider", ref MaximumIndex);
             reader.TryGetBoolean("_Melvofen_ListenForConnections", ref IsRunning);
-            reader.TryGetInt32("_Melvofen_StepsCount", ref Cache.StepsCount);
-            reader.TryGetInt32("physicsStepsSlider", ref Cache.PhysicsStepsPerSecond);
-            reader.TryGetInt32("numberOfThreadsPerBlock", ref Cache.ThreadsPerBlock);
-            Cache.ThreadsPerBlock = Math.Max(1, Cache.ThreadsPerBlock); // Ensure at least 1
-            reader.TryGetInt32("numberOfBlocks", ref Cache.BlockCount);
-            Cache.BlockCount = Math.Max(1, Cache.BlockCount); // Ensure at least 1
-            reader.TryGetString("_Melvofen_SliderName", ref Cache.SliderName);
+            reader.TryGetInt32("_Melvofen_StepsCount", ref Cache.DelayDivisor);
+            reader.TryGetInt32("physicsStepsSlider", ref Cache.CaptureInterval);
+            reader.TryGetInt32("numberOfThreadsPerBlock", ref Cache.CaptureHeight);
+            Cache.CaptureHeight = Math.Max(1, Cache.CaptureHeight); // Ensure at least 1
+            reader.TryGetInt32("numberOfBlocks", ref Cache.CaptureWidth);
+            Cache.CaptureWidth = Math.Max(1, Cache.CaptureWidth); // Ensure at least 1
+            reader.TryGetString("_Melvofen_SliderName", ref Cache.FileNamePrefix);
             reader.TryGetBoolean("_Melvofen_ReactivateUntilStopSignal", ref SecondToggleOn);
-            reader.TryGetString("_Melvofen_LoadedUserSettings", ref Cache.LoadedUserSettings);
+            reader.TryGetString("_Melvofen_LoadedUserSettings", ref Cache.OutputFolder);
 
             // Read Graph Data
             int graphCount = 0;
@@ -498,7 +498,7 @@ namespace BellaNex.Components.Physics
             _ActiveAgentsInstances_PerPosition.Clear();
             _RenderMarkers.Clear();
             _LastVisitedMarkers.Clear();
-            Cache.Reset(true);
+            Cache.DisposeFrames(true);
             _ActiveAgentInstances.Clear();
             EndMeasurement("Reset");
             ChangeCount = 0;

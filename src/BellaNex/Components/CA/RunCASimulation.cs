@@ -35,9 +35,9 @@ namespace BellaNex.Components.CA
             "Run the C.A. Simulation for Rhino objects.", BellaNexInfo.TabName, BellaNexInfo.CA_SubcategoryName)
         {
             PerformanceBenchmark._Enabled = false;
-            Cache.sx = false;
-            Cache.sy = false;
-            Cache.sz = false;
+            Cache.IsCapturing = false;
+            Cache.SkipMemoryCache = false;
+            Cache.SkipFileSave = false;
             FirstToggleOn = true;
             SecondToggleOn = false;
             simulationController.sn = false;
@@ -71,15 +71,15 @@ namespace BellaNex.Components.CA
             for (int counter = 0; counter < GradientColors.Count; counter++)
                 writer.SetDrawingColor($"Component{counter}", AppTheme.ToSystemColor(GradientColors[counter]));
 
-            writer.SetInt32("PointSize", Cache.tc);
-            writer.SetInt32("PanelOriginSize", Cache.td);
-            writer.SetInt32("PanelSize", Cache.tb);
+            writer.SetInt32("PointSize", Cache.DelayDivisor);
+            writer.SetInt32("PanelOriginSize", Cache.CaptureInterval);
+            writer.SetInt32("PanelSize", Cache.CaptureHeight);
             writer.SetDouble("Rotation", DoubleValue);
             writer.SetInt32("S", MaximumIndex);
             writer.SetInt32("Sp", FirstIntValue);
-            writer.SetString("Venv", Cache.o);
-            writer.SetString("Venva", Cache.n);
-            writer.SetInt32("SWa", Cache.ta);
+            writer.SetString("Venv", Cache.FileNamePrefix);
+            writer.SetString("Venva", Cache.OutputFolder);
+            writer.SetInt32("SWa", Cache.CaptureWidth);
 
             writer.SetBoolean("RenderColors", SecondToggleOn);
             writer.SetBoolean("RenderPanels", FirstToggleOn);
@@ -94,17 +94,17 @@ namespace BellaNex.Components.CA
         {
             int totalComponents = 0;
             List<Eto.Drawing.Color> list = new();
-            reader.TryGetInt32("PointSize", ref Cache.tc);
-            reader.TryGetInt32("PanelOriginSize", ref Cache.td);
-            reader.TryGetInt32("PanelSize", ref Cache.tb);
+            reader.TryGetInt32("PointSize", ref Cache.DelayDivisor);
+            reader.TryGetInt32("PanelOriginSize", ref Cache.CaptureInterval);
+            reader.TryGetInt32("PanelSize", ref Cache.CaptureHeight);
             reader.TryGetDouble("Rotation", ref DoubleValue);
             reader.TryGetInt32("S", ref MaximumIndex);
             reader.TryGetInt32("Sp", ref FirstIntValue);
-            reader.TryGetString("Venv", ref Cache.o);
-            reader.TryGetString("Venva", ref Cache.n);
-            reader.TryGetInt32("SWa", ref Cache.ta);
-            Cache.td = Math.Max(1, Cache.td);
-            Cache.tc = Math.Max(1, Cache.tc);
+            reader.TryGetString("Venv", ref Cache.FileNamePrefix);
+            reader.TryGetString("Venva", ref Cache.OutputFolder);
+            reader.TryGetInt32("SWa", ref Cache.CaptureWidth);
+            Cache.CaptureInterval = Math.Max(1, Cache.CaptureInterval);
+            Cache.DelayDivisor = Math.Max(1, Cache.DelayDivisor);
 
             reader.TryGetBoolean("RenderColors", ref SecondToggleOn);
             reader.TryGetBoolean("RenderPanels", ref FirstToggleOn);
@@ -375,7 +375,7 @@ namespace BellaNex.Components.CA
             simulation = new Melvofen_CA_Simulation();
             FinishSettingsExport("RunCASimulation");
             completedAgents.Clear();
-            Cache.b(true);
+            Cache.DisposeFrames(true);
             AutoStart = true;
             ChangeCount = 0;
         }

@@ -14,13 +14,13 @@ namespace BellaNex.Infrastructure.Grasshopper
         {
             internal void HandleFirstToggle(object sender, bool state)
             {
-                Owner.Cache.sz = FirstToggle._ToggleState;
+                Owner.Cache.SkipFileSave = FirstToggle._ToggleState;
                 Owner.Cache.a();
             }
 
             internal void HandleSecondToggle(object sender, bool state)
             {
-                Owner.Cache.sy = SecondToggle._ToggleState;
+                Owner.Cache.SkipMemoryCache = SecondToggle._ToggleState;
                 Owner.Cache.a();
             }
 
@@ -38,7 +38,7 @@ namespace BellaNex.Infrastructure.Grasshopper
                 }
 
                 ApplyErrorState(FirstTextBox, FirstLabel, FirstKey);
-                Owner.Cache.tc = raw;
+                Owner.Cache.DelayDivisor = raw;
             }
 
             internal void HandleSecondValueChanged(object sender, EventArgs e)
@@ -55,7 +55,7 @@ namespace BellaNex.Infrastructure.Grasshopper
                 }
 
                 ApplyErrorState(SecondTextBox, SecondLabel, IdSource);
-                Owner.Cache.td = raw;
+                Owner.Cache.CaptureInterval = raw;
             }
 
             internal void HandleThirdValueChanged(object sender, EventArgs e)
@@ -72,7 +72,7 @@ namespace BellaNex.Infrastructure.Grasshopper
                 }
 
                 ApplyErrorState(ThirdTextBox, ThirdLabel, ThirdKey);
-                Owner.Cache.ta = raw;
+                Owner.Cache.CaptureWidth = raw;
             }
 
             internal void HandleFourthValueChanged(object sender, EventArgs e)
@@ -89,7 +89,7 @@ namespace BellaNex.Infrastructure.Grasshopper
                 }
 
                 ApplyErrorState(FourthTextBox, FourthLabel, FourthKey);
-                Owner.Cache.tb = raw;
+                Owner.Cache.CaptureHeight = raw;
             }
 
             internal void ColorConverter(object sender, EventArgs e)
@@ -113,8 +113,8 @@ namespace BellaNex.Infrastructure.Grasshopper
                         var fileName = System.IO.Path.GetFileName(path);
                         var dirName = System.IO.Path.GetDirectoryName(path);
 
-                        Owner.Cache.n = dirName;
-                        Owner.Cache.o = fileName;
+                        Owner.Cache.OutputFolder = dirName;
+                        Owner.Cache.FileNamePrefix = fileName;
 
                         FifthLabel.Text = dirName;
                         FifthLabel.Invalidate();

@@ -24,12 +24,12 @@ namespace BellaNex.Archive.v1._0._0
             Main_Category, NetworkModel_Category)
         {
             DiagnosticLog.sk = false;
-            Settings.sx = false;
+            Settings.IsCapturing = false;
             DiagnosticLog.sj = false;
             PerformanceTimer._Enabled = false;
-            Settings.sy = false;
+            Settings.SkipMemoryCache = false;
             DiagnosticLog._Component = this;
-            Settings.sz = false;
+            Settings.SkipFileSave = false;
         }
 
         #region parameters  

@@ -33,12 +33,12 @@ namespace BellaNex.Components.Network
             writer.SetBoolean(StringLookup.Get("", 58157), SecondToggleOn);
             writer.SetBoolean(StringLookup.Get("", 61439), FirstToggleOn);
             writer.SetBoolean(StringLookup.Get("", 59081), IsRunning);
-            writer.SetInt32(StringLookup.Get("", 61411), Cache.IntOption1);
-            writer.SetInt32(StringLookup.Get("", 62074), Cache.IntOption2);
-            writer.SetInt32(StringLookup.Get("", 60656), Cache.IntOption4);
-            writer.SetInt32(StringLookup.Get("", 61764), Cache.IntOption3);
-            writer.SetString(StringLookup.Get("", 60188), Cache.TextOption2);
-            writer.SetString(StringLookup.Get("", 62456), Cache.TextOption1);
+            writer.SetInt32(StringLookup.Get("", 61411), Cache.DelayDivisor);
+            writer.SetInt32(StringLookup.Get("", 62074), Cache.CaptureInterval);
+            writer.SetInt32(StringLookup.Get("", 60656), Cache.CaptureHeight);
+            writer.SetInt32(StringLookup.Get("", 61764), Cache.CaptureWidth);
+            writer.SetString(StringLookup.Get("", 60188), Cache.FileNamePrefix);
+            writer.SetString(StringLookup.Get("", 62456), Cache.OutputFolder);
             writer.SetInt32(StringLookup.Get("", 58963), GradientColors.Count);
 
             for (int index = 0; index < GradientColors.Count; index++)
@@ -60,12 +60,12 @@ namespace BellaNex.Components.Network
             reader.TryGetBoolean(StringLookup.Get("", 57355), ref SecondToggleOn);
             reader.TryGetBoolean(StringLookup.Get("", 58386), ref FirstToggleOn);
             reader.TryGetBoolean(StringLookup.Get("", 59432), ref IsRunning);
-            reader.TryGetInt32(StringLookup.Get("", 61569), ref Cache.IntOption1);
-            reader.TryGetInt32(StringLookup.Get("", 60877), ref Cache.IntOption2);
-            reader.TryGetInt32(StringLookup.Get("", 61373), ref Cache.IntOption4);
-            reader.TryGetInt32(StringLookup.Get("", 60297), ref Cache.IntOption3);
-            reader.TryGetString(StringLookup.Get("", 59239), ref Cache.TextOption2);
-            reader.TryGetString(StringLookup.Get("", 60070), ref Cache.TextOption1);
+            reader.TryGetInt32(StringLookup.Get("", 61569), ref Cache.DelayDivisor);
+            reader.TryGetInt32(StringLookup.Get("", 60877), ref Cache.CaptureInterval);
+            reader.TryGetInt32(StringLookup.Get("", 61373), ref Cache.CaptureHeight);
+            reader.TryGetInt32(StringLookup.Get("", 60297), ref Cache.CaptureWidth);
+            reader.TryGetString(StringLookup.Get("", 59239), ref Cache.FileNamePrefix);
+            reader.TryGetString(StringLookup.Get("", 60070), ref Cache.OutputFolder);
             reader.TryGetInt32(StringLookup.Get("", 61681), ref colorCount);
 
             var colors = new List<Eto.Drawing.Color>();
@@ -79,8 +79,8 @@ namespace BellaNex.Components.Network
             }
 
             GradientColors = colors;
-            Cache.IntOption3 = Math.Max(1, Cache.IntOption3);
-            Cache.IntOption4 = Math.Max(1, Cache.IntOption4);
+            Cache.CaptureWidth = Math.Max(1, Cache.CaptureWidth);
+            Cache.CaptureHeight = Math.Max(1, Cache.CaptureHeight);
             return base.Read(reader);
         }
 
@@ -167,9 +167,9 @@ namespace BellaNex.Components.Network
             FirstToggleOn = true;
             SecondToggleOn = true;
             PerformanceBenchmark._Enabled = false;
-            Cache.FlagOption1 = false;
-            Cache.FlagOption2 = false;
-            Cache.FlagOption3 = false;
+            Cache.IsCapturing = false;
+            Cache.SkipMemoryCache = false;
+            Cache.SkipFileSave = false;
             InitializeComponentState(false, false);
             _controller.IsEnabled = false;
             ActiveState = Choice.Second;
@@ -200,7 +200,7 @@ namespace BellaNex.Components.Network
         }
         private void ResetSimulation()
         {
-            Cache.Reset(true);
+            Cache.DisposeFrames(true);
             _agentLocationsDirty = true;
             _groupLocationsDirty = true;
             _simulation = new Melvofen_Network_Simulation();
