@@ -15,13 +15,13 @@ namespace BellaNex.Infrastructure.Grasshopper
             internal void HandleFirstToggle(object sender, bool state)
             {
                 Owner.Cache.SkipFileSave = FirstToggle._ToggleState;
-                Owner.Cache.a();
+                Owner.Cache.UpdateIsCapturing();
             }
 
             internal void HandleSecondToggle(object sender, bool state)
             {
                 Owner.Cache.SkipMemoryCache = SecondToggle._ToggleState;
-                Owner.Cache.a();
+                Owner.Cache.UpdateIsCapturing();
             }
 
             internal void HandleFirstValueChanged(object sender, EventArgs e)

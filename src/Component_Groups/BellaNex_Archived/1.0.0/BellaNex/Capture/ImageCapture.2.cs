@@ -3,7 +3,7 @@
 internal partial class ImageCapture
 {
     // Capturing runs while frames are to be written as files or kept for the GIF (the recording panel's two switches).
-    internal void a()
+    internal void UpdateIsCapturing()
     {
         IsCapturing = SkipFileSave || SkipMemoryCache;
     }

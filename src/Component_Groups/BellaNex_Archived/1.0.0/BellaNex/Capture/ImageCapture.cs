@@ -78,7 +78,7 @@ internal partial class ImageCapture
 
     internal void CaptureViewFrame(int frameIndex, bool force)
     {
-        a();
+        UpdateIsCapturing();
         if (!IsCapturing)
         {
             return;
