@@ -51,8 +51,8 @@ namespace BellaNex.Components.Physics
             PerformanceBenchmark._Enabled = false;
             FirstToggleOn = false;
             Cache.IsCapturing = false;
-            Cache.SkipMemoryCache = false;
-            Cache.SkipFileSave = false;
+            Cache.KeepFramesForGif = false;
+            Cache.SaveFrameFiles = false;
             InitializeComponentState(false, false);
             SecondToggleOn = true;
         }

@@ -22,14 +22,14 @@ namespace BellaNex.Infrastructure.Grasshopper
             Label lbl_FirstToggle = FormsUi.CreateWrappedLabel("", AppTheme.SubheadingFont, null, TextAlignment.Left);
             Label lbl_FirstToggleItem = FormsUi.CreateWrappedLabel("", AppTheme.CaptionFont, AppTheme.MutedColor, TextAlignment.Left);
 
-            bindings.FirstToggle = new CustomToggle(AppTheme.ArrowWidth, AppTheme.ArrowHeight, (float)AppTheme.SeparatorWidth, Cache.SkipFileSave);
+            bindings.FirstToggle = new CustomToggle(AppTheme.ArrowWidth, AppTheme.ArrowHeight, (float)AppTheme.SeparatorWidth, Cache.SaveFrameFiles);
             bindings.FirstToggle.IsToggled += bindings.HandleFirstToggle;
 
             // Second toggle
             Label lbl_SecondToggle = FormsUi.CreateWrappedLabel("", AppTheme.SubheadingFont, null, TextAlignment.Left);
             Label lbl_SecondToggleItem = FormsUi.CreateWrappedLabel("", AppTheme.CaptionFont, AppTheme.MutedColor, TextAlignment.Left);
 
-            bindings.SecondToggle = new CustomToggle(AppTheme.ArrowWidth, AppTheme.ArrowHeight, (float)AppTheme.SeparatorWidth, Cache.SkipMemoryCache);
+            bindings.SecondToggle = new CustomToggle(AppTheme.ArrowWidth, AppTheme.ArrowHeight, (float)AppTheme.SeparatorWidth, Cache.KeepFramesForGif);
             bindings.SecondToggle.IsToggled += bindings.HandleSecondToggle;
 
             CustomButton btn_Output = new CustomButton(AppTheme.ButtonWidth, AppTheme.ButtonHeight, "", 1)

@@ -37,8 +37,8 @@ public class RunPhysicsSimulation : Melvofen_ComponentTemplate
         DiagnosticLog.WriteToConsole = false;
         PerformanceTimer._Enabled = false;
         Settings.IsCapturing = false;
-        Settings.SkipMemoryCache = false;
-        Settings.SkipFileSave = false;
+        Settings.KeepFramesForGif = false;
+        Settings.SaveFrameFiles = false;
     }
 
     // Grasshopper component inputs and outputs
@@ -371,8 +371,8 @@ public class RunPhysicsSimulation : Melvofen_ComponentTemplate
         writer.SetInt32("CosmosAgents selectedAgentTypesMethod", Settings.CaptureWidth);
         writer.SetInt32("CosmosAgents selectedEnvironmentTypesMethod", Settings.CaptureHeight);
         writer.SetDrawingColor("CosmosAgents AttractorColor", SecondaryColor);
-        writer.SetBoolean("CosmosAgents exportConfigurationSettings", Settings.SkipMemoryCache);
-        writer.SetBoolean("CosmosAgents loadConfigurationSettings", Settings.SkipFileSave);
+        writer.SetBoolean("CosmosAgents exportConfigurationSettings", Settings.KeepFramesForGif);
+        writer.SetBoolean("CosmosAgents loadConfigurationSettings", Settings.SaveFrameFiles);
         writer.SetBoolean("CosmosAgents exportData", Settings.IsCapturing);
         writer.SetBoolean("CosmosAgents visualizationToggle", IsDisabled);
         writer.SetDouble("CosmosAgents AwaitPressureSize", Threshold);
@@ -389,7 +389,7 @@ public class RunPhysicsSimulation : Melvofen_ComponentTemplate
         reader.TryGetDrawingColor("CosmosAgents AwaitPressureColor", ref PrimaryColor);
         reader.TryGetInt32("CosmosAgents packagingStyle", ref ColumnWidth);
         reader.TryGetInt32("CosmosAgents managerState", ref RowCount);
-        reader.TryGetBoolean("CosmosAgents exportConfigurationSettings", ref Settings.SkipMemoryCache);
+        reader.TryGetBoolean("CosmosAgents exportConfigurationSettings", ref Settings.KeepFramesForGif);
         reader.TryGetDrawingColor("CosmosAgents AttractorColor", ref SecondaryColor);
         reader.TryGetBoolean("CosmosAgents exportData", ref Settings.IsCapturing);
         reader.TryGetInt32("CosmosAgents selectedEnvironmentTypesMethod", ref Settings.CaptureHeight);
@@ -397,7 +397,7 @@ public class RunPhysicsSimulation : Melvofen_ComponentTemplate
         reader.TryGetString("CosmosAgents Agentsdirectory", ref Settings.OutputFolder);
         reader.TryGetInt32("CosmosAgents selectedAgentTypesMethod", ref Settings.CaptureWidth);
         reader.TryGetBoolean("CosmosAgents visualizationToggle", ref IsDisabled);
-        reader.TryGetBoolean("CosmosAgents loadConfigurationSettings", ref Settings.SkipFileSave);
+        reader.TryGetBoolean("CosmosAgents loadConfigurationSettings", ref Settings.SaveFrameFiles);
 
         return base.Read(reader);
     }

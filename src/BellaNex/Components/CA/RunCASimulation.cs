@@ -36,8 +36,8 @@ namespace BellaNex.Components.CA
         {
             PerformanceBenchmark._Enabled = false;
             Cache.IsCapturing = false;
-            Cache.SkipMemoryCache = false;
-            Cache.SkipFileSave = false;
+            Cache.KeepFramesForGif = false;
+            Cache.SaveFrameFiles = false;
             FirstToggleOn = true;
             SecondToggleOn = false;
             simulationController.sn = false;

@@ -569,11 +569,11 @@ public abstract class Melvofen_ComponentTemplate : GH_Component
             toggleWidth ,
             toggleHeight ,
             cornerRadius ,
-            Settings.SkipFileSave
+            Settings.SaveFrameFiles
         );
         column_CT0.IsToggled += ( sender , state ) =>
         {
-            Settings.SkipFileSave = column_CT0._ToggleState;
+            Settings.SaveFrameFiles = column_CT0._ToggleState;
             Settings.IsCapturing = column_CT0._ToggleState;
         };
         Label column_HeadingL2 = Ui.CreateWrappedLabel( "Skip Memory Cache" , AppTheme.SubheadingFont , null , TextAlignment.Left );
@@ -582,11 +582,11 @@ public abstract class Melvofen_ComponentTemplate : GH_Component
             toggleWidth ,
             toggleHeight ,
             cornerRadius ,
-            Settings.SkipMemoryCache
+            Settings.KeepFramesForGif
         );
         column_CT1.IsToggled += ( sender , state ) =>
         {
-            Settings.SkipMemoryCache = column_CT1._ToggleState;
+            Settings.KeepFramesForGif = column_CT1._ToggleState;
             Settings.IsCapturing = column_CT1._ToggleState;
         };
 

@@ -14,13 +14,13 @@ namespace BellaNex.Infrastructure.Grasshopper
         {
             internal void HandleFirstToggle(object sender, bool state)
             {
-                Owner.Cache.SkipFileSave = FirstToggle._ToggleState;
+                Owner.Cache.SaveFrameFiles = FirstToggle._ToggleState;
                 Owner.Cache.UpdateIsCapturing();
             }
 
             internal void HandleSecondToggle(object sender, bool state)
             {
-                Owner.Cache.SkipMemoryCache = SecondToggle._ToggleState;
+                Owner.Cache.KeepFramesForGif = SecondToggle._ToggleState;
                 Owner.Cache.UpdateIsCapturing();
             }
 

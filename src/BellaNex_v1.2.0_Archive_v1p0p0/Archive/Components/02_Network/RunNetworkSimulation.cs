@@ -27,9 +27,9 @@ namespace BellaNex.Archive.v1._0._0
             Settings.IsCapturing = false;
             DiagnosticLog.sj = false;
             PerformanceTimer._Enabled = false;
-            Settings.SkipMemoryCache = false;
+            Settings.KeepFramesForGif = false;
             DiagnosticLog._Component = this;
-            Settings.SkipFileSave = false;
+            Settings.SaveFrameFiles = false;
         }
 
         #region parameters  

@@ -5,6 +5,6 @@ internal partial class ImageCapture
     // Capturing runs while frames are to be written as files or kept for the GIF (the recording panel's two switches).
     internal void UpdateIsCapturing()
     {
-        IsCapturing = SkipFileSave || SkipMemoryCache;
+        IsCapturing = SaveFrameFiles || KeepFramesForGif;
     }
 }

@@ -15,8 +15,8 @@ using Bitmap = System.Drawing.Bitmap;
 internal partial class ImageCapture
 {
     internal bool IsCapturing;
-    internal bool SkipMemoryCache;
-    internal bool SkipFileSave;
+    internal bool KeepFramesForGif;
+    internal bool SaveFrameFiles;
     internal int CaptureWidth;
     internal int CaptureHeight;
     internal int DelayDivisor;
@@ -37,8 +37,8 @@ internal partial class ImageCapture
     internal ImageCapture()
     {
         IsCapturing = false;
-        SkipMemoryCache = false;
-        SkipFileSave = false;
+        KeepFramesForGif = false;
+        SaveFrameFiles = false;
         CaptureWidth = 1920;
         CaptureHeight = 1080;
         DelayDivisor = 10;
@@ -125,12 +125,12 @@ internal partial class ImageCapture
                     return;
                 }
 
-                if (SkipFileSave)
+                if (SaveFrameFiles)
                 {
                     SaveFrame(bitmap, frameIndex);
                 }
 
-                if (SkipMemoryCache)
+                if (KeepFramesForGif)
                 {
                     Frames.Add((Bitmap)bitmap.Clone());
                 }
@@ -165,7 +165,7 @@ internal partial class ImageCapture
 
     internal void ExportGif(bool export)
     {
-        if (!SkipMemoryCache)
+        if (!KeepFramesForGif)
         {
             return;
         }

@@ -51,8 +51,8 @@ namespace BellaNex.Archive.v1._0._0
             )
         {
             Settings.IsCapturing = false;
-            Settings.SkipMemoryCache = false;
-            Settings.SkipFileSave = false;
+            Settings.KeepFramesForGif = false;
+            Settings.SaveFrameFiles = false;
 
             Melvofen_ComponentTemplate.DiagnosticLog.IsVerbose = false;
             Melvofen_ComponentTemplate.DiagnosticLog.IsEnabled = false;

@@ -168,8 +168,8 @@ namespace BellaNex.Components.Network
             SecondToggleOn = true;
             PerformanceBenchmark._Enabled = false;
             Cache.IsCapturing = false;
-            Cache.SkipMemoryCache = false;
-            Cache.SkipFileSave = false;
+            Cache.KeepFramesForGif = false;
+            Cache.SaveFrameFiles = false;
             InitializeComponentState(false, false);
             _controller.IsEnabled = false;
             ActiveState = Choice.Second;
