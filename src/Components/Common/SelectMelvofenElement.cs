@@ -496,7 +496,7 @@ namespace BellaNex.Components.Common
             {
                 RhinoApp.WriteLine("[SelectMelvofenElement] " + message);
             }
-            Melvofen_ComponentTemplate.Log.a(message, "");
+            Melvofen_ComponentTemplate.Log.Log(message, "");
         }
     }
 }

@@ -55,8 +55,6 @@ namespace BellaNex.Infrastructure.Diagnostics
         }
         internal void Write(string message, string logLevel = "DEBUG") => Log(message, logLevel);
 
-        internal void a(string message, string logLevel = "DEBUG") => Log(message, logLevel);
-
         internal void Add(string message, string logLevel = "DEBUG") => Log(message, logLevel);
 
         internal void SetProgress(string message, string logLevel = "DEBUG") => Log(message, logLevel);

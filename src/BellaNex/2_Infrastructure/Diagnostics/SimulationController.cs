@@ -19,7 +19,6 @@ namespace BellaNex.Infrastructure.Grasshopper
 
         internal bool Enabled { get => _Enabled; set => _Enabled = value; }
         internal bool IsEnabled { get => _Enabled; set => _Enabled = value; }
-        internal bool sn { get => _Enabled; set => _Enabled = value; }
 
         internal void Start() => Start("");
 
@@ -82,12 +81,6 @@ namespace BellaNex.Infrastructure.Grasshopper
         internal string GetSummary() => GetReport();
 
         internal string BuildReport() => GetReport();
-
-        internal void a() => Start();
-
-        internal void d(string label) => Stop(label);
-
-        internal string c() => GetReport();
 
         private sealed class Scope_ : IDisposable
         {

@@ -40,7 +40,7 @@ namespace BellaNex.Components.CA
             Cache.SaveFrameFiles = false;
             FirstToggleOn = true;
             SecondToggleOn = false;
-            simulationController.sn = false;
+            simulationController.IsEnabled = false;
             InitializeComponentState(false, false);
             ActiveState = Choice.First;
         }
@@ -158,14 +158,14 @@ namespace BellaNex.Components.CA
 
         protected override void BeforeSolveInstance()
         {
-            Log.a("set_to_melvofen_ca_agent_paths_preview_canvas", "RunCASimulation");
+            Log.Log("set_to_melvofen_ca_agent_paths_preview_canvas", "RunCASimulation");
             PrepareBeforeSolveInstance(true);
             ActiveState = Choice.First;
         }
 
         protected override void AfterSolveInstance()
         {
-            Log.a("tempTextCoords", "tempTextCoordsDesc");
+            Log.Log("tempTextCoords", "tempTextCoordsDesc");
             base.AfterSolveInstance();
         }
 
@@ -345,7 +345,7 @@ namespace BellaNex.Components.CA
             if (isExporting)
                 return;
 
-            simulationController.a();
+            simulationController.Start();
             isExporting = true;
         }
 
@@ -354,11 +354,11 @@ namespace BellaNex.Components.CA
             if (!isExporting)
                 return;
 
-            simulationController.d(fileName);
-            string str = simulationController.c();
+            simulationController.Stop(fileName);
+            string str = simulationController.GetReport();
             if (!string.IsNullOrEmpty(str))
             {
-                Log.a($"MelvofenSettings file extracted into selected base directory: {str}", "MelvofenSettings");
+                Log.Log($"MelvofenSettings file extracted into selected base directory: {str}", "MelvofenSettings");
             }
 
             isExporting = false;

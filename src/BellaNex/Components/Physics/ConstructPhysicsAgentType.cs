@@ -99,7 +99,7 @@ public class ConstructPhysicsAgentType : Melvofen_ComponentTemplate
     }
     protected override void BeforeSolveInstance()
     {
-        MessageLog.a("Physics Agent Type", "Before solve instance");
+        MessageLog.Log("Physics Agent Type", "Before solve instance");
         PrepareBeforeSolveInstance(false);
     }
     protected override void SolveInstance(IGH_DataAccess DA)
@@ -158,13 +158,13 @@ public class ConstructPhysicsAgentType : Melvofen_ComponentTemplate
             agentType._JourneyLength = targets.Count;
 
         DA.SetData(_outIndex, agentType);
-        MessageLog.a("Physics Agent Type", "Agent type created");
+        MessageLog.Log("Physics Agent Type", "Agent type created");
     }
 
     protected override void AfterSolveInstance()
     {
         base.AfterSolveInstance();
-        MessageLog.a("Physics Agent Type", "After solve instance");
+        MessageLog.Log("Physics Agent Type", "After solve instance");
     }
     #region Melvofen_Infrastructure
     public override IEnumerable<string> Keywords => new[] { "Physics", "Agent" };
