@@ -57,8 +57,6 @@ namespace BellaNex.Infrastructure.Diagnostics
 
         internal void Add(string message, string logLevel = "DEBUG") => Log(message, logLevel);
 
-        internal void SetProgress(string message, string logLevel = "DEBUG") => Log(message, logLevel);
-
         private void WriteToFile(string logMessage)
         {
             try

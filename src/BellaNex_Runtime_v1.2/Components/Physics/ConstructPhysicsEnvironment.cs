@@ -62,12 +62,12 @@ namespace BellaNex.Components.Physics
         protected override void BeforeSolveInstance()
         {
             PrepareBeforeSolveInstance(false);
-            MessageLog.SetProgress("Preparing inputs", "Construct Physics Environment");
+            MessageLog.Log("Preparing inputs", "Construct Physics Environment");
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            MessageLog.SetProgress("Started", "Creating Physics environment");
+            MessageLog.Log("Started", "Creating Physics environment");
 
             double speedDistribution = 0;
             List<GeometryBase> objects = new List<GeometryBase>();
@@ -76,7 +76,7 @@ namespace BellaNex.Components.Physics
             List<Melvofen_Ruleset> ruleset = new List<Melvofen_Ruleset>();
             List<Melvofen_ExternalData> externalData = new List<Melvofen_ExternalData>();
 
-            MessageLog.SetProgress("Reading inputs", "Creating Physics environment");
+            MessageLog.Log("Reading inputs", "Creating Physics environment");
 
             if (!DA.GetData(iSpeedDistributionInput, ref speedDistribution))
                 { return; }
@@ -92,7 +92,7 @@ namespace BellaNex.Components.Physics
             DA.GetDataList(iRulesetInput, ruleset);
             DA.GetDataList(iExternalDataInput, externalData);
 
-            MessageLog.SetProgress("Validating inputs", "Creating Physics environment");
+            MessageLog.Log("Validating inputs", "Creating Physics environment");
 
             // Validierung der Eingabedaten
             if (speedDistribution <= 0)
@@ -167,19 +167,19 @@ namespace BellaNex.Components.Physics
             }
 
 
-            MessageLog.SetProgress("Building", "Creating Physics environment");
+            MessageLog.Log("Building", "Creating Physics environment");
             var environment = new Melvofen_Physics_Environment(speedDistribution, objects, boundary, Milieu, AbsoluteTolerance, AngleTolerance, ruleset, externalData);
 
-            MessageLog.SetProgress("Output", "Creating Physics environment");
+            MessageLog.Log("Output", "Creating Physics environment");
             DA.SetData(oPhysicsEnvironment, environment);
 
-            MessageLog.SetProgress("Completed", "Creating Physics environment");
+            MessageLog.Log("Completed", "Creating Physics environment");
         }
 
         protected override void AfterSolveInstance()
         {
             base.AfterSolveInstance();
-            MessageLog.SetProgress("Physics Environment defined.", "Physics Environment");
+            MessageLog.Log("Physics Environment defined.", "Physics Environment");
         }
 
         public override IEnumerable<string> Keywords => new[] { "pedestrian", "simulation" };
