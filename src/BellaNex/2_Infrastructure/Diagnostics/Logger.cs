@@ -41,12 +41,7 @@ namespace BellaNex.Infrastructure.Diagnostics
             if (!Enabled)
                 return;
 
-            DateTime now = DateTime.Now;
-            string date = now.ToString();
-            string logDate = date;
-            string compName = this._Component.Name;
-            string logComp = compName;
-            string logMsg = logDate + " | " + logComp + " | " + logLevel + " | " + message;
+            string logMsg = DateTime.Now.ToString() + " | " + this._Component.Name + " | " + logLevel + " | " + message;
             RhinoApp.WriteLine(logMsg);
             if (this.ShowComponent)
             {
