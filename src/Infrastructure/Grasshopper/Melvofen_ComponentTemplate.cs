@@ -211,7 +211,7 @@ namespace BellaNex.Infrastructure.Grasshopper
             Message = GetVersion();
             RefreshRhinoDocumentContext();
             Log.Enabled = loggingEnabled;
-            Log.ShowComponent = writeLogs;
+            Log.FileLoggingEnabled = writeLogs;
             Log._Component = this;
         }
 

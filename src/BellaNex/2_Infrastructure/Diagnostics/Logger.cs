@@ -19,7 +19,7 @@ namespace BellaNex.Infrastructure.Diagnostics
         #region Fields
 
         internal bool Enabled = false;
-        internal bool ShowComponent = false;
+        internal bool FileLoggingEnabled = false;
         private string logFilePath;
         public GH_Component _Component = null;
         private StreamWriter _streamWriter;
@@ -28,12 +28,12 @@ namespace BellaNex.Infrastructure.Diagnostics
         #endregion
 
         #region Public Methods
-        internal Logger(bool logger = false, bool verbo = false)
+        internal Logger(bool enableLogging = false, bool enableFileLogging = false)
         {
             string logsDir = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             logFilePath = Path.Combine(logsDir, "sim_log.txt");
-            Enabled = logger;
-            ShowComponent = verbo;
+            Enabled = enableLogging;
+            FileLoggingEnabled = enableFileLogging;
         }
 
         internal void Log(string message, string logLevel = "DEBUG")
@@ -43,7 +43,7 @@ namespace BellaNex.Infrastructure.Diagnostics
 
             string logMsg = DateTime.Now.ToString() + " | " + this._Component.Name + " | " + logLevel + " | " + message;
             RhinoApp.WriteLine(logMsg);
-            if (this.ShowComponent)
+            if (this.FileLoggingEnabled)
             {
                 this.WriteToFile(logMsg);
             }
