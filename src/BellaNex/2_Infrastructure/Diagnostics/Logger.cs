@@ -71,7 +71,7 @@ namespace BellaNex.Infrastructure.Diagnostics
             _streamWriter = new StreamWriter(logFilePath, append: true);
             _streamWriter.AutoFlush = true;
         }
-        private void WriteLog()
+        private void CloseWriter()
         {
             if (_streamWriter != null)
             { _streamWriter.Close(); }
