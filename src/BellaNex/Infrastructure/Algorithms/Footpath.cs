@@ -52,53 +52,50 @@ public class Footpath
 
     private static double ComputeAverageSpeed(Dictionary<Tuple<int, int>, List<Point3d>> footpathGrid, double timeStep)
     {
-        double num = default(double);
-        int num2 = default(int);
+        double speedSum = 0.0;
+        int stepCount = 0;
         foreach (KeyValuePair<Tuple<int, int>, List<Point3d>> item in footpathGrid)
         {
-            List<Point3d> value = item.Value;
-            int num3 = 1;
-            while (num3 < value.Count)
+            List<Point3d> path = item.Value;
+            int step = 1;
+            while (step < path.Count)
             {
-                double num4 = value[num3 - 1].DistanceTo(value[num3]);
-                double num5 = num4 / timeStep;
-                num += num5;
-                num2++;
-                num3++;
+                speedSum += path[step - 1].DistanceTo(path[step]) / timeStep;
+                stepCount++;
+                step++;
             }
         }
-        if (num2 <= 0)
+        if (stepCount <= 0)
         {
             return 0.0;
         }
-        return num / (double)num2;
+        return speedSum / stepCount;
     }
 
     private static double ComputeSpeedVariance(Dictionary<Tuple<int, int>, List<Point3d>> footpathGrid, double timeStep)
     {
-        List<double> list = new List<double>();
+        List<double> speeds = new List<double>();
         foreach (KeyValuePair<Tuple<int, int>, List<Point3d>> item in footpathGrid)
         {
-            List<Point3d> value = item.Value;
-            int num = 1;
-            while (num < value.Count)
+            List<Point3d> path = item.Value;
+            int step = 1;
+            while (step < path.Count)
             {
-                double item2 = value[num - 1].DistanceTo(value[num]) / timeStep;
-                list.Add(item2);
-                num++;
+                speeds.Add(path[step - 1].DistanceTo(path[step]) / timeStep);
+                step++;
             }
         }
-        if (list.Count == 0)
+        if (speeds.Count == 0)
         {
             return 0.0;
         }
-        double num2 = list.Average();
-        double num3 = 0.0;
-        foreach (double item3 in list)
+        double meanSpeed = speeds.Average();
+        double squaredDeviationSum = 0.0;
+        foreach (double speed in speeds)
         {
-            num3 += (item3 - num2) * (item3 - num2);
+            squaredDeviationSum += (speed - meanSpeed) * (speed - meanSpeed);
         }
-        return num3 / (double)list.Count;
+        return squaredDeviationSum / speeds.Count;
     }
 
     private static double ComputeAverageDensity(Dictionary<Tuple<int, int>, List<Point3d>> footpathGrid, double width, double length)
@@ -114,100 +111,96 @@ public class Footpath
 
     private static double ComputeBidirectionalFlowRatio(Dictionary<Tuple<int, int>, List<Point3d>> footpathGrid)
     {
-        int num = 0;
-        int num2 = 0;
+        int forwardCount = 0;
+        int backwardCount = 0;
         foreach (KeyValuePair<Tuple<int, int>, List<Point3d>> item in footpathGrid)
         {
-            List<Point3d> value = item.Value;
-            if (value.Count < 4)
+            List<Point3d> path = item.Value;
+            if (path.Count < 4)
             {
                 continue;
             }
-            Point3d point3d = value[value.Count - 1];
-            double num3 = point3d.X - value[0].X;
-            if (num3 >= 0.0)
+            double deltaX = path[path.Count - 1].X - path[0].X;
+            if (deltaX >= 0.0)
             {
-                num++;
+                forwardCount++;
             }
             else
             {
-                num2++;
+                backwardCount++;
             }
         }
-        if (num + num2 != 0)
+        if (forwardCount + backwardCount != 0)
         {
-            return (double)Math.Min(num, num2) / (double)(num + num2);
+            return (double)Math.Min(forwardCount, backwardCount) / (forwardCount + backwardCount);
         }
         return 0.0;
     }
 
     private static double ComputeStopAndGoFrequency(Dictionary<Tuple<int, int>, List<Point3d>> footpathGrid, double timeStep, double threshold = 0.2)
     {
-        int num = 0;
-        int num2 = 0;
+        int stopCount = 0;
+        int stepCount = 0;
         foreach (KeyValuePair<Tuple<int, int>, List<Point3d>> item in footpathGrid)
         {
-            List<Point3d> value = item.Value;
-            for (int i = 1; i < value.Count; i++)
+            List<Point3d> path = item.Value;
+            for (int i = 1; i < path.Count; i++)
             {
-                Point3d point3d = value[i - 1];
-                double num3 = point3d.DistanceTo(value[i]) / timeStep;
-                if (num3 < threshold)
+                double speed = path[i - 1].DistanceTo(path[i]) / timeStep;
+                if (speed < threshold)
                 {
-                    num++;
+                    stopCount++;
                 }
-                num2++;
+                stepCount++;
             }
         }
-        if (num2 <= 0)
+        if (stepCount <= 0)
         {
             return 0.0;
         }
-        return (double)num / (double)num2;
+        return (double)stopCount / stepCount;
     }
 
     private static double ComputeOvertakeRate(Dictionary<Tuple<int, int>, List<Point3d>> footpathGrid)
     {
-        int num = default(int);
-        List<List<Point3d>> list = footpathGrid.Values.ToList();
-        int num3 = (list.Count > 0) ? list.Min((List<Point3d> path) => path.Count) : 0;
-        for (int i = 0; i < num3; i++)
+        int overtakeCount = 0;
+        List<List<Point3d>> paths = footpathGrid.Values.ToList();
+        int stepCount = (paths.Count > 0) ? paths.Min((List<Point3d> path) => path.Count) : 0;
+        for (int i = 0; i < stepCount; i++)
         {
-            IEnumerable<IndexXPair<int, double>> orderedAgents = list.Select((List<Point3d> path, int index) => new IndexXPair<int, double>(index, path[i].X)).OrderBy((IndexXPair<int, double> pair) => pair.X);
-            List<IndexXPair<int, double>> list2 = orderedAgents.ToList();
-            for (int j = 1; j < list2.Count; j++)
+            List<IndexXPair<int, double>> orderedAgents = paths.Select((List<Point3d> path, int index) => new IndexXPair<int, double>(index, path[i].X)).OrderBy((IndexXPair<int, double> pair) => pair.X).ToList();
+            for (int j = 1; j < orderedAgents.Count; j++)
             {
-                if (i > 0 && list[list2[j].Index][i - 1].X < list[list2[j - 1].Index][i - 1].X)
+                if (i > 0 && paths[orderedAgents[j].Index][i - 1].X < paths[orderedAgents[j - 1].Index][i - 1].X)
                 {
-                    num++;
+                    overtakeCount++;
                 }
             }
         }
-        return (num3 > 0) ? ((double)num / (double)num3) : 0.0;
+        return (stepCount > 0) ? ((double)overtakeCount / stepCount) : 0.0;
     }
 
     private static double ComputeCongestionDurationRatio(Dictionary<Tuple<int, int>, List<Point3d>> footpathGrid, double timeStep, double threshold)
     {
-        int num = 0;
-        int num2 = 0;
+        int slowStepCount = 0;
+        int stepCount = 0;
         foreach (KeyValuePair<Tuple<int, int>, List<Point3d>> item in footpathGrid)
         {
-            List<Point3d> value = item.Value;
-            for (int i = 1; i < value.Count; i++)
+            List<Point3d> path = item.Value;
+            for (int i = 1; i < path.Count; i++)
             {
-                Point3d point3d = value[i - 1];
-                double num3 = point3d.DistanceTo(value[i]) / timeStep;
-                if (num3 < threshold)
+                double speed = path[i - 1].DistanceTo(path[i]) / timeStep;
+                if (speed < threshold)
                 {
-                    num++;
+                    slowStepCount++;
                 }
-                num2++;
+                stepCount++;
             }
         }
-        if (num2 <= 0)
+        if (stepCount <= 0)
         {
             return 0.0;
         }
-        return (double)num / (double)num2;
+        return (double)slowStepCount / stepCount;
     }
 }
