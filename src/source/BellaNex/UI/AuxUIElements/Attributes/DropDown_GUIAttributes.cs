@@ -93,32 +93,32 @@ namespace BellaNex.UI.Attributes
         {
             base.Layout();
             FitWidth();
-            bool check = false;
+            bool anyExpanded = false;
 
             for (int i = 0; i < _contents.Count; i++)
             {
                 //Update our drawn components
-                int h = !string.IsNullOrEmpty(_spacerTexts[i]) ? 16 : 0;
-                if (h > 0)
+                int spacerHeight = !string.IsNullOrEmpty(_spacerTexts[i]) ? 16 : 0;
+                if (spacerHeight > 0)
                 {
-                    _spacerBounds[i] = new RectangleF(Bounds.X, Bounds.Bottom + ItemPadding, Bounds.Width, h);
+                    _spacerBounds[i] = new RectangleF(Bounds.X, Bounds.Bottom + ItemPadding, Bounds.Width, spacerHeight);
                 }
                 else
                 {
                     _spacerBounds[i] = default;
                 }
-                _buttonBounds[i] = new RectangleF(Bounds.X + 2 * ItemPadding, Bounds.Bottom + h + 2 * ItemPadding, Bounds.Width - 2f - TextInset, ItemHeight);
+                _buttonBounds[i] = new RectangleF(Bounds.X + 2 * ItemPadding, Bounds.Bottom + spacerHeight + 2 * ItemPadding, Bounds.Width - 2f - TextInset, ItemHeight);
                 _arrowBounds[i] = new RectangleF(_buttonBounds[i].Right - ItemHeight, _buttonBounds[i].Y, ItemHeight, _buttonBounds[i].Height);
                 _textBounds[i] = new RectangleF(_buttonBounds[i].X + TextInset, _buttonBounds[i].Y, _buttonBounds[i].Width - ItemHeight - 2 * TextInset, _buttonBounds[i].Height);
 
                 //The last button gets additional space below
                 int padding = i == _contents.Count - 1 ? 4 : 2;
-                Bounds = new RectangleF(Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height + h + ItemHeight + padding * ItemPadding);
+                Bounds = new RectangleF(Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height + spacerHeight + ItemHeight + padding * ItemPadding);
 
                 //Respond if elements changed
                 if (_expanded[i])
                 {
-                    check = true;
+                    anyExpanded = true;
                     LayoutOptions(i);
                 }
                 else
@@ -129,7 +129,7 @@ namespace BellaNex.UI.Attributes
             }
 
             //Reset dragging params
-            if (check == false)
+            if (anyExpanded == false)
             {
                 _scrollBar = default;
                 _scrollPosition = 0;
@@ -149,32 +149,31 @@ namespace BellaNex.UI.Attributes
             }
 
             //Create fonts
-            using Font font = new Font(GH_FontServer.Small.FontFamily, GH_FontServer.Small.Size / GH_GraphicsUtil.UiScale, FontStyle.Regular);
-            using Font font2 = new Font(GH_FontServer.FamilyStandard, FontSize / GH_GraphicsUtil.UiScale, FontStyle.Regular);
-            using Font font3 = new Font(GH_FontServer.FamilyStandard, FontSize / GH_GraphicsUtil.UiScale, FontStyle.Bold);
+            using Font smallFont = new Font(GH_FontServer.Small.FontFamily, GH_FontServer.Small.Size / GH_GraphicsUtil.UiScale, FontStyle.Regular);
+            using Font regularFont = new Font(GH_FontServer.FamilyStandard, FontSize / GH_GraphicsUtil.UiScale, FontStyle.Regular);
+            using Font boldFont = new Font(GH_FontServer.FamilyStandard, FontSize / GH_GraphicsUtil.UiScale, FontStyle.Bold);
 
             //Create pens
-            using Pen pen = new Pen(Palette3.DarkGrayColor);
-            using Pen pen2 = new Pen(Palette3.BlendedColor) { Width = BorderWidth };
+            using Pen spacerPen = new Pen(Palette3.DarkGrayColor);
+            using Pen borderPen = new Pen(Palette3.BlendedColor) { Width = BorderWidth };
 
             //Create brushes
-            using Brush brush = Palette3.BaseBrush;
-            using Brush brush2 = Palette3.BlendedBrush;
-            using Brush brush3 = Palette3.ShadedBrush;
-            using Brush brush4 = new SolidBrush(Color.FromArgb(_isDragging ? 160 : 100, Color.Black));
+            using Brush baseBrush = Palette3.BaseBrush;
+            using Brush blendedBrush = Palette3.BlendedBrush;
+            using Brush shadedBrush = Palette3.ShadedBrush;
+            using Brush scrollbarBrush = new SolidBrush(Color.FromArgb(_isDragging ? 160 : 100, Color.Black));
 
             //Draw description boxes and buttons
             for (int i = 0; i < _contents.Count; i++)
             {
                 //Repaint the element
-                RenderButton(graphics, i, font2, font3, font, brush, pen2);
-                RenderSpacer(graphics, i, font, pen);
+                RenderButton(graphics, i, regularFont, boldFont, smallFont, baseBrush, borderPen);
+                RenderSpacer(graphics, i, smallFont, spacerPen);
 
                 //Draw the options if the dropdown is expanded
-                bool flag2 = _expanded[i];
-                if (flag2)
+                if (_expanded[i])
                 {
-                    RenderOptions(graphics, i, font2, font3, brush, brush2, brush3, pen2, brush4);
+                    RenderOptions(graphics, i, regularFont, boldFont, baseBrush, blendedBrush, shadedBrush, borderPen, scrollbarBrush);
                 }
             }
         }
@@ -311,8 +310,8 @@ namespace BellaNex.UI.Attributes
             List<string> options = _contents[index];
             float offset = 0;
 
-            int num = Math.Min(options.Count, MaxVisibleOptions);
-            _optionsBounds[index] = new RectangleF(_buttonBounds[index].X, _buttonBounds[index].Bottom + 2, _buttonBounds[index].Width, num * ItemHeight);
+            int visibleCount = Math.Min(options.Count, MaxVisibleOptions);
+            _optionsBounds[index] = new RectangleF(_buttonBounds[index].X, _buttonBounds[index].Bottom + 2, _buttonBounds[index].Width, visibleCount * ItemHeight);
             Bounds = new RectangleF(Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height + _optionsBounds[index].Height + 2);
 
             if (options.Count > MaxVisibleOptions)
@@ -340,8 +339,8 @@ namespace BellaNex.UI.Attributes
             //Add bounds for all options
             for (int i = 0; i < options.Count; i++)
             {
-                RectangleF rectangleF = new RectangleF(_optionsBounds[index].X, _optionsBounds[index].Y + i * ItemHeight + offset, _optionsBounds[index].Width, ItemHeight);
-                _optionBounds[index].Add(ClipToRegion(rectangleF, _optionsBounds[index]));
+                RectangleF optionBox = new RectangleF(_optionsBounds[index].X, _optionsBounds[index].Y + i * ItemHeight + offset, _optionsBounds[index].Width, ItemHeight);
+                _optionBounds[index].Add(ClipToRegion(optionBox, _optionsBounds[index]));
             }
         }
 
@@ -360,15 +359,15 @@ namespace BellaNex.UI.Attributes
                 return;
             }
 
-            RectangleF rectangleF = _spacerBounds[index];
-            float num = GH_FontServer.StringWidth(text, spacerFont);
-            float lineY = rectangleF.Y + rectangleF.Height / 2;
-            float num2 = rectangleF.X + (rectangleF.Width - num) / 2 - 4;
-            float num3 = rectangleF.X + (rectangleF.Width - num) / 2 + num + 4;
+            RectangleF spacerBox = _spacerBounds[index];
+            float textWidth = GH_FontServer.StringWidth(text, spacerFont);
+            float lineY = spacerBox.Y + spacerBox.Height / 2;
+            float leftLineEnd = spacerBox.X + (spacerBox.Width - textWidth) / 2 - 4;
+            float rightLineStart = spacerBox.X + (spacerBox.Width - textWidth) / 2 + textWidth + 4;
 
-            graphics.DrawString(text, spacerFont, Palette3.BlackBrush, rectangleF, GH_TextRenderingConstants.CenterCenter);
-            graphics.DrawLine(drawingPen, rectangleF.X, lineY, num2, lineY);
-            graphics.DrawLine(drawingPen, num3, lineY, rectangleF.Right, lineY);
+            graphics.DrawString(text, spacerFont, Palette3.BlackBrush, spacerBox, GH_TextRenderingConstants.CenterCenter);
+            graphics.DrawLine(drawingPen, spacerBox.X, lineY, leftLineEnd, lineY);
+            graphics.DrawLine(drawingPen, rightLineStart, lineY, spacerBox.Right, lineY);
         }
 
         /// <summary>
@@ -383,8 +382,8 @@ namespace BellaNex.UI.Attributes
         /// <param name="buttonPen">Button pen.</param>
         private void RenderButton(Graphics graphics, int index, Font regularButtonFont, Font mainButtonFont, Font disabledButtonFont, Brush mainButtonBrush, Pen buttonPen)
         {
-            Font font = g(index) ? disabledButtonFont : mainButtonFont;
-            Brush brush = g(index) ? Brushes.LightGray : Palette3.WhiteBrush;
+            Font font = ShowsInitialDescription(index) ? disabledButtonFont : mainButtonFont;
+            Brush brush = ShowsInitialDescription(index) ? Brushes.LightGray : Palette3.WhiteBrush;
             using StringFormat stringFormat = CreateStringFormat();
             using GraphicsPath graphicsPath = CreateRoundedRectangle(_buttonBounds[index], CornerRadius);
 
@@ -424,21 +423,21 @@ namespace BellaNex.UI.Attributes
                 {
                     for (int i = 0; i < _optionBounds[index].Count; i++)
                     {
-                        RectangleF rectangleF = _optionBounds[index][i];
-                        if (rectangleF.IsEmpty || rectangleF.Height <= 2)
+                        RectangleF optionBox = _optionBounds[index][i];
+                        if (optionBox.IsEmpty || optionBox.Height <= 2)
                         {
                             continue;
                         }
 
                         //Are we looking at the currently selected item?
-                        bool flag2 = _contents[index][i] == _selections[index];
-                        Brush brush = flag2 ? selectedItemBrush : backgroundBrush;
-                        graphics.FillRectangle(brush, rectangleF);
-                        graphics.DrawRectangle(separatorPen, rectangleF.X, rectangleF.Y, rectangleF.Width, rectangleF.Height);
-                        RectangleF rectangleF2 = new RectangleF(rectangleF.X + TextInset, rectangleF.Y, rectangleF.Width - 2 * TextInset, rectangleF.Height);
+                        bool isSelected = _contents[index][i] == _selections[index];
+                        Brush brush = isSelected ? selectedItemBrush : backgroundBrush;
+                        graphics.FillRectangle(brush, optionBox);
+                        graphics.DrawRectangle(separatorPen, optionBox.X, optionBox.Y, optionBox.Width, optionBox.Height);
+                        RectangleF textBox = new RectangleF(optionBox.X + TextInset, optionBox.Y, optionBox.Width - 2 * TextInset, optionBox.Height);
 
                         //Render the text
-                        graphics.DrawString(_contents[index][i], flag2 ? selectedOptionsFont : regularOptionsFont, Palette3.WhiteBrush, rectangleF2, stringFormat);
+                        graphics.DrawString(_contents[index][i], isSelected ? selectedOptionsFont : regularOptionsFont, Palette3.WhiteBrush, textBox, stringFormat);
                     }
                 }
 
@@ -449,10 +448,10 @@ namespace BellaNex.UI.Attributes
 
             if (!_scrollBar.IsEmpty)
             {
-                using Pen pen2 = new Pen(scrollbarBrush) { Width = _scrollBar.Width - 2 };
-                pen2.StartCap = LineCap.Round;
-                pen2.EndCap = LineCap.Round;
-                graphics.DrawLine(pen2, _scrollBar.X + 4, _scrollBar.Y + 4, _scrollBar.X + 4, _scrollBar.Bottom - 4);
+                using Pen scrollbarPen = new Pen(scrollbarBrush) { Width = _scrollBar.Width - 2 };
+                scrollbarPen.StartCap = LineCap.Round;
+                scrollbarPen.EndCap = LineCap.Round;
+                graphics.DrawLine(scrollbarPen, _scrollBar.X + 4, _scrollBar.Y + 4, _scrollBar.X + 4, _scrollBar.Bottom - 4);
             }
         }
 
@@ -460,7 +459,7 @@ namespace BellaNex.UI.Attributes
         /// Is the dropdown still showing its initial description (nothing chosen yet)?
         /// </summary>
         /// <param name="index">The index of the dropdown.</param>
-        private bool g(int index)
+        private bool ShowsInitialDescription(int index)
         {
             return _initialDescriptions != null && index < _initialDescriptions.Count && _selections[index] == _initialDescriptions[index];
         }
@@ -471,12 +470,12 @@ namespace BellaNex.UI.Attributes
         /// <param name="index">Clicked box to update.</param>
         private void ToggleOptions(int index)
         {
-            bool flag = !_expanded[index];
+            bool expand = !_expanded[index];
             for (int i = 0; i < _expanded.Count; i++)
             {
                 _expanded[i] = false;
             }
-            _expanded[index] = flag;
+            _expanded[index] = expand;
 
             //Reset the scroll state
             _scrollPosition = 0;
@@ -526,20 +525,20 @@ namespace BellaNex.UI.Attributes
         private float GetRequiredWidth()
         {
             //Check spacer texts
-            float num = GetMaxStringWidth(_spacerTexts, GH_FontServer.Small);
-            float num2 = 0f;
+            float spacerWidth = GetMaxStringWidth(_spacerTexts, GH_FontServer.Small);
+            float contentWidth = 0f;
 
             //Check dropdown contents
             using (Font font = new Font(GH_FontServer.FamilyStandard, FontSize))
             {
                 for (int k = 0; k < _contents.Count; k++)
                 {
-                    num2 = Math.Max(num2, GetMaxStringWidth(_contents[k], font));
+                    contentWidth = Math.Max(contentWidth, GetMaxStringWidth(_contents[k], font));
                 }
             }
 
             //Return our width bounds
-            return Math.Max(Math.Max(num, num2), 90f);
+            return Math.Max(Math.Max(spacerWidth, contentWidth), 90f);
         }
 
         /// <summary>
@@ -549,35 +548,35 @@ namespace BellaNex.UI.Attributes
         {
             //Calculate the bounds
             float width = Bounds.Width;
-            float num = Math.Max(width, GetRequiredWidth());
-            float num2 = num - width;
+            float newWidth = Math.Max(width, GetRequiredWidth());
+            float widthGain = newWidth - width;
 
-            if (num2 <= 0)
+            if (widthGain <= 0)
             {
                 return;
             }
 
-            Bounds = new RectangleF(Bounds.X - num2 / 2, Bounds.Y, num, Bounds.Height);
+            Bounds = new RectangleF(Bounds.X - widthGain / 2, Bounds.Y, newWidth, Bounds.Height);
             foreach (IGH_Param att in Owner.Params.Output)
             {
                 PointF pivot = att.Attributes.Pivot;
-                RectangleF bounds2 = att.Attributes.Bounds;
-                att.Attributes.Pivot = new PointF(pivot.X + num2 / 2, pivot.Y);
-                att.Attributes.Bounds = new RectangleF(bounds2.X + num2 / 2, bounds2.Y, bounds2.Width, bounds2.Height);
+                RectangleF paramBounds = att.Attributes.Bounds;
+                att.Attributes.Pivot = new PointF(pivot.X + widthGain / 2, pivot.Y);
+                att.Attributes.Bounds = new RectangleF(paramBounds.X + widthGain / 2, paramBounds.Y, paramBounds.Width, paramBounds.Height);
             }
 
             //Calculate how much we need to offset inputs to align them all with the widest param
-            float num3 = 0f;
+            float maxInputWidth = 0f;
             foreach (IGH_Param att in Owner.Params.Input)
             {
-                num3 = Math.Max(num3, att.Attributes.Bounds.Width);
+                maxInputWidth = Math.Max(maxInputWidth, att.Attributes.Bounds.Width);
             }
             foreach (IGH_Param att in Owner.Params.Input)
             {
                 PointF pivot = att.Attributes.Pivot;
-                RectangleF bounds2 = att.Attributes.Bounds;
-                att.Attributes.Pivot = new PointF(pivot.X - num2 / 2 + num3, pivot.Y);
-                att.Attributes.Bounds = new RectangleF(bounds2.X - num2 / 2, bounds2.Y, bounds2.Width, bounds2.Height);
+                RectangleF paramBounds = att.Attributes.Bounds;
+                att.Attributes.Pivot = new PointF(pivot.X - widthGain / 2 + maxInputWidth, pivot.Y);
+                att.Attributes.Bounds = new RectangleF(paramBounds.X - widthGain / 2, paramBounds.Y, paramBounds.Width, paramBounds.Height);
             }
         }
 
@@ -610,12 +609,12 @@ namespace BellaNex.UI.Attributes
         /// Helper to create a default list of default items whenever a spacer text list is expected, but not provided.
         /// </summary>
         /// <param name="spacerTexts">Correct list.</param>
-        /// <param name="num">Desired length of the list.</param>
+        /// <param name="count">Desired length of the list.</param>
         /// <returns>The new list.</returns>
-        private static List<string> CreateSpacerTexts(List<string> spacerTexts, int num)
+        private static List<string> CreateSpacerTexts(List<string> spacerTexts, int count)
         {
             List<string> list = new List<string>();
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
                 list.Add((spacerTexts != null && i < spacerTexts.Count) ? spacerTexts[i] : string.Empty);
             }
@@ -667,15 +666,15 @@ namespace BellaNex.UI.Attributes
                 return 0;
             }
 
-            float num = 0;
+            float maxWidth = 0;
             using (Font scaledFont = new Font(font.FontFamily, font.Size / GH_GraphicsUtil.UiScale, FontStyle.Regular))
             {
                 for (int i = 0; i < strings.Count; i++)
                 {
-                    num = Math.Max(num, (float)(GH_FontServer.StringWidth(strings[i] ?? string.Empty, scaledFont) + ItemHeight + 2 * TextInset));
+                    maxWidth = Math.Max(maxWidth, GH_FontServer.StringWidth(strings[i] ?? string.Empty, scaledFont) + ItemHeight + 2 * TextInset);
                 }
             }
-            return num;
+            return maxWidth;
         }
         #region geometric helpers
         private static GraphicsPath CreateRoundedRectangle(RectangleF bounds, float radius)
@@ -683,14 +682,14 @@ namespace BellaNex.UI.Attributes
             //Create the complete rounded rectangle
             float diameter = Math.Min(radius * 2, Math.Min(bounds.Width, bounds.Height));
             GraphicsPath graphicsPath = new GraphicsPath();
-            RectangleF rectangleF = new RectangleF(bounds.X, bounds.Y, diameter, diameter);
-            graphicsPath.AddArc(rectangleF, 180, 90);
-            rectangleF.X = bounds.Right - diameter;
-            graphicsPath.AddArc(rectangleF, 270, 90);
-            rectangleF.Y = bounds.Bottom - diameter;
-            graphicsPath.AddArc(rectangleF, 0, 90);
-            rectangleF.X = bounds.X;
-            graphicsPath.AddArc(rectangleF, 90, 90);
+            RectangleF corner = new RectangleF(bounds.X, bounds.Y, diameter, diameter);
+            graphicsPath.AddArc(corner, 180, 90);
+            corner.X = bounds.Right - diameter;
+            graphicsPath.AddArc(corner, 270, 90);
+            corner.Y = bounds.Bottom - diameter;
+            graphicsPath.AddArc(corner, 0, 90);
+            corner.X = bounds.X;
+            graphicsPath.AddArc(corner, 90, 90);
             graphicsPath.CloseFigure();
             return graphicsPath;
         }
