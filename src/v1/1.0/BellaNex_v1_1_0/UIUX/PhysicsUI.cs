@@ -91,12 +91,12 @@ class SimulationComponentAttributes : GH_ComponentAttributes
                 this.Boxs.Add(rectangleF);
             else
                 this.Boxs[i] = rectangleF;
-            int num16 = i == this.names.Count - 1 ? margin : 2;
+            int padding = i == this.names.Count - 1 ? margin : 2;
             this.Bounds = new RectangleF(
                 this.Bounds.X,
                 this.Bounds.Y,
                 this.Bounds.Width,
-                this.Bounds.Height + boxHeight + num16 * unit);
+                this.Bounds.Height + boxHeight + padding * unit);
         }
     }
 
@@ -217,35 +217,35 @@ class SimulationComponentAttributes : GH_ComponentAttributes
                 graphics.DrawString(text, bold, Palette3.WhiteBrush, Boxs[index], GH_TextRenderingConstants.CenterCenter);
             }
 
-            string text6;
-            string text7;
+            string infoText;
+            string agentInfoText;
             switch (comp)
             {
                 case RunPhysicsSimulation physics:
-                    text6 = "Homogenous  (ped/m²): " + physics.ChangeCount.ToString() + "  |  Hetero.  (x,y,vds,θ): " + physics.MaxIterations.ToString();
-                    text7 = "Heterogenous  (ped):  " + physics._ActiveAgentInstances.Count.ToString();
+                    infoText = "Homogenous  (ped/m²): " + physics.ChangeCount.ToString() + "  |  Hetero.  (x,y,vds,θ): " + physics.MaxIterations.ToString();
+                    agentInfoText = "Heterogenous  (ped):  " + physics._ActiveAgentInstances.Count.ToString();
                     break;
 
                 case RunCASimulation cellular:
-                    text6 = "Homogenous  (ped/m²): " + cellular.ChangeCount.ToString() + "  |  Hetero.  (x,y,vds,θ): " + cellular.MaxIterations.ToString();
-                    text7 = "Heterogenous  (ped):  " + cellular._ActiveAgentInstances.Count.ToString();
+                    infoText = "Homogenous  (ped/m²): " + cellular.ChangeCount.ToString() + "  |  Hetero.  (x,y,vds,θ): " + cellular.MaxIterations.ToString();
+                    agentInfoText = "Heterogenous  (ped):  " + cellular._ActiveAgentInstances.Count.ToString();
                     break;
 
                 case RunNetworkSimulation network:
-                    text6 = "Homogenous  (ped/m²): " + network.ChangeCount.ToString() + "  |  Hetero.  (x,y,vds,θ): " + network.MaxIterations.ToString();
-                    text7 = "Heterogenous  (ped):  " + network._ActiveAgentInstances.Count.ToString();
+                    infoText = "Homogenous  (ped/m²): " + network.ChangeCount.ToString() + "  |  Hetero.  (x,y,vds,θ): " + network.MaxIterations.ToString();
+                    agentInfoText = "Heterogenous  (ped):  " + network._ActiveAgentInstances.Count.ToString();
                     break;
 
                 default:
-                    text6 = "¯\\_(ツ)_/¯";
-                    text7 = "¯\\_(ツ)_/¯";
+                    infoText = "¯\\_(ツ)_/¯";
+                    agentInfoText = "¯\\_(ツ)_/¯";
                     break;
             }
 
-            graphics.DrawString(text6, font, Palette3.BlackBrush,
+            graphics.DrawString(infoText, font, Palette3.BlackBrush,
                 this.Info,
                 GH_TextRenderingConstants.CenterCenter);
-            graphics.DrawString(text7, font, Palette3.BlackBrush, this.Agent_Info, GH_TextRenderingConstants.CenterCenter);
+            graphics.DrawString(agentInfoText, font, Palette3.BlackBrush, this.Agent_Info, GH_TextRenderingConstants.CenterCenter);
         }
     }
 
