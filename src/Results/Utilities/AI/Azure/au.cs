@@ -17,15 +17,14 @@ internal class JsonValueReader
 			return null;
 		}
 		List<string> parts = new List<string>();
-		JTokenType type = token.Type;
-		JTokenType jtokenType = type;
-		if (jtokenType == JTokenType.Object)
+		JTokenType tokenType = token.Type;
+		if (tokenType == JTokenType.Object)
 		{
 			JObject jobject = (JObject)token;
-			string[] array = JsonValueReader.PreferredKeys;
-			for (int i = 0; i < array.Length; i++)
+			string[] preferredKeys = JsonValueReader.PreferredKeys;
+			for (int i = 0; i < preferredKeys.Length; i++)
 			{
-				string key = array[i];
+				string key = preferredKeys[i];
 				JToken jtoken;
 				if (jobject.TryGetValue(key, out jtoken))
 				{
@@ -41,10 +40,10 @@ internal class JsonValueReader
 				while (enumerator.MoveNext())
 				{
 					JProperty property = enumerator.Current;
-					string text2 = JsonValueReader.ExtractText(property.Value);
-					if (!string.IsNullOrWhiteSpace(text2))
+					string propertyText = JsonValueReader.ExtractText(property.Value);
+					if (!string.IsNullOrWhiteSpace(propertyText))
 					{
-						parts.Add(text2);
+						parts.Add(propertyText);
 					}
 				}
 			}
@@ -52,23 +51,23 @@ internal class JsonValueReader
 		}
 		else
 		{
-			if (jtokenType == JTokenType.Array)
+			if (tokenType == JTokenType.Array)
 			{
-				using (IEnumerator<JToken> enumerator2 = ((IEnumerable<JToken>)token).GetEnumerator())
+				using (IEnumerator<JToken> enumerator = ((IEnumerable<JToken>)token).GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (enumerator.MoveNext())
 					{
-						JToken item = enumerator2.Current;
-						string text3 = JsonValueReader.ExtractText(item);
-						if (!string.IsNullOrWhiteSpace(text3))
+						JToken item = enumerator.Current;
+						string itemText = JsonValueReader.ExtractText(item);
+						if (!string.IsNullOrWhiteSpace(itemText))
 						{
-							parts.Add(text3);
+							parts.Add(itemText);
 						}
 					}
 				}
 				return (parts.Count > 0) ? string.Join(" | ", parts) : null;
 			}
-			if (jtokenType != JTokenType.String)
+			if (tokenType != JTokenType.String)
 			{
 				return token.ToString();
 			}
@@ -97,10 +96,10 @@ internal class JsonValueReader
 			while (enumerator.MoveNext())
 			{
 				JToken item = enumerator.Current;
-				string text2 = JsonValueReader.ExtractText(item);
-				if (!string.IsNullOrWhiteSpace(text2))
+				string itemText = JsonValueReader.ExtractText(item);
+				if (!string.IsNullOrWhiteSpace(itemText))
 				{
-					list.Add(text2);
+					list.Add(itemText);
 				}
 			}
 		}
