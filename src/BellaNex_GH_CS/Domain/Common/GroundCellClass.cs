@@ -224,7 +224,7 @@ public partial class GroundCellClass
 
     internal void ApplyVisit(bool _simulateMovement, int[] _colorArray, Dictionary<int, Color> _colorCache, int _gradientLower, int _gradientUpper, double _markerAgentCount, Melvofen_ComponentTemplate.Choice _toggleToDestinationField)
     {
-        int num = 0;
+        int argb = 0;
         if (_toggleToDestinationField == Melvofen_ComponentTemplate.Choice.Fourth)
         {
             _VisitsCount += _markerAgentCount;
@@ -234,21 +234,21 @@ public partial class GroundCellClass
             _VisitsCount += Agents.Count;
         }
 
-        num = _simulateMovement
+        argb = _simulateMovement
             ? simulateColor(_VisitsCount, _gradientLower, _gradientUpper, _colorArray)
             : agentMarkerColor(_VisitsCount, _gradientLower, _gradientUpper, _colorArray);
 
-        if (num == ColorArgb && _MeshCell.VertexColors.Count == _MeshCell.Vertices.Count)
+        if (argb == ColorArgb && _MeshCell.VertexColors.Count == _MeshCell.Vertices.Count)
         {
             return;
         }
 
-        if (_colorCache == null || !_colorCache.TryGetValue(num, out var value))
+        if (_colorCache == null || !_colorCache.TryGetValue(argb, out var value))
         {
-            value = Color.FromArgb(num);
+            value = Color.FromArgb(argb);
             if (_colorCache != null)
             {
-                _colorCache.Add(num, value);
+                _colorCache.Add(argb, value);
             }
         }
 
@@ -258,7 +258,7 @@ public partial class GroundCellClass
             _MeshCell.VertexColors.Add(value);
         }
         _MeshColor = value;
-        ColorArgb = num;
+        ColorArgb = argb;
     }
 
     private int agentMarkerColor(double _visitors, int _gradientLower, int _gradientUpper, int[] _colorArray)
@@ -276,9 +276,9 @@ public partial class GroundCellClass
             }
             else
             {
-                int num2 = _colorArray.Length;
-                double step = (_gradientUpper - _gradientLower) / (double)num2;
-                int index = (int)Math.Min(Math.Max((_visitors - _gradientLower) / step, 0.0), num2 - 1);
+                int colorCount = _colorArray.Length;
+                double step = (_gradientUpper - _gradientLower) / (double)colorCount;
+                int index = (int)Math.Min(Math.Max((_visitors - _gradientLower) / step, 0.0), colorCount - 1);
                 color = _colorArray[index];
             }
         }
