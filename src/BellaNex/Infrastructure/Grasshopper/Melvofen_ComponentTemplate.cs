@@ -40,16 +40,16 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
         this.SetLabelText("Assessment Score", (!scenario.Enabled) ? "—" : scenario.AgentCount.ToString(System.Globalization.CultureInfo.InvariantCulture));
         this.SetLabelText("Optimization Goal", (!string.IsNullOrWhiteSpace(scenario.Tag)) ? scenario.Tag : "—");
         this.SetLabelText("Best Iteration Score", (!scenario.Enabled) ? "—" : scenario.SpawnRate.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        int num = ((scenario.MinSpeed > 0) ? ((int)System.Math.Round(System.Math.Min(1.0, System.Math.Max(0.0, (double)scenario.MaxSpeed / (double)scenario.MinSpeed)) * 100.0)) : 0);
+        int progressPercent = ((scenario.MinSpeed > 0) ? ((int)System.Math.Round(System.Math.Min(1.0, System.Math.Max(0.0, (double)scenario.MaxSpeed / scenario.MinSpeed)) * 100.0)) : 0);
         this.SetLabelText("ED Cache", scenario.Radius.ToString(System.Globalization.CultureInfo.InvariantCulture));
         this.SetLabelText("Iteration", $"{scenario.MaxSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture)}/{System.Math.Max(0, scenario.MinSpeed).ToString(System.Globalization.CultureInfo.InvariantCulture)}");
         this.MainLayout.Visible = scenario.Looping;
         this.SetLabelText("Iteration Runtime", scenario.ActiveCount.ToString(System.Globalization.CultureInfo.InvariantCulture));
         this.SetLabelText("Total Runtime", scenario.Priority.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        this.progressBar.Value = num;
+        this.progressBar.Value = progressPercent;
         this.SetLabelText("Random Seed", scenario.Capacity.ToString(System.Globalization.CultureInfo.InvariantCulture));
         this.SetLabelText("Save File Name", FormatDuration(scenario.Duration));
-        this.SetLabelText("Progress", num.ToString(System.Globalization.CultureInfo.InvariantCulture) + "%");
+        this.SetLabelText("Progress", progressPercent.ToString(System.Globalization.CultureInfo.InvariantCulture) + "%");
         this.SetLabelText("Cooldown", scenario.Waiting.ToString(System.Globalization.CultureInfo.InvariantCulture));
         this.SetLabelText("Cumulative Runtime", scenario.Width.ToString(System.Globalization.CultureInfo.InvariantCulture));
         this.SetLabelText("SED Cache", scenario.Seed.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -57,9 +57,9 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
         this.SetLabelText("Spawn Retries", scenario.ExitBacklog.ToString(System.Globalization.CultureInfo.InvariantCulture));
         for (int i = 0; i < rowLayouts.Count; i++)
         {
-            bool flag = i < scenario.Pairs.Count;
-            rowLayouts[i].Visible = flag;
-            if (flag)
+            bool hasPair = i < scenario.Pairs.Count;
+            rowLayouts[i].Visible = hasPair;
+            if (hasPair)
             {
                 this.SetLabelText($"Seed Combination {i}", scenario.Pairs[i].Key);
                 this.SetLabelText($"Variation {i}", scenario.Pairs[i].Value);
@@ -112,9 +112,8 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
                 break;
             case SimulationState.TwoWay:
                 {
-                    int num = scenario.ActiveCount + scenario.Waiting;
-                    string text = ((num <= 0) ? "↔️ Flowing" : $"↔️ Flowing (⏱️ Cooldown • {num})");
-                    result = text;
+                    int cooldownCount = scenario.ActiveCount + scenario.Waiting;
+                    result = ((cooldownCount <= 0) ? "↔️ Flowing" : $"↔️ Flowing (⏱️ Cooldown • {cooldownCount})");
                     break;
                 }
             case SimulationState.Oscillating:
