@@ -148,13 +148,13 @@ namespace BellaNex.Components.Common
 		{
 			get
 			{
-				string[] array = new string[5];
-				array[0] = "External Data";
-				array[1] = "Location Data";
-				array[2] = "Measurements";
-				array[3] = "Scalar";
-				array[4] = "Gradient";
-				return array;
+				string[] keywords = new string[5];
+				keywords[0] = "External Data";
+				keywords[1] = "Location Data";
+				keywords[2] = "Measurements";
+				keywords[3] = "Scalar";
+				keywords[4] = "Gradient";
+				return keywords;
 			}
 		}
 
