@@ -175,10 +175,10 @@ namespace BellaNex.Components.Network
         {
             get
             {
-                string[] array = new string[2];
-                array[0] = "network path";
-                array[1] = string.Empty;
-                return array;
+                string[] keywords = new string[2];
+                keywords[0] = "network path";
+                keywords[1] = string.Empty;
+                return keywords;
             }
         }
 
