@@ -470,7 +470,7 @@ public partial class Melvofen_PathNetwork
 
                 break;
             default:
-                double scoreInc = (double)upper_bound / (double)(count + 1);
+                double scoreInc = (double)upper_bound / (count + 1);
 
                 for (int i = 1; i <= count; i++)
                 {
@@ -1289,12 +1289,12 @@ public partial class Melvofen_PathNetwork
         Point3d closest = default;
         double min = double.MaxValue;
 
-        foreach (var point3d in dict.Keys)
+        foreach (var point in dict.Keys)
         {
-            if (!set.Contains(point3d) && dict[point3d] < min)
+            if (!set.Contains(point) && dict[point] < min)
             {
-                closest = point3d;
-                min = dict[point3d];
+                closest = point;
+                min = dict[point];
             }
         }
 
