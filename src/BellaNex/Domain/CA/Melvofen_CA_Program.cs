@@ -61,7 +61,7 @@ public class Melvofen_CA_Program
 
     private Point3d GetLocationPoint(IGH_Goo goo, out GeometryBase geometryBase)
     {
-        Point3d point3d;
+        Point3d locationPoint;
         if (!(goo is GH_Point location))
         {
             if (!(goo is GH_Curve curve))
@@ -71,42 +71,41 @@ public class Melvofen_CA_Program
                     throw new ArgumentException("Argument \"location\" must be of type Point, Curve or Brep.");
                 }
 
-                point3d = GeometryHelpers2.BrepCentroid(brep.Value);
+                locationPoint = GeometryHelpers2.BrepCentroid(brep.Value);
                 geometryBase = brep.Value;
             }
             else
             {
-                point3d = GeometryHelpers2.CurveCentroid(curve.Value);
+                locationPoint = GeometryHelpers2.CurveCentroid(curve.Value);
                 geometryBase = curve.Value;
             }
         }
         else
         {
-            point3d = location.Value;
+            locationPoint = location.Value;
             geometryBase = new Point(location.Value);
         }
 
-        return point3d;
+        return locationPoint;
     }
 
     internal Melvofen_CA_Program Clone()
     {
-        Melvofen_CA_Program melvofen_CA_Program = new Melvofen_CA_Program
+        Melvofen_CA_Program result = new Melvofen_CA_Program
         {
             _Name = _Name,
             SociabilityRange = new Interval(SociabilityRange),
             _Sociability = _Sociability,
             _Location = new Point3d(_Location)
         };
-        melvofen_CA_Program._LocationGeometry = _LocationGeometry?.Duplicate();
-        melvofen_CA_Program.IsGate = IsGate;
-        melvofen_CA_Program.IsTarget = IsTarget;
-        melvofen_CA_Program._AttributesDefaults = _AttributesDefaults;
-        melvofen_CA_Program._Rulesets = new List<Melvofen_Ruleset>();
-        Melvofen_CA_Program result = melvofen_CA_Program;
-        foreach (Melvofen_Ruleset rulesets in _Rulesets)
+        result._LocationGeometry = _LocationGeometry?.Duplicate();
+        result.IsGate = IsGate;
+        result.IsTarget = IsTarget;
+        result._AttributesDefaults = _AttributesDefaults;
+        result._Rulesets = new List<Melvofen_Ruleset>();
+        foreach (Melvofen_Ruleset ruleset in _Rulesets)
         {
-            result._Rulesets.Add(rulesets.Clone());
+            result._Rulesets.Add(ruleset.Clone());
         }
 
         return result;
