@@ -333,8 +333,7 @@ namespace BellaNex.Components.CA
         private void ScheduleToggleRun()
         {
             GH_Document document = OnPingDocument();
-            bool flag = document != null;
-            if (!flag)
+            if (document == null)
                 return;
 
             document.ScheduleSolution(85, new GH_Document.GH_ScheduleDelegate(ToggleRun));
@@ -355,10 +354,10 @@ namespace BellaNex.Components.CA
                 return;
 
             simulationController.Stop(fileName);
-            string str = simulationController.GetReport();
-            if (!string.IsNullOrEmpty(str))
+            string report = simulationController.GetReport();
+            if (!string.IsNullOrEmpty(report))
             {
-                Log.Log($"MelvofenSettings file extracted into selected base directory: {str}", "MelvofenSettings");
+                Log.Log($"MelvofenSettings file extracted into selected base directory: {report}", "MelvofenSettings");
             }
 
             isExporting = false;
@@ -386,8 +385,7 @@ namespace BellaNex.Components.CA
                 return;
 
             GH_Document document = OnPingDocument();
-            bool flag = document != null;
-            if (!flag)
+            if (document == null)
                 return;
 
             document.ScheduleSolution(85, new GH_Document.GH_ScheduleDelegate(StopAndReset));
