@@ -22,7 +22,7 @@ internal class IntList
 	{
 		this.items = new int[16];
 	}
-	public int Add(int a)
+	public int Add(int value)
 	{
 		if (this.count == this.items.Length)
 		{
@@ -30,15 +30,15 @@ internal class IntList
 			Array.Copy(this.items, 0, grown, 0, this.count);
 			this.items = grown;
 		}
-		this.items[this.count] = a;
+		this.items[this.count] = value;
 		int result = this.count;
 		this.count = result + 1;
 		return result;
 	}
 	public int[] ToArray()
 	{
-		int[] array = new int[this.count];
-		Array.Copy(this.items, 0, array, 0, this.count);
-		return array;
+		int[] copy = new int[this.count];
+		Array.Copy(this.items, 0, copy, 0, this.count);
+		return copy;
 	}
 }
