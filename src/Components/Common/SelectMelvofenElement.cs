@@ -407,8 +407,7 @@ namespace BellaNex.Components.Common
             {
                 double parameter = line.ClosestParameter(current.Location);
                 parameter = Math.Max(ConstantSource.d(8), Math.Min(ConstantSource.d(0), parameter));
-                Point3d point3d = line.PointAt(parameter);
-                double distance = point3d.DistanceTo(current.Location);
+                double distance = line.PointAt(parameter).DistanceTo(current.Location);
                 double scale;
                 if (!viewport.GetWorldToScreenScale(current.Location, out scale))
                 {
