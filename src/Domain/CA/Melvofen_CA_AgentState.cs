@@ -12,9 +12,6 @@ namespace BellaNex.Domain.CA
         internal List<int> VisitedGates =         // Journey order
             new List<int>();
 
-        // The recently visited cells, as the simulation reads them.
-        internal List<int> b => VisitedGates;
-
         public Melvofen_CA_AgentState()
         {
         }

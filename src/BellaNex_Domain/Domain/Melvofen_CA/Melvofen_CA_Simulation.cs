@@ -143,7 +143,7 @@ namespace BellaNex.Domain.CA
 				//Remove and Add the Agents to the Building blocks
 				currentLocationGCC.Agents.Remove(agentI);
 
-				List<int> visitedLocations = agentI._State.b;
+				List<int> visitedLocations = agentI._State.VisitedGates;
 				visitedLocations.Add(currentLocationID);
 				if (visitedLocations.Count > ConstantSource.a(45))
 				{
@@ -323,10 +323,10 @@ namespace BellaNex.Domain.CA
 
 				groundCellDictionary[locationID].Agents.Remove(agentI);
 
-				agentI._State.b.Add(locationID);
-				if (agentI._State.b.Count > ConstantSource.a(45))
+				agentI._State.VisitedGates.Add(locationID);
+				if (agentI._State.VisitedGates.Count > ConstantSource.a(45))
 				{
-					agentI._State.b.RemoveAt(0);
+					agentI._State.VisitedGates.RemoveAt(0);
 				}
 
 				groundCellDictionary[targetLocationID].Agents.Add(agentI);
