@@ -31,7 +31,7 @@ namespace BellaNex.Domain.CA {
         internal Melvofen_CA_AgentInstance(Melvofen_CA_AgentType agentType, Position2D id, Mesh groundMesh, int globalSeed, int i, int j)
         {
             this._Characteristics = new Melvofen_CA_AgentCharacteristics(agentType, id, groundMesh, globalSeed, i, j);
-            this._State = new Melvofen_CA_AgentState(this._Characteristics._Gate.aaj);
+            this._State = new Melvofen_CA_AgentState(this._Characteristics._Gate.Index);
         }
 
 
@@ -272,7 +272,7 @@ namespace BellaNex.Domain.CA {
           List<int> localNeighborhood,
           Melvofen_CA_SimulationDefaults agentSimParams)
         {
-            if (_Characteristics._Targets == null || _Characteristics._Targets.Count == 0 || !environment.TryGetValue(_Characteristics._Targets[0].aaj, out var initialExit))
+            if (_Characteristics._Targets == null || _Characteristics._Targets.Count == 0 || !environment.TryGetValue(_Characteristics._Targets[0].Index, out var initialExit))
                 return -1;
 
             Point3d exitLoc = initialExit._Location;

@@ -32,9 +32,6 @@ public class Melvofen_CA_Program
 
     internal int Index = -1;
 
-    // The ground cell (face) index of the program, as the agents read it.
-    internal int aaj => Index;
-
     public Melvofen_CA_Program()
     {
     }
