@@ -297,7 +297,7 @@ namespace BellaNex.Components.CA
                         continue;
 
                     args.Display.DrawMeshFalseColors(_MeshCell);
-                    if (!cell.Character.a || cell.Agents.Count == 0)
+                    if (!cell.Character.IsEnabled || cell.Agents.Count == 0)
                         continue;
 
                     if (cell.Character._Geometry.Count == 0)

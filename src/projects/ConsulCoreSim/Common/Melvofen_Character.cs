@@ -15,9 +15,6 @@ namespace BellaNex.Domain.Common
 
         internal bool IsEnabled = false;
 
-        // Whether the character is set, as the simulations read it.
-        internal bool a => IsEnabled;
-
         public Melvofen_Character()
         {
             _Name = "";
