@@ -272,7 +272,7 @@ namespace BellaNex.Tests
             Assert.Equal(1.0, limited.Sum(l => Math.Pow(2, -l)), 9);
             // RFC 1951 3.2.2: lengths (3,3,3,3,3,2,4,4) -> codes 010 011 100 101 110 00 1110 1111
             var codes = (Array)Call(Deflate, "CreateCodes", new[] { 3, 3, 3, 3, 3, 2, 4, 4 });
-            var bits = codes.Cast<object>().Select(code => Convert.ToString((int)Get(code, "a"), 2).PadLeft((int)Get(code, "b"), '0'));
+            var bits = codes.Cast<object>().Select(code => Convert.ToString((int)Get(code, "Code"), 2).PadLeft((int)Get(code, "Length"), '0'));
             Assert.Equal(new[] { "010", "011", "100", "101", "110", "00", "1110", "1111" }, bits);
         }
 

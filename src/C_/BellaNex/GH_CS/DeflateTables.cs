@@ -123,28 +123,28 @@ internal sealed class DeflateTables
 		}
 		for (int i = 0; i <= 143; i++)
 		{
-			DeflateTables.LiteralCodes[i].a = 48 + i;
-			DeflateTables.LiteralCodes[i].b = 8;
+			DeflateTables.LiteralCodes[i].Code = 48 + i;
+			DeflateTables.LiteralCodes[i].Length = 8;
 		}
 		for (int i = 144; i <= 255; i++)
 		{
-			DeflateTables.LiteralCodes[i].a = 400 + i - 144;
-			DeflateTables.LiteralCodes[i].b = 9;
+			DeflateTables.LiteralCodes[i].Code = 400 + i - 144;
+			DeflateTables.LiteralCodes[i].Length = 9;
 		}
 		for (int i = 256; i <= 279; i++)
 		{
-			DeflateTables.LiteralCodes[i].a = i - 256;
-			DeflateTables.LiteralCodes[i].b = 7;
+			DeflateTables.LiteralCodes[i].Code = i - 256;
+			DeflateTables.LiteralCodes[i].Length = 7;
 		}
 		for (int i = 280; i <= 287; i++)
 		{
-			DeflateTables.LiteralCodes[i].a = 192 + i - 280;
-			DeflateTables.LiteralCodes[i].b = 8;
+			DeflateTables.LiteralCodes[i].Code = 192 + i - 280;
+			DeflateTables.LiteralCodes[i].Length = 8;
 		}
 		for (int i = 0; i <= 31; i++)
 		{
-			DeflateTables.DistanceCodes[i].a = i;
-			DeflateTables.DistanceCodes[i].b = 5;
+			DeflateTables.DistanceCodes[i].Code = i;
+			DeflateTables.DistanceCodes[i].Length = 5;
 		}
 		DeflateTables.FixedTrees = DeflateTables.BuildTrees(DeflateTables.LiteralCodes, DeflateTables.DistanceCodes);
 	}
@@ -162,11 +162,11 @@ internal sealed class DeflateTables
 		int cost = 0;
 		for (int i = 0; i < a.Length; i++)
 		{
-			cost += a[i] * DeflateTables.LiteralCodes[i].b;
+			cost += a[i] * DeflateTables.LiteralCodes[i].Length;
 		}
 		for (int i = 0; i < b.Length; i++)
 		{
-			cost += b[i] * DeflateTables.DistanceCodes[i].b;
+			cost += b[i] * DeflateTables.DistanceCodes[i].Length;
 		}
 		return cost;
 	}
@@ -175,25 +175,25 @@ internal sealed class DeflateTables
 		HuffmanCode[] codes = new HuffmanCode[a.Length];
 		for (int i = 0; i < a.Length; i++)
 		{
-			codes[i].b = a[i];
+			codes[i].Length = a[i];
 		}
 		DeflateTables.AssignCanonicalCodes(codes);
 		return codes;
 	}
 	internal static void AssignCanonicalCodes(HuffmanCode[] a)
 	{
-		int maxLength = a[0].b;
+		int maxLength = a[0].Length;
 		for (int i = 1; i < a.Length; i++)
 		{
-			if (maxLength < a[i].b)
+			if (maxLength < a[i].Length)
 			{
-				maxLength = a[i].b;
+				maxLength = a[i].Length;
 			}
 		}
 		int[] counts = new int[maxLength + 1];
 		for (int i = 0; i < a.Length; i++)
 		{
-			counts[a[i].b]++;
+			counts[a[i].Length]++;
 		}
 		int[] nextCode = new int[maxLength + 1];
 		int code = 0;
@@ -205,10 +205,10 @@ internal sealed class DeflateTables
 		}
 		for (int i = 0; i < a.Length; i++)
 		{
-			int length = a[i].b;
+			int length = a[i].Length;
 			if (length != 0)
 			{
-				a[i].a = nextCode[length];
+				a[i].Code = nextCode[length];
 				nextCode[length]++;
 			}
 		}
@@ -227,7 +227,7 @@ internal sealed class DeflateTables
 		int count = 0;
 		for (int i = 0; i < a.Length; i++)
 		{
-			if (a[i].b > 0)
+			if (a[i].Length > 0)
 			{
 				DeflateTables.SymbolEntry entry = default(DeflateTables.SymbolEntry);
 				entry.Symbol = a[i];
@@ -249,13 +249,13 @@ internal sealed class DeflateTables
 		for (int i = 0; i < count; i++)
 		{
 			DeflateTables.SymbolEntry entry = entries[i];
-			if (entry.Symbol.b == depth && entry.Symbol.a == prefix)
+			if (entry.Symbol.Length == depth && entry.Symbol.Code == prefix)
 			{
 				node.IsLeaf = true;
 				node.Symbol = entry.Index;
 				continue;
 			}
-			if ((entry.Symbol.a >> entry.Symbol.b - depth - 1 & 1) != 0)
+			if ((entry.Symbol.Code >> entry.Symbol.Length - depth - 1 & 1) != 0)
 			{
 				ones[oneCount++] = entry;
 			}

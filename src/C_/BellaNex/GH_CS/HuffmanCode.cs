@@ -1,6 +1,6 @@
-// One symbol's DEFLATE Huffman code, as DeflateTables fills and reads it: a = the code's bits, b = its length in bits.
+// One symbol's DEFLATE Huffman code, as DeflateTables fills and reads it: Code = the code's bits, Length = its length in bits.
 internal struct HuffmanCode
 {
-	internal int a;
-	internal int b;
+	internal int Code;
+	internal int Length;
 }
