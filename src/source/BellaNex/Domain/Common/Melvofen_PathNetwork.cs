@@ -56,7 +56,7 @@ public partial class Melvofen_PathNetwork
     private int[][] parentGenIndices;
     private double[][] gScores;
     private double[][] fScores;
-    private double[] h;
+    private double[] heuristics;
     private int[] parentGens;
     private int[] active;
     private int[] gen;
@@ -537,8 +537,8 @@ public partial class Melvofen_PathNetwork
         best[start] = 0.0d;
         this.gen[start] = run;
         this.parentGens[start] = -1;
-        this.h[start] = scale * this.Points[source].DistanceTo(goal);
-        open.Add(new DistanceEntry(this.h[start], order++), start);
+        this.heuristics[start] = scale * this.Points[source].DistanceTo(goal);
+        open.Add(new DistanceEntry(this.heuristics[start], order++), start);
 
         while (open.Count > 0)
         {
@@ -583,12 +583,12 @@ public partial class Melvofen_PathNetwork
                 if (this.gen[nextState] != run)
                 {
                     this.gen[nextState] = run;
-                    this.h[nextState] = scale * this.Points[neighbor].DistanceTo(goal);
+                    this.heuristics[nextState] = scale * this.Points[neighbor].DistanceTo(goal);
                 }
 
                 best[nextState] = tentative;
                 this.parentGens[nextState] = state;
-                open.Add(new DistanceEntry(tentative + this.h[nextState], order++), nextState);
+                open.Add(new DistanceEntry(tentative + this.heuristics[nextState], order++), nextState);
             }
         }
 
@@ -743,7 +743,7 @@ public partial class Melvofen_PathNetwork
     {
         this.EnsureGraph();
 
-        if (this.states is null || this.pointStateIndices is null || this.h is null)
+        if (this.states is null || this.pointStateIndices is null || this.heuristics is null)
         {
             this.IndexReady();
         }
@@ -804,7 +804,7 @@ public partial class Melvofen_PathNetwork
             }
         }
 
-        this.h = new double[stateCount];
+        this.heuristics = new double[stateCount];
         this.parentGens = new int[stateCount];
         this.active = new int[stateCount];
         this.gen = new int[stateCount];
@@ -1364,7 +1364,7 @@ public partial class Melvofen_PathNetwork
         this.parentGenIndices = null;
         this.gScores = null;
         this.fScores = null;
-        this.h = null;
+        this.heuristics = null;
         this.parentGens = null;
         this.active = null;
         this.gen = null;
