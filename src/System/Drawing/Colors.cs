@@ -6,19 +6,19 @@ internal class Palette2
     /// <para>Base background gray.
     /// </para> 
     /// </summary>
-    internal static readonly Color all = Color.FromArgb(ConstantSource.a(10), ConstantSource.a(44), ConstantSource.a(44), ConstantSource.a(44));
+    internal static readonly Color BaseGray = Color.FromArgb(ConstantSource.a(10), ConstantSource.a(44), ConstantSource.a(44), ConstantSource.a(44));
 
     /// <summary>
     /// <para>Base background gray tinted towards white.
     /// </para> 
     /// </summary>
-    internal static readonly Color ShadedGray = BlendWithWhite(all, ConstantSource.d(5));
+    internal static readonly Color ShadedGray = BlendWithWhite(BaseGray, ConstantSource.d(5));
 
     /// <summary>
     /// <para>Base background gray blended towards black.
     /// </para> 
     /// </summary>
-    internal static readonly Color BlendedDark = Blend(all, Color.Black, ConstantSource.d(5));
+    internal static readonly Color BlendedDark = Blend(BaseGray, Color.Black, ConstantSource.d(5));
 
     #region Brushes
 
@@ -26,7 +26,7 @@ internal class Palette2
     /// <para>Brush of the base background gray.
     /// </para> 
     /// </summary>
-    internal static System.Drawing.Brush BaseBrush => new SolidBrush(all);
+    internal static System.Drawing.Brush BaseBrush => new SolidBrush(BaseGray);
 
     /// <summary>
     /// <para>Brush of the tinted background gray.
@@ -44,7 +44,7 @@ internal class Palette2
     /// <para>Base background color.
     /// </para> 
     /// </summary>
-    internal static System.Drawing.Color BaseColor => all;
+    internal static System.Drawing.Color BaseColor => BaseGray;
 
     /// <summary>
     /// <para>Dark gray color.
@@ -68,19 +68,19 @@ internal class Palette2
     /// <para>Brush of the background gray tinted towards white.
     /// </para> 
     /// </summary>
-    internal static System.Drawing.Brush HighlightBrush => new SolidBrush(BlendWithWhite(all, ConstantSource.d(5)));
+    internal static System.Drawing.Brush HighlightBrush => new SolidBrush(BlendWithWhite(BaseGray, ConstantSource.d(5)));
 
     /// <summary>
     /// <para>Brush of the background gray blended towards black.
     /// </para> 
     /// </summary>
-    internal static System.Drawing.Brush BlendedBrush => new SolidBrush(Blend(all, System.Drawing.Color.Black, ConstantSource.d(6)));
+    internal static System.Drawing.Brush BlendedBrush => new SolidBrush(Blend(BaseGray, System.Drawing.Color.Black, ConstantSource.d(6)));
 
     /// <summary>
     /// <para>Lighter background color.
     /// </para> 
     /// </summary>
-    internal static System.Drawing.Color LighterColor => BlendWithWhite(all, ConstantSource.d(7));
+    internal static System.Drawing.Color LighterColor => BlendWithWhite(BaseGray, ConstantSource.d(7));
 
     #endregion
 
