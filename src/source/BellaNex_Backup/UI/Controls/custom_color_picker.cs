@@ -15,10 +15,10 @@ public class CustomColorPicker : Drawable {
 		public Color _BorderColor = Colors.Black;
 		public Color _Color = Colors.DeepSkyBlue;
 
-		private bool mb;
-		private bool mc;
-		private bool md = false;
-		private bool me;
+		private bool _isHovered;
+		private bool _isMouseDown;
+		private bool _isKeyDown = false;
+		private bool _isFocused;
 		public event EventHandler Click;
 		public event EventHandler<EventArgs> ColorChanged;
 
@@ -89,30 +89,30 @@ public class CustomColorPicker : Drawable {
 
 		private void OnMouseEnter(object? obj, MouseEventArgs e) {
 			Cursor = Cursors.Pointer;
-			mb = true;
+			_isHovered = true;
 			Invalidate();
 		}
 
 		private void OnMouseLeave(object? obj, MouseEventArgs e) {
 			Cursor = Cursors.Default;
-			mb = false;
-			mc = false;
+			_isHovered = false;
+			_isMouseDown = false;
 			Invalidate();
 		}
 
 		private void OnMouseDown(object? obj, MouseEventArgs e) {
 			if (e.Buttons == MouseButtons.Primary) {
 				Focus();
-				mc = true;
+				_isMouseDown = true;
 				Invalidate();
 				e.Handled = true;
 			}
 		}
 
 		private void OnMouseUp(object? obj, MouseEventArgs e) {
-			bool num = mc;
+			bool num = _isMouseDown;
 			bool num2 = num && e.Buttons == MouseButtons.Primary;
-			mc = false;
+			_isMouseDown = false;
 			Invalidate();
 			if (num) {
 				e.Handled = true;
@@ -126,21 +126,21 @@ public class CustomColorPicker : Drawable {
 		}
 
 		private void OnGotFocus(object? obj, EventArgs e) {
-			me = true;
+			_isFocused = true;
 			Invalidate();
 		}
 
 		private void OnLostFocus(object? obj, EventArgs e) {
-			md = false;
-			mc = false;
-			me = false;
+			_isKeyDown = false;
+			_isMouseDown = false;
+			_isFocused = false;
 			Invalidate();
 		}
 
 		private void OnKeyDown(object? obj, KeyEventArgs e) {
 			if (CustomControls.IsConfirmKey(e)) {
-				if (!md) {
-					md = true;
+				if (!_isKeyDown) {
+					_isKeyDown = true;
 					Invalidate();
 				}
 				e.Handled = true;
@@ -149,8 +149,8 @@ public class CustomColorPicker : Drawable {
 
 		private void OnKeyUp(object? obj, KeyEventArgs e) {
 			if (CustomControls.IsConfirmKey(e)) {
-				bool num = md;
-				md = false;
+				bool num = _isKeyDown;
+				_isKeyDown = false;
 				Invalidate();
 				if (num) {
 					EventHandler eventHandler = this.Click;
