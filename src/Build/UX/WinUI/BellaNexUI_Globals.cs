@@ -45,13 +45,13 @@ internal class AppTheme
     internal static readonly int SeparatorWidth;
 
     // Tool tips of the settings window's side and bottom buttons, and the id and caption of its info panel.
-    internal const string kx = "Settings";
-    internal const string ky = "Dashboard";
-    internal const string kz = "Log";
-    internal const string kB = "Guide";
-    internal const string kA = "Help";
-    internal const string ki = "Info";
-    internal const string kv = "Melvofen";
+    internal const string SettingsToolTip = "Settings";
+    internal const string DashboardToolTip = "Dashboard";
+    internal const string LogToolTip = "Log";
+    internal const string GuideToolTip = "Guide";
+    internal const string HelpToolTip = "Help";
+    internal const string InfoPanelId = "Info";
+    internal const string InfoPanelCaption = "Melvofen";
 
     static AppTheme()
     {

@@ -32,7 +32,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
         
         List<Action> actions = new List<Action> { ShowAgentPanel, ShowNetworkPanel, RefreshPanels, ShowLogPanel };
         
-        List<string> strings = new List<string> { "", AppTheme.kx, AppTheme.ky, AppTheme.kz };
+        List<string> strings = new List<string> { "", AppTheme.SettingsToolTip, AppTheme.DashboardToolTip, AppTheme.LogToolTip };
         
         List<CustomButton> bs = new List<CustomButton>();
         
@@ -74,7 +74,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
         
         List<Action> actions = new List<Action> { OpenGuideLink, ShowHelpPanel };
         
-        List<string> strings = new List<string> { AppTheme.kB, AppTheme.kA };
+        List<string> strings = new List<string> { AppTheme.GuideToolTip, AppTheme.HelpToolTip };
         
         List<CustomButton> bs = new List<CustomButton>();
         
@@ -145,11 +145,11 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
     {
         TableLayout t;
         
-        t = new TableLayout { ID = AppTheme.ki };
+        t = new TableLayout { ID = AppTheme.InfoPanelId };
         
         ImageView imageView = new ImageView { Image = (Image)CustomControls.ToEtoBitmap(BellaNex.Properties.Resources.ResourceImage59), Width = 85, Height = 58 };
         
-        Label label1 = this.FormsUi.CreateWrappedLabel(AppTheme.kv, AppTheme.BodyFont, new Color?(AppTheme.DarkColor), TextAlignment.Center);
+        Label label1 = this.FormsUi.CreateWrappedLabel(AppTheme.InfoPanelCaption, AppTheme.BodyFont, new Color?(AppTheme.DarkColor), TextAlignment.Center);
         Label label2 = this.FormsUi.CreateWrappedLabel(Melvofen_ComponentTemplate.LabelText, AppTheme.BodyFont, new Color?(AppTheme.DarkColor), TextAlignment.Center);
         Label label3 = this.FormsUi.CreateWrappedLabel("", AppTheme.EmphasisFont, new Color?(AppTheme.DarkColor), TextAlignment.Center);
         
