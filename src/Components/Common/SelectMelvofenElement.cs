@@ -130,14 +130,14 @@ namespace BellaNex.Components.Common
                 ClearSelection();
                 return;
             }
-            if (networkId != result.b)
+            if (networkId != result.Data)
             {
                 LogMessage(":SolveInstance (SelectMelvofenElement) - Network GUID changed. Clearing selection.");
-                networkId = result.b;
+                networkId = result.Data;
                 selectedElements.Clear();
             }
             network = result;
-            allElements = network.a().ToList();
+            allElements = network.GetAgents().ToList();
             LogMessage(":SolveInstance (SelectMelvofenElement) - Fetched network elements: " + allElements.Count + ".");
             Dictionary<Guid, AgentRecord> indexById = allElements.GroupBy(a => a.Guid).ToDictionary(g => g.Key, g => g.First());
             selectedElements = selectedElements.Where(s => indexById.ContainsKey(s.Guid)).Select(s => indexById[s.Guid]).ToList();

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 internal interface ElementSet
 {
     // The simulation data the view reads: a new object means a new network (the picker then clears its selection).
-    object b { get; }
+    object Data { get; }
 
     // The view's elements, each with the point it is picked at and its label.
-    IEnumerable<AgentRecord> a();
+    IEnumerable<AgentRecord> GetAgents();
 }

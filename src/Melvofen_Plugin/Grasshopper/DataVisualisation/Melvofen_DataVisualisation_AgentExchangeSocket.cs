@@ -53,14 +53,14 @@ internal sealed class AgentRecord
 // Minimal factory exposing the receiver view.
 internal static class SimulationViewFactory
 {
-    internal static bool TryCreate(object possibleSim, out ElementSet tx, out string error)
+    internal static bool TryCreate(object possibleSim, out ElementSet view, out string error)
     {
         switch (possibleSim)
         {
-            case Melvofen_Network_SimulationData: tx = new NetworkSimulationView((Melvofen_Network_SimulationData) possibleSim); break;
-            case Melvofen_Physics_SimulationData: tx = new PhysicsSimulationView((Melvofen_Physics_SimulationData) possibleSim); break;
-            case Melvofen_CA_SimulationData: tx = new CellularSimulationView((Melvofen_CA_SimulationData) possibleSim); break;
-            default: tx = null; error = Melvofen_CompilerMessageStorage.ForVisualisationModelReceiving; return false;
+            case Melvofen_Network_SimulationData: view = new NetworkSimulationView((Melvofen_Network_SimulationData) possibleSim); break;
+            case Melvofen_Physics_SimulationData: view = new PhysicsSimulationView((Melvofen_Physics_SimulationData) possibleSim); break;
+            case Melvofen_CA_SimulationData: view = new CellularSimulationView((Melvofen_CA_SimulationData) possibleSim); break;
+            default: view = null; error = Melvofen_CompilerMessageStorage.ForVisualisationModelReceiving; return false;
         }
         error = null;
         return true;
@@ -74,9 +74,7 @@ internal sealed partial class NetworkSimulationView : ElementSet
 
     public object Data => _Source;
 
-    object ElementSet.b => Data;
-
-    IEnumerable<AgentRecord> ElementSet.a() => GetAgents();
+    IEnumerable<AgentRecord> ElementSet.GetAgents() => GetAgents();
 
     internal NetworkSimulationView(Melvofen_Network_SimulationData source)
         => _Source = source;
@@ -116,9 +114,7 @@ internal sealed partial class PhysicsSimulationView : ElementSet
 
     public object Data => _Source;
 
-    object ElementSet.b => Data;
-
-    IEnumerable<AgentRecord> ElementSet.a() => GetAgents();
+    IEnumerable<AgentRecord> ElementSet.GetAgents() => GetAgents();
 
     internal PhysicsSimulationView(Melvofen_Physics_SimulationData source)
         => _Source = source;
@@ -158,9 +154,7 @@ internal sealed class CellularSimulationView : ElementSet
 
     public object Data => _Source;
 
-    object ElementSet.b => Data;
-
-    IEnumerable<AgentRecord> ElementSet.a() => GetAgents();
+    IEnumerable<AgentRecord> ElementSet.GetAgents() => GetAgents();
 
     internal CellularSimulationView(Melvofen_CA_SimulationData source)
         => _Source = source;
