@@ -41,7 +41,7 @@ namespace BellaNex.Components.Network
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            _timeStampInput = pManager.AddNumberParameter("Time Stamp", "T", "Time Stamp as universal number in seconds", GH_ParamAccess.item, Melvofen_Network_WeightingsDefaults._pf);
+            _timeStampInput = pManager.AddNumberParameter("Time Stamp", "T", "Time Stamp as universal number in seconds", GH_ParamAccess.item, Melvofen_Network_WeightingsDefaults._DefaultTimeStamp);
             _terrainInput = pManager.AddCurveParameter("Terrain", "T", "Terrain Polysurface", GH_ParamAccess.list);
             _milieuInput = pManager.AddGenericParameter("Milieu Weightings", "M", "Milieu Weightings Object", GH_ParamAccess.item);
             _rulesetsInput = pManager.AddGenericParameter("Rulesets", "R", "Rulesets", GH_ParamAccess.list);

@@ -215,7 +215,7 @@ namespace BellaNex.Defaults.Network
     public class Melvofen_Network_WeightingsDefaults
     {
         internal const double _ZeroTolerance = Rhino.RhinoMath.ZeroTolerance;
-        internal const double _pf = 0.0;
+        internal const double _DefaultTimeStamp = 0.0;
         internal const string AGENT = "Agent ";
         [FieldKey(PersistMode2.Default2)]
         internal double _AgeInfluence = 0.5;
