@@ -157,43 +157,43 @@ internal sealed class DeflateTables
 		}
 		return sum;
 	}
-	internal static int ComputeCost(int[] a, int[] b)
+	internal static int ComputeCost(int[] literalFrequencies, int[] distanceFrequencies)
 	{
 		int cost = 0;
-		for (int i = 0; i < a.Length; i++)
+		for (int i = 0; i < literalFrequencies.Length; i++)
 		{
-			cost += a[i] * DeflateTables.LiteralCodes[i].Length;
+			cost += literalFrequencies[i] * DeflateTables.LiteralCodes[i].Length;
 		}
-		for (int i = 0; i < b.Length; i++)
+		for (int i = 0; i < distanceFrequencies.Length; i++)
 		{
-			cost += b[i] * DeflateTables.DistanceCodes[i].Length;
+			cost += distanceFrequencies[i] * DeflateTables.DistanceCodes[i].Length;
 		}
 		return cost;
 	}
-	internal static HuffmanCode[] CreateCodes(int[] a)
+	internal static HuffmanCode[] CreateCodes(int[] lengths)
 	{
-		HuffmanCode[] codes = new HuffmanCode[a.Length];
-		for (int i = 0; i < a.Length; i++)
+		HuffmanCode[] codes = new HuffmanCode[lengths.Length];
+		for (int i = 0; i < lengths.Length; i++)
 		{
-			codes[i].Length = a[i];
+			codes[i].Length = lengths[i];
 		}
 		DeflateTables.AssignCanonicalCodes(codes);
 		return codes;
 	}
-	internal static void AssignCanonicalCodes(HuffmanCode[] a)
+	internal static void AssignCanonicalCodes(HuffmanCode[] codes)
 	{
-		int maxLength = a[0].Length;
-		for (int i = 1; i < a.Length; i++)
+		int maxLength = codes[0].Length;
+		for (int i = 1; i < codes.Length; i++)
 		{
-			if (maxLength < a[i].Length)
+			if (maxLength < codes[i].Length)
 			{
-				maxLength = a[i].Length;
+				maxLength = codes[i].Length;
 			}
 		}
 		int[] counts = new int[maxLength + 1];
-		for (int i = 0; i < a.Length; i++)
+		for (int i = 0; i < codes.Length; i++)
 		{
-			counts[a[i].Length]++;
+			counts[codes[i].Length]++;
 		}
 		int[] nextCode = new int[maxLength + 1];
 		int code = 0;
@@ -203,34 +203,34 @@ internal sealed class DeflateTables
 			code = code + counts[bits - 1] << 1;
 			nextCode[bits] = code;
 		}
-		for (int i = 0; i < a.Length; i++)
+		for (int i = 0; i < codes.Length; i++)
 		{
-			int length = a[i].Length;
+			int length = codes[i].Length;
 			if (length != 0)
 			{
-				a[i].Code = nextCode[length];
+				codes[i].Code = nextCode[length];
 				nextCode[length]++;
 			}
 		}
 	}
-	internal static HuffmanTrees BuildTrees(HuffmanCode[] a, HuffmanCode[] b)
+	internal static HuffmanTrees BuildTrees(HuffmanCode[] literalCodes, HuffmanCode[] distanceCodes)
 	{
 		return new HuffmanTrees
 		{
-			Literal = DeflateTables.BuildTree(a),
-			Distance = DeflateTables.BuildTree(b)
+			Literal = DeflateTables.BuildTree(literalCodes),
+			Distance = DeflateTables.BuildTree(distanceCodes)
 		};
 	}
-	internal static HuffmanNode BuildTree(HuffmanCode[] a)
+	internal static HuffmanNode BuildTree(HuffmanCode[] codes)
 	{
-		DeflateTables.SymbolEntry[] entries = new DeflateTables.SymbolEntry[a.Length];
+		DeflateTables.SymbolEntry[] entries = new DeflateTables.SymbolEntry[codes.Length];
 		int count = 0;
-		for (int i = 0; i < a.Length; i++)
+		for (int i = 0; i < codes.Length; i++)
 		{
-			if (a[i].Length > 0)
+			if (codes[i].Length > 0)
 			{
 				DeflateTables.SymbolEntry entry = default(DeflateTables.SymbolEntry);
-				entry.Symbol = a[i];
+				entry.Symbol = codes[i];
 				entry.Index = (ushort)i;
 				entries[count++] = entry;
 			}
@@ -277,44 +277,44 @@ internal sealed class DeflateTables
 		}
 		return node;
 	}
-	internal static void GetLengthInfo(int a, out int b, out int c)
+	internal static void GetLengthInfo(int symbol, out int baseLength, out int extraBits)
 	{
-		b = DeflateTables.LengthBase[a - 257];
-		c = DeflateTables.LengthExtraBits[a - 257];
+		baseLength = DeflateTables.LengthBase[symbol - 257];
+		extraBits = DeflateTables.LengthExtraBits[symbol - 257];
 	}
-	internal static void SplitLength(int a, out int b, out int c, out int d)
+	internal static void SplitLength(int length, out int symbol, out int extraValue, out int extraBits)
 	{
-		int index = Array.BinarySearch<int>(DeflateTables.LengthBase, a);
+		int index = Array.BinarySearch<int>(DeflateTables.LengthBase, length);
 		if (index < 0)
 		{
 			index = ~index - 1;
 		}
-		b = index + 257;
-		c = a - DeflateTables.LengthBase[index];
-		d = DeflateTables.LengthExtraBits[index];
+		symbol = index + 257;
+		extraValue = length - DeflateTables.LengthBase[index];
+		extraBits = DeflateTables.LengthExtraBits[index];
 	}
-	internal static void SplitDistance(int a, out int b, out int c, out int d)
+	internal static void SplitDistance(int distance, out int symbol, out int extraValue, out int extraBits)
 	{
-		int index = Array.BinarySearch<int>(DeflateTables.DistanceBase, a);
+		int index = Array.BinarySearch<int>(DeflateTables.DistanceBase, distance);
 		if (index < 0)
 		{
 			index = ~index - 1;
 		}
-		b = index;
-		c = a - DeflateTables.DistanceBase[index];
-		d = DeflateTables.DistanceExtraBits[index];
+		symbol = index;
+		extraValue = distance - DeflateTables.DistanceBase[index];
+		extraBits = DeflateTables.DistanceExtraBits[index];
 	}
-	internal static int[] BuildLengthsLimited(int[] a, int b)
+	internal static int[] BuildLengthsLimited(int[] frequencies, int maxLength)
 	{
-		return DeflateTables.CodeLengthBuilder.CalculateLengths(a, b);
+		return DeflateTables.CodeLengthBuilder.CalculateLengths(frequencies, maxLength);
 	}
-	internal static int[] BuildLengths(int[] a)
+	internal static int[] BuildLengths(int[] frequencies)
 	{
-		return DeflateTables.CodeLengthBuilder.CalculateLengths(a, 15);
+		return DeflateTables.CodeLengthBuilder.CalculateLengths(frequencies, 15);
 	}
-	internal static int GetRepeatExtraBits(int a)
+	internal static int GetRepeatExtraBits(int symbol)
 	{
-		switch (a)
+		switch (symbol)
 		{
 		case 16:
 			return 2;
@@ -326,20 +326,20 @@ internal sealed class DeflateTables
 			return 0;
 		}
 	}
-	internal static int[] RunLengthEncode(int[] a, int b, int c)
+	internal static int[] RunLengthEncode(int[] lengths, int offset, int count)
 	{
 		IntList output = new IntList();
 		int pos = 0;
-		while (pos < c)
+		while (pos < count)
 		{
-			if (a[b + pos] == 0)
+			if (lengths[offset + pos] == 0)
 			{
 				int run = 0;
 				do
 				{
 					run++;
 				}
-				while (pos + run < c && run < 138 && a[b + pos + run] == 0);
+				while (pos + run < count && run < 138 && lengths[offset + pos + run] == 0);
 				if (run < 3)
 				{
 					if (run >= 1)
@@ -365,10 +365,10 @@ internal sealed class DeflateTables
 			}
 			else
 			{
-				int value = a[b + pos++];
+				int value = lengths[offset + pos++];
 				output.Add(value);
 				int repeat = 0;
-				while (pos + repeat < c && repeat < 6 && a[b + pos + repeat] == value)
+				while (pos + repeat < count && repeat < 6 && lengths[offset + pos + repeat] == value)
 				{
 					repeat++;
 				}
@@ -387,15 +387,15 @@ internal sealed class DeflateTables
 	}
 	private sealed class CodeLengthBuilder
 	{
-		internal static int[] CalculateLengths(int[] a, int b)
+		internal static int[] CalculateLengths(int[] frequencies, int maxLength)
 		{
-			int[] order = new int[a.Length];
+			int[] order = new int[frequencies.Length];
 			for (int i = 0; i < order.Length; i++)
 			{
 				order[i] = i;
 			}
-			int[] sorted = new int[a.Length];
-			Array.Copy(a, sorted, a.Length);
+			int[] sorted = new int[frequencies.Length];
+			Array.Copy(frequencies, sorted, frequencies.Length);
 			Array.Sort<int, int>(sorted, order);
 			int skip = 0;
 			while (skip < sorted.Length && sorted[skip] == 0)
@@ -418,28 +418,28 @@ internal sealed class DeflateTables
 			}
 			else
 			{
-				lengths = DeflateTables.CodeLengthBuilder.PackageMerge(nonZero, b);
+				lengths = DeflateTables.CodeLengthBuilder.PackageMerge(nonZero, maxLength);
 			}
-			int[] result = new int[a.Length];
+			int[] result = new int[frequencies.Length];
 			for (int i = 0; i < lengths.Length; i++)
 			{
 				result[order[i + skip]] = lengths[i];
 			}
 			return result;
 		}
-		private static int[] PackageMerge(int[] a, int b)
+		private static int[] PackageMerge(int[] weights, int maxLength)
 		{
-			int count = a.Length;
-			int[][] levels = new int[b][];
-			levels[0] = a;
-			int[] packages = new int[a.Length / 2];
+			int count = weights.Length;
+			int[][] levels = new int[maxLength][];
+			levels[0] = weights;
+			int[] packages = new int[weights.Length / 2];
 			for (int i = 0; i < packages.Length; i++)
 			{
-				packages[i] = a[i * 2] + a[i * 2 + 1];
+				packages[i] = weights[i * 2] + weights[i * 2 + 1];
 			}
-			for (int level = 1; level < b; level++)
+			for (int level = 1; level < maxLength; level++)
 			{
-				int[] merged = DeflateTables.CodeLengthBuilder.MergeSorted(packages, a);
+				int[] merged = DeflateTables.CodeLengthBuilder.MergeSorted(packages, weights);
 				levels[level] = merged;
 				packages = new int[merged.Length / 2];
 				for (int i = 0; i < packages.Length; i++)
@@ -449,14 +449,14 @@ internal sealed class DeflateTables
 			}
 			int[] result = new int[count];
 			int take = count - 1;
-			for (int level = b - 1; level >= 0; level--)
+			for (int level = maxLength - 1; level >= 0; level--)
 			{
 				int[] row = levels[level];
 				int packaged = 0;
 				int symbol = 0;
 				for (int k = 0; k < take * 2; k++)
 				{
-					if (symbol < a.Length && a[symbol] == row[k])
+					if (symbol < weights.Length && weights[symbol] == row[k])
 					{
 						result[symbol]++;
 						symbol++;
