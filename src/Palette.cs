@@ -98,15 +98,15 @@ internal class Palette
         ShadowColor = Blend(BaseColor, Color.Black, 0.5);
     }
 
-    internal static Color Lighten(Color a, double b)
+    internal static Color Lighten(Color color, double amount)
     {
         Color simulationPanel = Color.White;
 
-        return Color.FromArgb(255, (int)((b * simulationPanel.R) + ((1 - b) * a.R)), (int)((b * simulationPanel.G) + ((1 - b) * a.G)), (int)((b * simulationPanel.B) + ((1 - b) * a.B)));
+        return Color.FromArgb(255, (int)((amount * simulationPanel.R) + ((1 - amount) * color.R)), (int)((amount * simulationPanel.G) + ((1 - amount) * color.G)), (int)((amount * simulationPanel.B) + ((1 - amount) * color.B)));
     }
 
-    internal static Color Blend(Color a, Color b, double c)
+    internal static Color Blend(Color first, Color second, double amount)
     {
-        return Color.FromArgb(255, (int)((c * b.R) + ((1 - c) * a.R)), (int)((c * b.G) + ((1 - c) * a.G)), (int)((c * b.B) + ((1 - c) * a.B)));
+        return Color.FromArgb(255, (int)((amount * second.R) + ((1 - amount) * first.R)), (int)((amount * second.G) + ((1 - amount) * first.G)), (int)((amount * second.B) + ((1 - amount) * first.B)));
     }
 }

@@ -28,15 +28,15 @@ internal class Palette3
 
 	internal static Color HighlightColor => LightenColor(BaseGray, ConstantSource.d(7));
 
-	internal static Color LightenColor(Color A_0, double A_1)
+	internal static Color LightenColor(Color color, double amount)
 	{
 		Color white = Color.White;
-		white = Color.FromArgb(ConstantSource.a(10), (int)(A_1 * (double)(int)white.R + (ConstantSource.d(0) - A_1) * (double)(int)A_0.R), (int)(A_1 * (double)(int)white.G + (ConstantSource.d(0) - A_1) * (double)(int)A_0.G), (int)(A_1 * (double)(int)white.B + (ConstantSource.d(0) - A_1) * (double)(int)A_0.B));
+		white = Color.FromArgb(ConstantSource.a(10), (int)(amount * (double)(int)white.R + (ConstantSource.d(0) - amount) * (double)(int)color.R), (int)(amount * (double)(int)white.G + (ConstantSource.d(0) - amount) * (double)(int)color.G), (int)(amount * (double)(int)white.B + (ConstantSource.d(0) - amount) * (double)(int)color.B));
 		return white;
 	}
 
-	internal static Color MixColors(Color A_0, Color A_1, double A_2)
+	internal static Color MixColors(Color first, Color second, double amount)
 	{
-		return Color.FromArgb(ConstantSource.a(10), (int)(A_2 * (double)(int)A_1.R + (ConstantSource.d(0) - A_2) * (double)(int)A_0.R), (int)(A_2 * (double)(int)A_1.G + (ConstantSource.d(0) - A_2) * (double)(int)A_0.G), (int)(A_2 * (double)(int)A_1.B + (ConstantSource.d(0) - A_2) * (double)(int)A_0.B));
+		return Color.FromArgb(ConstantSource.a(10), (int)(amount * (double)(int)second.R + (ConstantSource.d(0) - amount) * (double)(int)first.R), (int)(amount * (double)(int)second.G + (ConstantSource.d(0) - amount) * (double)(int)first.G), (int)(amount * (double)(int)second.B + (ConstantSource.d(0) - amount) * (double)(int)first.B));
 	}
 }
