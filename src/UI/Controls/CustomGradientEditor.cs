@@ -240,14 +240,14 @@ namespace BellaNex.UI.Controls
             // Use normal linear interpolation:
             return InterpolateColorComponents(startStep.Color, endStep.Color, localT);
         }
-        private Color InterpolateColorComponents(Color a, Color b, float c)
+        private Color InterpolateColorComponents(Color startColor, Color endColor, float t)
         {
 
             return Color.FromArgb(
-                (byte)(a.Rb + (b.Rb - a.Rb) * c),
-                (byte)(a.Gb + (b.Gb - a.Gb) * c),
-                (byte)(a.Bb + (b.Bb - a.Bb) * c),
-                (byte)(a.Ab + (b.Ab - a.Ab) * c));
+                (byte)(startColor.Rb + (endColor.Rb - startColor.Rb) * t),
+                (byte)(startColor.Gb + (endColor.Gb - startColor.Gb) * t),
+                (byte)(startColor.Bb + (endColor.Bb - startColor.Bb) * t),
+                (byte)(startColor.Ab + (endColor.Ab - startColor.Ab) * t));
         }
         // ============================================================================
         // COLOR STEP CLASS

@@ -311,9 +311,9 @@ public class Melvofen_Physics_GroundCell
         return MakeArgb(a, r, g, b);
     }
 
-    private static int InterpolateChannel(int a, int b, double c)
+    private static int InterpolateChannel(int start, int end, double t)
     {
-        int aNew = (int)Math.Round(a + ((b - a) * c));
+        int aNew = (int)Math.Round(start + ((end - start) * t));
 
         var condition1 = aNew < 0;
         var condition2 = aNew > 255;
