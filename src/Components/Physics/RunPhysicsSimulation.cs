@@ -518,12 +518,12 @@ namespace BellaNex.Components.Physics
             }
         }
 
-        protected void Step_OnSchedule(GH_Document a)
+        protected void Step_OnSchedule(GH_Document doc)
         {
             ExpireSolution(false);
         }
 
-        protected void ToggleRunning_OnSchedule(GH_Document a)
+        protected void ToggleRunning_OnSchedule(GH_Document doc)
         {
             IsRunning = !IsRunning;
             ResetSimulation();
@@ -531,7 +531,7 @@ namespace BellaNex.Components.Physics
             ExpireSolution(false);
         }
 
-        protected void Run_OnSchedule(GH_Document a)
+        protected void Run_OnSchedule(GH_Document doc)
         {
             ResetSimulation();
             AttachContext(DashboardView.Listening);

@@ -183,32 +183,32 @@ namespace BellaNex.UI.Controls
         #endregion
 
         #region Mouse and Keyboard Inputs
-        private void MouveLeave(object? a, MouseEventArgs b)
+        private void MouveLeave(object? sender, MouseEventArgs e)
         {
             MouseHover = false;
             Invalidate();
         }
 
-        private void MouseIsDown(object? o, MouseEventArgs s)
+        private void MouseIsDown(object? sender, MouseEventArgs e)
         {
-            if (s.Buttons == MouseButtons.Primary)
+            if (e.Buttons == MouseButtons.Primary)
             {
                 Focus();
                 MouseHover = true;
                 Invalidate();
-                s.Handled = true;
+                e.Handled = true;
             }
         }
 
-        private void MouseIsUp(object? o, MouseEventArgs s)
+        private void MouseIsUp(object? sender, MouseEventArgs e)
         {
             bool wasPressed = MouseHover;
-            bool tempMouse = (wasPressed == true) && (s.Buttons == MouseButtons.Primary);
+            bool tempMouse = (wasPressed == true) && (e.Buttons == MouseButtons.Primary);
 
             if (wasPressed)
             {
                 MouseHover = false;
-                s.Handled = true;
+                e.Handled = true;
             }
 
             if (tempMouse)
@@ -221,13 +221,13 @@ namespace BellaNex.UI.Controls
             }
         }
 
-        private void GottenFocus(object? o, EventArgs s)
+        private void GottenFocus(object? sender, EventArgs e)
         {
             IsFocused = true;
             Invalidate();
         }
 
-        private void LostTheFocus(object? o, EventArgs s)
+        private void LostTheFocus(object? sender, EventArgs e)
         {
             KeyPressed = false;
             IsFocused = false;

@@ -20,7 +20,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
 {
     #region [MISC]EDIT
     
-    private List<CustomButton> CreateSideButtons(PixelLayout o, CustomPanel customPanel)
+    private List<CustomButton> CreateSideButtons(PixelLayout layout, CustomPanel customPanel)
     {
         List<Bitmap> 
             bitmaps1 = new List<Bitmap> { Properties.Resources.ResourceImage47, Properties.Resources.ResourceImage41, Properties.Resources.ResourceImage50, Properties.Resources.ResourceImage17 },
@@ -55,7 +55,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
             
             bs.Add(Melvofen_CompCatButton);
             
-            o.Add(Melvofen_CompCatButton, new Point((((Control)customPanel).Width - buttonSize) / 2, AppTheme.RowHeight + j * (buttonSize + AppTheme.IconHeight)));
+            layout.Add(Melvofen_CompCatButton, new Point((((Control)customPanel).Width - buttonSize) / 2, AppTheme.RowHeight + j * (buttonSize + AppTheme.IconHeight)));
             
             Buttons.Add(Melvofen_CompCatButton);
             
@@ -65,7 +65,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
         return bs;
     }
     
-    private List<CustomButton> CreateBottomButtons(PixelLayout o, CustomPanel customPanel)
+    private List<CustomButton> CreateBottomButtons(PixelLayout layout, CustomPanel customPanel)
     {
         List<Bitmap> bitmaps1 = new List<Bitmap> { Properties.Resources.ResourceImage21, Properties.Resources.ResourceImage43 }, bitmaps2 = new List<Bitmap> { Properties.Resources.ResourceImage19, Properties.Resources.ResourceImage44 }, bitmaps3 = new List<Bitmap> { Properties.Resources.ResourceImage20, Properties.Resources.ResourceImage45 };
         
@@ -97,7 +97,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
             
             bs.Add(Melvofen_CompCatButton);
             
-            o.Add(Melvofen_CompCatButton, new Point((((Control)customPanel).Width - buttonSize) / 2, ((Control)customPanel).Height - AppTheme.RowPadding -  buttonSize - j * (buttonSize + AppTheme.IconHeight)));
+            layout.Add(Melvofen_CompCatButton, new Point((((Control)customPanel).Width - buttonSize) / 2, ((Control)customPanel).Height - AppTheme.RowPadding -  buttonSize - j * (buttonSize + AppTheme.IconHeight)));
             
             Buttons.Add(Melvofen_CompCatButton);
             
@@ -107,7 +107,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
         return bs;
     }
     
-    private List<CustomButton> CreateToolbarButtons(Form form, PixelLayout o, CustomPanel customPanel)
+    private List<CustomButton> CreateToolbarButtons(Form form, PixelLayout layout, CustomPanel customPanel)
     {
         ToolbarButtonContext context = new ToolbarButtonContext { Window = form, Owner = this };
         
@@ -121,7 +121,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
         
         actionButton.Click += context.HandleAction;
         
-        o.Add(actionButton, ((Control)customPanel).Width - ((Control)actionButton).Width - AppTheme.RightMargin, AppTheme.RowHeight);
+        layout.Add(actionButton, ((Control)customPanel).Width - ((Control)actionButton).Width - AppTheme.RightMargin, AppTheme.RowHeight);
         
         bs.Add(actionButton);
         
@@ -132,7 +132,7 @@ public abstract partial class Melvofen_ComponentTemplate : GH_Component
 
         minimizeButton.Click += context.HandleMinimize;
         
-        o.Add(minimizeButton, ((Control)customPanel).Width - ((Control)actionButton).Width - ((Control)minimizeButton).Width - AppTheme.RightMargin - AppTheme.IconWidth, AppTheme.RowHeight);
+        layout.Add(minimizeButton, ((Control)customPanel).Width - ((Control)actionButton).Width - ((Control)minimizeButton).Width - AppTheme.RightMargin - AppTheme.IconWidth, AppTheme.RowHeight);
         
         bs.Add(minimizeButton);
         
