@@ -78,9 +78,9 @@ namespace BellaNex.Domain.CA
         }
 
         // Compute the IDs Guid.
-        private Guid Guid(string a, int i, int x, int y)
+        private Guid Guid(string agentName, int globalSeed, int i, int j)
         {
-            string _input = $"{a}{i}{x}{y}";
+            string _input = $"{agentName}{globalSeed}{i}{j}";
             byte[] _hash = System.Security.Cryptography.SHA256.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(_input));
             byte[] _guidBytes = new byte[16];
             Array.Copy(_hash, _guidBytes, _guidBytes.Length);

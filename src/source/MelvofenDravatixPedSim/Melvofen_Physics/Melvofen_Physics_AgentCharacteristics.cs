@@ -118,18 +118,18 @@ public class Melvofen_Physics_AgentCharacteristics
         return new Guid(guidBytes);
     }
 
-    private Melvofen_Physics_Program SelectGate(Melvofen_Physics_AgentType a)
+    private Melvofen_Physics_Program SelectGate(Melvofen_Physics_AgentType agentType)
     {
-        return a._Gates[Random.Next(0, a._Gates.Count)];
+        return agentType._Gates[Random.Next(0, agentType._Gates.Count)];
     }
 
-    private List<Melvofen_Physics_Program> SelectTargets(Melvofen_Physics_AgentType a, Melvofen_Physics_Program b)
+    private List<Melvofen_Physics_Program> SelectTargets(Melvofen_Physics_AgentType agentType, Melvofen_Physics_Program gate)
     {
         List<Melvofen_Physics_Program> result = new List<Melvofen_Physics_Program>();
-        List<Melvofen_Physics_Program> list = new List<Melvofen_Physics_Program>(a._Targets);
+        List<Melvofen_Physics_Program> list = new List<Melvofen_Physics_Program>(agentType._Targets);
         GeometryHelpers.Shuffle(list, Random);
 
-        int count = list.Contains(b) && list.Count == JourneyLength ? JourneyLength - 1 : JourneyLength;
+        int count = list.Contains(gate) && list.Count == JourneyLength ? JourneyLength - 1 : JourneyLength;
 
         int index = 0;
         while (result.Count < count)
@@ -150,49 +150,49 @@ public class Melvofen_Physics_AgentCharacteristics
         return result;
     }
 
-    private int SampleAge(Melvofen_Physics_AgentType a)
+    private int SampleAge(Melvofen_Physics_AgentType agentType)
     {
-        return (int)Math.Floor(DataHandling.SampleIntervalWith(a._SociabilityDefaults._AgeDomain, Random));
+        return (int)Math.Floor(DataHandling.SampleIntervalWith(agentType._SociabilityDefaults._AgeDomain, Random));
     }
 
-    private double SampleSociability(Melvofen_Physics_AgentType a)
+    private double SampleSociability(Melvofen_Physics_AgentType agentType)
     {
-        return DataHandling.SampleIntervalWith(a._Sociability, Random);
+        return DataHandling.SampleIntervalWith(agentType._Sociability, Random);
     }
 
-    private double SampleMass(Melvofen_Physics_AgentType a)
+    private double SampleMass(Melvofen_Physics_AgentType agentType)
     {
-        return DataHandling.SampleIntervalWith(a._BehaviorDefaults._MassDomain, Random);
+        return DataHandling.SampleIntervalWith(agentType._BehaviorDefaults._MassDomain, Random);
     }
 
-    private double SampleHeight(Melvofen_Physics_AgentType a)
+    private double SampleHeight(Melvofen_Physics_AgentType agentType)
     {
-        return DataHandling.SampleIntervalWith(a._BehaviorDefaults._HeightDomain, Random);
+        return DataHandling.SampleIntervalWith(agentType._BehaviorDefaults._HeightDomain, Random);
     }
 
-    private double SampleBaseVelocity(Melvofen_Physics_AgentType a)
+    private double SampleBaseVelocity(Melvofen_Physics_AgentType agentType)
     {
-        return DataHandling.SampleIntervalWith(a._BehaviorDefaults._BaseVelocityDomain, Random);
+        return DataHandling.SampleIntervalWith(agentType._BehaviorDefaults._BaseVelocityDomain, Random);
     }
 
-    private double SampleFitness(Melvofen_Physics_AgentType a)
+    private double SampleFitness(Melvofen_Physics_AgentType agentType)
     {
-        return DataHandling.SampleIntervalWith(a._BehaviorDefaults._FitnessDomain, Random);
+        return DataHandling.SampleIntervalWith(agentType._BehaviorDefaults._FitnessDomain, Random);
     }
 
-    private double SamplePersonalSpace(Melvofen_Physics_AgentType a)
+    private double SamplePersonalSpace(Melvofen_Physics_AgentType agentType)
     {
-        return DataHandling.SampleIntervalWith(a._SociabilityDefaults._PersonalSpaceDomain, Random);
+        return DataHandling.SampleIntervalWith(agentType._SociabilityDefaults._PersonalSpaceDomain, Random);
     }
 
-    private double SampleAwareness(Melvofen_Physics_AgentType a)
+    private double SampleAwareness(Melvofen_Physics_AgentType agentType)
     {
-        return Math.Round(DataHandling.SampleIntervalWith(a._BehaviorDefaults._Awareness, Random), 1);
+        return Math.Round(DataHandling.SampleIntervalWith(agentType._BehaviorDefaults._Awareness, Random), 1);
     }
 
-    private double SampleRandomness(Melvofen_Physics_AgentType a)
+    private double SampleRandomness(Melvofen_Physics_AgentType agentType)
     {
-        return DataHandling.SampleIntervalWith(a._BehaviorDefaults._Randomness, Random);
+        return DataHandling.SampleIntervalWith(agentType._BehaviorDefaults._Randomness, Random);
     }
 
     #endregion Private Methods
