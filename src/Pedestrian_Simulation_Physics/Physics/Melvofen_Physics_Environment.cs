@@ -252,11 +252,11 @@ namespace BellaNex.Domain.Physics
             return boundaryBool;
         }
 
-        private bool _CanNakeReach(Point3d a,
-            Point3d b)
+        private bool _CanNakeReach(Point3d start,
+            Point3d end)
         {
             double vertex = AbsoluteTolerance;
-            using (var ln = new LineCurve(a, b))
+            using (var ln = new LineCurve(start, end))
             {
                 CurveIntersections vertexInteresection =
                     Intersection.CurveCurve(ln, _Boundary, vertex, vertex);

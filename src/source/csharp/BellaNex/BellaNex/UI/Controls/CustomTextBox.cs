@@ -357,28 +357,28 @@ namespace BellaNex.UI.Controls
 
         private bool HasSelection() => _selectionStart != -1 && _selectionEnd != -1 && _selectionStart != _selectionEnd;
 
-        private bool InputChecker(char a)
+        private bool InputChecker(char character)
         {
             switch (Filter)
             {
                 case InputFilter.None:
                     return true;
                 case InputFilter.Numbers:
-                    return char.IsDigit(a) || a == CustomControls.GetDecimalSeparator();
+                    return char.IsDigit(character) || character == CustomControls.GetDecimalSeparator();
                 case InputFilter.Integers:
-                    return char.IsDigit(a);
+                    return char.IsDigit(character);
                 case InputFilter.SignedIntegers:
-                    return char.IsDigit(a) || a == '-';
+                    return char.IsDigit(character) || character == '-';
                 case InputFilter.Letters:
-                    return char.IsLetter(a);
+                    return char.IsLetter(character);
                 case InputFilter.Alphanumeric:
-                    return char.IsLetterOrDigit(a);
+                    return char.IsLetterOrDigit(character);
                 case InputFilter.Custom:
                     if (string.IsNullOrEmpty(CustomPattern))
                         return false;
                     try
                     {
-                        return System.Text.RegularExpressions.Regex.IsMatch(a.ToString(), CustomPattern);
+                        return System.Text.RegularExpressions.Regex.IsMatch(character.ToString(), CustomPattern);
                     }
                     catch
                     {
