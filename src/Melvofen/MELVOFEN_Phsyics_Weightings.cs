@@ -64,34 +64,34 @@ internal class UiTheme
         ExtraOffset                     = ConstantSource.a(45);
     }
 
-    internal static Eto.Drawing.Color FadeColor(Eto.Drawing.Color rhs, double factor)
+    internal static Eto.Drawing.Color FadeColor(Eto.Drawing.Color color, double factor)
     {
         var lColor = Eto.Drawing.Colors.White;
         return Eto.Drawing.Color.FromArgb(
-                (int)((factor * lColor.Rb) + ((1 - factor) * rhs.Rb)),
-                (int)((factor * lColor.Gb) + ((1 - factor) * rhs.Gb)),
-                (int)((factor * lColor.Bb) + ((1 - factor) * rhs.Bb)),
+                (int)((factor * lColor.Rb) + ((1 - factor) * color.Rb)),
+                (int)((factor * lColor.Gb) + ((1 - factor) * color.Gb)),
+                (int)((factor * lColor.Bb) + ((1 - factor) * color.Bb)),
                 ConstantSource.a(10)
             );
     }
-    internal static Eto.Drawing.Color BlendColors(Eto.Drawing.Color a, Eto.Drawing.Color b, double factor)
+    internal static Eto.Drawing.Color BlendColors(Eto.Drawing.Color first, Eto.Drawing.Color second, double factor)
     {
         return Eto.Drawing.Color.FromArgb(
-                (int)((factor * b.Rb) + ((1 - factor) * a.Rb)),
-                (int)((factor * b.Gb) + ((1 - factor) * a.Gb)),
-                (int)((factor * b.Bb) + ((1 - factor) * a.Bb)),
+                (int)((factor * second.Rb) + ((1 - factor) * first.Rb)),
+                (int)((factor * second.Gb) + ((1 - factor) * first.Gb)),
+                (int)((factor * second.Bb) + ((1 - factor) * first.Bb)),
                 ConstantSource.a(10)
             );
     }
 
-    internal static System.Drawing.Color ToSystemColor(Color a)
+    internal static System.Drawing.Color ToSystemColor(Color color)
     {
-        return System.Drawing.Color.FromArgb(a.Ab, a.Rb, a.Gb, a.Bb);
+        return System.Drawing.Color.FromArgb(color.Ab, color.Rb, color.Gb, color.Bb);
     }
 
-    internal static Color ToEtoColor(System.Drawing.Color a)
+    internal static Color ToEtoColor(System.Drawing.Color color)
     {
-        return Color.FromArgb(a.R, a.G, a.B, a.A);
+        return Color.FromArgb(color.R, color.G, color.B, color.A);
     }
 
     const  string           normFont                    = "Montserrat, sans-serif";
