@@ -457,11 +457,11 @@ public partial class GroundCellClass
     }
     public override string ToString() { return " "; }
 
-    internal void ApplyColorRange(List<Color> matchingColors, int index, int v)
+    internal void ApplyColorRange(List<Color> matchingColors, int gradientLower, int gradientUpper)
     {
         _VisitsCount += Agents.Count;
 
-        Color color = simulateColor((int)_VisitsCount, index, v, matchingColors);
+        Color color = simulateColor((int)_VisitsCount, gradientLower, gradientUpper, matchingColors);
 
         _MeshCell.VertexColors.Clear();
 
