@@ -20,12 +20,12 @@ namespace BellaNex.Domain.Common
             return dir;
         }
 
-        internal static Vector3d RepulsionVector(Point3d from, Point3d to, double V, double R)
+        internal static Vector3d RepulsionVector(Point3d from, Point3d to, double strength, double radius)
         {
             var distance = from.DistanceTo(to);
             var dir = new Vector3d(from.X - to.X, from.Y - to.Y, from.Z - to.Z);
             dir.Unitize();
-            var dimension = CalculateDimension(distance, V, R);
+            var dimension = CalculateDimension(distance, strength, radius);
             dir *= dimension;
             return dir;
         }
@@ -40,6 +40,6 @@ namespace BellaNex.Domain.Common
             return value * weight;
         }
 
-        private static double CalculateDimension(double dist, double V, double R) => Math.Min(V * Math.Exp((R - dist) / R), V);
+        private static double CalculateDimension(double dist, double strength, double radius) => Math.Min(strength * Math.Exp((radius - dist) / radius), strength);
     }
 }
