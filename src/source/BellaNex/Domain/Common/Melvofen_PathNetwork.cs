@@ -152,16 +152,16 @@ public partial class Melvofen_PathNetwork
     /// <summary>
     /// Bidirectional shortest path search between the network points closest to the source and the destination.
     /// </summary>
-    /// <param name="a">source</param>
-    /// <param name="b">destination</param>
+    /// <param name="source">source</param>
+    /// <param name="destination">destination</param>
     /// <returns></returns>
-    internal List<Point3d> FindPath(Point3d a, Point3d b)
+    internal List<Point3d> FindPath(Point3d source, Point3d destination)
     {
         List<Point3d> cloud = [.. Adjacency.Keys];
         PointCloud pc = new(cloud);
 
-        Point3d cloudPointStart = cloud[pc.ClosestPoint(a)];
-        Point3d cloudPointEnd = cloud[pc.ClosestPoint(b)];
+        Point3d cloudPointStart = cloud[pc.ClosestPoint(source)];
+        Point3d cloudPointEnd = cloud[pc.ClosestPoint(destination)];
 
         Dictionary<Point3d, double> g = [];
         Dictionary<Point3d, Point3d> cameFrom = [];
@@ -243,7 +243,7 @@ public partial class Melvofen_PathNetwork
             var curP = closestPoint;
             while (!curP.Equals(Point3d.Unset))
             {
-                if (!curP.Equals(a))
+                if (!curP.Equals(source))
                 {
                     path.Add(new Tuple<double, Point3d>(g[curP], curP));
                     curP = cameFrom[curP];
@@ -283,13 +283,13 @@ public partial class Melvofen_PathNetwork
         return finalPath;
     }
 
-    internal List<Point3d> FindPathSimple(Point3d a, Point3d b)
+    internal List<Point3d> FindPathSimple(Point3d source, Point3d destination)
     {
         List<Point3d> cloud = [.. Adjacency.Keys];
         PointCloud pc = new(cloud);
 
-        Point3d cloudPointStart = cloud[pc.ClosestPoint(a)];
-        Point3d cloudPointEnd = cloud[pc.ClosestPoint(b)];
+        Point3d cloudPointStart = cloud[pc.ClosestPoint(source)];
+        Point3d cloudPointEnd = cloud[pc.ClosestPoint(destination)];
 
         Dictionary<Point3d, double> g = [];
         Dictionary<Point3d, Point3d> cameFrom = [];
@@ -335,7 +335,7 @@ public partial class Melvofen_PathNetwork
         var cloudPoint = cloudPointEnd;
         while (!cloudPoint.Equals(Point3d.Unset))
         {
-            if (!cloudPoint.Equals(a))
+            if (!cloudPoint.Equals(source))
             {
                 path.Add(new Tuple<double, Point3d>(g[cloudPoint], cloudPoint));
                 cloudPoint = cameFrom[cloudPoint];
@@ -358,28 +358,28 @@ public partial class Melvofen_PathNetwork
         return finalPath;
     }
 
-    internal List<Point3d> FindWeightedPath(Point3d a, Point3d b, double radius = 0.0d, double heuristicCoefficient = 0.95)
+    internal List<Point3d> FindWeightedPath(Point3d source, Point3d destination, double radius = 0.0d, double heuristicCoefficient = 0.95)
     {
         EnsureGraph();
 
         PointCloud pc = new(Points);
 
-        int cloudSource = pc.ClosestPoint(a);
-        int cloudTarget = pc.ClosestPoint(b);
+        int cloudSource = pc.ClosestPoint(source);
+        int cloudTarget = pc.ClosestPoint(destination);
 
         IndexedPath path = SearchIndexedPath(cloudSource, cloudTarget, radius, heuristicCoefficient, null, null, -1);
 
         return MapPathPointIndex(path.Indices);
     }
 
-    internal List<Point3d> FindPathWithSampling(Point3d a, Point3d b, int requiredPoints, double radius = 0.0d, double heuristicCoefficient = 0.95, PathCategory axis = PathCategory.ZeroOne)
+    internal List<Point3d> FindPathWithSampling(Point3d source, Point3d destination, int requiredPoints, double radius = 0.0d, double heuristicCoefficient = 0.95, PathCategory axis = PathCategory.ZeroOne)
     {
         EnsureGraph();
 
         PointCloud pc = new(Points);
 
-        int cloudSource = pc.ClosestPoint(a);
-        int cloudTarget = pc.ClosestPoint(b);
+        int cloudSource = pc.ClosestPoint(source);
+        int cloudTarget = pc.ClosestPoint(destination);
 
         IndexedPath path = SearchIndexedPath(cloudSource, cloudTarget, radius, heuristicCoefficient, null, null, -1);
 
