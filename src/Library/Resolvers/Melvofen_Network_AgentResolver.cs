@@ -172,7 +172,7 @@ namespace BellaNex.Domain.Network
             {
                 Melvofen_Network_AgentInstance outer = _CurrentAgents[i];
 
-                bool _Final_SocializationCheck = Melvofen_NetworkComps(outer, _Defaults, _Sociability, age_Factor, _AgentID, _Random, _Age, _Sociabil_Eased, agentsProcessed);
+                bool _Final_SocializationCheck = TrySocializeWith(outer, _Defaults, _Sociability, age_Factor, _AgentID, _Random, _Age, _Sociabil_Eased, agentsProcessed);
 
                 if (_Final_SocializationCheck == true)
                 {
@@ -207,7 +207,7 @@ namespace BellaNex.Domain.Network
             return _ContmSearch;
         }
 
-        private bool Melvofen_NetworkComps(
+        private bool TrySocializeWith(
             Melvofen_Network_AgentInstance _OutAgent,
             Melvofen_Network_SimulationDefaults _Defaults,
             double _EnvSociability,
@@ -356,43 +356,43 @@ namespace BellaNex.Domain.Network
         private struct NeighbourFilter : IAgentPredicate<Melvofen_Network_AgentInstance>
         {
             // fields representing all references
-            private readonly Melvofen_Network_AgentInstance _Ref1;
-            private readonly Melvofen_Network_SimulationDefaults _Ref2;
-            private readonly double _Ref3;
-            private readonly double _Ref4;
-            private readonly Tuple<int, int> _Ref5;
-            private readonly Random _Ref6;
-            private readonly double _Ref7;
-            private readonly double _Ref8;
-            private readonly HashSet<Melvofen_Network_AgentInstance> _Ref9;
+            private readonly Melvofen_Network_AgentInstance _Agent;
+            private readonly Melvofen_Network_SimulationDefaults _Defaults;
+            private readonly double _EnvSociability;
+            private readonly double _AgeTolerance;
+            private readonly Tuple<int, int> _AgentID;
+            private readonly Random _Randomizer;
+            private readonly double _Age;
+            private readonly double _Sociability;
+            private readonly HashSet<Melvofen_Network_AgentInstance> _AgentsProcessed;
 
             internal NeighbourFilter(
-                Melvofen_Network_AgentInstance A,
-                Melvofen_Network_SimulationDefaults B,
-                double C, double D,
-                Tuple<int, int> E,
-                Random F,
-                double G,
-                double H,
-                HashSet<Melvofen_Network_AgentInstance> I)
+                Melvofen_Network_AgentInstance agent,
+                Melvofen_Network_SimulationDefaults defaults,
+                double envSociability, double ageTolerance,
+                Tuple<int, int> agentId,
+                Random randomizer,
+                double age,
+                double sociability,
+                HashSet<Melvofen_Network_AgentInstance> agentsProcessed)
             {
-                _Ref8 = H; _Ref9 = I; _Ref7 = G; _Ref6 = F; _Ref5 = E; _Ref4 = D; _Ref3 = C;
-                _Ref2 = B; _Ref1 = A;
+                _Sociability = sociability; _AgentsProcessed = agentsProcessed; _Age = age; _Randomizer = randomizer; _AgentID = agentId; _AgeTolerance = ageTolerance; _EnvSociability = envSociability;
+                _Defaults = defaults; _Agent = agent;
             }
 
             // exposed method through the Interface used to process all agents that are not prior
             public bool Process(Melvofen_Network_AgentInstance Out_Agent)
             {
-                return _Ref1.Melvofen_NetworkComps(
+                return _Agent.TrySocializeWith(
                     Out_Agent,
-                    _Ref2,
-                    _Ref3,
-                    _Ref4,
-                    _Ref5,
-                    _Ref6,
-                    _Ref7,
-                    _Ref8,
-                    _Ref9);
+                    _Defaults,
+                    _EnvSociability,
+                    _AgeTolerance,
+                    _AgentID,
+                    _Randomizer,
+                    _Age,
+                    _Sociability,
+                    _AgentsProcessed);
             }
         }
 
