@@ -9,7 +9,7 @@ namespace BellaNex.Infrastructure.Grasshopper
 {
     public abstract partial class Melvofen_ComponentTemplate : GH_Component
     {
-        private TableLayout BuildLayout2()
+        private TableLayout BuildHelpLayout()
         {
             Label CreateHeading(string text)
             {

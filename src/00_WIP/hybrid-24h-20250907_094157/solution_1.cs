@@ -6,7 +6,7 @@ namespace BellaNex.Infrastructure.Grasshopper;
 
 public abstract partial class Melvofen_ComponentTemplate : GH_Component
 {
-    private TableLayout BuildLayout4()
+    private TableLayout BuildControlPanelLayout()
     {
         labelsByKey.Clear();
         rowLayouts.Clear();

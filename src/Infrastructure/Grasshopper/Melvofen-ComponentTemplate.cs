@@ -11,7 +11,7 @@ namespace BellaNex.Infrastructure.Grasshopper
 {
     public abstract partial class Melvofen_ComponentTemplate : GH_Component
     {
-        private TableLayout BuildLayout()
+        private TableLayout BuildLogLayout()
         {
             // UI SYSTEM MESSAGES
             List<string> labels = new() { "Ready State:", "Setup Phase:", "Processing Status:", "Validation Phase:", "Cache Status:", "Farm Status:", "Initialization:", "Input Validation:", "Algorithm Status:", "Data Processing:", "Detection Status:", "Tracking Status:" };

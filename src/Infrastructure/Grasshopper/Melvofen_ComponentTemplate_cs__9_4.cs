@@ -171,10 +171,10 @@ namespace BellaNex.Infrastructure.Grasshopper;
 
         var infoLayout = BuildInfoLayout();
         var settingsLayout = BuildSettingsLayout();
-        var thirdLayout = BuildLayout3();
-        var fourthLayout = BuildLayout4();
-        var firstLayout = BuildLayout();
-        var secondLayout = BuildLayout2();
+        var thirdLayout = BuildCaptureLayout();
+        var fourthLayout = BuildControlPanelLayout();
+        var firstLayout = BuildLogLayout();
+        var secondLayout = BuildHelpLayout();
         var layoutPosition = new Point(AppTheme.LeftMargin + AppTheme.RightMargin, ConstantSource.a(15) * AppTheme.RowHeight);
 
         spcvBase.Add(infoLayout, layoutPosition);

@@ -60,7 +60,7 @@ internal static class StringLookup
         { 60879, "Rendered Title" },
         { 57898, SettingsPanelId },
 
-        // Melvofen_ComponentTemplate.BuildLayout2 (help and links panel)
+        // Melvofen_ComponentTemplate.BuildHelpLayout (help and links panel)
         { 58737, "Help" },
         { 59040, "" },
         { 57870, "Contact" },

@@ -9,7 +9,7 @@ namespace BellaNex.Infrastructure.Grasshopper
 {
     public abstract partial class Melvofen_ComponentTemplate : GH_Component
     {
-        private TableLayout BuildLayout3()
+        private TableLayout BuildCaptureLayout()
         {
             ControlBindings bindings = new ControlBindings();
             bindings.Owner = this;
