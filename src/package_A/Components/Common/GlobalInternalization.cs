@@ -185,7 +185,7 @@ namespace BellaNex.Components.Common
 
             public GlobalInternalization Owner;
 
-            internal void ApplyBindings(GH_Document x)
+            internal void ApplyBindings(GH_Document doc)
             {
                 try
                 {
@@ -195,7 +195,7 @@ namespace BellaNex.Components.Common
                     while (index < count)
                     {
                         ParamBinding item = validGooDataTree[index];
-                        this.Owner.SetValueGlobally(x, item);
+                        this.Owner.SetValueGlobally(doc, item);
 
                         index += 1;
                     }
