@@ -1,319 +1,299 @@
 using System;
+using System.Drawing;
 using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using BellaNex.Archive.v1._1._0.CustomObjectClasses;
-using System.Drawing;
-using Eto.Drawing;
-using BellaNex.Archive.v1._1._0.DefaultParameters;
-using BellaNex.Archive.v1._1._0.Templates;
-using Newtonsoft.Json;
+using BellaNex.CustomObjectClasses;
+using BellaNex.DefaultParameters;
+using BellaNex.Templates;
+using System.Threading.Tasks;
 
-namespace BellaNex.Archive.v1._1._0.Simulation.CA
+namespace BellaNex.Simulation.CA
 {
-    [Obsolete("This component is deprecated and will be removed in a future version. Please use the Compile Simulation component instead.")]
     public class Melvofen_CompileCASimulation : Melvofen_ComponentTemplate
     {
-        #region Instantiation
+        private const string LogTag = "CA simulation";
 
-        // Input Indexes
-        private int _FiltersIndex;
-        private int _AgentTypesIndex;
-        private int _ProgramsIndex;
-        private int _EnvironmentIndex;
-        private int _RandomSeedIndex;
-        private int _DefaultsIndex;
-        // Output Indexes
-        private int _ExportIndex;
-        private int _All_Agenttes_Index;
-        private int _MeshIndex;
-
-        public Melvofen_CompileCASimulation() : base("Compile Simulation (DEPRECATED)", "CompileCASimulation", "Compile Cellular Automata Simulation", "Melvofen_PedSim", "04_Simulation")
+        #region Name and Ribbon Layout
+        // This region handles how the component in displayed on the ribbon
+        // including name, exposure level and icon
+        public Melvofen_CompileCASimulation() : base("CA simulation", "CA simulation","Compile model simulation including Agents and Environment objects", "Create CA simulation","Main")
         {
-            SharedLogger._IsCancelled = false;
-            SharedLogger._IsPaused = false;
-            SharedLogger._Component = this;
+            bh._Component = this;
+            bh.gy = false;
+            bh.gz = false;
         }
 
         public override void CreateAttributes()
         {
-            m_attributes = new NetworkComponentAttributes(this);
+            m_attributes = new u(this);
         }
 
+        public override IEnumerable<string> Keywords 
+        { 
+            get 
+            { 
+                return new string[2]{ "ABM", "CA" }; 
+            } 
+        }
+        public override GH_Exposure Exposure => GH_Exposure.tertiary;
+        protected override Bitmap Icon => Properties.Resources.l;
+        public override Guid ComponentGuid => new Guid("EEF8F507-1301-406A-A761-B11E12DBC10E");
+        #endregion
+        #region INPUT AND OUTPUT
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            _FiltersIndex = pManager.AddBooleanParameter("Reset Filters", "Reset Filters", "To keep Agent Copies and other filters for additional data in \n\rsimulation use False. \n\rTo update Filters use True.", GH_ParamAccess.item, false);
+            agentTypesParam = pManager.AddGenericParameter("Agents Type", "Agents Type", "Agents Types, that will include in model. <Open Melvofen Agent Behavior> and <Melvofen Agent Character> to create new.",GH_ParamAccess.list);
+            
+            createParam = pManager.AddBooleanParameter("Create", "Create", "Create CA Simulation", GH_ParamAccess.item, false);
+            
+            programsParam = pManager.AddGenericParameter("Agent Program Behavior", "Agent Program Behavior", "Behavior rules for each Agent", GH_ParamAccess.list);
 
-            _AgentTypesIndex = pManager.AddGenericParameter("Agent Types", "Agent Types", "Input agent types as list.", GH_ParamAccess.list);
-            _ProgramsIndex = pManager.AddGenericParameter("Programs", "Programs", "Input programs as list.", GH_ParamAccess.list);
-            _EnvironmentIndex = pManager.AddGenericParameter("Environment", "Environment", "Input austauschbar?", GH_ParamAccess.item);
+            environmentParam = pManager.AddGenericParameter("Environment Object", "Environment Object", "Environment object with grounds and static obstacles. <Open Melvofen Environment Constructor> to create new", GH_ParamAccess.item);
 
-            _RandomSeedIndex = pManager.AddIntegerParameter("Random Seed", "Random Seed", "Input austauschbar?", GH_ParamAccess.item, 0);
-            _DefaultsIndex = pManager.AddGenericParameter("[Optional] Specify Simulation Defaults", "[Optional] Specify Simulation Defaults", "Here you can specify the Simulation Defaults.", GH_ParamAccess.item);
-            pManager[_DefaultsIndex].Optional = true;
+            seedParam = pManager.AddIntegerParameter("Seed", "Seed", "Seed value for simulation stochastic processes. If zero - random seed used.", GH_ParamAccess.item, 30);
 
+            settingsParam = pManager.AddGenericParameter("Setting up", "Setting up", "Setting up connector", GH_ParamAccess.item);
+            pManager[settingsParam].Optional = true;
 
-            for (int i = 0; i < pManager.ParamCount; i++)
+            for (int index = 0; index < pManager.ParamCount; index++)
             {
-                pManager[i].WireDisplay = GH_ParamWireDisplay.faint;
+                pManager[index].WireDisplay = GH_ParamWireDisplay.faint;
             }
         }
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            _ExportIndex = pManager.AddGenericParameter("Simulation Instance", "Simulation Instance", "Returns assembled simulation model with all input data.", GH_ParamAccess.item);
-            _All_Agenttes_Index = pManager.AddGenericParameter("Agent Instances", "Agent Instances", "Returns every Agent in Simulation as list.", GH_ParamAccess.list);
-            _MeshIndex = pManager.AddMeshParameter("Environment Mesh", "Environment Mesh", "Returns environment mesh.", GH_ParamAccess.item);
-            pManager.HideParameter(_MeshIndex);
-        }
+            simulationOutParam = pManager.AddGenericParameter("Simulation", "Simulation", "Simulation instance", GH_ParamAccess.item);          
 
+            gridOutParam = pManager.AddMeshParameter("Env Grid", "Env Grid", "Grid", GH_ParamAccess.item);
+            pManager.HideParameter(gridOutParam);
+            
+            agentsOutParam = pManager.AddGenericParameter("Agents", "Agents", "All Agents instances", GH_ParamAccess.list);
+
+        }
         #endregion
-
-        #region Data Flow
-        protected override void BeforeSolveInstance()
-        {
-            SharedLogger.UpdateProgressDialog("Preparing Solution", "Solver");
-            base.Message = GetVersion();
-
-            statusText = GetUnits();
-        }
-        /// <summary>
-        /// This is the method that actually does the work.
-        /// </summary>
-        /// <param name="DA">The DA object is used to retrieve from inputs and store in outputs.</param>
-        /// 
+        #region MODULE BODY
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            SharedLogger.UpdateProgressDialog("Start", "Simulation");
-            SharedLogger.UpdateProgressDialog("Reading Inputs", "Simulation");
+            // Clear runtime messages in objects
+            bh.a("Clear runtime messages in objects", LogTag);
+            bh.a("Start solving", LogTag);
+            
+            bool create = false;
 
-            // Input Setup
-            bool _Filters = false;
-            List<Melvofen_CA_AgentType> _AgentTypes = new List<Melvofen_CA_AgentType>();
-            List<Melvofen_CA_Program> _Programs = new List<Melvofen_CA_Program>();
-            Melvofen_CA_Environment _Environment = new Melvofen_CA_Environment();
-            int _RandomSeed = 0;
-            Melvofen_CA_SimulationDefaults _Simulation_Defaults = new Melvofen_CA_SimulationDefaults(statusText);
+            List<Melvofen_CA_AgentType> agentTypes = new List<Melvofen_CA_AgentType>();
 
-            // Catch Null
-            if (!DA.GetData(_FiltersIndex, ref _Filters)) return;
-            if (!DA.GetDataList(_AgentTypesIndex, _AgentTypes)) return;
-            if (!DA.GetDataList(_ProgramsIndex, _Programs)) return;
-            if (!DA.GetData(_EnvironmentIndex, ref _Environment)) return;
-            if (!DA.GetData(_RandomSeedIndex, ref _RandomSeed)) return;
-            DA.GetData(_DefaultsIndex, ref _Simulation_Defaults);
+            List<Melvofen_CA_Program> programs = new List<Melvofen_CA_Program>();
 
-            SharedLogger.UpdateProgressDialog("Checking Inputs", "Simulation");
+            Melvofen_CA_Environment environment = new Melvofen_CA_Environment();
 
-            #region Check Inputs for Errors
-            if (_AgentTypes.Count() <= 0)
+            int seed = 0;
+
+            Melvofen_CA_SimulationDefaults simulationDefaults = new Melvofen_CA_SimulationDefaults(bk);
+
+            if (!DA.GetData(createParam, ref create)) return;
+            if (!DA.GetDataList(agentTypesParam, agentTypes)) return;
+            if (!DA.GetDataList(programsParam, programs)) return;
+            if (!DA.GetData(environmentParam, ref environment)) return;
+            if (!DA.GetData(seedParam, ref seed)) return;
+            DA.GetData(
+                settingsParam,
+                ref simulationDefaults);
+
+            bh.a("Input Data Acquired", LogTag);
+
+            if (agentTypes.Count <= 0)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No Agents were provided");
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "None of the agents has been provided");
                 return;
             }
-            else
+
+            if (agentTypes.Contains(null))
             {
-                if (_AgentTypes.Contains(null))
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Some of inputed agents are null");
+                return;
+            }
+
+            if (programs.Count <= 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "None of programs provided");
+                return;
+            }
+
+            if (programs.Contains(null))
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "One of the programs is null");
+                return;
+            }
+            if (environment == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "None environment provided");
+                return;
+            }
+            
+            if (seed <= 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Seed value should be greater zero!");
+                return;
+            }
+
+            if (simulationDefaults._NewAgentsDelayTime <= 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "NewAgentsDelayTime should be greater 0!");
+                return;
+            }
+
+            if (simulationDefaults._AgeInfluence < 0.0 || simulationDefaults._AgeInfluence > 1.0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "AgeInfluence should be between 0 and 1!");
+                return;
+            }
+            if (simulationDefaults._MassInfluence < 0.0 || simulationDefaults._MassInfluence > 1.0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "MassInfluence should be between 0 and 1!");
+                return;
+            }
+            if (simulationDefaults._HeightInfluence < 0.0 || simulationDefaults._HeightInfluence > 1.0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "HeightInfluence should be between 0 and 1!");
+                return;
+            }
+            if (simulationDefaults._SociabilityTolerance < 0.0 || simulationDefaults._SociabilityTolerance > 1.0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "SociabilityTolerance should be between 0 and 1!");
+                return;
+            }
+            if (simulationDefaults._MovementHistoryInfluence < 0.0 || simulationDefaults._MovementHistoryInfluence > 1.0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "MovementHistoryInfluence should be between 0 and 1!");
+                return;
+            }
+            if (simulationDefaults._InteractionTime.Min < 0.0 || simulationDefaults._InteractionTime.Max < 0.0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "InteractionTime values should be >= 0!");
+                return;
+            }
+            if (!create)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No commnad to create a network model. Change the input Create to true.");
+                return;
+            }
+            bh.a("Initiated network parameters", LogTag);
+
+
+            // 1. Parallel sampling of the sociability of each program
+            Parallel.For(0, programs.Count, index =>
+            {
+                Melvofen_CA_Program program = programs[index];
+                Random programRandom = new Random(seed + 86 * index);
+                double sociability = program.jz.ParameterAt(programRandom.NextDouble());
+                program._Sociability = sociability;
+            });
+
+            int num2 = 91;
+
+            foreach (Melvofen_CA_AgentType item in agentTypes)
+            {
+                int radius = item._SociabilityDefaults._PersonalSpaceRange;
+                if (radius > num2)
                 {
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "An Agent-Type provided was null or not valid.");
-                    return;
+                    num2 = radius;
                 }
             }
-            if (_Programs.Count() <= 0)
+            bh.a("Get Max Radius", LogTag);
+
+            environment.e(seed);
+            
+            // Construct Ground
+            Mesh g = environment.a(environment._Ground);
+            bh.a("Computed Ground", LogTag);
+
+            List<Melvofen_CA_AgentInstance> ad = new List<Melvofen_CA_AgentInstance>();
+            Dictionary<int, List<Melvofen_CA_AgentInstance>> d = new Dictionary<int, List<Melvofen_CA_AgentInstance>>();
+
+            //4. INITIALIZATION OF AGENTS
+            Dictionary<int, GroundCellClass> dictionary = environment.b(g, programs, num2, environment._MilieuDefaults._AgentCharacter);
+
+            bh.a("Complete ambient", LogTag);
+            for (int j = 0; j < agentTypes.Count; j++)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No Programs were provided");
-                return;
-            }
-            else
-            {
-                if (_Programs.Contains(null))
+                Dictionary<int, List<Melvofen_CA_AgentInstance>> dictionary2 = new Dictionary<int, List<Melvofen_CA_AgentInstance>>();
+                List<Melvofen_CA_AgentInstance> list = new List<Melvofen_CA_AgentInstance>();
+                for (int x = 0; x < agentTypes[j]._Count; x++)
                 {
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "A Program provided was null or not valid.");
-                    return;
-                }
-            }
-            if (_Environment == null)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Environment is null or not valid.");
-                return;
-            }
-            if (_RandomSeed <= 0)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Please enter a Seed that is greater than 0.");
-                return;
-            }
-            if (_Simulation_Defaults._NewAgentsDelayTime <= 0)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Please enter a value greater than zero for Frequency");
-                return;
-            }
-            if (_Simulation_Defaults._AgeInfluence > 1 || _Simulation_Defaults._AgeInfluence < 0)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Please enter a value between 0 and 1 for AgeInfluence");
-                return;
-            }
-            if (_Simulation_Defaults._MassInfluence > 1 || _Simulation_Defaults._MassInfluence < 0)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Please enter a value between 0 and 1 for MassInfluence");
-                return;
-            }
-            if (_Simulation_Defaults._HeightInfluence > 1 || _Simulation_Defaults._HeightInfluence < 0)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Please enter a value between 0 and 1 for HeightInfluence");
-                return;
-            }
-            if (_Simulation_Defaults._SociabilityTolerance > 1 || _Simulation_Defaults._SociabilityTolerance < 0)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Please enter a value between 0 and 1 for SociabilityTolerance");
-                return;
-            }
-            if (_Simulation_Defaults._MovementHistoryInfluence > 1 || _Simulation_Defaults._MovementHistoryInfluence < 0)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Please enter a value between 0 and 1 for MovementHistoryInfluence");
-                return;
-            }
-            if (_Simulation_Defaults._InteractionTime.Min < 0 || _Simulation_Defaults._InteractionTime.Max < 0)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Please enter a value greater or equal to 0 for Interaction Time");
-                return;
-            }
-            // For comparison of Physics to CA Filters need to be the same
-            if (_Filters == false)
-            {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Please select filters to True for unified comparison of Physics and CA.");
-                return;
-            }
-            #endregion
-
-            SharedLogger.UpdateProgressDialog("Filter Preparation", "Simulation");
-            // Sociability assigned per program
-            SimulationRunContext _Context = new SimulationRunContext { Seed = _RandomSeed, Programs = _Programs };
-            Parallel.For(0, _Programs.Count, _Context.AssignSociability);
-
-            // Largest Personal Space determined
-            int _MaxPersonalSpaceRange = 100;
-            for (int i = 0; i < _AgentTypes.Count(); i++)
-            {
-                Melvofen_CA_AgentType ag = _AgentTypes[i];
-                int _PersonalSpaceRange = ag._SociabilityDefaults._PersonalSpaceRange;
-                if (_PersonalSpaceRange > _MaxPersonalSpaceRange)
-                {
-                    _MaxPersonalSpaceRange = _PersonalSpaceRange;
-                }
-            }
-
-            SharedLogger.UpdateProgressDialog("Create Mesh", "Simulation");
-            // Mesh created from Environment ground
-            Mesh _Ground = _Environment.RemeshToQuads(_Environment._Ground);
-
-            SharedLogger.UpdateProgressDialog("Creating Partition", "Simulation");
-            // Filters are created
-            Dictionary<int, GroundCellClass> _Filters_GroundCells = _Environment.BuildCellMap(_Ground, _Programs, _MaxPersonalSpaceRange, _Environment._MilieuDefaults._AgentCharacter);
-            _Environment.ApplyNoiseSeed(_RandomSeed);
-
-            SharedLogger.UpdateProgressDialog("Generating Agents", "Simulation");
-
-            Dictionary<int, List<Melvofen_CA_AgentInstance>> _Gates = new Dictionary<int, List<Melvofen_CA_AgentInstance>>();
-            List<Melvofen_CA_AgentInstance> _Total_Agents = new List<Melvofen_CA_AgentInstance>();
-
-            #region Generator 
-            // Master loop for each type
-            for (int t = 0; t < _AgentTypes.Count; t++)
-            {
-                Dictionary<int, List<Melvofen_CA_AgentInstance>> _Type_Gates = new Dictionary<int, List<Melvofen_CA_AgentInstance>>();
-                List<Melvofen_CA_AgentInstance> _Type_Agents = new List<Melvofen_CA_AgentInstance>();
-
-
-                // Count of Agents per Type
-                for (int i = 0; i < _AgentTypes[t]._Count; i++)
-                {
-                    Melvofen_CA_AgentType _Type = _AgentTypes[t];
-                    // Agent Creation
-                    Melvofen_CA_AgentInstance _Agent = new Melvofen_CA_AgentInstance(_Type, _Ground, _RandomSeed, t, i);
-
-                    // Add agent to correct gate list
-                    if (_Type_Gates.ContainsKey(_Agent._Characteristics._Gate.Rank) == false)
+                    Melvofen_CA_AgentType agentType = agentTypes[j];
+                    Melvofen_CA_AgentInstance agent = new Melvofen_CA_AgentInstance(agentType, g, seed, j, x);
+                    if (!dictionary2.ContainsKey(agent._Characteristics._Gate.ka))
                     {
-                        _Type_Gates.Add(_Agent._Characteristics._Gate.Rank, new List<Melvofen_CA_AgentInstance> { _Agent });
+                        dictionary2.Add(agent._Characteristics._Gate.ka, new List<Melvofen_CA_AgentInstance>
+                        {
+                            agent
+                        });
                     }
                     else
                     {
-                        _Type_Gates[_Agent._Characteristics._Gate.Rank].Add(_Agent);
+                        dictionary2[agent._Characteristics._Gate.ka].Add(agent);
                     }
-                    _Type_Agents.Add(_Agent);
+                    list.Add(agent);
                 }
-                // Copy gates per Type to overall Gate dictionary
-                foreach (var gate in _Type_Gates.Keys)
+                foreach (int key2 in dictionary2.Keys)
                 {
-                    if (_Gates.ContainsKey(gate) == false)
+                    if (!d.ContainsKey(key2))
                     {
-                        _Gates.Add(gate, _Type_Gates[gate]);
+                        d.Add(key2, dictionary2[key2]);
                     }
                     else
                     {
-                        _Gates[gate].AddRange(_Type_Gates[gate]);
+                        d[key2].AddRange(dictionary2[key2]);
                     }
                 }
-                _Total_Agents.AddRange(_Type_Agents);
+                ad.AddRange(list);
             }
-            #endregion
+            bh.a("Complete process -> Agent Type and Instance", LogTag);
 
-            #region Agent Shuffling
-            SharedLogger.UpdateProgressDialog("Agent Shuffling", "Simulation");
-            // Agents are randomized once in the beginning
-            Random rnd = new Random(_RandomSeed);
-            foreach (int gate in _Gates.Keys)
+            Random random = new Random(seed);
+            foreach (int key3 in d.Keys)
             {
-                CurveOperations.Shuffle(_Gates[gate], rnd);
+                global::i.b(d[key3], random);
             }
-            #endregion
-
-            // Launch Simulation Component
-            SharedLogger.UpdateProgressDialog("Creating Simulation", "Simulation");
-            Melvofen_CA_Simulation _Simulation = new Melvofen_CA_Simulation(_Filters_GroundCells, _Gates, _Environment, _Programs, _RandomSeed, _Simulation_Defaults);
-
-            SharedLogger.UpdateProgressDialog("Export", "Simulation");
-            DA.SetData(_ExportIndex, _Simulation);
-            DA.SetDataList(_All_Agenttes_Index, _Total_Agents);
-            DA.SetData(_MeshIndex, _Ground);
-            SharedLogger.UpdateProgressDialog("Done", "Simulation");
+            bh.a("Complete Shaffle", LogTag);
+            // 5. Simulation initialization
+            bh.a("Start process -> Simulation", LogTag);
+            DA.SetData(
+                simulationOutParam,
+                new Melvofen_CA_Simulation(dictionary, d, environment, programs, seed, simulationDefaults)
+                );
+            DA.SetData(gridOutParam, g);
+            DA.SetDataList(
+                agentsOutParam,
+                ad
+                );
+            bh.a("Complete process -> Simulation", LogTag);
         }
+        #endregion
+        protected override void BeforeSolveInstance()
+        {
+            this.Message = GetVersion();
+            bk = GetUnits();
+            bh.a("Before solve instance", LogTag);
+        }
+
         protected override void AfterSolveInstance()
         {
-            SharedLogger.UpdateProgressDialog("Solution Complete", "Solver Done");
+            bh.a("Compline", LogTag);
             base.AfterSolveInstance();
         }
+
+        #region Base handling
+        private int createParam;
+        private int agentTypesParam;
+        private int programsParam;
+        private int environmentParam;
+        private int seedParam;
+        private int settingsParam;
+        private int simulationOutParam;
+        private int agentsOutParam;
+        private int gridOutParam;
         #endregion
-
-        #region General Stuff
-        public override IEnumerable<string> Keywords
-        {
-            get
-            {
-                return new[] { "Simulation", "Environment" };
-            }
-        }
-
-        public override GH_Exposure Exposure => GH_Exposure.hidden;
-
-        protected override System.Drawing.Bitmap Icon => Properties.Resources.ResourceImage08;
-
-        public override Guid ComponentGuid => new Guid("8e062971-9434-4e40-ab18-7a5f0193b808");
-        #endregion
-
-        private sealed class SimulationRunContext
-        {
-            public int Seed;
-            public List<Melvofen_CA_Program> Programs;
-
-            internal void AssignSociability(int index)
-            {
-                Random random = new Random(Seed + 11 * index);
-                Melvofen_CA_Program program = Programs[index];
-                double sociability = program.SociabilityRange.ParameterAt(random.NextDouble());
-                program._Sociability = sociability;
-            }
-        }
     }
 }

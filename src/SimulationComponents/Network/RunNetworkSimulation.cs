@@ -1,330 +1,376 @@
-using Grasshopper.Kernel;
 using System;
-using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
-using BellaNex.Parameters;
-using GH_IO.Serialization;
-using BellaNex.Functions;
-using BellaNex.Properties;
-using Rhino.Display;
-using Rhino.Geometry;
-using static BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate;
-using BellaNex.Archive.v1._1._0.Templates;
-using BellaNex.Archive.v1._1._0.CustomObjectClasses;
-using BellaNex.Archive.v1._1._0.UIUX;
+using System.Collections.Generic;
+
 using Grasshopper;
+using Grasshopper.Kernel;
 
+using Rhino.Geometry;
+using Rhino.Display;
 
-namespace BellaNex.Archive.v1._1._0.SimulationComponents.Network
+using BellaNex.Templates;
+using BellaNex.DefaultParameters;
+using BellaNex.Constructors.Network;
+using BellaNex.CustomObjectClasses;
+
+namespace BellaNex.SimulationComponents.Network
 {
-    [Obsolete("This component is deprecated and will be removed in a future version. Please use the Run Simulation component instead.")]
     public class RunNetworkSimulation : Melvofen_ComponentTemplate
     {
-        private int nLocationInput;
-        private int nValueInput;
-        private int nPlayInput;
-        private int nSimOutput;
-        private int nInformationOutput;
+        private int index_NetworkEnvironment;
+        private int index_simulateThreaded;
+        private int index_simulationSpeed;
+        
+        private int index_Message;
+        private int index_LogData;
+
         private Melvofen_Network_Simulation _Simulation;
-        private Dictionary<Point3d, List<Melvofen_Network_AgentInstance>> _AgentDictionary;
+
+        private Dictionary<Point3d, List<Melvofen_Network_AgentInstance>> _Dictionary_CurrentAgentInstances = new();
         public List<Melvofen_Network_AgentInstance> _ActiveAgentInstances;
-        private List<Melvofen_Network_AgentInstance> _ActiveAgentInstancesWithGoal;
-        private List<Point3d> _ReferencePointCloud;
-        private Melvofen_Network_SimulationData _SimulationData;
-        private List<Melvofen_Network_AgentInstance> _AllAgentInstances;
-        private List<Point3d> _OriginPointCloud;
-        private List<Point3d> _DestinationPointCloud;
-        private List<Point3d> _GoalsPointCloud;
-        private List<Point3d> _SetWaitTimeAreaPointCloud;
-        private bool _Play;
-        private bool _IsFirstSolveForSingleStep;
 
-        
+        private List<Melvofen_Network_AgentInstance> _AgentInstances = new();
+        private List<Point3d> _WaitingApotheke = new();
+
+        private Melvofen_Network_SimulationData _Data = new();
+        private List<Melvofen_Network_AgentInstance> _AgentInstancesToRemove = new();
+
+        private List<Point3d> _Observers = new();
+        private List<Point3d> _Receivers = new();
+        private List<Point3d> _Properties = new();
+        private List<Point3d> _Configuration = new();
+
+        private bool _Start_Run = false;
+        private bool _Start_Triggered = false;
+
+        /// <summary>
+        /// Initializes a new instance of the RunNetworkSimulation class.
+        /// </summary>
         public RunNetworkSimulation()
-            : base(
-                INSTANCE_NAME: MelvofenStrings.RunSimulationAgents_NAME, 
-                INSTANCE_NICK_NAME: MelvofenStrings.RunSimulationAgents_NICK_NAME, 
-                INSTANCE_DESCRIPTION: MelvofenStrings.RunSimulationAgents_DESCRIPTION, 
-                INSTANCE_CATEGORY: MelvofenStrings.COMPONENT_CATEGORY, 
-                INSTANCE_SUBCATEGORY: MelvofenStrings.COMPONENT_SUBCATEGORY_SIM)
+          : base(name: "Run Network Simulation", nickname: "Run Network Simulation",
+                 description: "Simulates agent behavior in a network environment", category: "Melvofen", subCategory: "2_Simulation")
         {
-            BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.SharedLogger._Component = this;
-            BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.SharedLogger.adf = false;
-            BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.SharedLogger.adg = false;
-            Parameters.adj = false;
-            Parameters.adk = false;
-            Parameters.adl = false;
-            BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.PerformanceTimer._Enabled = false;
-            BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.ActiveSettings = BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.ComponentSettings.CellularAutomaton;
-            BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.FirstToggleDefault = true;
-            BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.SecondToggleDefault = true;
-            statusText = GetUnits();
-        }
-        // Additional options in the component's right-click menu
-        
-        public override void CreateAttributes()
-        {
-            m_attributes = new ToggleComponentAttributes(this, new List<string>() { placeholderText, MelvofenStrings.KOVASETTINGS_CUSTOMOPTION }, new List<Action> { ScheduleReset, OpenMelvofenSettings }, PlaySimulation, PauseSimulation, StepSimulation);
-        }
-        
-        public override bool Write(GH_IWriter writer)
-        {
-            // Serialisation Functions
-            writer.SetInt32(MelvofenStrings.DEFAULTINDEX_VARIABLENAME, FirstCount);
-            writer.SetString(MelvofenStrings.SELECTED_UILANGUAGE_VARIABLENAME, Parameters.h);
-            writer.SetInt32(XSTRING.LM_WORKINGUNITS, Parameters.e);
-            writer.SetBoolean(MelvofenStrings.STARTED_VARIABLENAME, isPaused);
-            writer.SetBoolean(MelvofenStrings.ISVARIANTWIRELESS_VARIABLENAME, BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.SecondToggleDefault);
-            writer.SetInt32(XSTRING.LM_NUMUSERCOLORS, GradientColors.Count);
-            for (int i = 0; i < GradientColors.Count; i++)
-            {
-                writer.SetDrawingColor($"UserColor_{i}", UiTheme.ToSystemColor(GradientColors[i]));
-            }
+            DefaultParameters.Melvofen_Network_SimulationDefaults._ShowAnalysisContour = false;
+            DefaultParameters.Melvofen_Network_SimulationDefaults._ShowAnalysisRectangles = false;
+            DefaultParameters.Melvofen_Network_SimulationDefaults._ShowAnalysisMesh = false;
 
-            writer.SetInt32(MelvofenStrings.NWORKERNODES_VARIABLENAME, Parameters.adm);
-            writer.SetDrawingColor(MelvofenStrings.NO_PATH_COLOR_VARIABLENAME, PrimaryColor);
-            writer.SetInt32(MelvofenStrings.DEFAULTDURATIONINDEX_VARIABLENAME, SecondCount);
-            writer.SetBoolean(MelvofenStrings.MOD_WITH_SHIFT_VARIABLENAME, BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.FirstToggleDefault);
-            writer.SetString(MelvofenStrings.INTERNALID_VARIABLENAME, Parameters.g);
-            writer.SetDouble(MelvofenStrings.DEFAULTPOINTSIZE_VARIABLENAME, ScaleValue);
-            writer.SetDrawingColor(MelvofenStrings.DEFAULTPIXELSCALE_VARIABLENAME, SecondaryColor);
+            Melvofen_ComponentTemplate.CurrentState = Melvofen_ComponentTemplate.ComponentState.Idle;
+
+            Melvofen_ComponentTemplate.Log._Component = this;
+            Melvofen_ComponentTemplate.Log._Verbose = false;
+            Melvofen_ComponentTemplate.Log._AutoFlush = false;
+
+            Melvofen_ComponentTemplate.Profiler._Enabled = false;
+
+            Melvofen_ComponentTemplate.ShowToggles = true;
+            Melvofen_ComponentTemplate.GradientTriggerMethodEnabled = true;
+
+            unitSystem = GetUnits();
+        }
+
+        public override void CreateAttributes() { m_attributes = new CustomComponentAttributes(this, 
+            new List<string>() { _MelvofenSetting, "Open " + _MelvofenSetting }, new List<Action>() { HandleRightClickSettingsMenu, OpenMelvofenSettings },
+            PlaySimulation, PauseSimulation, StepSimulation);}
+
+        public override bool Write(GH_IO.Serialization.GH_IWriter writer)
+        {
+            writer.SetDrawingColor("displayColorCurve_analysisOutput",this.displayColorCurve_analysisOutput);
+            writer.SetDrawingColor("displayColorCurve_containerSource",this.displayColorCurve_containerSource);
+
+            writer.SetInt32("_MaterialIndex",this._MaterialIndex);
+            
+            writer.SetDouble("_DisplayPointRadius",this._DisplayPointRadius);
+            
+            writer.SetString("ContourAnalysisMesh", DefaultParameters.Melvofen_Network_SimulationDefaults._IdentifierMeshAnalysisContour);
+            writer.SetString("ContourRectangles", DefaultParameters.Melvofen_Network_SimulationDefaults._IdentifierAnalysisRectangles);
+
+            writer.SetBoolean("_DisplayPointIDs", _DisplayPointIDs);
+            writer.SetBoolean("_GradientTriggerMethodEnabled",Melvofen_ComponentTemplate.GradientTriggerMethodEnabled);
+            writer.SetBoolean("_ShowToggles",Melvofen_ComponentTemplate.ShowToggles);
+
+            writer.SetInt32("_GradientColorTriggerWidth",this._GradientColorTriggerWidth);
+
+            writer.SetInt32("_ContourCount", DefaultParameters.Melvofen_Network_SimulationDefaults._ContourCount);
+            writer.SetInt32("_ContourResolution", DefaultParameters.Melvofen_Network_SimulationDefaults._ContourResolution);
+
+            writer.SetInt32("displayColorCollection.Count", this.displayColorCollection.Count);
+
+            for (int i = 0; i < this.displayColorCollection.Count; i++)
+            {
+                writer.SetDrawingColor("displayColorCollection_" + i.ToString(), BellaNex.CustomObjectClasses.Melvofen_Conversion.ConvertToDrawingColor(this.displayColorCollection[i]));
+            }
             return base.Write(writer);
         }
 
-        public override bool Read(GH_IReader reader)
+        public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            // Deserialisation Functions
-            reader.TryGetInt32(MelvofenStrings.DEFAULTINDEX_VARIABLENAME, ref FirstCount);
-            reader.TryGetDrawingColor(MelvofenStrings.NO_PATH_COLOR_VARIABLENAME, ref PrimaryColor);
-            int count = 0;
-            reader.TryGetInt32(XSTRING.LM_NUMUSERCOLORS, ref count);
-            List<Eto.Drawing.Color> drawingColors = new List<Eto.Drawing.Color>();
-            for (int i = 0; i < count; i++)
+            reader.TryGetDrawingColor("displayColorCurve_analysisOutput", ref this.displayColorCurve_analysisOutput);
+            reader.TryGetDrawingColor("displayColorCurve_containerSource", ref this.displayColorCurve_containerSource);
+
+            reader.TryGetInt32("_MaterialIndex", ref this._MaterialIndex);
+            
+            reader.TryGetDouble("_DisplayPointRadius", ref this._DisplayPointRadius);
+            
+            reader.TryGetString("ContourAnalysisMesh", ref DefaultParameters.Melvofen_Network_SimulationDefaults._IdentifierMeshAnalysisContour);
+            reader.TryGetString("ContourRectangles", ref DefaultParameters.Melvofen_Network_SimulationDefaults._IdentifierAnalysisRectangles);
+
+            reader.TryGetBoolean("_DisplayPointIDs", ref _DisplayPointIDs);
+            reader.TryGetBoolean("_GradientTriggerMethodEnabled", ref Melvofen_ComponentTemplate.GradientTriggerMethodEnabled);
+            reader.TryGetBoolean("_ShowToggles", ref Melvofen_ComponentTemplate.ShowToggles);
+
+            reader.TryGetInt32("_GradientColorTriggerWidth", ref this._GradientColorTriggerWidth);
+
+            reader.TryGetInt32("_ContourCount", ref DefaultParameters.Melvofen_Network_SimulationDefaults._ContourCount);
+            reader.TryGetInt32("_ContourResolution", ref DefaultParameters.Melvofen_Network_SimulationDefaults._ContourResolution);
+
+            int colorCount = 0;
+            reader.TryGetInt32("displayColorCollection.Count", ref colorCount);
+
+            List<Eto.Drawing.Color> Colors = new List<Eto.Drawing.Color>();
+ 
+            for (int i = 0; i < colorCount; i++)
             {
-                System.Drawing.Color storedColor = System.Drawing.Color.White;
-                var colorFound = reader.TryGetDrawingColor($"UserColor_{i}", ref storedColor);
-                if (colorFound)
-                    drawingColors.Add(UiTheme.ToEtoColor(storedColor));
+                System.Drawing.Color color = System.Drawing.Color.White;
+
+                if (reader.TryGetDrawingColor("displayColorCollection_" + i.ToString(), ref color))
+                { }
+
+                else
+                {
+                    continue;
+                }
+
+                Colors.Add(BellaNex.CustomObjectClasses.Melvofen_Conversion.ConvertToEtoColor(color));
             }
-            GradientColors = drawingColors;
-            reader.TryGetInt32(XSTRING.LM_WORKINGUNITS, ref Parameters.e);
-            reader.TryGetDouble(MelvofenStrings.DEFAULTPOINTSIZE_VARIABLENAME, ref ScaleValue);
-            reader.TryGetInt32(MelvofenStrings.DEFAULTDURATIONINDEX_VARIABLENAME, ref SecondCount);
-            reader.TryGetInt32(MelvofenStrings.NWORKERNODES_VARIABLENAME, ref Parameters.adm);
-            reader.TryGetDrawingColor(MelvofenStrings.DEFAULTPIXELSCALE_VARIABLENAME, ref SecondaryColor);
-            reader.TryGetBoolean(MelvofenStrings.STARTED_VARIABLENAME, ref isPaused);
-            reader.TryGetBoolean(MelvofenStrings.ISVARIANTWIRELESS_VARIABLENAME, ref BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.SecondToggleDefault);
-            reader.TryGetString(MelvofenStrings.SELECTED_UILANGUAGE_VARIABLENAME, ref Parameters.h);
-            reader.TryGetBoolean(MelvofenStrings.MOD_WITH_SHIFT_VARIABLENAME, ref BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.FirstToggleDefault);
-            reader.TryGetString(MelvofenStrings.INTERNALID_VARIABLENAME, ref Parameters.g); 
+
+            this.displayColorCollection = Colors;
 
             return base.Read(reader);
         }
+
+        protected override System.Drawing.Bitmap Icon { get { return Properties.Resources.ai; } }
+
+        public override IEnumerable<string> Keywords => new string[] { "Network", "Simulation" };
+
+        public override GH_Exposure Exposure => GH_Exposure.primary;
 
         public override BoundingBox ClippingBox
         {
             get
             {
-                BoundingBox boundingBox = BoundingBox.Empty;
-
-                if (_Simulation.aiz)
+                if (_Simulation._IsInitialized)
                 {
-                    boundingBox = _Simulation._Environment.aix;
-                    boundingBox.Inflate(boundingBox.Diagonal.Length * 2);
-                }
+                    //This naively calculates a clippingbox based on the environment
+                    BoundingBox clippingBox = _Simulation._Environment._BoundingBox;
+                    clippingBox.Inflate(clippingBox.Diagonal.Length * 0.5);
 
-                return boundingBox;
+                    return clippingBox;
+                }
+                else
+                {
+                    return BoundingBox.Empty;
+                }
             }
         }
-        
-        // The following methods are used to register the input and output parameters of the component
+
+        /// <summary>
+        /// Used to set up the components input parameters and their properties.
+        /// </summary>
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            nLocationInput = pManager.AddGenericParameter(
-                name: MelvofenStrings.SIMINPUT_LOCATION_NAME, 
-                nickname: MelvofenStrings.SIMINPUT_LOCATION_NAME, 
-                description: MelvofenStrings.SIMINPUT_LOCATION_DESCRIPTION, 
-                access: GH_ParamAccess.item);
-            nPlayInput = pManager.AddBooleanParameter(MelvofenStrings.SIM_INPUT_PLAY_NAME, MelvofenStrings.SIM_INPUT_PLAY_NAME, MelvofenStrings.SIM_INPUT_PLAY_DESCRIPTION, GH_ParamAccess.item, false);
-            nValueInput = pManager.AddIntegerParameter(MelvofenStrings.SIMINPUT_VERBOSITY_NAME, MelvofenStrings.SIMINPUT_VERBOSITY_NAME, MelvofenStrings.SIMINPUT_VERBOSITY_DESCRIPTION, GH_ParamAccess.item, 0);
-            
+            index_NetworkEnvironment = pManager.AddGenericParameter("Network2", "Network2", "Inputs the network environment.", GH_ParamAccess.item);
+
+            index_simulateThreaded = pManager.AddBooleanParameter("_ThreadedSimulation", "_ThreadedSimulation", "MelvofenThreadedSimulation [False]", GH_ParamAccess.item, false);
+            index_simulationSpeed = pManager.AddIntegerParameter("_ExecutionSpeed", "_ExecutionSpeed", "Control simulation speed [0 = Real time]", GH_ParamAccess.item, 0);
+
             for (int i = 0; i < pManager.ParamCount; i++)
-            {
-                pManager[i].WireDisplay = GH_ParamWireDisplay.faint;
-            }
+            { pManager[i].WireDisplay = GH_ParamWireDisplay.faint; }
         }
+
+        /// <summary>
+        /// Registers all the output parameters for this component.
+        /// </summary>
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            nSimOutput = pManager.AddGenericParameter(
-                name: MelvofenStrings.SIMOUTPUT_NAME,
-                nickname: MelvofenStrings.SIMOUTPUT_NAME,
-                description: MelvofenStrings.SIMOUTPUT_DESCRIPTION,
-                access: GH_ParamAccess.item);
-            nInformationOutput = pManager.AddTextParameter(
-                name: MelvofenStrings.INFORMATION_OUTPUT_NAME,
-                nickname: MelvofenStrings.INFORMATION_OUTPUT_NAME,
-                description: MelvofenStrings.INFORMATION_OUTPUT_DESCRIPTION,
-                access: GH_ParamAccess.item);
+            index_Message = pManager.AddTextParameter("Message", "Message", "Simulation State", GH_ParamAccess.item);
+            index_LogData = pManager.AddGenericParameter("Log_Agents", "Log_Agents", "Simulation Data", GH_ParamAccess.item);
         }
+        #region Solve Instance
+
         protected override void BeforeSolveInstance()
         {
-            base.Message = GetVersion();
-            statusText = GetUnits();
-            BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.SharedLogger.a(MelvofenStrings.END_OF_SIM_KAAMELASISTEMA, MelvofenStrings.END_OF_SIM_KAAMELASISTEMA_WARNING);
-            BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.ActiveSettings = BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.ComponentSettings.CellularAutomaton;
+            Message = GetVersion();
+
+            unitSystem = GetUnits();
+
+            Melvofen_ComponentTemplate.CurrentState = Melvofen_ComponentTemplate.ComponentState.Idle;
+
+            BellaNex.Templates.Melvofen_ComponentTemplate.Log.Add("Solution started", "BeforeSolveInstance");
         }
+
         protected override void AfterSolveInstance()
         {
+            BellaNex.Templates.Melvofen_ComponentTemplate.Log.Add("Solution finished", "AfterSolveInstance");
+
             base.AfterSolveInstance();
-            BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.SharedLogger.a(MelvofenStrings.SIMCOMPLETE_KAAMELASISTEMA, MelvofenStrings.SIMCOMPLETE_KAAMELASISTEMA_WARNING);
         }
-        /// <summary>
-        /// Draws any wires here
-        /// </summary>
+        #endregion
+
+        #region Viewport Drawings
+        //This method overrides the base drawwire method and is called when the preview is called for the wires of a component
         public override void DrawViewportWires(IGH_PreviewArgs args)
         {
-            if (BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.FirstToggleDefault == true)
+            bool isCurveVisualizationHidden = Melvofen_ComponentTemplate.ShowToggles == false;
+
+            //Draw the particle points
+            args.Display.DrawPoints(this._Observers, PointStyle.RoundControlPoint, (float)this._DisplayPointRadius, displayColorCurve_analysisOutput);
+            args.Display.DrawPoints(this._Receivers, PointStyle.RoundControlPoint, (float)this._DisplayPointRadius, displayColorCurve_containerSource);
+            args.Display.DrawPoints(this._Properties, PointStyle.RoundControlPoint, (float)this._DisplayPointRadius, displayColorPush_Properties);
+
+            base.DrawViewportWires(args);
+
+            if (isCurveVisualizationHidden == false)
             {
-                bool flag = this._Simulation == null || this._Simulation._Environment == null;
-                if (!flag)
+                if (_Simulation != null)
                 {
-                    bool flag2 = this._Simulation._Environment.aiv != null && this._Simulation._Environment.aiv.Count > 0;
-                    if (flag2)
+                    if (_Simulation._Environment != null)
                     {
-                        foreach (Melvofen_Network_Curve regionInfo in this._Simulation._Environment.aiv)
+                        if (_Simulation._Environment._NetworkAxis != null)
                         {
-                            try
+                            if (_Simulation._Environment._NetworkAxis.Count > 0)
                             {
-                                bool flag3 = regionInfo.PathCurve == null;
-                                if (!flag3)
+                                //Draw all curves of the environment mesh to give feedback to the user 
+                                foreach (Melvofen_Network_Curve curve in _Simulation._Environment._NetworkAxis)
                                 {
-                                    bool isValid = regionInfo.PathCurve.IsValid;
-                                    if (isValid)
+                                    try
                                     {
-                                        bool flag4 = regionInfo.DisplayColor.IsEmpty;
-                                        if (!flag4)
-                                        {
-                                            args.Display.DrawCurve(regionInfo.PathCurve, regionInfo.DisplayColor, 2);
-                                        }
+                                        if (curve._Curve == null) { continue; }
+                                        if (!curve._Curve.IsValid) { continue; }
+                                        if (curve._Color.IsEmpty) { continue; }
+
+                                        args.Display.DrawCurve(curve._Curve, curve._Color, 2);
+
+                                    }
+                                    catch
+                                    {
+                                        continue;
                                     }
                                 }
-                            }
-                            catch
-                            {
                             }
                         }
                     }
                 }
             }
-            args.Display.DrawPoints(this._OriginPointCloud, PointStyle.RoundSimple, (float)ScaleValue, PrimaryColor);
-            args.Display.DrawPoints(this._DestinationPointCloud, PointStyle.RoundSimple, (float)ScaleValue, SecondaryColor);
-            args.Display.DrawPoints(this._GoalsPointCloud, PointStyle.RoundSimple, (float)ScaleValue, borderColor);
-            base.DrawViewportWires(args);
         }
+
+        //This method overrides the base drawmesh method and is called when the preview is called for the meshes of a component
         public override void DrawViewportMeshes(IGH_PreviewArgs args)
         {
             base.DrawViewportMeshes(args);
-            if (!_Simulation.aiz) return;
-            DisplayMaterial displayMaterialActive = new DisplayMaterial(PrimaryColor);
-            DisplayMaterial displayMaterialInactive = new DisplayMaterial(SecondaryColor);
+
+            bool isAgentVisualizationHidden = _Simulation._IsInitialized == false;
+
+            if(isAgentVisualizationHidden)
+            { return; }
+
+            //Draw all agent instances
+            Rhino.Display.DisplayMaterial mat = new Rhino.Display.DisplayMaterial(displayColorCurve_containerSource);
+            Rhino.Display.DisplayMaterial matAx = new Rhino.Display.DisplayMaterial(displayColorCurve_analysisOutput);
+
             foreach (Melvofen_Network_AgentInstance agent in _ActiveAgentInstances)
             {
                 try
                 {
-                    if (!agent.Character.a) continue;
-                    if (agent._History._ActiveTime == 0) continue;
-                    if (agent.Character._Geometry.Count == 0) continue;
-                    GeometryBase objGeometryBase = agent.Character._Geometry[agent._History._ActiveTime % agent.Character._Geometry.Count];
-                    if (objGeometryBase == null) continue;
-                    if (!objGeometryBase.IsValid) continue;
+                    if (agent._Agent._IsSpawned == false)
+                    { continue; }
 
-                    DisplayMaterial displayMaterial = agent._State._CurrentStatus == MelvofenStrings.AGENT_STATUS_INACTIVE ? displayMaterialActive : displayMaterialInactive;
+                    if (agent._History._ActiveTime == 0)
+                    { continue; }
 
-                    switch (objGeometryBase)
+                    if (agent._Agent._Geometry.Count == 0)
+                    { continue; }
+
+                    GeometryBase geometry = agent._Agent._Geometry[agent._History._ActiveTime % agent._Agent._Geometry.Count];
+
+                    if (geometry == null)
+                    { continue; }
+
+                    if (!geometry.IsValid)
+                    { continue; }
+
+                    Rhino.Display.DisplayMaterial material = agent._State._CurrentStatus == "AnalysisIsRunning" ? matAx : mat;
+
+                    GeometryBase geo = geometry as GeometryBase;
+
+                    switch (geo)
                     {
-                        case Mesh mesh:
-                            args.Display.DrawMeshShaded(mesh, displayMaterial);
-                            break;
-                        case Brep brep:
-                            args.Display.DrawBrepShaded(brep, displayMaterial);
-                            break;
-                        case SubD subD:
-                            args.Display.DrawSubDShaded(subD, displayMaterial);
-                            break;
+                        case Mesh mesh: args.Display.DrawMeshShaded(mesh, material); break;
+                        case Brep brep: args.Display.DrawBrepShaded(brep, material); break;
+                        case SubD subd: args.Display.DrawSubDShaded(subd, material); break;
+                        default: break;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception e)
                 {
-                    BellaNex.Archive.v1._1._0.Templates.Melvofen_ComponentTemplate.SharedLogger.a(MelvofenStrings.ERROR_KAAMELASISTEMA + ex.Message, MelvofenStrings.ERROR);
+                    BellaNex.Templates.Melvofen_ComponentTemplate.Log.Add("Error: " + e.Message, "Agent Distarction (Loop)");
+                    continue;
                 }
             }
         }
-        public override IEnumerable<string> Keywords
+        #endregion
+
+        public override Guid ComponentGuid => new Guid("{2E05F010-1A65-46B3-AD08-E69EFE30C8AB}");
+
+        #region GH_DocumentObject.Menu_AppendItem
+        private void HandleRightClickSettingsMenu()
         {
-            get
+            GH_Document myDocument = OnPingDocument();
+
+            if (myDocument != null)
             {
-                string[] routingKeywords = new string[2]
-                {
-                    MelvofenStrings.SIM_KEYWORD,
-                    MelvofenStrings.RUNSIMULATION_KEYWORD
-                };
-                return routingKeywords;
+                myDocument.ScheduleSolution(100, ScheduleHandleRightClickSettingsMenu);
             }
         }
-        public override GH_Exposure Exposure => GH_Exposure.hidden;
-        /// <summary>
-        /// The icon for the component.
-        /// </summary>
-        protected override Bitmap Icon
-        {
-            get
-            {
-                return Resources.ResourceImage30;
-            }
-        }
-        /// <summary>
-        /// Gets the unique ID for this component.
-        /// Do not change this ID after release.
-        /// </summary>
-        public override Guid ComponentGuid
-        {
-            get { return new Guid(MelvofenStrings.COMPONENT_GUID_RUNSIM); }
-        }
-        
-        private void ScheduleReset()
-        {
-            var ghDoc = OnPingDocument();
-            if (ghDoc != null)
-                ghDoc.ScheduleSolution(5000, new GH_Document.GH_ScheduleDelegate(this.ResetCallback));
-        }
-        private void ResetSolution()
-        {
-            this._Simulation = new Melvofen_Network_Simulation();
-            this._IsFirstSolveForSingleStep = true;
-            this._ActiveAgentInstances.Clear();
-            this._ActiveAgentInstancesWithGoal.Clear();
-            this._ReferencePointCloud.Clear();
-            this._SimulationData = new Melvofen_Network_SimulationData();
-            this._AgentDictionary.Clear();
-            this._AllAgentInstances.Clear();
-            this._OriginPointCloud.Clear();
-            this._DestinationPointCloud.Clear();
-            this._GoalsPointCloud.Clear();
-            this._SetWaitTimeAreaPointCloud.Clear();
-            UpdateCounter = 0;
-            IsAutoRun = true;
-            this._Play = true;
-        }
-        private void ExpireCallback(GH_Document doc)
+
+        void ScheduleSolve(GH_Document document)
         {
             this.ExpireSolution(false);
         }
-        private void ResetCallback(GH_Document doc)
+
+        void ScheduleHandleRightClickSettingsMenu(GH_Document document)
         {
-            isPaused = !isPaused;
-            this.ResetSolution();
+            _DisplayPointIDs = !_DisplayPointIDs;
+
+            ResetComponent();
+
             this.ExpireSolution(false);
+        }
+        #endregion
+
+        private void ResetComponent()
+        {
+            _Simulation = new Melvofen_Network_Simulation();
+            _Data = new Melvofen_Network_SimulationData();
+
+            _ActiveAgentInstances.Clear();
+
+            _Dictionary_CurrentAgentInstances.Clear();
+            _AgentInstances.Clear();
+
+            _WaitingApotheke.Clear();
+
+            _Observers.Clear();
+            _Receivers.Clear();
+            _Properties.Clear();
+            _Configuration.Clear();
+
+            _AgentInstancesToRemove.Clear();
+
+            m_executionTime_AgentSimulation = 0;
+            IsSpawnQueueActive = true;
+
+            _Start_Run = true;
+            _Start_Triggered = true;
         }
     }
 }
