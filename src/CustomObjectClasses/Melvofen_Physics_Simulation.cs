@@ -191,10 +191,6 @@ namespace BellaNex.CustomObjectClasses {
         this._SimulationDefaults
       );
 
-      foreach (var startNode in agentInstances.Keys) {
-        newSimulation._AgentInstancesList.AddRange(agentInstances[startNode]);
-      }
-
       return newSimulation;
     }
     public override string ToString() {
