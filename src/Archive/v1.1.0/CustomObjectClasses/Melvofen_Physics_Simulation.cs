@@ -265,11 +265,6 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
                     _Seed,
                     _SimulationDefaults);
 
-            foreach (var kvp in agentInstancesDictionary.Keys)
-            {
-                cleanSimulation._AgentInstancesList.AddRange(agentInstancesDictionary[kvp]);
-            }
-
             return cleanSimulation;
         }
         #endregion
