@@ -114,6 +114,29 @@ namespace BellaNex.Tests
         }
 
         [Fact]
+        public void CompileGivesEachAgentThePathOfAllItsTargets()
+        {
+            var c = Build(3);
+            var corner = new ConstructPhysicsProgram();
+            c.Doc.AddObject(corner, false);
+            GH_Document.SetPersistentData(corner.Params.Input[1], new Interval(0.2, 0.6));
+            GH_Document.SetPersistentData(corner.Params.Input[2], new Point3d(10, 2, 0));
+            c.Agent.Params.Input[4].AddSource(corner.Params.Output[0]);
+            c.Compile.Params.Input[2].AddSource(corner.Params.Output[0]);
+            Solve(c, 1);
+            // every leg is kept: the path starts at the entry and passes both targets
+            foreach (var agent in Output(c.Compile, 1))
+            {
+                var characteristics = Get(agent, "_Characteristics");
+                var path = (List<Point3d>)Get(characteristics, "Path");
+                var targets = ((List<Melvofen_Physics_Program>)Get(characteristics, "_Targets")).Select(p => (Point3d)Get(p, "_Location")).ToList();
+                Assert.Equal(2, targets.Count);
+                Assert.Equal(Entry, path[0]);
+                Assert.All(targets, t => Assert.Contains(t, path));
+            }
+        }
+
+        [Fact]
         public void RunWithoutSimulationIsReportedAsARequiredInput()
         {
             var doc = new GH_Document();

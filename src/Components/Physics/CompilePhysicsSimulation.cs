@@ -214,8 +214,8 @@ namespace BellaNex.Components.Physics
                             {
                                 path = pathNetwork.FindPath(spawnLocation, targetLocation);
                             }
-                            agentInstance._Characteristics.Path = path;
-                            preExistingPaths.Add(pathFingerprint, agentInstance._Characteristics.Path);
+                            agentInstance._Characteristics.Path.AddRange(path);
+                            preExistingPaths.Add(pathFingerprint, path);
                         }
                         spawnLocation = targetLocation;
                     }

@@ -312,9 +312,9 @@ namespace BellaNex.Simulation.Physics
                                 //this means that we couldnt' create a path, so we'll directly create one straight away.
                                 path_New = pathNetwork.GeneratePathWithInterpolatedPoints(currentStart, currentTarget);
                             }//Catch
-                            agentInstance._Characteristics.CH_Path = path_New;
+                            agentInstance._Characteristics.CH_Path.AddRange(path_New);
                             //We then add the newly calculated value to the dictionary.
-                            pathCache.Add(tuple, agentInstance._Characteristics.CH_Path);
+                            pathCache.Add(tuple, path_New);
                         }//else
 
 
