@@ -37,8 +37,8 @@ namespace BellaNex.Components.Physics
                 "The name of the physics program.", GH_ParamAccess.item, "Physics Program");
 
             _programRangeIndex = pManager.AddIntervalParameter("ProgramTimeRange", "ProgramTimeRange", 
-                "The time range for the physics programm in seconds.", 
-                GH_ParamAccess.item, new Interval(0, 1800));
+                "The time range for the physics programm, within 0 to 1.", 
+                GH_ParamAccess.item, new Interval(0, 1));
 
             _originIndex = pManager.AddPointParameter("Origin", "Origin",
                 "Origin of the physics environment. Defaults to World Origin.", 
