@@ -225,6 +225,21 @@ namespace BellaNex.Tests
         }
 
         [Fact]
+        public void DuplicatedGroundCellKeepsItsVisitsAndFieldVector()
+        {
+            var mesh = new Mesh();
+            foreach (var (x, y) in new[] { (0, 0), (1, 0), (1, 1), (0, 1) }) mesh.Vertices.Add(x, y, 0);
+            mesh.Faces.AddFace(0, 1, 2, 3);
+            var cell = new Melvofen_Physics_GroundCell(mesh, 0);
+            Call(cell, "AddFieldVector", new Vector3d(1, 0, 0));
+            Call(cell, "ApplyVisit", false, null, null, 0, 10, 3.0);
+
+            var copy = Call(cell, "Duplicate");
+            Assert.Equal(3.0, Get(copy, "_VisitsCount"));
+            Assert.Equal(new Vector3d(1, 0, 0), Get(copy, "_FieldVector"));
+        }
+
+        [Fact]
         public void KdTreeFindsTheNearestPointAndThePointsInARadius()
         {
             var points = new List<Point3d> { new Point3d(0, 0, 0), new Point3d(5, 0, 0), new Point3d(5, 5, 0), new Point3d(9, 1, 0), new Point3d(1, 8, 0) };

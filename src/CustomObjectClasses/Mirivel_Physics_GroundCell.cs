@@ -99,6 +99,8 @@ namespace BellaNex.CustomObjectClasses
                 _cycleBoundVertexIds = new List<int>(_cycleBoundVertexIds),
                 _MeshColor = _MeshColor,
                 _Location = new Point3d(_Location),
+                _FieldVector = _FieldVector,
+                _VisitsCount = _VisitsCount,
                 _AdjacencyLayers = dictionaryAdjLayers,
                 _Sociability = _Sociability,
                 _BlockedStatus = _BlockedStatus,

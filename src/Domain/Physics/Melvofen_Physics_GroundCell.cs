@@ -175,6 +175,8 @@ public class Melvofen_Physics_GroundCell
             _MeshColor = this._MeshColor,
             MeshColorArgb = this.MeshColorArgb,
             _Location = new Point3d(this._Location),
+            _FieldVector = this._FieldVector,
+            _VisitsCount = this._VisitsCount,
             Neighbours = dupeOfMap,
             Sociability = this.Sociability,
             IsEnabled = this.IsEnabled,

@@ -131,6 +131,8 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
                 FaceVertices = new List<int>(FaceVertices),
                 _MeshColor = _MeshColor,
                 _Location = new Point3d(_Location),
+                _FieldVector = _FieldVector,
+                _VisitsCount = _VisitsCount,
                 Neighbours = neighbours,
                 Sociability = Sociability,
                 IsEdge = IsEdge,
