@@ -445,12 +445,12 @@ namespace BellaNex.CustomObjectClasses
 
             Vector3d direction = new Vector3d
             {
-                X = this._Characteristics.lz.NextDouble(),
-                Y = this._Characteristics.lz.NextDouble(),
+                X = this._Characteristics.lz.NextDouble() * 2.0 - 1.0,
+                Y = this._Characteristics.lz.NextDouble() * 2.0 - 1.0,
                 Z = 0.0
             };
-            direction *= (baseVelocity * this._Characteristics._Randomness);
             direction.Unitize();
+            direction *= (baseVelocity * this._Characteristics._Randomness);
 
             return direction;
         }

@@ -497,8 +497,8 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
             Random random = _Characteristics.RandomSource;
             double Vel = _Characteristics._BaseVelocity;
 
-            Double x = random.NextDouble();
-            Double y = random.NextDouble();
+            Double x = random.NextDouble() * 2.0 - 1.0;
+            Double y = random.NextDouble() * 2.0 - 1.0;
 
             Vector3d direction = new(x, y, ValueHelper.GetDouble(8));
             Vector3d rsltDirection = direction;
