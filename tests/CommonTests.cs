@@ -233,6 +233,20 @@ namespace BellaNex.Tests
             Assert.Equal(new object[] { 1 }, Output(c, 0));
         }
 
+        [Fact]
+        public void GroundCellColourRangeTakesEqualBoundsAndAnEmptyColourList()
+        {
+            var ground = new Mesh();
+            ground.Vertices.Add(0, 0, 0); ground.Vertices.Add(1, 0, 0); ground.Vertices.Add(1, 1, 0); ground.Vertices.Add(0, 1, 0);
+            ground.Faces.AddFace(0, 1, 2, 3);
+            var cell = new GroundCellClass(ground, 0, 0, 1, 1, new Melvofen_Character());
+
+            Call(cell, "ApplyColorRange", new List<System.Drawing.Color> { System.Drawing.Color.Red, System.Drawing.Color.Blue }, 0, 0);
+            Assert.Equal(System.Drawing.Color.Blue, Get(cell, "_MeshColor"));
+            Call(cell, "ApplyColorRange", new List<System.Drawing.Color>(), 0, 10);
+            Assert.Equal(System.Drawing.Color.White, Get(cell, "_MeshColor"));
+        }
+
         // Helpers: internal classes, reached by reflection.
         private static readonly Type Deflate = Plugin.GetType("DeflateTables");
 

@@ -182,8 +182,10 @@ namespace BellaNex.CustomObjectClasses
 		private Eto.Drawing.Color GetColorLinear(double count, int min, int max, List<Eto.Drawing.Color> colors)
 		{
 			int num = colors.Count;
+			if (num == 0) return Eto.Drawing.Colors.White;
+			if (max == min) return colors[num - 1];
 			double num2 = ((double)max - (double)min) / ((double)num);
-			int num3 = (int)Math.Min(((double)count - (double)min) / num2, (double)(num - 1));
+			int num3 = (int)Math.Min(Math.Max(((double)count - (double)min) / num2, 0.0), (double)(num - 1));
 			Eto.Drawing.Color color = colors[num3];
 
 			return color;
@@ -386,10 +388,12 @@ namespace BellaNex.CustomObjectClasses
         private Color GetColorGradientMultipleAgentInstances(int count, int min, int max, List<Color> colors)
         {
             int colorCount = colors.Count;
+            if (colorCount == 0) return Color.White;
+            if (max == min) return colors[colorCount - 1];
 
             double colorGap = (double)(max - min) / (double)colorCount;
 
-            int colorIndex = (int) Math.Min((count - min) / colorGap, (double)(colorCount - 1));
+            int colorIndex = (int) Math.Min(Math.Max((count - min) / colorGap, 0.0), (double)(colorCount - 1));
 
             return colors[colorIndex];
         }

@@ -197,8 +197,10 @@ namespace BellaNex.CustomObjectClasses
         private Eto.Drawing.Color GetLinearColour(double inputValue, int min, int max, List<Eto.Drawing.Color> groundsHeatmap)
         {
             int colorCount = groundsHeatmap.Count;
+            if (colorCount == 0) return Eto.Drawing.Colors.White;
+            if (max == min) return groundsHeatmap[colorCount - 1];
             double t = (double)(max - min) / colorCount;
-            int colorPosition = (int)Math.Min((inputValue - min) / t, colorCount - 1);
+            int colorPosition = (int)Math.Min(Math.Max((inputValue - min) / t, 0.0), colorCount - 1);
             Eto.Drawing.Color appliedColor = groundsHeatmap[colorPosition];
 
             return appliedColor;

@@ -479,6 +479,8 @@ public partial class GroundCellClass
         double t;
 
         int color = _gradientArray.Count;
+        if (color == 0) return Color.White;
+        if (_gradientUpper == _gradientLower) return _gradientArray[color - 1];
 
         t = (_gradientUpper - _gradientLower) / (double)color;
         index = (_visitors - _gradientLower) / t;

@@ -195,8 +195,10 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
 
         private Color ColorStepped(double param, int minRange, int maxRange, List<Color> colorList)
         {
+            if (colorList.Count == 0) return Colors.White;
+            if (maxRange == minRange) return colorList[colorList.Count - 1];
             double stepSize = (maxRange - minRange) / (double)colorList.Count;
-            int colorIndex = (int)Math.Min((param - minRange) / stepSize, colorList.Count - 1);
+            int colorIndex = (int)Math.Min(Math.Max((param - minRange) / stepSize, 0.0), colorList.Count - 1);
 
             Color c = colorList[colorIndex];
 
@@ -205,8 +207,10 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
 
         private System.Drawing.Color ColorSteppedByValue(int param, int minRange, int maxRange, List<System.Drawing.Color> colorList)
         {
+            if (colorList.Count == 0) return System.Drawing.Color.White;
+            if (maxRange == minRange) return colorList[colorList.Count - 1];
             double stepSize = (maxRange - minRange) / (double)colorList.Count;
-            int colorIndex = (int)Math.Min((param - minRange) / stepSize, colorList.Count - 1);
+            int colorIndex = (int)Math.Min(Math.Max((param - minRange) / stepSize, 0.0), colorList.Count - 1);
 
             System.Drawing.Color c = colorList[colorIndex];
 

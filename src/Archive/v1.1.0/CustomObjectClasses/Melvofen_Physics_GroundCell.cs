@@ -170,11 +170,15 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
 
         private Eto.Drawing.Color GetBinnedColor(double value, int start, int end, List<Eto.Drawing.Color> gradient)
         {
+            //Return a white color if the gradient is empty, the last color if the range is empty
+            if (gradient.Count == 0) return Eto.Drawing.Colors.White;
+            if (end == start) return gradient[gradient.Count - 1];
+
             //Bin width (to fit [end - start] into an entire number of color bins)
             double binWidth = (double)(end - start) / (double)gradient.Count;
 
             //The position of the current index (value) indicates the bin in which it falls
-            int binIndex = (int)Math.Min((value - start) / binWidth, gradient.Count - 1);
+            int binIndex = (int)Math.Min(Math.Max((value - start) / binWidth, 0.0), gradient.Count - 1);
 
             return gradient[binIndex];
         }
