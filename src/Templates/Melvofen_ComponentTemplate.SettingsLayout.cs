@@ -49,7 +49,7 @@ namespace BellaNex.Templates
                 inputFilter: CustomTextBox.InputFilter.Decimal);
 
             _AgentSizeField.TextChanged += (s, r) => {
-                this.br = Convert.ToDouble(_AgentSizeField.Text);
+                if (double.TryParse(_AgentSizeField.Text, out double size)) this.br = size;
             };
             #endregion
 
@@ -96,7 +96,7 @@ namespace BellaNex.Templates
                 inputFilter: CustomTextBox.InputFilter.Int);
 
             _AccelatorPeriodField.TextChanged += (s, r) => {
-                this.bs = Convert.ToInt32(_AccelatorPeriodField.Text);
+                if (int.TryParse(_AccelatorPeriodField.Text, out int period)) this.bs = period;
             };
 
             var _SimRangeLabel = bm.ul("In-Frame Data Range", v.iz, null);
@@ -107,7 +107,7 @@ namespace BellaNex.Templates
                 inputFilter: CustomTextBox.InputFilter.Int);
 
             _SimRangeField.TextChanged += (s, r) => {
-                this.bt = Convert.ToInt32(_SimRangeField.Text);
+                if (int.TryParse(_SimRangeField.Text, out int range)) this.bt = range;
             };
 
             #region UIUX LEVEL 2
