@@ -77,16 +77,16 @@ namespace BellaNex.CustomObjectClasses
             this._AgentInstances = new List<Melvofen_CA_AgentInstance>();
             this.individualCharacteristics = new Melvofen_Character();
 
+            this._MeshIndex = meshIndex;
+            this._MeshCell = this.ConstructMesh(ground, meshIndex);
+            this._Location = ground.Faces.GetFaceCenter(meshIndex);
+            this._PointIndices = new List<int> { ground.Faces[meshIndex].A, ground.Faces[meshIndex].B, ground.Faces[meshIndex].C, ground.Faces[meshIndex].D };
+            this.sociabilityIndex = sociability;
+            this.capacity = capactiy;
+            this._NeighbourLayersIndices = this.GetNeighbourLayersFaces_(ground, meshIndex, maxProximity);
+
             if (character.toggle)
             {
-                this._MeshIndex = meshIndex;
-                this._MeshCell = this.ConstructMesh(ground, meshIndex);
-                this._Location = ground.Faces.GetFaceCenter(meshIndex);
-                this._PointIndices = new List<int> { ground.Faces[meshIndex].A, ground.Faces[meshIndex].B, ground.Faces[meshIndex].C, ground.Faces[meshIndex].D };
-                this.sociabilityIndex = sociability;
-                this.capacity = capactiy;
-                this._NeighbourLayersIndices = this.GetNeighbourLayersFaces_(ground, meshIndex, maxProximity);
-
                 this.individualCharacteristics = character.DuplicateCharacter();
                 this.ChangeCharacterPlane();
             }
