@@ -38,7 +38,7 @@ namespace BellaNex.Archive.v1._0._0
         int _IDX_P_Save;
         int _IDX_P_Environments;
         int _IDX_P_PauseAt;
-        Melvofen_Network_Simulation _Simulation;
+        Melvofen_Network_Simulation _Simulation = new Melvofen_Network_Simulation();
         Dictionary<Point3d, List<Melvofen_Network_AgentInstance>> _NodeInstanceMapping = new Dictionary<Point3d, List<Melvofen_Network_AgentInstance>>();
         public List<Melvofen_Network_AgentInstance> _ActiveAgentInstances = new List<Melvofen_Network_AgentInstance>();
         List<Melvofen_Network_AgentInstance> _NewlyActivatedAgents = new List<Melvofen_Network_AgentInstance>();

@@ -62,15 +62,15 @@ public class RunPhysicsSimulation : Melvofen_ComponentTemplate
 
     #region Main Parameters
 
-    private Melvofen_Physics_Simulation _Simulation;
-    private Dictionary<Point3d, List<Melvofen_Physics_AgentInstance>> _AgentAttractorAssignments;
-    public List<Melvofen_Physics_AgentInstance> _ActiveAgentInstances;
-    private List<Melvofen_Physics_AgentInstance> _InactiveAgentInstances;
-    private List<Point3d> _ActiveAgentTrajectoryPoints;
+    private Melvofen_Physics_Simulation _Simulation = new Melvofen_Physics_Simulation();
+    private Dictionary<Point3d, List<Melvofen_Physics_AgentInstance>> _AgentAttractorAssignments = new Dictionary<Point3d, List<Melvofen_Physics_AgentInstance>>();
+    public List<Melvofen_Physics_AgentInstance> _ActiveAgentInstances = new List<Melvofen_Physics_AgentInstance>();
+    private List<Melvofen_Physics_AgentInstance> _InactiveAgentInstances = new List<Melvofen_Physics_AgentInstance>();
+    private List<Point3d> _ActiveAgentTrajectoryPoints = new List<Point3d>();
     private Melvofen_Physics_SimulationData _SimulationData;
-    private List<Melvofen_Physics_AgentInstance> _ArchivedAgentInstances;
-    private List<Point3d> _ArchivedAgentTrajectoryPoints;
-    private List<Point3d> _ArchivedAttractorPoints;
+    private List<Melvofen_Physics_AgentInstance> _ArchivedAgentInstances = new List<Melvofen_Physics_AgentInstance>();
+    private List<Point3d> _ArchivedAgentTrajectoryPoints = new List<Point3d>();
+    private List<Point3d> _ArchivedAttractorPoints = new List<Point3d>();
 
     #endregion
 

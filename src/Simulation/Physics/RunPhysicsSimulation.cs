@@ -47,7 +47,7 @@ namespace BellaNex.Simulation.Physics
         private int ComponentParam_RunSimulation;
         private int ComponentParam_ReSetActiveAgents;
         private int Param_Message;
-        private Melvofen_Physics_Simulation _PhysicsSimulationSandbox;
+        private Melvofen_Physics_Simulation _PhysicsSimulationSandbox = new Melvofen_Physics_Simulation();
         private Dictionary<Point3d, List<Melvofen_Physics_AgentInstance>> _AgentSourceDictionary;
         public List<Melvofen_Physics_AgentInstance> _ActiveAgentInstances;
         private List<Melvofen_Physics_AgentInstance> _InActiveAgent;

@@ -24,7 +24,7 @@ namespace BellaNex.SimulationComponents.Network
         private int index_Message;
         private int index_LogData;
 
-        private Melvofen_Network_Simulation _Simulation;
+        private Melvofen_Network_Simulation _Simulation = new();
 
         private Dictionary<Point3d, List<Melvofen_Network_AgentInstance>> _Dictionary_CurrentAgentInstances = new();
         public List<Melvofen_Network_AgentInstance> _ActiveAgentInstances;

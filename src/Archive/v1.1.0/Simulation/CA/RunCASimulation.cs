@@ -13,7 +13,7 @@ namespace BellaNex.Archive.v1._1._0.Simulation.CA
         private int input_index_SimulateAgents;
         private int output_index_index_DataStorage_DataOutput;
         private int output_index_DataStorage_DataOutput_JSON;
-        private BellaNex.Archive.v1._1._0.CustomObjectClasses.Melvofen_CA_Simulation Environment_In;
+        private BellaNex.Archive.v1._1._0.CustomObjectClasses.Melvofen_CA_Simulation Environment_In = new BellaNex.Archive.v1._1._0.CustomObjectClasses.Melvofen_CA_Simulation();
         private Dictionary<int, List<BellaNex.Archive.v1._1._0.CustomObjectClasses.Melvofen_CA_AgentInstance>> ExportDict;
         public List<BellaNex.Archive.v1._1._0.CustomObjectClasses.Melvofen_CA_AgentInstance> _ActiveAgentInstances;
         private List<BellaNex.Archive.v1._1._0.CustomObjectClasses.Melvofen_CA_AgentInstance> ActiveAgentInstances;

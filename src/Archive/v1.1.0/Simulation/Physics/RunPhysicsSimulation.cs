@@ -28,7 +28,7 @@ namespace BellaNex.Archive.v1._1._0.Simulation.Physics
         private int _run, _stepType, _stepValue, _vizlist, _status;
 
         // PRIVATE VARIABLES
-        private Melvofen_Physics_Simulation _Model;
+        private Melvofen_Physics_Simulation _Model = new();
         private Dictionary<Point3d, List<Melvofen_Physics_AgentInstance>> _AgentPool;
         public List<Melvofen_Physics_AgentInstance> _ActiveAgentInstances;
         private List<Melvofen_Physics_AgentInstance> _ArrivedAgentInstances;

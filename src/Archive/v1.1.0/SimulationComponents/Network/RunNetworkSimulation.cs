@@ -26,7 +26,7 @@ namespace BellaNex.Archive.v1._1._0.SimulationComponents.Network
         private int nPlayInput;
         private int nSimOutput;
         private int nInformationOutput;
-        private Melvofen_Network_Simulation _Simulation;
+        private Melvofen_Network_Simulation _Simulation = new Melvofen_Network_Simulation();
         private Dictionary<Point3d, List<Melvofen_Network_AgentInstance>> _AgentDictionary;
         public List<Melvofen_Network_AgentInstance> _ActiveAgentInstances;
         private List<Melvofen_Network_AgentInstance> _ActiveAgentInstancesWithGoal;
