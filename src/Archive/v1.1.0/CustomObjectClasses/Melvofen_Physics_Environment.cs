@@ -277,7 +277,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
                 {
                     double cPosX = spatialLowerLimitX + (gridPositionX * GridCellSize);
                     double cPosY = spatialLowerLimitY + (gridPositionY * GridCellSize);
-                    Tuple<int, int> gridIndices = new Tuple<int, int>(gridPositionY, gridPositionX);
+                    Tuple<int, int> gridIndices = new Tuple<int, int>(gridPositionX, gridPositionY);
                     Point3d cPosPt = new Point3d(cPosX, cPosY, 500.00);
                     grid.Add(gridIndices, new GridCellClass(cPosPt));
                 }
