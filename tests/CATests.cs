@@ -62,6 +62,16 @@ namespace BellaNex.Tests
         }
 
         [Fact]
+        public void EnvironmentMeshesEveryFaceOfABrepGround()
+        {
+            // one Brep whose two faces are the two 15 x 3 halves of the ground
+            var halves = Brep.CreatePlanarBreps(new[] { 0.0, 3.0 }.Select(y => new PolylineCurve(new[] { new Point3d(0, y, 0), new Point3d(15, y, 0), new Point3d(15, y + 3, 0), new Point3d(0, y + 3, 0), new Point3d(0, y, 0) })), 0.01);
+            ((IList)Get(halves[0], "_faces")).Add(((IList)Get(halves[1], "_faces"))[0]);
+            var environment = new BellaNex.Domain.CA.Melvofen_CA_Environment(0, halves[0], new List<GeometryBase>(), new BellaNex.Defaults.CA.Melvofen_CA_MilieuDefaults(""), 0.01);
+            Assert.Equal(new Point3d(15, 6, 0), ((Mesh)Get(environment, "_Ground")).GetBoundingBox(true).Max);
+        }
+
+        [Fact]
         public void CompileCreatesTheAgentsOfEachAgentType()
         {
             var c = CAChain.Build(3, 200);

@@ -31,7 +31,10 @@ namespace BellaNex.CustomObjectClasses
             else if (meshGround is null && ground is Brep brep)
             {
                 var meshingParams = MeshingParameters.FastRenderMesh;
-                _Ground = Mesh.CreateFromBrep(brep, meshingParams)[0];
+                Mesh[] meshes = Mesh.CreateFromBrep(brep, meshingParams);
+                if (meshes == null || meshes.Length == 0) throw new ArgumentException("Ground Brep could not be meshed.");
+                _Ground = new Mesh();
+                foreach (Mesh part in meshes) _Ground.Append(part);
             }
             else if (meshGround is null && ground is SubD subD)
             {
@@ -306,7 +309,10 @@ namespace BellaNex.CustomObjectClasses
             else if (meshGround is null && ground is Brep brep)
             {
                 var meshingParams = MeshingParameters.FastRenderMesh;
-                _Ground = Mesh.CreateFromBrep(brep, meshingParams)[0];
+                Mesh[] meshes = Mesh.CreateFromBrep(brep, meshingParams);
+                if (meshes == null || meshes.Length == 0) throw new ArgumentException("Ground Brep could not be meshed.");
+                _Ground = new Mesh();
+                foreach (Mesh part in meshes) _Ground.Append(part);
             }
             else if (meshGround is null && ground is SubD subD)
             {

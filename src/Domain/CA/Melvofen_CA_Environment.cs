@@ -92,7 +92,8 @@ public class Melvofen_CA_Environment
                 if (breps is null || breps.Length == 0)
                     throw new ArgumentException("Could not create mesh from Brep ground geometry.");
         
-                _Ground = breps[0]; // Take the first mesh
+                _Ground = new Mesh();
+                foreach (Mesh part in breps) _Ground.Append(part);
                 break;
 
             case SubD subd:
@@ -161,7 +162,8 @@ public class Melvofen_CA_Environment
                 if (breps is null || breps.Length == 0)
                     throw new ArgumentException("Could not create mesh from Brep ground geometry.");
 
-                _Ground = breps[0];
+                _Ground = new Mesh();
+                foreach (Mesh part in breps) _Ground.Append(part);
                 break;
 
             case SubD subd:

@@ -58,7 +58,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
         /// <param name="ground">Ground geometry (Mesh, Surface, Brep, or SubD) that will be converted to mesh</param>
         /// <param name="obstacleGeometry">List of obstacle geometry that agents will avoid</param>
         /// <param name="milieuDefaults">Milieu defaults containing ground mesh generation parameters</param>
-        /// <exception cref="ArgumentException">Thrown when ground geometry type is not supported</exception>
+        /// <exception cref="ArgumentException">Thrown when ground geometry type is not supported, or a Brep ground cannot be meshed</exception>
         public Melvofen_CA_Environment(double sociability, GeometryBase ground, List<GeometryBase> obstacleGeometry, Melvofen_CA_MilieuDefaults milieuDefaults)
         {
             _Sociability = sociability;
@@ -82,7 +82,10 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
                 else if (_groundRaw is Brep brep)
                 {
                     MeshingParameters _mshPara = MeshingParameters.FastRenderMesh;
-                    _Ground = Mesh.CreateFromBrep(brep, _mshPara)[0];
+                    Mesh[] _meshes = Mesh.CreateFromBrep(brep, _mshPara);
+                    if (_meshes == null || _meshes.Length == 0) throw new ArgumentException("Ground Brep could not be meshed");
+                    _Ground = new Mesh();
+                    foreach (Mesh _part in _meshes) _Ground.Append(_part);
                 }
                 else if (_groundRaw is SubD subD)
                 {
@@ -321,7 +324,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
         /// <param name="sociability">Sociability level (0.0 = antisocial, 1.0 = highly social)</param>
         /// <param name="ground">Ground geometry (Mesh, Surface, Brep, or SubD) that will be converted to mesh</param>
         /// <param name="milieuDefaults">Milieu defaults containing ground mesh generation parameters</param>
-        /// <exception cref="ArgumentException">Thrown when ground geometry type is not supported</exception>
+        /// <exception cref="ArgumentException">Thrown when ground geometry type is not supported, or a Brep ground cannot be meshed</exception>
         [Obsolete("v1.0.1: Use the constructor with ground and milieuDefaults parameters instead.")]
         public Melvofen_CA_Environment(double sociability, GeometryBase ground, Melvofen_CA_MilieuDefaults milieuDefaults)
         {
@@ -342,7 +345,10 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
             else if (_groundRaw is Brep brep)
             {
                 MeshingParameters _mshPara = MeshingParameters.FastRenderMesh;
-                _Ground = Mesh.CreateFromBrep(brep, _mshPara)[0];
+                Mesh[] _meshes = Mesh.CreateFromBrep(brep, _mshPara);
+                if (_meshes == null || _meshes.Length == 0) throw new ArgumentException("Ground Brep could not be meshed");
+                _Ground = new Mesh();
+                foreach (Mesh _part in _meshes) _Ground.Append(_part);
             }
             else if (_groundRaw is SubD subD)
             {
