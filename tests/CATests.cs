@@ -71,6 +71,24 @@ namespace BellaNex.Tests
             Assert.Equal(new Point3d(15, 6, 0), ((Mesh)Get(environment, "_Ground")).GetBoundingBox(true).Max);
         }
 
+        [Theory]
+        [InlineData(30.0, true)]
+        [InlineData(80.0, false)]
+        public void AgentsMeetOnlyNearTheirAge(double otherAge, bool meet)
+        {
+            // two moving agents of one sociability in a sociable environment: the first of age 30 tries to meet the second
+            var c = CAChain.Build(2, 200);
+            object simulation = Output(c.Compile, 1).Single();
+            var agents = (IList)Get(simulation, "_AgentInstancesList");
+            Set(Get(agents[0], "_Characteristics"), "_Age", 30.0);
+            Set(Get(agents[1], "_Characteristics"), "_Age", otherAge);
+            Set(Get(agents[1], "_Characteristics"), "_Sociability", Get(Get(agents[0], "_Characteristics"), "_Sociability"));
+            Set(Get(agents[1], "_State"), "_CurrentStatus", Enum.Parse(Plugin.GetType("AgentStatus"), "Moving"));
+            Set(Get(simulation, "_Environment"), "_Sociability", 1.0);
+            object modified = Activator.CreateInstance(typeof(HashSet<>).MakeGenericType(agents[0].GetType()));
+            Assert.Equal(meet, Call(agents[0], "TryInteract", agents, Get(simulation, "_Environment"), Get(simulation, "_SimulationDefaults"), modified));
+        }
+
         [Fact]
         public void CompileCreatesTheAgentsOfEachAgentType()
         {

@@ -136,7 +136,7 @@ namespace BellaNex.Domain.CA {
                 if (modifiedAgents.Contains(resAgent) || resAgent._State._CurrentStatus != AgentStatus.Moving || _History._PreviouslyInteractedAgents.Contains(resAgent)) continue;
 
                 // Additional Filter 
-                if (Math.Abs(age - resAgent._Characteristics._Age) > EasingMapper.Map(agentSimParams._AgeInfluence, double.Epsilon, 200, Int32.MaxValue, Int32.MaxValue, EasingMapper.Linear)) continue;
+                if (Math.Abs(age - resAgent._Characteristics._Age) > EasingMapper.Map(agentSimParams._AgeInfluence, ConstantSource.d(0), ConstantSource.d(8), ConstantSource.d(34), ConstantSource.d(29), EasingMapper.Linear)) continue;
 
 
                 var betha = resAgent._Characteristics._Sociability;
