@@ -58,7 +58,7 @@ namespace BellaNex.CustomObjectClasses
         {
             Melvofen_CA_Program randomGate = agentType._Gates[_Rnd.Next(0, agentType._Gates.Count)];
             Rhino.Geometry.Point3d _location = randomGate._Location;
-            int _face = groundMesh.ClosestMeshPoint(_location, 0.000001f).FaceIndex;
+            int _face = groundMesh.ClosestMeshPoint(_location, 0.0).FaceIndex;
             Melvofen_CA_Program finalGate = randomGate;
             finalGate._Face = _face;
             return finalGate;
@@ -80,7 +80,7 @@ namespace BellaNex.CustomObjectClasses
                     try
                     {
                         Rhino.Geometry.Point3d point = targets[i]._Location;
-                        int face = groundMesh.ClosestMeshPoint(point, 0.000001f).FaceIndex;
+                        int face = groundMesh.ClosestMeshPoint(point, 0.0).FaceIndex;
                         if (point != gate._Location)
                         {
                             Melvofen_CA_Program finalTarget = targets[i];
