@@ -220,12 +220,6 @@ namespace BellaNex.CustomObjectClasses
             }
 
             Melvofen_CA_Simulation clone = new Melvofen_CA_Simulation(clonedCells, clonedAgents, clonedEnvironment, clonedPrograms, _Seed, _SimulationDefaults);
-            using (Dictionary<int, List<Melvofen_CA_AgentInstance>>.KeyCollection.Enumerator keyEnumerator = clonedAgents.Keys.GetEnumerator())
-                while (keyEnumerator.MoveNext())
-                {
-                    int cellIndex = keyEnumerator.Current;
-                    clone._AgentInstancesList.AddRange(clonedAgents[cellIndex]);
-                }
             return clone;
         }
 

@@ -243,11 +243,6 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
             Melvofen_CA_Simulation simCopy = new Melvofen_CA_Simulation(groundDictionaryCopy, agentInstancesCopy, environmentCopy,
                 programsCopyList, this._Seed, _SimulationDefaults);
 
-            foreach (int i in agentInstancesCopy.Keys)
-            {
-                simCopy._AgentInstancesList.AddRange(agentInstancesCopy[i]);
-            }
-
             return simCopy;
         }
 
