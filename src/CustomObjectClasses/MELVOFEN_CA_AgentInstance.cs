@@ -94,7 +94,7 @@ namespace BellaNex.CustomObjectClasses
 
                 var ageDifference = Math.Abs(currentAge - movingAgent._Characteristics._Age);
 
-                if (ageDifference > EasingMapper.Map(simulationDefaults._AgeInfluence, 0,300, 0,00, EasingMapper.Linear)) continue;
+                if (ageDifference > EasingMapper.Map(simulationDefaults._AgeInfluence, ConstantSource.d(0), ConstantSource.d(8), ConstantSource.d(34), ConstantSource.d(29), EasingMapper.Linear)) continue;
 
                 var currentPreferedSociability = NumericalOperations.SIV(currentSociability);
 
