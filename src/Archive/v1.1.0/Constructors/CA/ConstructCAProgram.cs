@@ -37,7 +37,7 @@ namespace BellaNex.Archive.v1._1._0.Constructors.CA
             _id_ProgramName = pManager.AddTextParameter("Name", "Name", "The name of this CA program.", GH_ParamAccess.item, "");
             _id_ProgramDuration = pManager.AddIntervalParameter("Executable Range", "Executable Range", "The total runtime of the program. Range that is not within the specified range will be skipped.", GH_ParamAccess.item, new Interval(1, 100));
 
-            _id_Agents = pManager.AddGenericParameter("Agent Types", "Agent Types", "Each agent type needs to be in conjunction with their weighting file.", GH_ParamAccess.item);
+            _id_Agents = pManager.AddGenericParameter("Location", "Location", "The location of this CA program: a point, curve or brep.", GH_ParamAccess.item);
 
             _id_Attributes = pManager.AddGenericParameter("Attributes", "Attributes", "Attributes file for the admission of agents at certain timestamps. These attributes have a greater priority than the weigthings file.", GH_ParamAccess.item);
             pManager[_id_Attributes].Optional = true;
@@ -102,7 +102,7 @@ namespace BellaNex.Archive.v1._1._0.Constructors.CA
 
             if (_agents == null || !_agents.IsValid)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Please provide at least one weightings file for at least one agent type.");
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Please provide the location of your program as a point, curve or brep.");
                 return;
             }
 
