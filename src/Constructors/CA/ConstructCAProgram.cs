@@ -39,7 +39,7 @@ namespace BellaNex.Constructors.CA
             pLabel = pManager.AddTextParameter(
                 "Label",
                 "Label",
-                "Name for this CA program (optional).",
+                "Name for this CA program.",
                 GH_ParamAccess.item,
                 ""
             );
