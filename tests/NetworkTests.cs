@@ -81,6 +81,12 @@ namespace BellaNex.Tests
             GH_Document.SetPersistentData(program.Params.Input[1], new Interval(75, 125));
             doc.NewSolution(false);
             Assert.Contains("Not a valid maximumSpawningRange.", program.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+
+            var byDefault = Add(doc, new ConstructNetworkProgram()); // the default spawning rate is within 0 and 1
+            GH_Document.SetPersistentData(byDefault.Params.Input[0], "Spawn");
+            GH_Document.SetPersistentData(byDefault.Params.Input[2], new Point3d(0, 0, 0));
+            doc.NewSolution(false);
+            Assert.Single(Output(byDefault, 0));
         }
 
         [Fact]

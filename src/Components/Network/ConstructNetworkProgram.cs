@@ -44,8 +44,8 @@ public class ConstructNetworkProgram : Melvofen_ComponentTemplate
         _networkDescriptionInput = pManager.AddTextParameter("Network Description", "Network Description",
             "The Network Description as a string.", GH_ParamAccess.item, "");
 
-        _minMaxSpawningRangeInput = pManager.AddIntervalParameter("Spawning Rate", "Spawning Rate", "The minimum and maximum spawning rate in ms.",
-            GH_ParamAccess.item, new Interval(75, 125));
+        _minMaxSpawningRangeInput = pManager.AddIntervalParameter("Spawning Rate", "Spawning Rate", "The minimum and maximum spawning rate, within 0 to 1.",
+            GH_ParamAccess.item, new Interval(0, 1));
 
         _boundariesInput = pManager.AddPointParameter("Boundaries Area", "Boundaries Area",
             "A rectangular area defining the maximum boundaries for the simulation.", GH_ParamAccess.item);
