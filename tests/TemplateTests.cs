@@ -56,6 +56,17 @@ namespace BellaNex.Tests
         }
 
         [Fact]
+        public void TheLastEntryOfTheResponseDropDownPicksTheLastResponseProfile()
+        {
+            var (doc, rules) = Ruleset("QuadIn");
+            Solve(doc, rules);
+            Click(rules, "_buttonBounds", 1);
+            Set(rules.Attributes, "_scrollPosition", 1000f); // scrolled to the end
+            Click(rules, "_optionBounds", 1, ((List<List<string>>)Get(rules.Attributes, "_contents"))[1].Count - 1);
+            Assert.Equal("ColorRamp", Get(rules, "_inputOutQueue"));
+        }
+
+        [Fact]
         public void WriteAndReadKeepTheDropDownsChoice()
         {
             var (doc, rules) = Ruleset("QuadIn");

@@ -79,7 +79,7 @@ namespace BellaNex.Components.Common
             new List<List<string>>()
             {
                 _queueLoadFormulaMethods,
-                _queueLoadFormulas,
+                _queueLoadFormulas.GetRange(0, _responseProfiles.Count),
                 easingNames
             },
             new List<string>()
