@@ -149,6 +149,8 @@ namespace BellaNex.Tests
             Assert.Equal(new object[] { new Point3d(1, 2, 0), new Point3d(3, 4, 0) }, Output(c, 1));
             Assert.Equal(new object[] { 0.0, 1.0 }, Output(c, 2));
             Assert.Equal(new object[] { 0.7 }, Output(c, 4));
+            // the outputs follow the fields: the canvas offers to insert or remove none by hand
+            Assert.False(c.CanInsertParameter(GH_ParameterSide.Output, 5) || c.CanRemoveParameter(GH_ParameterSide.Output, 4));
         }
 
         [Fact]

@@ -187,12 +187,12 @@ namespace BellaNex.Auxillary
 
         public bool CanInsertParameter(GH_ParameterSide side, int index)
         {
-            return side == GH_ParameterSide.Output;
+            return false;
         }
 
         public bool CanRemoveParameter(GH_ParameterSide side, int index)
         {
-            return side == GH_ParameterSide.Output;
+            return false;
         }
 
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)

@@ -209,12 +209,12 @@ namespace BellaNex.Components.Common
         #region IGH_VariableParameterComponent
         public bool CanInsertParameter(GH_ParameterSide side, int index)
         {
-            return side == GH_ParameterSide.Output;
+            return false;
         }
 
         public bool CanRemoveParameter(GH_ParameterSide side, int index)
         {
-            return side == GH_ParameterSide.Output;
+            return false;
         }
 
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)

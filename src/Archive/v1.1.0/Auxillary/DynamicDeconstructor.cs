@@ -175,12 +175,12 @@ namespace BellaNex.Archive.v1._1._0.Auxillary
 
         public bool CanInsertParameter(GH_ParameterSide side, int index)
         {
-            return side == GH_ParameterSide.Output;
+            return false;
         }
 
         public bool CanRemoveParameter(GH_ParameterSide side, int index)
         {
-            return side == GH_ParameterSide.Output;
+            return false;
         }
 
         public IGH_Param CreateParameter(GH_ParameterSide side, int index)
