@@ -381,11 +381,6 @@ namespace BellaNex.CustomObjectClasses
 
             var simulation = new Melvofen_Network_Simulation(_PathNetwork, newAgentInstances, agentEnvironment, programs, _Seed, _SimulationDefaults);
 
-            foreach (var key in newAgentInstances.Keys)
-            {
-                simulation._AgentInstancesList.AddRange(newAgentInstances[key]);
-            }
-
             return simulation;
         }
 

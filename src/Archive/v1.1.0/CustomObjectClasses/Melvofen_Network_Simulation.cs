@@ -324,8 +324,6 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
             Melvofen_Network_Environment environmentForConstructor = _Environment.Copy();
 
             Melvofen_Network_Simulation simulation = new Melvofen_Network_Simulation(_PathNetwork, agentsNew, environmentForConstructor, programsForConstructor, _Seed, _SimulationDefaults);
-            foreach (Point3d key in agentsNew.Keys)
-                simulation._AgentInstancesList.AddRange(agentsNew[key]);
 
             return simulation;
         }
