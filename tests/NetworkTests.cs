@@ -116,6 +116,16 @@ namespace BellaNex.Tests
         }
 
         [Fact]
+        public void ACopiedProgramStaysAGateAndATarget()
+        {
+            var spawn = Program("Spawn", 0, 0);
+            Set(spawn, "IsGate", true);
+            Set(spawn, "IsTarget", true);
+            var copy = new Melvofen_Network_Program(spawn);
+            Assert.True((bool)Get(copy, "IsGate") && (bool)Get(copy, "IsTarget"));
+        }
+
+        [Fact]
         public void CompileWithoutCurvesGivesItsOwnMessage()
         {
             var doc = new GH_Document();

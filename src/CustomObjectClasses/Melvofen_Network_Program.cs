@@ -22,6 +22,8 @@ namespace BellaNex.CustomObjectClasses
             _SociabilityRange = program._SociabilityRange;
             _Sociability = program._Sociability;
             _Location = program._Location;
+            _Gate = program._Gate;
+            _Target = program._Target;
             _AttributesDefaults = program._AttributesDefaults;
         }
         public Melvofen_Network_Program(string name, Interval sociability, Point3d location, Melvofen_Network_AttributesDefaults attributesDefaults)

@@ -41,6 +41,8 @@ namespace BellaNex.Domain.Network
             this.SociabilityRange = program.SociabilityRange;
             this._Sociability = program._Sociability;
             this._Location = program._Location;
+            this.IsGate = program.IsGate;
+            this.IsTarget = program.IsTarget;
             this._AttributesDefaults = program._AttributesDefaults;
             this._Rulesets = new List<Melvofen_Ruleset>();
             foreach (var ruleset in program._Rulesets)

@@ -28,6 +28,8 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
             _Name = program._Name;
             SociabilityRange = program.SociabilityRange;
             _Location = program._Location;
+            IsGate = program.IsGate;
+            IsTarget = program.IsTarget;
         }
         public Melvofen_Network_Program(string name, Interval sociability, Point3d location, Melvofen_Network_AttributesDefaults attributesDefaults)
         {
