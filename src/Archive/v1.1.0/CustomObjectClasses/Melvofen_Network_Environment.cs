@@ -197,7 +197,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
                 var _DivisionCount = (int)Math.Round(temp_line_curve.GetLength() / agentStepSize);
                 if (_DivisionCount > 0)
                 {
-                    var _IntervalList = temp_line_curve.DivideByCount(_DivisionCount, true);
+                    var _IntervalList = temp_line_curve.DivideByCount(_DivisionCount, false);
                     if (_IntervalList != null)
                     {
 
