@@ -380,7 +380,12 @@ namespace BellaNex.UIUX
         // X (local) koordinatını karaktere çevir
         private int GetClickPosition(PointF location)
         {
-            float padding = _textPadding;
+            float padding = _textAlignment switch
+            {
+                TextAlignment.Center => (Width - _customFont.MeasureString(_Text).Width) / 2,
+                TextAlignment.Right => Width - _customFont.MeasureString(_Text).Width - _textPadding,
+                _ => _textPadding
+            };
             float clickX = location.X - padding;
             int position = 0;
             float x = 0;

@@ -219,7 +219,11 @@ namespace BellaNex.Archive.v1._1._0.UIUX {
         }
         private int GetMouseTextPosition(PointF location) {
             int textPos = 0;
-            float xPos = textLeftPadding;
+            float xPos = textAlignment switch {
+                TextAlignment.Center => (Width - textFont.MeasureString(textValue).Width) / 2,
+                TextAlignment.Right => Width - textFont.MeasureString(textValue).Width - textLeftPadding,
+                _ => textLeftPadding
+            };
 
             foreach (var letter in textValue) {
 
