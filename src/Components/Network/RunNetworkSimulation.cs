@@ -310,6 +310,7 @@ namespace BellaNex.Components.Network
         }
         private void StopCallback ( g.GH_Document document )
         {
+            IsRunning = false;
             ResetSimulation();
             AttachContext(DashboardView.Idle);
             ExpireSolution(false);
