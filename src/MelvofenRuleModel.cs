@@ -44,7 +44,7 @@ internal static partial class ResponseCalculator
             else normalDelta += delta;
         }
 
-        adjustment = new Position2D(Normalize(warningDelta), Normalize(normalDelta));
+        adjustment = new Position2D(Normalize(normalDelta), Normalize(warningDelta));
         rejectionReason = null;
         return true;
     }

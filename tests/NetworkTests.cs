@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BellaNex.Components.Network;
 using BellaNex.Defaults.Network;
+using BellaNex.Domain.Common;
 using BellaNex.Domain.Network;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
@@ -26,9 +27,9 @@ namespace BellaNex.Tests
         private static Melvofen_Network_Program Program(string name, double x, double y) =>
             new Melvofen_Network_Program(name, new Interval(0.2, 0.6), new Point3d(x, y, 0), new Melvofen_Network_AttributesDefaults("meter"));
 
-        private static Melvofen_Network_AgentType AgentType(Melvofen_Network_Program gate, Melvofen_Network_Program target, int count) =>
+        private static Melvofen_Network_AgentType AgentType(Melvofen_Network_Program gate, Melvofen_Network_Program target, int count, List<Melvofen_Ruleset> rulesets = null) =>
             new Melvofen_Network_AgentType("Walkers", new Interval(0.2, 0.8), count, new List<Melvofen_Network_Program> { gate },
-                new List<Melvofen_Network_Program> { target }, new Melvofen_Network_BehaviorDefaults("meter"), new Melvofen_Network_SociabilityDefaults("meter"));
+                new List<Melvofen_Network_Program> { target }, new Melvofen_Network_BehaviorDefaults("meter"), new Melvofen_Network_SociabilityDefaults("meter"), rulesets);
 
         private static T Add<T>(GH_Document doc, T component) where T : GH_Component
         {
@@ -37,7 +38,7 @@ namespace BellaNex.Tests
         }
 
         // Create Network over the curves, two programs and one agent type of the given count, compiled with seed 7.
-        private static CompileNetworkSimulation Compile(GH_Document doc, IEnumerable<Curve> curves, Point3d spawn, Point3d exit, int count = 1)
+        private static CompileNetworkSimulation Compile(GH_Document doc, IEnumerable<Curve> curves, Point3d spawn, Point3d exit, int count = 1, List<Melvofen_Ruleset> rulesets = null)
         {
             var env = Add(doc, new ConstructNetworkEnvironment());
             GH_Document.SetPersistentData(env.Params.Input[1], curves.Cast<object>().ToArray());
@@ -45,7 +46,7 @@ namespace BellaNex.Tests
             var target = Program("Exit", exit.X, exit.Y);
             var compile = Add(doc, new CompileNetworkSimulation());
             GH_Document.SetPersistentData(compile.Params.Input[0], true);
-            GH_Document.SetPersistentData(compile.Params.Input[1], AgentType(gate, target, count));
+            GH_Document.SetPersistentData(compile.Params.Input[1], AgentType(gate, target, count, rulesets));
             GH_Document.SetPersistentData(compile.Params.Input[2], gate, target);
             compile.Params.Input[3].AddSource(env.Params.Output[0]);
             GH_Document.SetPersistentData(compile.Params.Input[4], 7);
@@ -103,6 +104,20 @@ namespace BellaNex.Tests
             Assert.Contains("Path network: 6 nodes, 6 segments", remarks);
             // the diagonal (length 31) beats the way round by the side corridor (length 35)
             Assert.Contains(remarks, r => r.StartsWith("Path network: shortest path 'Spawn' -> 'Exit'") && r.Contains("8,10,0") && r.EndsWith("(length 31)"));
+        }
+
+        [Fact]
+        public void ARulesetOfTheAgentTypeAdjustsTheVelocityOfItsAgentsAndNotTheirSociability()
+        {
+            // 0.9 lies 0.8 of the way from the optimum 0.5 to the range's end, where the profile raises: at influence 0.5, 0.4
+            var ruleset = new Melvofen_Ruleset("Noise", 0.9, new Interval(0, 1), 0.5, 0.5, "Linear", "Linear", Melvofen_RulesetResponseProfile.LowDecreaseHighIncrease);
+            var doc = new GH_Document();
+            var compile = Compile(doc, Corridors, new Point3d(0, 0, 0), new Point3d(20, 15, 0), rulesets: new List<Melvofen_Ruleset> { ruleset });
+            doc.NewSolution(false);
+
+            var characteristics = Get(Assert.Single(Output(compile, 0)), "_Characteristics");
+            Assert.Equal(0.4, (double)Get(characteristics, "Margin"), 9);
+            Assert.Equal(0.0, (double)Get(characteristics, "Offset"));
         }
 
         [Fact]
@@ -192,6 +207,9 @@ namespace BellaNex.Tests
             doc.SolveUntilIdle();
             Assert.StartsWith("Finished after", Output(run, 1).Single().ToString());
             Assert.Equal(exit, Assert.Single(Locations(Output(run, 0).Single())));
+
+            Click(run, "more_Record").SolveUntilIdle(); // the stop button
+            Assert.StartsWith("Stopped", Output(run, 1).Single().ToString());
         }
     }
 }
