@@ -119,6 +119,9 @@ namespace BellaNex.Tests
                 Assert.Equal("1" + (2 + i), boxes[i].Text);
                 Assert.Equal(12 + i, Get(cache, settings[i]));
             }
+            // Shift with a digit types its symbol, which the filter rejects as well
+            Call(boxes[0], "OnKeyDown", new Eto.Forms.KeyEventArgs(Eto.Forms.Keys.D3 | Eto.Forms.Keys.Shift, Eto.Forms.KeyEventType.KeyDown, '#'));
+            Assert.Equal("12", boxes[0].Text);
         }
 
         [Fact]

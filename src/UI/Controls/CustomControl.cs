@@ -87,14 +87,14 @@ namespace BellaNex.UI.Controls
         internal static bool GetPrintableChar(Eto.Forms.KeyEventArgs e, out char c)
         {
             c = '\0';
-            if (e.Key >= Eto.Forms.Keys.A && e.Key <= Eto.Forms.Keys.Z)
+            if (e.KeyChar is char k && k != '\0' && !char.IsControl(k))
+                c = k;
+            else if (e.Key >= Eto.Forms.Keys.A && e.Key <= Eto.Forms.Keys.Z)
                 c = (char)('a' + (e.Key - Eto.Forms.Keys.A));
             else if (e.Key >= Eto.Forms.Keys.D0 && e.Key <= Eto.Forms.Keys.D9)
                 c = (char)('0' + (e.Key - Eto.Forms.Keys.D0));
             else if (e.Key == Eto.Forms.Keys.Space)
                 c = ' ';
-            else if (e.KeyChar is char k && k != '\0' && !char.IsControl(k))
-                c = k;
             return c != '\0';
         }
 
