@@ -240,7 +240,7 @@ namespace BellaNex.Components.Common
         
         public void VariableParameterMaintenance()
         {
-            if (Params.Input.Count != tParamsCopy.Count)
+            if (Params.Input.Count != tParamsCopy?.Count)
                 Log.Log("Number of parameters does not match!", "Maintenance Incongruence");
             else
             {
