@@ -101,6 +101,7 @@ namespace BellaNex.Tests
             Solve(doc);
             Assert.Single(c.Params.Input);
             Assert.Contains(c.RuntimeMessages(GH_RuntimeMessageLevel.Remark), m => m.Contains("Click Construct"));
+            c.VariableParameterMaintenance(); // as Grasshopper calls it after reading a document, before any click
 
             Click(c, "buttonBounds");
             Solve(doc);
@@ -151,6 +152,12 @@ namespace BellaNex.Tests
             Assert.Equal(new object[] { 0.7 }, Output(c, 4));
             // the outputs follow the fields: the canvas offers to insert or remove none by hand
             Assert.False(c.CanInsertParameter(GH_ParameterSide.Output, 5) || c.CanRemoveParameter(GH_ParameterSide.Output, 4));
+        }
+
+        [Fact]
+        public void CleanTextTurnsANegativeZeroIntoZeroAndKeepsASmallNegativeNumber()
+        {
+            Assert.Equal("0.000 -0.0005", Call(typeof(BellaNex.Infrastructure.Serialization.DataHandling), "CleanText", " -0.000 -0.0005 "));
         }
 
         [Fact]

@@ -42,7 +42,7 @@ namespace BellaNex.Infrastructure.Serialization
         {
             if (!string.IsNullOrEmpty(input))
             {
-                string output = input.Replace("-0.000", "");
+                string output = input;
                 string pattern = @"(?<=^|\s)-0(?=\.000\b)";
                 output = Regex.Replace(output, pattern, "0");
                 return output.Trim();
