@@ -36,6 +36,7 @@ namespace BellaNex.CustomObjectClasses
                 _CurrentVelocity = new Vector3d(this._CurrentVelocity),
                 _Plane = new Plane(this._Plane),
                 _PointA = new Point3d(this._PointA),
+                _PointB = new Point3d(this._PointB),
                 _IndexPair = new Tuple<int,int>(this._IndexPair.Item1, this._IndexPair.Item2),
                 _Counter = this._Counter
             };
