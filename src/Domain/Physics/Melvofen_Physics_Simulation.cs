@@ -110,7 +110,7 @@ namespace BellaNex.Domain.Physics
                 return false;
 
             // cached as currentTarget
-            Point3d currentTarget = agentInstance._Characteristics.Path.Last();
+            Point3d currentTarget = agentInstance._Characteristics.Path[0];
 
             bool goalMatches = agentInstance._State.Destination == currentTarget;
             if (!goalMatches)
