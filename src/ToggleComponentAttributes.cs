@@ -160,8 +160,8 @@ internal class ToggleComponentAttributes : GH_ComponentAttributes
             graphics.DrawPath(outlineColorCurrent, controlRecord);
 
             //Play triangle
-            PointF firstPointKvS = new PointF(RunSimulationBtn.Left + 26, RunSimulationBtn.Top + 4);
-            PointF secondPointKvS = new PointF(RunSimulationBtn.Left + 26, RunSimulationBtn.Bottom - 4);
+            PointF firstPointKvS = new PointF(RunSimulationBtn.Left + 10, RunSimulationBtn.Top + 4);
+            PointF secondPointKvS = new PointF(RunSimulationBtn.Left + 10, RunSimulationBtn.Bottom - 4);
             PointF thirdPointKvS = new PointF(RunSimulationBtn.Right - 1, (RunSimulationBtn.Top + RunSimulationBtn.Bottom) / 2);
             PointF[] triangleController = {
                         firstPointKvS, secondPointKvS, thirdPointKvS,
@@ -348,6 +348,15 @@ internal class ToggleComponentAttributes : GH_ComponentAttributes
                 SettingsBtnHighlight = false;
                 Owner.OnDisplayExpired(false);
                 SettingsBtnAction();
+                return GH_ObjectResponse.Release;
+            }
+            // A release off the pressed button clears its pressed state without its action
+            if (ButtonOptionsPressedList.Contains(true) || RunSimulationBtnPressed || StopSimulationBtnPressed || SettingsBtnPressed)
+            {
+                for (int i = 0; i < ButtonOptionsPressedList.Count; i++)
+                    ButtonOptionsPressedList[i] = false;
+                RunSimulationBtnPressed = StopSimulationBtnPressed = SettingsBtnPressed = false;
+                Owner.OnDisplayExpired(false);
                 return GH_ObjectResponse.Release;
             }
         }
