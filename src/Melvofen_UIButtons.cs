@@ -369,6 +369,15 @@ internal class ComponentButtonAttributes : GH_ComponentAttributes
                 }
             }
 
+            // A release off the pressed button clears its pressed state without its action
+            if (this.boolListOne.Contains(true) || this.ZoomROIPressed || this.MimicPressed || this.ZoomEnsemblePressed)
+            {
+                for (int index = 0; index < this.boolListOne.Count; ++index)
+                    this.boolListOne[index] = false;
+                this.ZoomROIPressed = this.MimicPressed = this.ZoomEnsemblePressed = false;
+                this.Owner.OnDisplayExpired(false);
+                return GH_ObjectResponse.Release;
+            }
         }
         return base.RespondToMouseUp(sender, e);
     }
