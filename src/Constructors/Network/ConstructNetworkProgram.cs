@@ -43,7 +43,7 @@ namespace BellaNex.Constructors.Network
 
             // Target ID Param
             targetNodeIDParam = pManager.AddTextParameter("Target Node IDs", "Target", "Specifies the IDs this node points to.",
-                GH_ParamAccess.item, "1");
+                GH_ParamAccess.list, "1");
 
             // LED Interval Param Indices
             hexColor1Param = pManager.AddIntervalParameter("Hex Colors 1", "Hex1", "Accepts a pair of hex values, example (0xFF, 0x00). First is on, second is off.",
