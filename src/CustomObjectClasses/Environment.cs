@@ -185,8 +185,8 @@ namespace BellaNex.CustomObjectClasses
 
                 bool contained = mpFaceIndex == thisCellIndex;
 
-                // Add the program's sociability to the cell's sociability
-                tempCell._Sociability += programs[i]._Sociability;
+                // Add the program's sociability to the cell that holds it
+                if (contained) tempCell._Sociability += programs[i]._Sociability;
 
                 if (contained)
                 {
