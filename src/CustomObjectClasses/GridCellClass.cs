@@ -32,6 +32,7 @@ namespace BellaNex.CustomObjectClasses
         private Color GetColorByValue(int value, int min, int max, List<Color> colorList)
         {
             int numberOfColors = colorList.Count;
+            if (max == min) return colorList[numberOfColors - 1];
             double range = (max - min) / (double) numberOfColors;
             int index = (int) Math.Min((value - min) / range, numberOfColors - 1);
 
