@@ -187,13 +187,13 @@ namespace BellaNex.Archive.v1._1._0.Templates
 
                 switch (settings)
                 {
-                    case ComponentSettings.CellularAutomaton:
+                    case ComponentSettings.Network:
                         client.SaveFootpath<Melvofen_Network_SimulationData>(owner.networkData, owner.statusText);
                         break;
-                    case ComponentSettings.Physics:
+                    case ComponentSettings.CellularAutomaton:
                         client.SaveFootpath<Melvofen_CA_SimulationData>(owner.agentData, owner.statusText);
                         break;
-                    case ComponentSettings.Unspecified:
+                    case ComponentSettings.Physics:
                         client.SaveFootpath<Melvofen_Physics_SimulationData>(owner.physicsData, owner.statusText);
                         break;
                     default:
