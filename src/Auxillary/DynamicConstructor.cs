@@ -138,7 +138,7 @@ namespace BellaNex.Auxillary
 
         private void DynamicParameterMaintenanceHelper_UnregisterExcessParameters()
         {
-            for (int i = 0; i < Params.Input.Count; i++)
+            for (int i = Params.Input.Count - 1; i >= 0; i--)
             {
                 Params.UnregisterInputParameter(Params.Input[i]);
             }
