@@ -330,6 +330,7 @@ namespace BellaNex.CustomObjectClasses
                 if (minimumWeight <= 0) minimumWeight = Mathematics.DefaultSI;// Ensures we don't get any negative numbers 
 
                 pathLengths[propogationKey] = Math.Max(border, minimumWeight);
+                pathLengths[new Tuple<Point3d, Point3d>(currentCurve.PointAtEnd, currentCurve.PointAtStart)] = pathLengths[propogationKey];
             });
             #endregion
         }

@@ -412,6 +412,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
                 if (minWeight <= 0)
                     minWeight = 0.0001;
                 EdgeWeights[weight_Curve] = Math.Max(maxWeight, minWeight);
+                EdgeWeights[new Tuple<Point3d, Point3d>(curve.PointAtEnd, curve.PointAtStart)] = EdgeWeights[weight_Curve];
             });
         }
 
