@@ -53,7 +53,7 @@ namespace BellaNex.CustomObjectClasses
             bool isChanged = false;
 
             if (oldList == null || oldList.Count == 0)
-                isChanged = true;
+                return true;
 
             if (oldList.Count != newList.Count)
             {
