@@ -185,11 +185,11 @@ namespace BellaNex.CustomObjectClasses
 
                 bool contained = mpFaceIndex == thisCellIndex;
 
-                // Add the program's sociability to the cell that holds it
-                if (contained) tempCell._Sociability += programs[i]._Sociability;
-
                 if (contained)
                 {
+                    // Add the program's sociability to the cell that holds it
+                    tempCell._Sociability += programs[i]._Sociability;
+
                     // Only an open program makes the cell visitable
                     bool closed = programs[i]._Closed;
 
