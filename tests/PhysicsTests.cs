@@ -240,6 +240,15 @@ namespace BellaNex.Tests
         }
 
         [Fact]
+        public void FallbackPathSearchGivesEachNodeOnceUpToTheTarget()
+        {
+            var nodes = Enumerable.Range(0, 5).Select(x => new Point3d(x, 0, 0)).ToList();
+            var network = new BellaNex.Domain.Common.Melvofen_PathNetwork(Enumerable.Range(0, 4).ToDictionary(i => nodes[i], i => new List<Point3d> { nodes[i + 1] }));
+
+            Assert.Equal(nodes.Skip(1), (List<Point3d>)Call(network, "FindPath", nodes[0], nodes[4]));
+        }
+
+        [Fact]
         public void KdTreeFindsTheNearestPointAndThePointsInARadius()
         {
             var points = new List<Point3d> { new Point3d(0, 0, 0), new Point3d(5, 0, 0), new Point3d(5, 5, 0), new Point3d(9, 1, 0), new Point3d(1, 8, 0) };

@@ -256,7 +256,7 @@ public partial class Melvofen_PathNetwork
 
             path.Reverse();
 
-            curP = closestPoint;
+            curP = cameFromR[closestPoint];
             while (!curP.Equals(Point3d.Unset))
             {
                 if (!curP.Equals(cloudPointEnd))
@@ -266,6 +266,7 @@ public partial class Melvofen_PathNetwork
                 }
                 else
                 {
+                    path.Add(new Tuple<double, Point3d>(f[curP], curP));
                     break;
                 }
             }
