@@ -256,6 +256,18 @@ namespace BellaNex.Tests
             Assert.Equal(System.Drawing.Color.White, Get(cell, "_MeshColor"));
         }
 
+        [Fact]
+        public void DuplicatedGroundCellKeepsItsVisits()
+        {
+            var ground = new Mesh();
+            ground.Vertices.Add(0, 0, 0); ground.Vertices.Add(1, 0, 0); ground.Vertices.Add(1, 1, 0); ground.Vertices.Add(0, 1, 0);
+            ground.Faces.AddFace(0, 1, 2, 3);
+            var cell = new GroundCellClass(ground, 0, 0, 1, 1, new Melvofen_Character());
+            TestHost.Set(cell, "_VisitsCount", 4.0);
+
+            Assert.Equal(4.0, Get(Call(cell, "Duplicate"), "_VisitsCount"));
+        }
+
         // Helpers: internal classes, reached by reflection.
         private static readonly Type Deflate = Plugin.GetType("DeflateTables");
 

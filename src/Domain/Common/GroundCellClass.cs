@@ -143,6 +143,7 @@ public partial class GroundCellClass
             IsReserved = this.IsReserved,
             Capacity = this.Capacity,
             _Visitable = this._Visitable,
+            _VisitsCount = this._VisitsCount,
             Character = this.Character.DuplicateCharacter(),
             WeightSeries = closestCostFromIndexes,
             TickHistory = closestRefIndexFromIndexes
