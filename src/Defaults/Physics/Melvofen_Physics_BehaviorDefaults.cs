@@ -46,7 +46,7 @@ namespace BellaNex.Defaults.Physics
             {
                 _MassDomain = new Interval(40, 100);
                 _HeightDomain = new Interval(51, 79);
-                _BaseVelocityDomain = new Interval(31, 28);
+                _BaseVelocityDomain = new Interval(31, 43);
             }
 
         }
