@@ -166,7 +166,7 @@ namespace BellaNex.CustomObjectClasses
 
                     //Create a bounding box surface around the cellsurface at the appropriate location
                     Surface boundingBoxSurface = Surface.CreateExtrusion(originalEnvironmentCurve, FLOORMODELDEPTH * Vector3d.ZAxis);
-                    boundingBoxSurface.Transform(Transform.Translation(-Vector3d.ZAxis * (CELLSURFACEHEIGHT - FLOORSURFACEHEIGHT)));
+                    boundingBoxSurface?.Transform(Transform.Translation(-Vector3d.ZAxis * (CELLSURFACEHEIGHT - FLOORSURFACEHEIGHT)));
 
                     lock (lockObject)
                     {

@@ -165,7 +165,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
 
                     // Create an extrusion (for bidirectional raycasting)
                     Surface? originalSurface = Surface.CreateExtrusion(originalObstacle, 1 * Vector3d.ZAxis);
-                    originalSurface.Transform(Transform.Translation(-Vector3d.ZAxis * 1));
+                    originalSurface?.Transform(Transform.Translation(-Vector3d.ZAxis * 1));
                     lock (syncLock)
                     {
                         // Check if Extrusion was Created
