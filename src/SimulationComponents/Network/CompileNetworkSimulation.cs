@@ -55,6 +55,7 @@ namespace BellaNex.SimulationComponents.Network
             _networkProgramsIndex = pManager.AddGenericParameter("Network Programs", "Network Programs", "*LIST* // The Programs placed on the Network.", GH_ParamAccess.list);
             
             _maxTripsIndex = pManager.AddGenericParameter("Maximum Number of Trips", "Maximum Number of Trips", "*VOLUME* // Maximum number of trips Agents will take before despawning (renews only either on Goal arrival or during Transition). // Default: Infinite trips", GH_ParamAccess.item);
+            pManager[_maxTripsIndex].Optional = true;
 
             _maximumAgentSpawnIndex = pManager.AddIntegerParameter("Target Agent Number", "Target Agent Number", "*VOLUME* // How many Agents should be in the Simulation at all times. If no Maximum Agent Spawns are given, the number of Agents will stabilize at this amount. // Default: 15", GH_ParamAccess.item, 15);
             
