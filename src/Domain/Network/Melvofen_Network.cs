@@ -40,7 +40,7 @@ namespace BellaNex.Domain.Network
         {
             _Sociability = sociability;
             _InputNetworkCurves = inputCurves;
-            _MilieuDefaults = milieuDefaults;
+            _MilieuDefaults = milieuDefaults ?? new Melvofen_Network_MilieuDefaults();
             _Rulesets = rulesets ?? new List<Melvofen_Ruleset>();
             _ExternalData = externalData ?? new List<Melvofen_ExternalData>();
             Bounds = BoundingBox.Empty;
@@ -68,7 +68,7 @@ namespace BellaNex.Domain.Network
             _Sociability = sociability;
             _InputNetworkCurves = inputCurves;
             Programs = programs;
-            _MilieuDefaults = milieuDefaults;
+            _MilieuDefaults = milieuDefaults ?? new Melvofen_Network_MilieuDefaults();
             _Rulesets = rulesets ?? new List<Melvofen_Ruleset>();
             _ExternalData = externalData ?? new List<Melvofen_ExternalData>();
             Bounds = BoundingBox.Empty;
