@@ -98,7 +98,7 @@ namespace BellaNex.Archive.v1._1._0.Auxillary
 
         public void VariableParameterMaintenance()
         {
-            if (Params.Input.Count != _FunctionList.Count)
+            if (Params.Input.Count != _PropertyList?.Count)
             {
                 SharedLogger.Log("VPM Skippped", "DynamicConstructor");
                 return;
@@ -106,8 +106,8 @@ namespace BellaNex.Archive.v1._1._0.Auxillary
 
             for (int i = 0; i < Params.Input.Count; i++)
             {
-                string paramName = _FunctionList[i].Item1;
-                Type paramType = _FunctionList[i].Item2;
+                string paramName = _PropertyList[i].Item1;
+                Type paramType = _PropertyList[i].Item2;
                 string paramTypeStr = DataHandling.Sanitize(paramName);
 
                 Params.Input[i].Name = paramTypeStr ?? "";

@@ -32,6 +32,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
                 _CurrentLocation = new Point3d(this._CurrentLocation),
                 _CurrentVelocity = new Vector3d(this._CurrentVelocity),
                 Destination = new Point3d(this.Destination),
+                Origin = new Point3d(this.Origin),
                 Orientation = new Plane(this.Orientation),
                 GridCell = new Tuple<int, int>(this.GridCell.Item1, this.GridCell.Item2),
                 GroupId = this.GroupId
