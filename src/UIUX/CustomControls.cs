@@ -99,9 +99,9 @@ namespace BellaNex.UIUX
             bool retValue = false;
 
             // Letters A-Z
-            if (e.Key >= Keys.A && e.Key <= Keys.Z)
+            if (e.Key >= Keys.A && e.Key <= Keys.Z && !e.Control)
             {
-                c = (char)('a' + (e.Key - Keys.A));
+                c = (char)((e.Shift ? 'A' : 'a') + (e.Key - Keys.A));
                 retValue = true;
             }
             // Numbers 0-9 (top row)
