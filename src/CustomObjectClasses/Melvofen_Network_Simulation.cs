@@ -333,10 +333,11 @@ namespace BellaNex.CustomObjectClasses
         private Color GetGradientColor(double value, int minimum, int maximum, List<Color> colors)
         {
             int colorGradients = colors.Count;
+            if (maximum == minimum) return colors[colorGradients - 1];
 
             double groupRange = (double)(maximum - minimum) / (double)colorGradients;
 
-            int gradient = (int)Math.Min((value - minimum) / groupRange, (double)(colorGradients - 1));
+            int gradient = (int)Math.Min(Math.Max((value - minimum) / groupRange, 0.0), (double)(colorGradients - 1));
 
             Color color = colors[gradient];
 
@@ -465,10 +466,11 @@ namespace BellaNex.CustomObjectClasses
         private System.Drawing.Color GetGradientDrawingColor(int value, int minimum, int maximum, List<System.Drawing.Color> colors)
         {
             int colorGradients = colors.Count;
+            if (maximum == minimum) return colors[colorGradients - 1];
 
             double groupRange = (double)(maximum - minimum) / (double)colorGradients;
 
-            int gradient = (int)Math.Min((value - minimum) / groupRange, (double)(colorGradients - 1));
+            int gradient = (int)Math.Min(Math.Max((value - minimum) / groupRange, 0.0), (double)(colorGradients - 1));
 
             System.Drawing.Color color = colors[gradient];
 
