@@ -86,13 +86,18 @@ namespace BellaNex.Constructors.Network
             List<string> targets = new List<string>();
             string hexColor1 = "5183";
             string hexColor2 = "0000";
+            Rhino.Geometry.Interval hexColors = new Rhino.Geometry.Interval(0xFF, 0x00);
             bool active = false;
 
             // Collect params
             DA.GetData(networkProgramParam, ref programID);
             DA.GetData(mainNodeParam, ref mainNode);
             DA.GetDataList(targetNodeIDParam, targets);
-            DA.GetData(hexColor1Param, ref hexColor1);
+            if (DA.GetData(hexColor1Param, ref hexColors))
+            {
+                hexColor1 = ((int)hexColors.T0).ToString("X4");
+                hexColor2 = ((int)hexColors.T1).ToString("X4");
+            }
 
             // Set params
             Melvofen_CA_NetworkProgram program = (Melvofen_CA_NetworkProgram)programID.Value;
