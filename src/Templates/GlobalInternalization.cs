@@ -150,6 +150,13 @@ namespace BellaNex.Templates
 
         private void createDefaultUndoString(GH_Document doc, IGH_DocumentObject obj)
         {
+            //An object grouped on an earlier solution keeps that group
+            foreach (IGH_DocumentObject existing in doc.Objects)
+            {
+                Grasshopper.Kernel.Special.GH_Group existingGroup = existing as Grasshopper.Kernel.Special.GH_Group;
+                if (existingGroup != null && existingGroup.Name == "Internalization" && existingGroup.ObjectIDs.Contains(obj.InstanceGuid)) return;
+            }
+
             //Add item to new group
             Grasshopper.Kernel.Special.GH_Group ghGroup = new Grasshopper.Kernel.Special.GH_Group();
             ghGroup.Name = "Internalization";
