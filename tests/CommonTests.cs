@@ -242,13 +242,19 @@ namespace BellaNex.Tests
             Assert.Equal(new object[] { 1 }, Output(c, 0));
         }
 
-        [Fact]
-        public void GroundCellColourRangeTakesEqualBoundsAndAnEmptyColourList()
+        // One ground cell on a 1 x 1 quad.
+        private static GroundCellClass OneCell()
         {
             var ground = new Mesh();
             ground.Vertices.Add(0, 0, 0); ground.Vertices.Add(1, 0, 0); ground.Vertices.Add(1, 1, 0); ground.Vertices.Add(0, 1, 0);
             ground.Faces.AddFace(0, 1, 2, 3);
-            var cell = new GroundCellClass(ground, 0, 0, 1, 1, new Melvofen_Character());
+            return new GroundCellClass(ground, 0, 0, 1, 1, new Melvofen_Character());
+        }
+
+        [Fact]
+        public void GroundCellColourRangeTakesEqualBoundsAndAnEmptyColourList()
+        {
+            var cell = OneCell();
 
             Call(cell, "ApplyColorRange", new List<System.Drawing.Color> { System.Drawing.Color.Red, System.Drawing.Color.Blue }, 0, 0);
             Assert.Equal(System.Drawing.Color.Blue, Get(cell, "_MeshColor"));
@@ -259,10 +265,7 @@ namespace BellaNex.Tests
         [Fact]
         public void DuplicatedGroundCellKeepsItsVisits()
         {
-            var ground = new Mesh();
-            ground.Vertices.Add(0, 0, 0); ground.Vertices.Add(1, 0, 0); ground.Vertices.Add(1, 1, 0); ground.Vertices.Add(0, 1, 0);
-            ground.Faces.AddFace(0, 1, 2, 3);
-            var cell = new GroundCellClass(ground, 0, 0, 1, 1, new Melvofen_Character());
+            var cell = OneCell();
             TestHost.Set(cell, "_VisitsCount", 4.0);
 
             Assert.Equal(4.0, Get(Call(cell, "Duplicate"), "_VisitsCount"));
