@@ -246,6 +246,10 @@ namespace BellaNex.Tests
             var network = new BellaNex.Domain.Common.Melvofen_PathNetwork(Enumerable.Range(0, 4).ToDictionary(i => nodes[i], i => new List<Point3d> { nodes[i + 1] }));
 
             Assert.Equal(nodes.Skip(1), (List<Point3d>)Call(network, "FindPath", nodes[0], nodes[4]));
+
+            // a target in a part that the source can't reach gives no path
+            var apart = new BellaNex.Domain.Common.Melvofen_PathNetwork(new Dictionary<Point3d, List<Point3d>> { { nodes[1], new List<Point3d> { nodes[2] } }, { nodes[3], new List<Point3d> { nodes[4] } } });
+            Assert.Empty((List<Point3d>)Call(apart, "FindPath", nodes[1], nodes[4]));
         }
 
         [Fact]

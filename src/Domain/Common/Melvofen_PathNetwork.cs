@@ -188,6 +188,8 @@ public partial class Melvofen_PathNetwork
         {
             Point3d cur = FindClosest(g, opened);
 
+            if (cur == Point3d.Unset) break;
+
             opened.Add(cur);
 
             if (openedR.Contains(cur))
@@ -211,6 +213,7 @@ public partial class Melvofen_PathNetwork
             }
 
             Point3d curR = FindClosest(f, openedR);
+            if (curR == Point3d.Unset) break;
             openedR.Add(curR);
 
             if (opened.Contains(curR))
@@ -235,7 +238,7 @@ public partial class Melvofen_PathNetwork
 
         List<Tuple<double, Point3d>> path = [];
 
-        var closestPoint = opened.Intersect(openedR).FirstOrDefault();
+        var closestPoint = opened.Intersect(openedR).DefaultIfEmpty(Point3d.Unset).First();
         bool isValidClosestPoint = closestPoint != Point3d.Unset;
 
         if (isValidClosestPoint)
@@ -308,6 +311,8 @@ public partial class Melvofen_PathNetwork
         while (opened.Count < Adjacency.Count)
         {
             Point3d cur = FindClosest(g, opened);
+
+            if (cur == Point3d.Unset) break;
 
             opened.Add(cur);
 
@@ -1287,7 +1292,7 @@ public partial class Melvofen_PathNetwork
 
     private Point3d FindClosest(Dictionary<Point3d, double> dict, HashSet<Point3d> set)
     {
-        Point3d closest = default;
+        Point3d closest = Point3d.Unset;
         double min = double.MaxValue;
 
         foreach (var point in dict.Keys)
