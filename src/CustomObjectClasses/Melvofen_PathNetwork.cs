@@ -135,6 +135,7 @@ namespace BellaNex.CustomObjectClasses
             while (visitedForward.Count < nodes.Count && visitedBackward.Count < nodes.Count)
             {
                 Point3d currentForward = GetNodeWithLowestGScore(gScoreForward, visitedForward);
+                if (currentForward == Point3d.Unset) break;
                 visitedForward.Add(currentForward);
 
                 if (visitedBackward.Contains(currentForward)) break;
@@ -151,6 +152,7 @@ namespace BellaNex.CustomObjectClasses
                 }
 
                 Point3d currentBackward = GetNodeWithLowestGScore(gScoreBackward, visitedBackward);
+                if (currentBackward == Point3d.Unset) break;
                 visitedBackward.Add(currentBackward);
 
                 if (visitedForward.Contains(currentBackward)) break;
@@ -168,7 +170,7 @@ namespace BellaNex.CustomObjectClasses
             }
 
             List<Tuple<double, Point3d>> scoredPath = new List<Tuple<double, Point3d>>();
-            Point3d meetingPoint = visitedForward.Intersect(visitedBackward).FirstOrDefault();
+            Point3d meetingPoint = visitedForward.Intersect(visitedBackward).DefaultIfEmpty(Point3d.Unset).First();
 
             if (meetingPoint != Point3d.Unset)
             {
@@ -227,6 +229,7 @@ namespace BellaNex.CustomObjectClasses
             while (visited.Count < nodes.Count)
             {
                 Point3d current = GetNodeWithLowestGScore(gScore, visited);
+                if (current == Point3d.Unset) break;
                 visited.Add(current);
 
                 if (current.Equals(end)) break;
@@ -366,7 +369,7 @@ namespace BellaNex.CustomObjectClasses
 
         private Point3d GetNodeWithLowestGScore(Dictionary<Point3d, double> gScore, HashSet<Point3d> visited)
         {
-            Point3d lowestNode = default(Point3d);
+            Point3d lowestNode = Point3d.Unset;
             double lowestScore = double.MaxValue;
 
             foreach (var node in gScore.Keys)

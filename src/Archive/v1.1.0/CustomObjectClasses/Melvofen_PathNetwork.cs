@@ -131,6 +131,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
             {
                 // Get the node with the shortest distance from the start point that has not been visited
                 Point3d startNodeWithShortestDistance = GetNodeWithShortestDistance(shortestDistanceFromStart, visitedFromStart);
+                if (startNodeWithShortestDistance == Point3d.Unset) break;
                 visitedFromStart.Add(startNodeWithShortestDistance);
 
                 // If a node in the path from the end has been visited, a meeting point has been found
@@ -154,6 +155,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
 
                 // Get the node with the shortest distance from the end point that has not been visited
                 Point3d endNodeWithShortestDistance = GetNodeWithShortestDistance(shortestDistanceFromEnd, visitedFromEnd);
+                if (endNodeWithShortestDistance == Point3d.Unset) break;
                 visitedFromEnd.Add(endNodeWithShortestDistance);
 
                 // If a node in the path from the start has been visited, a meeting point has been found
@@ -178,7 +180,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
 
             // Calculate the path from the start and end points
             List<Tuple<double, Point3d>> path = new();
-            Point3d meetingPoint = visitedFromStart.Intersect(visitedFromEnd).FirstOrDefault();
+            Point3d meetingPoint = visitedFromStart.Intersect(visitedFromEnd).DefaultIfEmpty(Point3d.Unset).First();
 
             if (meetingPoint != Point3d.Unset)
             {
@@ -251,6 +253,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
             {
                 // Get the node with the shortest distance that has not been visited
                 Point3d nodeWithShortestDistance = GetNodeWithShortestDistance(shortestDistance, visited);
+                if (nodeWithShortestDistance == Point3d.Unset) break;
                 visited.Add(nodeWithShortestDistance);
 
                 if (nodeWithShortestDistance.Equals(destination))
@@ -333,7 +336,7 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
 
         private Point3d GetNodeWithShortestDistance(Dictionary<Point3d, double> distance, HashSet<Point3d> visited)
         {
-            Point3d node = default;
+            Point3d node = Point3d.Unset;
             double shortestDistance = double.MaxValue;
             foreach (var key in distance.Keys)
             {
