@@ -138,6 +138,10 @@ namespace BellaNex.Tests
                 Assert.Equal(2, targets.Count);
                 Assert.Equal(Entry, path[0]);
                 Assert.All(targets, t => Assert.Contains(t, path));
+                // it starts heading from its gate to its path, not back from its last target
+                var heading = path[0] - Entry;
+                heading.Unitize();
+                Assert.Equal(heading, (Vector3d)Get(Get(agent, "_State"), "_CurrentVelocity"));
             }
         }
 

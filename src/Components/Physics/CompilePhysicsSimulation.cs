@@ -220,7 +220,7 @@ namespace BellaNex.Components.Physics
                         spawnLocation = targetLocation;
                     }
                     agentInstance._State.Destination = agentInstance._Characteristics.Path[0];
-                    agentInstance._State._CurrentVelocity = agentInstance._Characteristics.Path[0] - spawnLocation;
+                    agentInstance._State._CurrentVelocity = agentInstance._Characteristics.Path[0] - agentInstance._Characteristics._Gate._Location;
                     agentInstance._State._CurrentVelocity.Unitize();
 
                     if (checkPreExistingGates.ContainsKey(agentInstance._Characteristics._Gate._Location) == false)

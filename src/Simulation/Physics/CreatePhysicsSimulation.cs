@@ -325,7 +325,7 @@ namespace BellaNex.Simulation.Physics
                     //This overrides the original default position of the agent by assigning them a starting point that is close to their first node in 
                     //their path.
                     agentInstance._State.Position = agentInstance._Characteristics.CH_Path[0];
-                    agentInstance._State._CurrentVelocity = agentInstance._Characteristics.CH_Path[0] - currentStart;
+                    agentInstance._State._CurrentVelocity = agentInstance._Characteristics.CH_Path[0] - agentInstance._Characteristics._Gate._Location;
                     agentInstance._State._CurrentVelocity.Unitize();
 
                     //This creates the gates, and by extension targeting behavior.
