@@ -83,13 +83,12 @@ namespace BellaNex.Tests
             GH_Document.SetPersistentData(c.EntryProgram.Params.Input[1], new Interval(0, 1800));
             var byDefault = new ConstructPhysicsProgram();
             c.Doc.AddObject(byDefault, false);
-            GH_Document.SetPersistentData(byDefault.Params.Input[2], Entry);
             Solve(c, 1);
             Assert.Empty(Output(c.EntryProgram, 0));
             Assert.Contains("Time Range is Invalid.", c.EntryProgram.RuntimeMessages(GH_RuntimeMessageLevel.Error));
             Assert.Single(Output(c.ExitProgram, 0));
-            // the default time range is within the unit range
-            Assert.Single(Output(byDefault, 0));
+            // the default time range is within the unit range, and the origin is the world origin
+            Assert.Equal(Point3d.Origin, Get(Output(byDefault, 0).Single(), "_Location"));
         }
 
         [Fact]

@@ -251,6 +251,8 @@ namespace Grasshopper.Kernel
                 => Add(new Param_Interval(), name, nickname, description, access, new object[] { @default });
             public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access)
                 => Add(new Param_Point(), name, nickname, description, access, null);
+            public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access, Point3d @default)
+                => Add(new Param_Point(), name, nickname, description, access, new object[] { @default });
             public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access, Plane @default)
                 => Add(new Param_Plane(), name, nickname, description, access, new object[] { @default });
             public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access)

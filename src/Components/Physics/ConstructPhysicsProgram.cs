@@ -42,7 +42,7 @@ namespace BellaNex.Components.Physics
 
             _originIndex = pManager.AddPointParameter("Origin", "Origin",
                 "Origin of the physics environment. Defaults to World Origin.", 
-                GH_ParamAccess.item);
+                GH_ParamAccess.item, Point3d.Origin);
 
             _weightingsIndex = pManager.AddGenericParameter("Weightings", "Weightings",
                 "Weightings for the physical constants. Use 'Defaults - Physics Weightings' for default values.", 
