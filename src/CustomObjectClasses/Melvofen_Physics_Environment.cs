@@ -289,8 +289,8 @@ namespace BellaNex.CustomObjectClasses
             double maxY = this._Boundary.GetBoundingBox(Plane.WorldXY).Max.Y;
             MINIMUMLOCATION = new Point3d(minX, minY, 0);
 
-            int numCellsX = (int)Math.Floor((maxX-minX) / this.GRIDSIZE);
-            int numCellsY = (int)Math.Floor((maxY - minY) / this.GRIDSIZE);
+            int numCellsX = (int)Math.Ceiling((maxX-minX) / this.GRIDSIZE);
+            int numCellsY = (int)Math.Ceiling((maxY - minY) / this.GRIDSIZE);
 
             for (int y_index = 0; y_index < numCellsY; y_index++)
             {

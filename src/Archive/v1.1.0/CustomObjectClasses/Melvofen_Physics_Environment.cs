@@ -260,10 +260,10 @@ namespace BellaNex.Archive.v1._1._0.CustomObjectClasses
             // Prepare the dimensions for the spatial grid
             double spatialLowerLimitX = boundingDomain.Min.X;
             double spatialUpperLimitX = boundingDomain.Max.X;
-            int spatialGridCellCountX = (int)Math.Floor((spatialUpperLimitX - spatialLowerLimitX) / GridCellSize);
+            int spatialGridCellCountX = (int)Math.Ceiling((spatialUpperLimitX - spatialLowerLimitX) / GridCellSize);
             double spatialLowerLimitY = boundingDomain.Min.Y;
             double spatialUpperLimitY = boundingDomain.Max.Y;
-            int spatialGridCellCountY = (int)Math.Floor((spatialUpperLimitY - spatialLowerLimitY) / GridCellSize);
+            int spatialGridCellCountY = (int)Math.Ceiling((spatialUpperLimitY - spatialLowerLimitY) / GridCellSize);
 
             // Update the Milieu Datastructure
             GridOrigin = new Point3d(spatialLowerLimitX, spatialLowerLimitY, 500.00);
