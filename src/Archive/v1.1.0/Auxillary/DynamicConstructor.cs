@@ -69,7 +69,7 @@ namespace BellaNex.Archive.v1._1._0.Auxillary
 
         private void Reconcilepm(List<Tuple<string, Type>> tlist)
         {
-            if(tlist.Count == 0)
+            if(tlist == null || tlist.Count == 0)
             {
                 return;
             }
