@@ -504,7 +504,7 @@ namespace BellaNex.UI.Attributes
                 //Reset the following dropdowns to their initial descriptions
                 if (_initialDescriptions != null)
                 {
-                    for (int i = index + 1; i < _selections.Count; i++)
+                    for (int i = index + 1; i < _selections.Count && i < _initialDescriptions.Count; i++)
                     {
                         _selections[i] = _initialDescriptions[i];
                     }
