@@ -22,7 +22,7 @@ namespace BellaNex.Utilities
         }
         internal static void AddOrUpdate<K, L>(System.Collections.Concurrent.ConcurrentDictionary<K, L> list, K key, L value)
         {
-            list.TryAdd(key, value);
+            list[key] = value;
         }
         internal static string SanitizeInput(string input)
         {
