@@ -265,6 +265,8 @@ namespace BellaNex.UIUX
             CanFocus = true;
 
             _blinkTimer.Start();
+            UnLoad += (s, e) => _blinkTimer.Stop();
+            Load += (s, e) => _blinkTimer.Start();
         }
 
         protected virtual void OnTextChanged()

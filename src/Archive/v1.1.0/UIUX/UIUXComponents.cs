@@ -113,6 +113,8 @@ namespace BellaNex.Archive.v1._1._0.UIUX {
             timer = new System.Timers.Timer(500);
             timer.Elapsed += OnTimedEvent;
             timer.Start();
+            this.UnLoad += (s, e) => timer.Stop();
+            this.Load += (s, e) => timer.Start();
         }
         // Methods
         protected virtual void OnTextChanged() {
