@@ -146,6 +146,12 @@ namespace BellaNex.Templates
                 case Rhino.UnitSystem.Millimeters:
                     return BellaNex.Properties.Resources.StaticUnitDesMM;
 
+                case Rhino.UnitSystem.Centimeters:
+                    return BellaNex.Properties.Resources.StaticUnitDesCM;
+
+                case Rhino.UnitSystem.Meters:
+                    return BellaNex.Properties.Resources.StaticUnitDesM;
+
                 default:
                     return null;
             }
